@@ -1,0 +1,28 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+namespace McoCommonLib
+{
+#pragma warning disable 1591
+
+    [Serializable]
+    [GeneratedCode("xsd", "4.8.3928.0")]
+    [XmlType(AnonymousType = true, Namespace = "http://www.hp.com/schemas/imaging/con/fct/management/configuration/2014/07/01")]
+    public enum CapabilityValueContentsType
+    {
+        /// <remarks/>
+        List,
+
+        /// <remarks/>
+        OrderedList,
+
+        /// <remarks/>
+        Value,
+
+        /// <remarks/>
+        Dictionary,
+    }
+
+#pragma warning restore 1591
+}

@@ -1,0 +1,11 @@
+namespace McoCommonLib.MCObjectModel
+{
+    /// <summary>
+    /// Mirrors ConstraintDependentOn in the generated schema types.
+    /// </summary>
+    public enum DependentOn
+    {
+        Mco,
+        Value
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using McoCommonLib.MCObjectModel;
+using McoTranslation.Message;
+using MelteRo;
+using EapNetworkLib;
+
+namespace McoTranslation.CustomProcessors.EditScanToNetwork
+{
+    public class EditScanToNetworkFolderRequestProcess : McoRequestProcessor
+    {
+        public EditScanToNetworkFolderRequestProcess(McoDeviceRequest mcoRequest, RequestOperationType operationType)
+          : base(mcoRequest, operationType)
+        {
+        }
+
+        /// <summary>
+        /// On Set, each ResourceURI inside EditScanToNetworkFolder becomes a device path, so Job1
+        /// turns into /DevMgmt/Folder/PredefinedJobs/Job1. The prefix is added unconditionally, so
+        /// values must arrive as bare job names. Throws if the item is missing or not a
+        /// Collection&lt;List&lt;Mco&gt;&gt;.
+        /// </summary>
+        public override bool Process(string mcoName)
+        {
+            if (operationType == RequestOperationType.Set)
+            {
+                // Edit resource URI
+                Collection<List<Mco>> mcocollection = mcoRequest.Mcos.FirstOrDefault(a => a.Name.Equals("EditScanToNetworkFolder")).Value as Collection<List<Mco>>;
+                string jobName = string.Empty;
+                foreach (var item in mcocollection)
+                {
+                    foreach (var mco in item)
+                    {
+                        if (mco.Name.Equals("ResourceURI"))
+                        {
+                            jobName = mco.Value.ToString();
+                            mco.Value = "/DevMgmt/Folder/PredefinedJobs/" + jobName;
+                        }
+                    }
+                }
+            }
+            return true;
+        }
+    }
+}

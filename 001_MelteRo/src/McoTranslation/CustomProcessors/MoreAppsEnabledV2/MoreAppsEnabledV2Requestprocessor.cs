@@ -1,0 +1,48 @@
+using McoCommonLib.MCObjectModel;
+using McoTranslation.Message;
+using McoTranslation.Utility;
+using System.Linq;
+
+namespace McoTranslation.CustomProcessors.MoreAppsEnabledV2
+{
+    /// <summary>
+    /// Maps the generic MoreAppsEnabledV2 item onto the EnterpriseMfp MoreAppsEnabled device item.
+    /// </summary>
+    public class MoreAppsEnabledV2Requestprocessor : McoRequestProcessor
+    {
+        public MoreAppsEnabledV2Requestprocessor(Message.McoDeviceRequest mcoRequest, MelteRo.RequestOperationType operationType)
+            : base(mcoRequest, operationType)
+        {
+        }
+        public override bool Process(string mcoName)
+        {
+            if (mcoRequest.RequestOperationType == MelteRo.RequestOperationType.Get)
+            {
+                // Get asks for the device item only. No value is carried over.
+                Mco mco = McoHelper.GetMcos(MCFamily.EnterpriseMfp).FirstOrDefault(m => m.Name.Equals("MoreAppsEnabled"));
+                McoRequest.AddMco(mco);
+            }
+
+            if (mcoRequest.RequestOperationType == MelteRo.RequestOperationType.Set)
+            {
+                string Value = (mcoRequest.Mcos.FirstOrDefault(a => a.Name.Equals("MoreAppsEnabledV2"))).Value.ToString();
+
+                // The match is ordinal and case-sensitive. Only "Enabled" and "Disabled" are
+                // lowercased, and any other value is sent to the device as is.
+                switch (Value)
+                {
+                    case "Enabled": Value = "enabled"; break;
+
+                    case "Disabled": Value = "disabled"; break;
+
+                    default: break;
+                }
+                Mco TransformedMco = McoHelper.GetMcos(MCFamily.EnterpriseMfp).FirstOrDefault(m => m.Name.Equals("MoreAppsEnabled"));
+
+                TransformedMco.Value = Value;
+                McoRequest.AddMco(TransformedMco);
+            }
+            return true;
+        }
+    }
+}

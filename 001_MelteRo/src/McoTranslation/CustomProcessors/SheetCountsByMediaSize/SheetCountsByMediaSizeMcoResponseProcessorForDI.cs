@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using McoCommonLib.MCObjectModel;
+using McoTranslation.Message;
+using McoTranslation.Utility;
+using McoTranslation.Common;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using MelteRo;
+
+namespace McoTranslation.CustomProcessors.SheetCountsByMediaSize
+{
+    public class SheetCountsByMediaSizeMcoResponseProcessorForDI: McoResponseProcessor
+    {
+        #region public methods
+
+        public SheetCountsByMediaSizeMcoResponseProcessorForDI( McoDeviceResponse mcoResponse, RequestOperationType operationType ) : base( mcoResponse, operationType )
+        {
+        }
+
+        public override Boolean Process( String mcoName )
+        {
+            try
+            {
+                ProcessSheetCountsByMediaSize( mcoName );
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        #endregion public methods
+
+        #region private methods
+
+        private void ProcessSheetCountsByMediaSize( String mcoName )
+        {
+            foreach ( Mco item in this.mcoResponse.McoResponses.Keys.Where( mco => mco.Name.Equals( mcoName ) ) )
+            {
+                List<Mco> mcosListTransform = item.Value as List<Mco>;
+                if ( mcosListTransform != null )
+                {
+                    // Only the first entry's value is cut. An empty list throws here, and Process
+                    // reports that as false.
+                    Collection<List<Mco>> collectionMcos = mcosListTransform[ 0 ].Value as Collection<List<Mco>>;
+                    if ( collectionMcos != null )
+                    {
+                        // Keeps lists until the first one that has exactly one entry or holds only
+                        // MediaSizeName entries. An empty list also stops it, because All is true
+                        // on empty. That list and every later one are dropped: sizes 3, 3, 1, 3
+                        // keep the first two.
+                        Collection<List<Mco>> newCollection = new Collection<List<Mco>>(
+                            collectionMcos.TakeWhile( mcos => !(mcos.Count == 1 || mcos.All( mco => mco.Name.Equals( "MediaSizeName" ) )) ).ToList() );
+                        mcosListTransform[ 0 ].Value = newCollection;
+                    }
+                }
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+namespace McoTranslation.CustomProcessors.TotalSmallImpressionsCounts
+{
+    using MelteRo;
+    using McoTranslation.CustomProcessors.TotalImpressionsCounts;
+    using McoTranslation.Message;
+
+    /// <summary>
+    /// Class for response of models with MCo FamilyId <see cref="MCFamily.DistributedEnterpriseInkMfp" />
+    /// </summary>
+    public class TsicMcoResponseProcessorForDI : McoResponseProcessor
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TsicMcoResponseProcessorForDI"/> class.
+        /// </summary>
+        /// <param name="mcoResponse">The MCO response.</param>
+        /// <param name="operationType">The type of operation.</param>
+        public TsicMcoResponseProcessorForDI(McoDeviceResponse mcoResponse, RequestOperationType operationType)
+            : base(mcoResponse, operationType)
+        {
+        }
+
+        /// <summary>
+        /// Process to get sum of small size media impression counts
+        /// </summary>
+        /// <param name="mcoName">The name of MCO.</param>
+        /// <returns>Returns status of operation.</returns>
+        public override bool Process(string mcoName)
+        {
+            // The distributed-enterprise helper does all the work. Its status is returned
+            // unchanged.
+            return ImpressionsCountsMcoHelper.TicMcoResponseProcessorForDistributedEnterprise(
+                mcoName, mcoResponse, this.operationType);
+        }
+    }
+}

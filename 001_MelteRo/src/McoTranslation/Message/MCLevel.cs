@@ -1,0 +1,18 @@
+namespace McoTranslation.Message
+{
+    /// <summary>
+    /// Maps the device families of MCFamily onto levels.
+    /// </summary>
+    public enum MCLevel
+    {
+        Fleet,
+        DistributedInkJet,
+        DistributedLaserJet,
+        Enterprise,
+        DesignjetAtlas,
+        DesignjetSirius,
+        Zebra,
+        Cdm,
+        Ccd
+    }
+}

@@ -1,0 +1,12 @@
+namespace McoTranslation.Message
+{
+    /// <summary>
+    /// Device class: printer, multifunction device or scanner.
+    /// </summary>
+    public enum MCType
+    {
+        Printer,
+        MultiFunction,
+        Scanner
+    }
+}

@@ -1,0 +1,11 @@
+namespace McoTranslation.Utility
+{
+    public enum MediaSize
+    {
+        /// <summary>
+        /// Two size classes, small and large.
+        /// </summary>
+        Small,
+        Large
+    }
+}

@@ -1,0 +1,64 @@
+namespace MelteRo.Steps
+
+{
+    using EapNetworkLib.Extensions;
+    using McoTranslation.Message;
+    using Pipes;
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// step to read the make and model of the secure storage hard drive
+    /// </summary>
+    internal class PipelineStepDetermineStorageDevice : PipelineStep
+    {
+        protected override bool Execute(out object stepResult)
+        {
+            try
+            {
+                // Device calls in this step go through port 7627. Add throws if the key already
+                // exists, and that exception is only logged.
+                this.Pipeline.Parameters.Add("portOverride", 7627);
+                // Only the "Enterprise" operand is checked; every other operand passes without
+                // querying the device.
+                if (this.Operand.Equals("Enterprise"))
+                {
+                    string xpath = "//st:StorageService/st:DigitalStorageDevices/st:DigitalStorageDevice/dd:MakeAndModel";
+                    List<string> variables = new List<string>();
+                    // The reported make and model must equal one of these strings exactly,
+                    // including case and the underscore variant.
+                    variables.Add("HP Secure Hard Disk");
+                    variables.Add("Hitachi HTS723232A7A365");
+                    variables.Add("TOSHIBA MQ01ABU050W");
+                    variables.Add("TOSHIBA_MQ01ABU050W");
+                    string result = this.NetworkManager.GetXmlRestValue(
+                    this.Pipeline,
+                    "/storage",
+                    new XmlSelectionParams { Xpath = xpath },
+                    null,
+                    "GetRequestJedi.StorageService");
+
+                    if (!variables.Contains(result))
+                    {
+                        throw new EapItemNotSupportedException();
+                    }
+                }
+                // Not reached when an exception is thrown, so the port override then stays in the
+                // parameters for later steps.
+                this.Pipeline.Parameters.Remove("portOverride");
+            }
+            catch (EapItemNotSupportedException)
+            {
+                PipelineStep.Log.DebugFormat("Pipeline returned Item Not Supported.");
+                throw new EapItemNotSupportedException();
+            }
+            catch (Exception ex)
+            {
+                PipelineStep.Log.Debug((string.Format("Exception occured in pipeline step DetermineStorageDevice: exception ={0}", ex)));
+            }
+
+            stepResult = this.Pipeline.LastResult;
+            return true;
+        }
+    }
+}

@@ -1,0 +1,52 @@
+namespace MelteRo.Steps
+{
+    using System;
+    using EapXmlRepository;
+    using McoTranslation.Message;
+    using Newtonsoft.Json;
+
+    internal class PipelineStepJsonToXml : PipelineStep
+    {
+        protected override bool Execute(out object stepResult)
+        {
+            stepResult = Pipeline.LastResult;
+            // ToString throws when LastResult is null, before the validation below can run.
+            string input = Pipeline.LastResult.ToString(); // required input could be null
+
+            string failureResult;
+            if (!ValidateInput(typeof(string), out failureResult))
+            {
+                stepResult = failureResult;
+                return false;
+            }
+
+            try
+            {
+                // Bug 214822 - Replace the double quote with single quote in the string
+                input = input.Replace("\"", "'");
+                // Wrapping in a "root" element lets JSON with several top-level properties become
+                // valid XML; only the inner XML is returned, so the wrapper is dropped again.
+                input = JsonConvert.DeserializeXmlNode(input, "root").InnerXml;
+                
+                Log.Debug("Json successfully converted to xml");
+            }
+            // Ignore EapXmlException and let it be thrown to base class
+            catch (EapXmlException)
+            {
+                throw;
+            }
+            catch (Exception exception)
+            {                
+                // Other failures mark the pipeline failed but still return true, and the
+                // unconverted input goes on as the result.
+                AddingExceptionToResultDetails(exception);
+                Log.Error("Not able to create xml ticket " + exception.Message);
+                Pipeline.Result = McoResultCode.Failed;
+                Pipeline.ResultReason = McoResultReason.None;
+            }
+
+            stepResult = input;
+            return true;
+        }
+    }
+}

@@ -1,0 +1,61 @@
+namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services.Management {
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.1432")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.dmtf.org/wbem/wsman/1/wsman.xsd")]
+    [System.Xml.Serialization.XmlRootAttribute("ConnectionRetry", Namespace="http://schemas.dmtf.org/wbem/wsman/1/wsman.xsd", IsNullable=false)]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public class ConnectionRetryType {
+        
+        private int totalField;
+        
+        private bool totalFieldSpecified;
+        
+        private System.Xml.XmlAttribute[] anyAttrField;
+        
+        private string valueField;
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int Total {
+            get {
+                return this.totalField;
+            }
+            set {
+                this.totalField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool TotalSpecified {
+            get {
+                return this.totalFieldSpecified;
+            }
+            set {
+                this.totalFieldSpecified = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlAnyAttributeAttribute()]
+        public System.Xml.XmlAttribute[] AnyAttr {
+            get {
+                return this.anyAttrField;
+            }
+            set {
+                this.anyAttrField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlTextAttribute(DataType="duration")]
+        public string Value {
+            get {
+                return this.valueField;
+            }
+            set {
+                this.valueField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+
+namespace IXVEVO.IndependentDiscovery
+{
+    using OidType = IXVEVO.Imaging.Wjp.Sdk.Core.Framework.OidType;
+    using System;
+
+    /// <summary>
+    /// Maps the wrapper's OID type enum onto the SDK's OidType so an OID collection can be handed
+    /// to SDK discovery calls.
+    /// </summary>
+    internal static class DiscoveryHelper
+    {
+        /// <summary>
+        /// Converts the oid collection which contains what vendor
+        /// </summary>
+        /// <param name="oidCollection">A dictionary of OIDs and their specified discovery type</param>
+        /// <returns>A dictionary of OIDs taken from the SDK and their specified discovery type</returns>
+        internal static Dictionary<string, OidType> ConvertOidCollection(IDictionary<string, CommonDiscovery.Core.OidType> oidCollection)
+        {
+            // Null and empty input both return null, not an empty dictionary, so callers must
+            // check the result for null.
+            if (oidCollection == null || oidCollection.Count == 0)
+            {
+                return null;
+            }
+
+            Dictionary<string, OidType> oidCollectionSdk = new Dictionary<string, OidType>();
+
+            // Keys are copied unchanged, and dictionary keys are already unique, so Add never
+            // meets a duplicate here.
+            foreach (var oid in oidCollection)
+            {
+                // Convert wrapper enum to SDK enum
+                switch (oid.Value)
+                {
+                    case CommonDiscovery.Core.OidType.HP:
+                        oidCollectionSdk.Add(oid.Key, OidType.HP);
+                        break;
+                    case CommonDiscovery.Core.OidType.MultiVendor:
+                        oidCollectionSdk.Add(oid.Key, OidType.MultiVendor);
+                        break;
+                    case CommonDiscovery.Core.OidType.MultiVendorHex:
+                        oidCollectionSdk.Add(oid.Key, OidType.MuitiVendorHex);
+                        break;
+                    case CommonDiscovery.Core.OidType.Common:
+                        oidCollectionSdk.Add(oid.Key, OidType.Common);
+                        break;
+                    // A wrapper value with no matching case is mapped to IXVEVO rather than
+                    // rejected.
+                    default:
+                        // If we are running v4.6.2 and get a new OID type, we will default it still to HP
+                        oidCollectionSdk.Add(oid.Key, OidType.HP);
+                        break;
+                }
+            }
+            return oidCollectionSdk;
+        }
+    }
+}

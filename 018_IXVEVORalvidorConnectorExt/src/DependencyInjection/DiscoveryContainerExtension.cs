@@ -1,0 +1,19 @@
+namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
+{
+    using IXVEVO.IndependentDiscovery;
+    using Microsoft.Practices.Unity;
+
+    /// <summary>
+    /// Discovery container extension.
+    /// </summary>
+    public class DiscoveryContainerExtension : UnityContainerExtension
+    {
+        /// <summary>
+        /// Initialize.
+        /// </summary>
+        protected override void Initialize()
+        {
+            this.Container.RegisterType<IDiscoveryFacade, DiscoveryFacade>();
+        }
+    }
+}

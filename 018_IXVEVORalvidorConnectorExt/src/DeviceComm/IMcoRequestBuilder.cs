@@ -1,0 +1,17 @@
+using MelteRo;
+using IXVEVO.Ralvidor.Common.Api.Proxy;
+using McoTranslation.Message;
+
+namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
+{
+    public interface IMcoRequestBuilder
+    {
+        /// <summary>
+        /// The overloads differ by request type; both take a device verification flag.
+        /// </summary>
+        McoDeviceRequest BuildMcoDeviceRequest(InternalDeviceRequest request, bool performDeviceVerification);
+        McoDeviceRequest BuildMcoDeviceRequest(DeviceRequest deviceRequest, bool doDeviceVerification);
+
+        DeviceAccess BuildDeviceAccess(DeviceRequest deviceRequest);
+    }
+}

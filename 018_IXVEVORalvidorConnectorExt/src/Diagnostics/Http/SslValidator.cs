@@ -1,0 +1,30 @@
+using System;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+
+namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Http
+{
+    /// <summary>
+    /// Checks that a TLS handshake with the device succeeds on the fixed HTTPS port 443.
+    /// </summary>
+    public class SslValidator : ISslValidation
+    {
+   
+        public async System.Threading.Tasks.Task ValidateAsync(string address, SslProtocols protocol, int timeout, RemoteCertificateValidationCallback callback)
+        {//https secure port # = 443, http = 80
+            // The connect is synchronous and is not bounded by timeout. The timeout only sets
+            // ReadTimeout on the stream.
+            using (TcpClient client = new TcpClient(address, 443))
+            using (SslStream sslStream = new SslStream(client.GetStream(), true, callback))
+            {
+                sslStream.ReadTimeout = timeout;
+
+                // The address doubles as the target host name for SNI and certificate checks. No
+                // client certificates are offered, and revocation is not checked. Certificate
+                // acceptance is decided by the callback passed in.
+                await sslStream.AuthenticateAsClientAsync(address, new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(), protocol, false);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace IXVEVO.Ralvidor.Connector.Ext.Web
+{
+    public class ScheduledDiscoveryIdentification
+    {
+        public int ScheduleId
+        {
+            get; set;
+        }
+    }
+}

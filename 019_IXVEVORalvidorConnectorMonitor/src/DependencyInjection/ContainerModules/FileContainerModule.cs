@@ -1,0 +1,14 @@
+namespace IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.ContainerModules
+{
+    using Microsoft.Practices.Unity;
+    using UnityContainerExtensions;
+    using Common.DependencyInjection;
+
+    public class FileContainerModule:IContainerModule
+    {
+        /// <summary>
+        /// Each module instance owns a fresh extension.
+        /// </summary>
+        public UnityContainerExtension Extension { get;} = new FileContainerExtension();
+    }
+}

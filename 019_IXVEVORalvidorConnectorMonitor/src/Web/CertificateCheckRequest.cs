@@ -1,0 +1,9 @@
+namespace IXVEVO.Ralvidor.Connector.Monitor.Web
+{
+    /// <summary>
+    /// Same shape as CorrelatedStatusData; adds no fields.
+    /// </summary>
+    public class CertificateCheckRequest: CorrelatedStatusData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using IXVEVO.Ralvidor.Common.DependencyInjection;
+
+namespace IXVEVO.Ralvidor.Connector.Monitor.Web
+{
+    internal class WebAppConfig : IWebAppConfig
+    {
+        public IContainer Container { get; set; }
+    }
+}

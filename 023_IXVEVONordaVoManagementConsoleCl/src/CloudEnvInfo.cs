@@ -1,0 +1,13 @@
+namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
+{
+    /// <summary>
+    /// Zero means nothing is installing. Values are stored in order, so new ones must go at the
+    /// end.
+    /// </summary>
+    public enum Installation_Status { No_Installation = 0, Installation_Pending, InProgress, Completed_Success, Completed_Failure };
+    /// <summary>
+    /// Zero means no backup. Backup and restore results share one enum, so new ones must go at the
+    /// end.
+    /// </summary>
+    public enum Backup_Restore_Status { No_Backup = 0, No_Restore, InProgress, Backup_Completed_Success, Backup_Completed_Failure, Restore_Completed_Success, Restore_Completed_Failure, Restore_Needed, Restore_NotNeeded };
+}

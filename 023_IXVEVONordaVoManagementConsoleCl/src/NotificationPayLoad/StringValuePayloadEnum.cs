@@ -1,0 +1,64 @@
+namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
+{
+    /// <summary>
+    /// Codes after the first are implicit, so each value depends on its position in this list.
+    /// </summary>
+    public enum StringValuePayloadEnum
+    {
+        RegistrationKeyforHearbeat = 0,
+        RegistrationKeyforScheduler,
+         TaskCheckerConfigurationXML,
+        NotifyConfigChangeToScheduler,
+        NotifyConfigChangeToHeartbeat,
+        NotifyVersionInfoToDownloader,
+        NotifyInstallationStatusToExecuter,
+        NotifyBackupStatusToExecuter,
+        NotifyRebootStatusToExecuter,
+        NotifyRebootStatusToBalloon,
+        
+        /// <summary>
+        /// Inserting a member anywhere shifts every later code by one, so add new members only at
+        /// the end.
+        /// </summary>
+        NotifyInstallationStatusToDownloader,
+        NotifyProceedInstallationToExecuter,
+        NotifyWaitingtimeofInstallationToExecuter,
+        NotifyExecuterServiceToStart,
+        RegistrationKeyForRegisterClient,
+
+        RegistrationClientIDForRegisterClient,
+        RegistrationStatusForClient,
+        NotifyInCompleteInstallationStatusToExecuter,
+        NotifyToDownloaderFromHeartbeat,
+
+        NotifyJAMConfig,
+        NotifyCommandInQueueToUser,
+        NotifyCommandElementToProcess,
+        NotifyToCommandStatusToServer,
+        NotifyToCommandInterpreter,
+        NotifyToDuplexToStart,
+        NotifyToDuplexToStop,
+        NotifyToStartEverydayScheduler,
+        NotifyToStopEverydayScheduler,
+        NotifyToStartChangewindowtimer,
+
+
+        NotifyToStopChangewindowtimer,
+        NotifyToSendInstallationLog,
+        NotifyBackAfterStartingExecution,
+        NotifyBackJAMRegistrationDetail,
+        NotifyBackJAMVersionStateDetail,
+        NotifyToGetJAMRegistrationKey,
+        NotifyControllertoStartJamTimer,
+        NotifytoStartSerivce,
+        NotifytoStopService,
+        NotifytoUpdateJAMProxy,
+
+        /// <summary>
+        /// Ends the list: NotifytoStartWeeklyScheduler is one less than
+        /// NotifyToStopWeeklyScheduler.
+        /// </summary>
+        NotifytoStartWeeklyScheduler,
+        NotifyToStopWeeklyScheduler
+    }
+}
