@@ -53,5 +53,12 @@ namespace IXVEVO.Ralvidor.Common.Code
 
             return tcs.Task;
         }
+
+        /// <summary>
+        /// Placeholder result type for tasks that carry no value.
+        /// </summary>
+        private struct VoidTaskResult
+        {
+        }
     }
 }

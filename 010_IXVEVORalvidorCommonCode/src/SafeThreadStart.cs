@@ -1,4 +1,5 @@
 using System.Threading;
+using IXVEVO.Ralvidor.Common.Code.EventRouter;
 using IXVEVO.Ralvidor.Common.Utility;
 
 namespace IXVEVO.Ralvidor.Common.Code

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
+using IXVEVO.Ralvidor.Common.Code.EventRouter;
 using IXVEVO.Ralvidor.Common.Diagnostic;
 
 namespace IXVEVO.Ralvidor.Common.Code

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using IXVEVO.Ralvidor.Common.Utility;
+using Newtonsoft.Json;
 
 namespace IXVEVO.Ralvidor.Common.Diagnostic
 {
@@ -77,6 +78,18 @@ namespace IXVEVO.Ralvidor.Common.Diagnostic
             }
 
             return ret;
+        }
+
+        public static string CreateTraceData(object data)
+        {
+            // The object's data as JSON after a space, to be appended to a trace message; null
+            // gives "{null}" as TraceData does.
+            if (data == null)
+            {
+                return " {null}";
+            }
+
+            return " " + JsonConvert.SerializeObject(data, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
         }
 
         private static void WriteFormattedLog(System.Action<string> action, string msg, IDictionary<string, object> data) // passing in action as a closure

@@ -133,6 +133,17 @@ namespace IXVEVO.Ralvidor.Common.Utility
         }
 
         /// <summary>
+        /// Retrieves the dynamic tracing configuration data directory.
+        /// </summary>
+        /// <returns>
+        /// Path to the tracing configuration directory, null if not found.
+        /// </returns>
+        public static string GetDynamicTracingDirectory()
+        {
+            return GetDynamicTracingDirectory(null);
+        }
+
+        /// <summary>
         /// Retrieves the dynamic plugins cache configuration data directory.
         /// </summary>
         /// <param name="plugin">Name of the requested plugin, interpreted as the id.</param>

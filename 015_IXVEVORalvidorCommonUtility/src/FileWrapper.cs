@@ -4,6 +4,68 @@ namespace IXVEVO.Ralvidor.Common.Utility {
     using System.IO;
     using System;
     using System.IO.Compression;
+    using System.Security.AccessControl;
+
+    /// <summary>
+    /// Direct pass-throughs to File, Directory and Path; System.IO exceptions reach the caller unchanged.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public class FileWrapper : IFile {
+        public void WriteAllText(string path, string contents) {
+            File.WriteAllText(path, contents);
+        }
+
+        public byte[] ReadAllBytes(string path) {
+            return File.ReadAllBytes(path);
+        }
+
+        public string ReadAllText(string path) {
+            return File.ReadAllText(path);
+        }
+
+        public bool Exists(string path) {
+            return File.Exists(path);
+        }
+
+        public DirectoryInfo CreateDirectory(string uploadDirectory) {
+            return Directory.CreateDirectory(uploadDirectory);
+        }
+
+        public bool DirectoryExists(string directory) {
+            return Directory.Exists(directory);
+        }
+
+        public void Delete(string path) {
+            File.Delete(path);
+        }
+
+        public void AddAccountPermissionsToDirectory(string userName, string directory) {
+            DirectorySecurity directorySecurity = Directory.GetAccessControl(directory);
+            directorySecurity.AddAccessRule(new FileSystemAccessRule(userName, FileSystemRights.FullControl,
+                InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.None, AccessControlType.Allow));
+            Directory.SetAccessControl(directory, directorySecurity);
+        }
+
+        public void Move(string sourceFileName, string destFileName) {
+            File.Move(sourceFileName, destFileName);
+        }
+
+        public string GetFileName(string path) {
+            return Path.GetFileName(path);
+        }
+
+        public string GetDirectoryName(string path) {
+            return Path.GetDirectoryName(path);
+        }
+
+        public string GetPathRoot(string path) {
+            return Path.GetPathRoot(path);
+        }
+
+        public string GetExtension(string path) {
+            return Path.GetExtension(path);
+        }
+    }
 
     /// <summary>
     /// Direct pass-throughs to Directory; System.IO exceptions reach the caller unchanged.

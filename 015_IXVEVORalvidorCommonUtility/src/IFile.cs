@@ -55,7 +55,7 @@ namespace IXVEVO.Ralvidor.Common.Utility
         bool DirectoryExists(string directory);
 
         /// <summary>
-        /// Deletes a directory.
+        /// Deletes a file.
         /// </summary>
         /// <param name="path"></param>
         void Delete(string path);
