@@ -50,10 +50,8 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Certificate
                     // and public parameters.
                     rsaProvider.FromXmlString(keyParameters);
 
-                    newCert = new X509Certificate2(certificate.ToRawData())
-                    {
-                        PrivateKey = rsaProvider
-                    };
+                    // CopyWithPrivateKey rather than setting PrivateKey, which Mono does not support.
+                    newCert = new X509Certificate2(certificate.ToRawData()).CopyWithPrivateKey(rsaProvider);
                 }
 
                 store = new X509Store(StoreName.My, StoreLocation.LocalMachine);

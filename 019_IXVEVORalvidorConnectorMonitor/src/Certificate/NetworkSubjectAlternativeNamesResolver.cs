@@ -26,7 +26,7 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Certificate
             var allAddresses = NetworkInterface.GetAllNetworkInterfaces()
                                                .Where(nic => nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                                                .SelectMany(nic => nic.GetIPProperties().UnicastAddresses, (nic, unicastAddress) => new { nic, unicastAddress })
-                                               .Where(c => !IPAddress.IsLoopback(c.unicastAddress.Address) && c.unicastAddress.SuffixOrigin != SuffixOrigin.Random)
+                                               .Where(c => !IPAddress.IsLoopback(c.unicastAddress.Address) && !HasRandomSuffix(c.unicastAddress))
                                                .Select(c => GetAddress(c.unicastAddress.Address.ToString()));
 
             var subjectAlternativeNames = allAddresses?.ToList();
@@ -37,6 +37,22 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Certificate
             }
 
             return subjectAlternativeNames;
+        }
+
+        /// <summary>
+        /// Mono does not implement SuffixOrigin (NotImplementedException); there no address counts
+        /// as random.
+        /// </summary>
+        private static bool HasRandomSuffix(UnicastIPAddressInformation address)
+        {
+            try
+            {
+                return address.SuffixOrigin == SuffixOrigin.Random;
+            }
+            catch (System.NotImplementedException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Web.Http;
 using IXVEVO.Ralvidor.Common.Diagnostic;
@@ -37,6 +38,29 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
         }
         #endregion
  
+        /// <summary>
+        /// Installs the certificate signed for the CSR of this correlation id. A request with
+        /// status "failure" (signing failed upstream) is acknowledged with 202; a bad request or
+        /// certificate gives 400, a failed installation 500.
+        /// </summary>
+        [Route("")]
+        public HttpResponseMessage Post(CertificateRequest requestData)
+        {
+            var validation = ValidateRequestData(requestData);
+            if (validation.IsValid && string.Equals(requestData.Status, "failure", StringComparison.OrdinalIgnoreCase))
+                return Request.CreateResponse(HttpStatusCode.Accepted, new CorrelatedStatusData { CorrelationId = requestData.CorrelationId, Status = "FailureAcknowledged" });
+
+            validation = validation.IsValid ? ValidateCertificate(requestData.Certificate, Guid.Parse(requestData.CorrelationId)) : validation;
+            if (!validation.IsValid)
+                return Request.CreateErrorResponse(HttpStatusCode.BadRequest, validation.Message);
+
+            var result = InstallSignedCertificate(requestData.Certificate, Guid.Parse(requestData.CorrelationId));
+            if (result != CertificateInstallationResult.InstallationSucceeded)
+                return Request.CreateErrorResponse(HttpStatusCode.InternalServerError, BuildMessage(requestData.CorrelationId, CertificateInstallation, result.ToString()));
+
+            return Request.CreateResponse(HttpStatusCode.OK, new CorrelatedStatusData { CorrelationId = requestData.CorrelationId, Status = result.ToString() });
+        }
+
         protected override string Name
         {
             get { return "CertificateController"; }
@@ -131,7 +155,7 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
             try
             {
                 var certificateState = CertificateValidator.ValidateInstalledCertificate(correlationId);
-                if (certificateState == CertificateState.NoCertificateInstalled)
+                if (certificateState == CertificateState.DoesNotExist)
                 {
                     return true;
                 }

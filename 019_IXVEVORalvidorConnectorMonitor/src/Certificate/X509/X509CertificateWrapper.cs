@@ -24,11 +24,10 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Certificate.X509
 
         public X509CertificateWrapper(string pemEncodedCertificate)
         {
-            itsX509 = new X509Certificate2();
             // The BEGIN/END markers must be stripped first because their dashes are not Base64 and
             // would make the decode fail. Text without markers, such as the output of ToString,
-            // decodes as is.
-            itsX509.Import(Convert.FromBase64String(NormalizePem(pemEncodedCertificate)));
+            // decodes as is. Built by the constructor: Mono refuses Import on an existing instance.
+            itsX509 = new X509Certificate2(Convert.FromBase64String(NormalizePem(pemEncodedCertificate)));
         }
 
         public X509CertificateWrapper(string pemEncodedCertificate, string privateKeyParameters) : this(pemEncodedCertificate)

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity.Extension;
 using IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.UnityContainerExtensions;
 using IXVEVO.Ralvidor.Common.DependencyInjection;
 

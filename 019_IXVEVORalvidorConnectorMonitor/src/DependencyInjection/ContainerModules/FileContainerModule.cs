@@ -1,6 +1,6 @@
 namespace IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.ContainerModules
 {
-    using Microsoft.Practices.Unity;
+    using Unity.Extension;
     using UnityContainerExtensions;
     using Common.DependencyInjection;
 

@@ -1,6 +1,6 @@
 using IXVEVO.Ralvidor.Common.DependencyInjection;
 using IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.UnityContainerExtensions;
-using Microsoft.Practices.Unity;
+using Unity.Extension;
 
 namespace IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.ContainerModules
 {

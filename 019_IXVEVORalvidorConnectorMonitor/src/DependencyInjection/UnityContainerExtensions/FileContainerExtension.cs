@@ -1,6 +1,7 @@
 namespace IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.UnityContainerExtensions
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
     using Common.Utility;
     using File;
 

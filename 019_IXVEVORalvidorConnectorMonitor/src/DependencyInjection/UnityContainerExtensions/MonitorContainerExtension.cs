@@ -1,6 +1,7 @@
 namespace IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.UnityContainerExtensions
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
     using HttpConfiguration;
     using Settings;
 
@@ -8,9 +9,9 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.UnityContainerEx
     {
         protected override void Initialize()
         {
-            // Qualified as Settings.Settings because the class has the same name as its namespace.
+            // Fully qualified because the class has the same name as its namespace.
             // Both registrations are transient.
-            Container.RegisterType<ISettings, Settings.Settings>()
+            Container.RegisterType<ISettings, global::IXVEVO.Ralvidor.Connector.Monitor.Settings.Settings>()
                 .RegisterType<ITlsPortAssociator, TlsPortAssociator>();
         }
     }

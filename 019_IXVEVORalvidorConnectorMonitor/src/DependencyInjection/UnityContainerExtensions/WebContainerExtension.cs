@@ -1,6 +1,8 @@
 namespace IXVEVO.Ralvidor.Connector.Monitor.DependencyInjection.UnityContainerExtensions
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
+    using Unity.Lifetime;
     using Web;
 
     public class WebContainerExtension : UnityContainerExtension

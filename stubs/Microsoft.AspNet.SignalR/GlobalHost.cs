@@ -1,0 +1,11 @@
+// Stand-in for SignalR's GlobalHost: the process-wide resolver (where the hub activator is
+// registered) and the connection settings.
+namespace Microsoft.AspNet.SignalR
+{
+    public static class GlobalHost
+    {
+        public static DefaultDependencyResolver DependencyResolver { get; } = new DefaultDependencyResolver();
+
+        public static ConfigurationManager Configuration { get; } = new ConfigurationManager();
+    }
+}
