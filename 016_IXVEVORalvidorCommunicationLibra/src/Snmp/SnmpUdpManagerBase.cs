@@ -167,7 +167,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
         {
             // Only the status is checked; a v2c response that contains per-variable exception
             // values such as noSuchObject still passes.
-            if (pdu.ErrorStatus != SnmpErrorStatus.noError)
+            if (pdu.ErrorStatus != NetToolWorks.Snmp.SnmpErrorStatus.NoError)
             {
                 throw new SnmpManagementException(
                   string.Format("{0} error at index {1}", pdu.ErrorStatus, pdu.ErrorIndex.ToString(CultureInfo.InvariantCulture)), snmp);

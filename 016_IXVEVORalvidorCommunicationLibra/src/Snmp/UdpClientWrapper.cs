@@ -11,8 +11,6 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
         /// <summary>
         /// Every send goes to this port; the host name alone chooses the target.
         /// </summary>
-        private const int SNMP_PORT = 161; // Snmp uses port 161
-
         private readonly UdpClient udpClient;
 
         /// <summary>
@@ -25,7 +23,8 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
 
         public async Task<int> SendAsync(byte[] datagram, int bytes, string hostname)
         {
-            return await this.udpClient.SendAsync(datagram, bytes, hostname, SNMP_PORT);
+            // Snmp uses port 161 unless the SnmpPort setting names another.
+            return await this.udpClient.SendAsync(datagram, bytes, hostname, Settings.Default.SnmpPort);
         }
 
         public async Task<UdpReceiveResult> ReceiveAsync()

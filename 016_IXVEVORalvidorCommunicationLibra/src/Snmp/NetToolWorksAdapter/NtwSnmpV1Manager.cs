@@ -122,7 +122,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter {
                 var snmpMessage = exception.SnmpMessage.PDU as ResponsePdu;
                 if (snmpMessage != null) {
                     Tracer.DebugMsg(snmpMessage.ErrorStatus.ToString());
-                    if (snmpMessage.ErrorStatus == SnmpErrorStatus.NoSuchName) {
+                    if (snmpMessage.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.NoSuchName) {
                         return true;
                     }
                 }

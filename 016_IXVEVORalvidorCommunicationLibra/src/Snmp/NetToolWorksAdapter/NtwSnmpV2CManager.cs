@@ -112,7 +112,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter {
             if (e.SnmpMessage.PDU.Type == PduType.Response) {
                 var snmpMessage = e.SnmpMessage.PDU as ResponsePdu;
                 if (snmpMessage != null) {
-                    if (snmpMessage.ErrorStatus == SnmpErrorStatus.TooBig) {
+                    if (snmpMessage.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.TooBig) {
                         Tracer.InfoMsg("Snmp tooBig error");
                         // The exception records how many OIDs the rejected request held, e.g. 12
                         // when twelve OIDs were sent together.
@@ -121,7 +121,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter {
 
                     // Unlike the v1 adapter, noSuchName here fails the whole request instead of
                     // producing a placeholder.
-                    if (snmpMessage.ErrorStatus == SnmpErrorStatus.NoSuchName) {
+                    if (snmpMessage.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.NoSuchName) {
 
                         Tracer.InfoMsg("Snmp noSuchName error");
                         throw new SnmpNoSuchNameException(e.Message);

@@ -127,7 +127,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter {
                 if (snmpResponse == null) {
                     return false;
                 }
-                if (snmpResponse.ErrorStatus == SnmpErrorStatus.AuthorizationError) {
+                if (snmpResponse.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.AuthorizationError) {
                     return true;
                 }
             }
@@ -154,7 +154,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter {
             // ".0".
             if (exception.SnmpMessage.PDU.Type == PduType.Report) {
                 var snmpResponse = exception.SnmpMessage.PDU as ReportPdu;
-                if (snmpResponse != null && snmpResponse.ErrorStatus == SnmpErrorStatus.NoError) {
+                if (snmpResponse != null && snmpResponse.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.NoError) {
                     foreach (SnmpVariable snmpVariable in snmpResponse.Variables) {
                         if (snmpVariable.ObjectIdentifier == UsmStatsUnknownUserNames) {
                             return true;
@@ -171,7 +171,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter {
             // wrong-digests counter, matched exactly.
             if (exception.SnmpMessage.PDU.Type == PduType.Report) {
                 var snmpResponse = exception.SnmpMessage.PDU as ReportPdu;
-                if (snmpResponse != null && snmpResponse.ErrorStatus == SnmpErrorStatus.NoError) {
+                if (snmpResponse != null && snmpResponse.ErrorStatus == NetToolWorks.Snmp.SnmpErrorStatus.NoError) {
                     foreach (SnmpVariable snmpVariable in snmpResponse.Variables) {
                         if (snmpVariable.ObjectIdentifier == UsmStatsWrongDigests) {
                             return true;

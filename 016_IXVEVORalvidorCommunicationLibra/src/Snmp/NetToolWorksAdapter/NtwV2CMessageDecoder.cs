@@ -34,15 +34,24 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter
             var message = new SnmpVersion2C();
             message.Decode(bytes);
 
-            // Unlike the v1 decoder, the PDU's error index and status are not read here; every
-            // decoded v2c response reports zero and NoError.
+            // As in the v1 decoder, the PDU's error index and status are carried over.
+            var pdu = message.PDU as CommonPduBase;
+
+            int errorIndex = 0;
+            NetToolWorks.Snmp.SnmpErrorStatus errorStatus = NetToolWorks.Snmp.SnmpErrorStatus.NoError;
+            if (pdu != null)
+            {
+                errorIndex = pdu.ErrorIndex;
+                errorStatus = pdu.ErrorStatus;
+            }
+
             var responseMessage = new NtwV2CResponseMessage
                                   {
                                       Community = message.Community,
                                       Error = new NtwError
                                               {
-                                                  Index = 0,
-                                                  Status = SnmpErrorStatus.NoError
+                                                  Index = errorIndex,
+                                                  Status = NtwError.NtwErrorStatusToErrorStatus[errorStatus]
                                               },
                                       MessageId = message.MessageID,
                                       Variables = NtwPduVariablesToVariables(message.PDU.Variables)
