@@ -1,0 +1,10 @@
+namespace IXVEVO.Ralvidor.Common.Api.Proxy
+{
+    /// <summary>
+    /// The SNMP v1/v2 read community of a device.
+    /// </summary>
+    public class SnmpV1V2Read
+    {
+        public string Password { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXVEVO.Ralvidor.Common.Api.Proxy
+{
+    /// <summary>
+    /// The answer to work that needs none.
+    /// </summary>
+    public class UnknownWorkResponse
+    {
+    }
+}
