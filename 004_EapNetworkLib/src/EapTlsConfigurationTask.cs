@@ -1,4 +1,3 @@
-using EapNetworkLib.Config;
 using log4net;
 using System;
 

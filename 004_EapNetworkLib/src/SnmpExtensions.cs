@@ -1,7 +1,7 @@
 namespace EapNetworkLib
 {
-    using EapLog;
-    using NetLibDeviceCredentials;
+    using static EapLog;
+    using static NetLibDeviceCredentials;
     using NetToolWorks.Snmp;
     using System;
     using System.Globalization;

@@ -1,5 +1,5 @@
-using EapLog;
-using NetLibDeviceCredentials;
+using static EapNetworkLib.EapLog;
+using static EapNetworkLib.NetLibDeviceCredentials;
 using NetToolWorks.Snmp;
 
 namespace EapNetworkLib

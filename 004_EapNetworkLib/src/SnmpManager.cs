@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using NetToolWorks.Snmp;
-using NetToolWorks.Snmp.Mib;
 using NetToolWorks.Snmp.Management;
 
 namespace EapNetworkLib

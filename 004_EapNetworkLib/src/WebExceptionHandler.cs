@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Text.RegularExpressions;
-using EapNetworkLib.Extensions;
 
 namespace EapNetworkLib
 {

@@ -13,8 +13,6 @@ using System.Web;
 using EapNetworkLib.Html;
 using EapNetworkLib.Html.HtmlAgilityPackAdaptor;
 using log4net;
-using EapUtilities;
-using NetToolWorks.Snmp.MIB4;
 
 namespace EapNetworkLib
 {

@@ -1,4 +1,3 @@
-using EapNetworkLib.WebSettings;
 using log4net;
 using System;
 

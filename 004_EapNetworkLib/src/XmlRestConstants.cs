@@ -22,6 +22,10 @@ namespace EapNetworkLib
         HttpDelete,
         HttpOptions,
 		/// <summary>
+		/// No HTTP operation; not valid for a Set.
+		/// </summary>
+		HttpNull,
+		/// <summary>
 		/// Used for the WS Transfer put overload of SetRawData that takes multipart content.
 		/// </summary>
 		SpecialWsTransferPut

@@ -3,6 +3,7 @@ using System.Linq;
 using EapNetworkLib;
 using McoTranslation;
 using McoTranslation.Message;
+using MelteRo.Binding;
 using MelteRo.Pipes;
 using Newtonsoft.Json;
 

@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 using System.Collections.Generic;
 
 using MelteRo.Metadata;
+using EapNetworkLib;
 
 namespace MelteRo
 {

@@ -340,8 +340,8 @@ namespace MelteRo
                     default:
                         switch (ewsV1V2V1Pipeline.ResultReason)
                         {
-                            case McoResultReason.SnmpStatusIsV1RO:
-                            case McoResultReason.SnmpStatusIsV1NA:
+                            case McoResultReason.SnmpReadOnlyMode:
+                            case McoResultReason.SnmpV1V2Disabled:
                                 return null;
                         }
                         break;
@@ -406,8 +406,8 @@ namespace MelteRo
                 switch (v1V2Pipeline.ResultReason)
                 {
                     case McoResultReason.SnmpSetAuthorizationFailed:
-                    case McoResultReason.SnmpStatusIsV1RO:
-                    case McoResultReason.SnmpStatusIsV1NA:
+                    case McoResultReason.SnmpReadOnlyMode:
+                    case McoResultReason.SnmpV1V2Disabled:
                     case McoResultReason.SnmpV1V2ReadAuthorizationFailed:
                         return ValidationAuthenticationResponse.Create(CredentialAuthenticationResponse.Failed);
                     default:

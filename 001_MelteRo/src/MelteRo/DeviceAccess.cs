@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Net;
 using System.Net.Sockets;
+using EapNetworkLib;
 
 namespace MelteRo
 {

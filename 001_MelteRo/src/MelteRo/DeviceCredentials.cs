@@ -318,17 +318,17 @@ namespace MelteRo
             switch (authenticationResponse)
             {
                 case CredentialAuthenticationResponse.Success:
-                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.ReadSuccess;
+                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Reading;
                 case CredentialAuthenticationResponse.Failed:
                 case CredentialAuthenticationResponse.TimedOut:
                 case CredentialAuthenticationResponse.Disabled:
-                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.ReadFailed;
+                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.NotReading;
                 case CredentialAuthenticationResponse.None:
                 default:
                     break;
             }
 
-            return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.None;
+            return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Untried;
         }
 
         /// <summary>
@@ -340,17 +340,17 @@ namespace MelteRo
             switch (authenticationResponse)
             {
                 case CredentialAuthenticationResponse.Success:
-                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.WriteSuccess;
+                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Writing;
                 case CredentialAuthenticationResponse.Failed:
                 case CredentialAuthenticationResponse.TimedOut:
                 case CredentialAuthenticationResponse.Disabled:
-                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.WriteFailed;
+                    return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.NotWriting;
                 case CredentialAuthenticationResponse.None:
                 default:
                     break;
             }
 
-            return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.None;
+            return EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Untried;
         }
 
         /// <summary>

@@ -1798,7 +1798,7 @@ namespace MelteRo
                                 pipeline.ConfigItemResponse.ResultReason = McoResultReason.SetVerifyFailed;
                                 pipeline.Execute();
                             }
-                            else if (pipeline.ConfigItemResponse.Result == McoResultCode.Skipped)
+                            else if (pipeline.ConfigItemResponse.Result == McoResultCode.None)
                             {
                                 // Execute skipped items if it is dependent on an item that passed or
                                 // is retried since it may change this items support level.
@@ -3090,7 +3090,7 @@ namespace MelteRo
             };
 
             validationRequest.AddMcos(this.clientRequest.Mcos);
-            validationRequest.ValidationFor = this.clientRequest.RequestOperationType == RequestOperationType.Get ?  ValidationType.Get : ValidationType.Set;
+            validationRequest.ValidationFor = this.clientRequest.RequestOperationType == RequestOperationType.Get ?  McoTranslation.Message.ValidationType.Get : McoTranslation.Message.ValidationType.Set;
             validationRequest.EvaluateMcoConstraint = this.clientRequest.EvaluateMcoConstraint;
 
             var hadler = new McoValidationRequestHandler(validationRequest);
@@ -3372,7 +3372,7 @@ namespace MelteRo
         /// </summary>
         private void NormalizeToMcoValue(Mco mco)
         {
-            if (mco.Type == McoType.Basic)
+            if (mco.Type == McoType.Simple)
             {
                 if (mco.Value != null && mco.Metadata.Capabilities.ContainsKey("PossibleValues"))
                 {
@@ -3526,7 +3526,7 @@ namespace MelteRo
         {
             foreach (var mcoList in validMcosList)
             {
-                var validMcos = mcoList as Mco[] ?? mcoList.ToArray();
+                var validMcos = mcoList.ToArray();
 
                 if (validMcos.Any())
                 {
@@ -3576,7 +3576,7 @@ namespace MelteRo
         /// </summary>
         private void NormalizeToDeviceValue(Mco mco)
         {
-            if (mco.Type == McoType.Basic)
+            if (mco.Type == McoType.Simple)
             {
                 if (mco.Value != null && mco.Metadata.Capabilities.ContainsKey("PossibleValues"))
                 {

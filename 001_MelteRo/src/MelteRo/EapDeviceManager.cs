@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using MelteRo.Pipes;
 
 namespace MelteRo
 {

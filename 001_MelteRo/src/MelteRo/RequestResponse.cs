@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
-using DeviceInformation=EapNetworkLib.DeviceInformation;
 
 namespace MelteRo
 {

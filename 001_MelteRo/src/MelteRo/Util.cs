@@ -90,7 +90,7 @@ namespace MelteRo
 	{
 		public void SetSnmpV1V2ReadWriteReadAccessStatus()
 		{
-			NetworkLibraryCredentials.SnmpV1V2ReadWriteReadStatus = NetLibDeviceCredentials.NetLibCredentialStatus.ConfirmedFromRequest;
+			NetworkLibraryCredentials.SnmpV1V2ReadWriteReadStatus = NetLibDeviceCredentials.NetLibCredentialStatus.Reading;
 		}
 	}
 }

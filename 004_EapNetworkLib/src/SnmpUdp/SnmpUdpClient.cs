@@ -30,7 +30,7 @@ namespace EapNetworkLib.SnmpUdp
         {
             // Stays null if totalAttempts is zero or less, or if a short send breaks the loop.
             byte[] rawResponse = null;
-            // The wrapper connects to the host on port 161, so sends need no endpoint and the
+            // The wrapper connects to the host on the agent port (161), so sends need no endpoint and the
             // socket is disposed after all attempts.
             using (UdpClientWrapper udpClient = new UdpClientWrapper(hostOrIP))
             {
@@ -125,7 +125,19 @@ namespace EapNetworkLib.SnmpUdp
         {
             // This constructor resolves the host and connects the socket, so a bad host name fails
             // here before any attempt.
-            this.internalClient = new UdpClient(hostOrIP, 161);
+            this.internalClient = new UdpClient(hostOrIP, AgentPort);
+        }
+
+        /// <summary>
+        /// The agents' UDP port: 161, or the SNMP_PORT environment variable when it is set (as the WPP settings are
+        /// taken from the environment), so a run can point at an agent on another port.
+        /// </summary>
+        private static int AgentPort
+        {
+            get
+            {
+                return int.TryParse(Environment.GetEnvironmentVariable("SNMP_PORT"), out int port) ? port : 161;
+            }
         }
 
         /// <summary>

@@ -4,8 +4,6 @@ using MelteRo;
 using McoTranslation.Message;
 using EapNetworkLib;
 using McoCommonLib.MCObjectModel;
-using McoCommonLib.Enumerations;
-using McoCommonLib.FunctionalProfiles;
 
 namespace McoTranslation.CustomProcessors
 {

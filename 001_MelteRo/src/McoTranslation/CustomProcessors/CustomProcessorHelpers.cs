@@ -1,7 +1,6 @@
 using log4net;
 using log4net.Config;
 using McoCommonLib.MCObjectModel;
-using McoCommonLib.MCObjectModel.Converters;
 using McoTranslation.Message;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,7 @@
 using MelteRo;
-using MelteRo.Lib;
-using MelteRo.Util;
 using log4net;
 using log4net.Config;
 using McoCommonLib.MCObjectModel;
-using McoCommonLib.MCObjectModel.Converters;
-using McoProtocolAdapter;
 using McoTranslation.Message;
 using System;
 using System.Runtime.Caching;

@@ -1,7 +1,7 @@
 namespace McoTranslation.CustomProcessors
 {
     using MelteRo;
-    using EapNetworkLib.EapLog;
+    using static EapNetworkLib.EapLog;
     using McoCommonLib.MCObjectModel;
     using McoTranslation.Message;
     using System;

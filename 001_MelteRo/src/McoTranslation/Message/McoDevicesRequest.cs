@@ -1,5 +1,6 @@
 using MelteRo;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
+using McoCommonLib.MCObjectModel;
 using McoTranslation.RequestHandler;
 using System;
 using System.Collections.Concurrent;
@@ -101,7 +102,7 @@ namespace McoTranslation.Message
         /// </summary>
         public async Task DeviceRequestHandlerGetResponseAsync()
         {
-            await DevicesRequestHandler.GetResponseAsync().ConfigureAwait(continueOnCapturedContext: false);
+            await DevicesRequestHandler.GetResponseAsync(System.Threading.CancellationToken.None).ConfigureAwait(continueOnCapturedContext: false);
         }
         /// <summary>
         /// Reads "useOptimizedRequestStrategy" from the config file beside this assembly; a missing
@@ -167,7 +168,7 @@ namespace McoTranslation.Message
                 var deviceRequest = new McoDeviceRequest(dv, cloneRequestedMcos, EvaluateMcoConstraint) { Options = Options ?? new RequestOptions() };
                 if (String.IsNullOrEmpty(uniqueId))
                 {
-                    uniqueId = deviceRequest.CreateUniqueID(specialLog: true);
+                    uniqueId = deviceRequest.CreateUniqueID(UseNewId: true);
                 }
                 deviceRequest.CreateUniqueLogID(uniqueId);
                 // Subscribe before starting the task so a fast completion is not missed; the

@@ -82,7 +82,7 @@ namespace McoTranslation.RequestHandler
                     {
                         mcFamily = MCFamily.EnterpriseMfp;
                     }
-                    else if (mcInfo.Type == MCType.SingleFunction)
+                    else if (mcInfo.Type == MCType.Printer)
                     {
                         mcFamily = MCFamily.EnterpriseSfp;
                     }
@@ -96,7 +96,7 @@ namespace McoTranslation.RequestHandler
                     {
                         mcFamily = MCFamily.DistributedEnterpriseInkMfp;
                     }
-                    else if (mcInfo.Type == MCType.SingleFunction)
+                    else if (mcInfo.Type == MCType.Printer)
                     {
                         mcFamily = MCFamily.DistributedEnterpriseInkSfp;
                     }
@@ -106,7 +106,7 @@ namespace McoTranslation.RequestHandler
                     {
                         mcFamily = MCFamily.DistributedEnterpriseLaserMfp;
                     }
-                    else if (mcInfo.Type == MCType.SingleFunction)
+                    else if (mcInfo.Type == MCType.Printer)
                     {
                         mcFamily = MCFamily.DistributedEnterpriseLaserSfp;
                     }
@@ -116,7 +116,7 @@ namespace McoTranslation.RequestHandler
                     {
                         mcFamily = MCFamily.DesignjetAtlasMfp;
                     }
-                    else if (mcInfo.Type == MCType.SingleFunction)
+                    else if (mcInfo.Type == MCType.Printer)
                     {
                         mcFamily = MCFamily.DesignjetAtlasSfp;
                     }
@@ -126,7 +126,7 @@ namespace McoTranslation.RequestHandler
                     {
                         mcFamily = MCFamily.DesignjetSiriusMfp;
                     }
-                    else if (mcInfo.Type == MCType.SingleFunction)
+                    else if (mcInfo.Type == MCType.Printer)
                     {
                         mcFamily = MCFamily.DesignjetSiriusSfp;
                     }
@@ -139,7 +139,7 @@ namespace McoTranslation.RequestHandler
                     {
                         mcFamily = MCFamily.ZebraMfp;
                     }
-                    else if (mcInfo.Type == MCType.SingleFunction)
+                    else if (mcInfo.Type == MCType.Printer)
                     {
                         mcFamily = MCFamily.ZebraSfp;
                     }

@@ -369,7 +369,7 @@ namespace McoTranslation.RequestHandler
             var firstResponse = eapResponse?.DeviceResponses?.FirstOrDefault();
             if (firstResponse != null)
             {
-                if (firstResponse.Result == RequestResult.Cancelled)
+                if (firstResponse.Result == DeviceResultCode.Canceled)
                 {
                     EapLog.McoTranslationLog.Debug(
                         "McoDeviceRequestHandler.InstanceClientRequestCompleted first DeviceResponse is Cancelled");

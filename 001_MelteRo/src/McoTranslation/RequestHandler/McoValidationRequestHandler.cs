@@ -182,7 +182,7 @@ namespace McoTranslation.RequestHandler
                         // For Evaluate call, mco will have no type information from the caller. 
                         // we will use supportedMco type information, whereas for other call like 'Get', back type information should match with 'Set' request.
                         // otherwise fail the validation.
-                        if (ValidationType.Evaluate == mcoValidationRequest.ValidationFor)
+                        if (ValidationType.GetMetadata == mcoValidationRequest.ValidationFor)
                         {
                             // Evaluate requests carry no type of their own, so the supported type
                             // is adopted before the shared steps below. Every other validation
@@ -203,13 +203,13 @@ namespace McoTranslation.RequestHandler
                         // all read mco.Metadata.
                         FillMcoMetadataAndCustomProcessorInformation(mco, supportedMco);
 
-                        if (ValidationType.Evaluate == mcoValidationRequest.ValidationFor
+                        if (ValidationType.GetMetadata == mcoValidationRequest.ValidationFor
                             || ValidationType.Set == mcoValidationRequest.ValidationFor)
                         {
                             if (mco.Metadata.MCVersion != null)
                             {
                                 // For the GetMCoConstraints workflow, the mco version information shouldn't be relevant for validation.
-                                if ((ValidationType.Evaluate == mcoValidationRequest.ValidationFor) && !mco.HasReadAccess)
+                                if ((ValidationType.GetMetadata == mcoValidationRequest.ValidationFor) && !mco.HasReadAccess)
                                 {
                                     response.AddMcoResponse(mco, new McoResponseResult
                                                                 {
@@ -231,7 +231,7 @@ namespace McoTranslation.RequestHandler
                         // Set-style requests need write access plus value and constraint
                         // validation. Evaluate and GetMetadata skip all of this and take the
                         // supported value instead.
-                        if (ValidationType.Evaluate != mcoValidationRequest.ValidationFor
+                        if (ValidationType.GetMetadata != mcoValidationRequest.ValidationFor
                             && ValidationType.GetMetadata != mcoValidationRequest.ValidationFor)
                         {
                             if (!mco.HasWriteAccess)
@@ -492,7 +492,7 @@ namespace McoTranslation.RequestHandler
                         referenceMco = GetSubMcoFromComplexMco(constraint.McoName, mcoValidationRequest.Mcos.FirstOrDefault(mcoList => mcoList.Name == parentMcoName));
                     }
                     
-                    if (DependentOn.None == constraint.DependentOn)
+                    if (DependentOn.Mco == constraint.DependentOn)
                     {
                         if (referenceMco == null)
                         {
@@ -501,7 +501,7 @@ namespace McoTranslation.RequestHandler
                     }
                     else if (DependentOn.Value == constraint.DependentOn)
                     {
-                        if (ValueSource.Self == constraint.ValueSource)
+                        if (ValueSource.Internal == constraint.ValueSource)
                         {
                             // A Self constraint applies only when this mco's value equals the
                             // constraint value. The referenced mco must then be present; its value
@@ -764,7 +764,7 @@ namespace McoTranslation.RequestHandler
             {
                 // List is tried before Collection because a List<Mco> value cannot also be a
                 // Collection<Mco>. Any other value shape stops the recursion.
-                IEnumerable<Mco> currentMcoCollectionValues = currentMco.Value as List<Mco> ?? currentMco.Value as Collection<Mco>;
+                IEnumerable<Mco> currentMcoCollectionValues = (IEnumerable<Mco>)(currentMco.Value as List<Mco>) ?? currentMco.Value as Collection<Mco>;
                 if (null == currentMcoCollectionValues)
                 {
                     return;

@@ -77,7 +77,7 @@ namespace McoTranslation.Utility
         /// can be loaded needs a case here; a new MCFamily value without one falls to the default
         /// and throws NotSupportedException carrying the family name.
         /// </summary>
-        private static string GetResourceName(McoCommonLib.MCObjectModel.MCFamily mcFamily)
+        internal static string GetResourceName(McoCommonLib.MCObjectModel.MCFamily mcFamily)
         {
             switch (mcFamily)
             {

@@ -378,7 +378,7 @@ namespace MelteRo.Binding
             }
             // ItemBindUnused is the status left by the constructor, so it still holding here means
             // no PackageId element was found.
-            if (bindResults.BindStatus == ItemBindStatusType.ItemBindUnused)
+            if (bindResults.BindStatus == ItemBindStatusType.ItemUnbound)
             {
                 bindResults.BindStatus = ItemBindStatusType.ItemBindFailedNotSupportedOnDevice;
                 Log.Debug("Package " + packageItemIdentifier.Id + " not supported");

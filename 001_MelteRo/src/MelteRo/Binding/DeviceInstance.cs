@@ -136,11 +136,11 @@ namespace MelteRo.Binding
 			{
 				// Network identities get network-specific reasons. DeviceReference is non-null
 				// here because the firmware statuses are only set after a successful lookup.
-				supportedReason = (did.DeviceReference.DeviceType == DeviceType.Network) ? DeviceResultReason.NetworkModelSupportWrongFw : DeviceResultReason.DeviceModelWrongFw;
+				supportedReason = (did.DeviceReference.DeviceType == DeviceType.Network) ? DeviceResultReason.UnsupportedNetworkFw : DeviceResultReason.UnsupportedDeviceFw;
 			}
 			else
 			{ 
-				supportedReason = (did.DeviceReference.DeviceType == DeviceType.Network) ? DeviceResultReason.NetworkModelUnsupportedFw : DeviceResultReason.DeviceModelUnsupportedFw;
+				supportedReason = (did.DeviceReference.DeviceType == DeviceType.Network) ? DeviceResultReason.UnsupportedNetworkFw : DeviceResultReason.UnsupportedDeviceFw;
 			}
 			switch (optionSetting)
 			{

@@ -1,4 +1,3 @@
-using MelteRo.Mco;
 using MelteRo.Pipes;
 using EapNetworkLib;
 using Newtonsoft.Json;

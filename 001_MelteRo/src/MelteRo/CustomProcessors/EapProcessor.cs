@@ -1,7 +1,6 @@
 using MelteRo.Binding;
-using MelteRo.EapLog;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;

@@ -1,10 +1,9 @@
 using System;
 using MelteRo.Binding;
-using MelteRo.EapLog;
 using MelteRo.Metadata;
 using MelteRo.Pipes;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;

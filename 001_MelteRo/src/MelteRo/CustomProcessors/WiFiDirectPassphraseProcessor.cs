@@ -2,11 +2,10 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using MelteRo.Binding;
-using MelteRo.EapLog;
 using MelteRo.Metadata;
 using MelteRo.Pipes;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoTranslation.Message;
 
 namespace MelteRo.CustomProcessors

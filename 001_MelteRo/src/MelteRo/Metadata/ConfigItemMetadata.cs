@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using MelteRo.Binding;
-using MelteRo.EapLog;
 using MelteRo.Pipes;
+using EapNetworkLib;
 
 namespace MelteRo.Metadata
 {

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Xml.Serialization;
 using MelteRo.Binding;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoCommonLib;
 
 namespace MelteRo.Metadata

@@ -472,19 +472,19 @@ namespace MelteRo.Pipes
             // otherwise the setting falls back to v2c.
             if (testSetting.DeviceCredentials.HasSnmpV3Credentials)
             {
-                if (testSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.ActiveCredential)
-                    || testSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.KnowngoodCredential))
+                if (testSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.Reading)
+                    || testSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.Validating))
                 {
-                    testSetting.Version = SnmpVersionType.Three;
+                    testSetting.Version = SnmpVersionType.SnmpVersion3;
                 }
                 else
                 {
-                    testSetting.Version = SnmpVersionType.TwoC;
+                    testSetting.Version = SnmpVersionType.SnmpVersion2C;
                 }
             }
             else
             {
-                testSetting.Version = SnmpVersionType.TwoC;
+                testSetting.Version = SnmpVersionType.SnmpVersion2C;
             }
 
             return testSetting;
@@ -499,25 +499,25 @@ namespace MelteRo.Pipes
         /// <returns>String representation of bytes in the specified reply.</returns>
         public string GetNextSnmpOid(IPipeline pipeline, string oid, string oidtype)
         {
-            var snmpSetting = CreateSnmpSetting(pipeline, oid, oidtype, null, null, SnmpGetOperationType.GetNext);
+            var snmpSetting = CreateSnmpSetting(pipeline, oid, oidtype, null, null, SnmpGetOperationType.SnmpGetNext);
 
             // CreateSnmpSetting has already picked the version by the same rule, so this repeats
             // the same result.
             if (snmpSetting.DeviceCredentials.HasSnmpV3Credentials)
             {
-                if (snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.ActiveCredential)
-                    || snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.KnowngoodCredential))
+                if (snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.Reading)
+                    || snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.Validating))
                 {
-                    snmpSetting.Version = SnmpVersionType.Three;
+                    snmpSetting.Version = SnmpVersionType.SnmpVersion3;
                 }
                 else
                 {
-                    snmpSetting.Version = SnmpVersionType.TwoC;
+                    snmpSetting.Version = SnmpVersionType.SnmpVersion2C;
                 }
             }
             else
             {
-                snmpSetting.Version = SnmpVersionType.TwoC;
+                snmpSetting.Version = SnmpVersionType.SnmpVersion2C;
             }
 
             var testAddress = new DeviceAddress { HostAddress = pipeline.Access.Address };
@@ -574,11 +574,11 @@ namespace MelteRo.Pipes
             // the version picked earlier.
             if (ShouldUseV3(pipeline, pipeline.Options.VerifyCredentials, testSetting))
             {
-                testSetting.Version = SnmpVersionType.Three;
+                testSetting.Version = SnmpVersionType.SnmpVersion3;
             }
             else
             {
-                testSetting.Version = SnmpVersionType.TwoC;
+                testSetting.Version = SnmpVersionType.SnmpVersion2C;
             }
             
             testSetting.Verify = verifySet;
@@ -632,11 +632,11 @@ namespace MelteRo.Pipes
             bool useV3 = false;
             // When verifyCredentials is false the v1/v2 status is ignored and only the v3 status
             // decides.
-            if ((!verifyCredentials || snmpSetting.DeviceCredentials.SnmpV1V2ReadWriteWriteStatus != NetLibDeviceCredentials.NetLibCredentialStatus.NoCredential)
+            if ((!verifyCredentials || snmpSetting.DeviceCredentials.SnmpV1V2ReadWriteWriteStatus != NetLibDeviceCredentials.NetLibCredentialStatus.Untried)
                 && snmpSetting.DeviceCredentials.HasSnmpV3Credentials)
             {
-                if (snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.ActiveCredential)
-                   || snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.KnowngoodCredential))
+                if (snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.Reading)
+                   || snmpSetting.DeviceCredentials.SnmpV3Status.Equals(NetLibDeviceCredentials.NetLibCredentialStatus.Validating))
                 {
                     useV3 = true;
                 }
@@ -885,11 +885,11 @@ namespace MelteRo.Pipes
             // is cached under that ticket id.
             if (string.IsNullOrEmpty(getTicket))
             {
-                restSetting.GetOperation = XmlRestOperationType.Get;
+                restSetting.GetOperation = XmlRestOperationType.HttpGet;
             }
             else
             {
-                restSetting.GetOperation = XmlRestOperationType.GetRaw;
+                restSetting.GetOperation = XmlRestOperationType.HttpGet;
                 restSetting.GetTicketId = getTicket;
             }
 
@@ -1050,8 +1050,8 @@ namespace MelteRo.Pipes
             // This value is overwritten by GetCredentials two lines below; the later assignment is
             // the one that takes effect.
             restSetting.DeviceCredentials = pipeline.Access.Credentials.NetworkLibraryCredentials;
-            restSetting.GetOperation = commParams.GetOpType;
-            restSetting.SetOperation = commParams.SetOpType;
+            restSetting.GetOperation = (XmlRestOperationType)Enum.Parse(typeof(XmlRestOperationType), commParams.GetOpType.ToString());
+            restSetting.SetOperation = (XmlRestOperationType)Enum.Parse(typeof(XmlRestOperationType), commParams.SetOpType.ToString());
 
             // GetCredentials may consume one-shot override parameters, so calling it here uses
             // them up for this set.
@@ -1433,7 +1433,7 @@ namespace MelteRo.Pipes
         public Collection<XDocument> GetProbeMatchValue(IPipeline pipeline, string url, int port, string scheme, string getTicket, string xpath, string contentType, string selectorName, string selectorValue)
         {
             var restSetting = new XmlRestSetting(url, xpath);
-            restSetting.GetOperation = XmlRestOperationType.GetRaw;
+            restSetting.GetOperation = XmlRestOperationType.HttpGet;
             restSetting.Port = port;
             restSetting.GetTicketId = getTicket;
             restSetting.Scheme = scheme;
@@ -1576,11 +1576,11 @@ namespace MelteRo.Pipes
             restSetting.Jpath = selParams.JsonPath;
             if (string.IsNullOrEmpty(getTicket))
             {
-                restSetting.GetOperation = JsonRestOperationType.Get;
+                restSetting.GetOperation = JsonRestOperationType.HttpGet;
             }
             else
             {
-                restSetting.GetOperation = JsonRestOperationType.GetRaw;
+                restSetting.GetOperation = JsonRestOperationType.HttpGet;
                 restSetting.GetTicketId = getTicket;
             }
 
@@ -1621,8 +1621,8 @@ namespace MelteRo.Pipes
             restSetting.Cookie = pipeline.ConfigItemResponse;
             // Overwritten by GetCredentials below, which decides the credentials actually sent.
             restSetting.DeviceCredentials = pipeline.Access.Credentials.NetworkLibraryCredentials;
-            restSetting.GetOperation = commParams.GetOpType;
-            restSetting.SetOperation = commParams.SetOpType;
+            restSetting.GetOperation = (JsonRestOperationType)Enum.Parse(typeof(JsonRestOperationType), commParams.GetOpType.ToString());
+            restSetting.SetOperation = (JsonRestOperationType)Enum.Parse(typeof(JsonRestOperationType), commParams.SetOpType.ToString());
 
             restSetting.DeviceCredentials = GetCredentials(pipeline);
 

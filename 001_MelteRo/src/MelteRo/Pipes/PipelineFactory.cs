@@ -8,7 +8,6 @@ using System.Xml.XPath;
 using EapNetworkLib;
 using MelteRo.Binding;
 using MelteRo.Steps;
-using MelteRo.Utilities;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Cryptography.X509Certificates;

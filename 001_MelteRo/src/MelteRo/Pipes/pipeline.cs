@@ -9,7 +9,6 @@ namespace MelteRo.Pipes
     using System.Text;
     using System.Xml;
     using System.Xml.Linq;
-    using MelteRo.Input;
     using MelteRo.Steps;
     using EapNetworkLib;
     using McoCommonLib.MCObjectModel;

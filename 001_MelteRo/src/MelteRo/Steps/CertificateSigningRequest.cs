@@ -1,6 +1,8 @@
 namespace MelteRo.Steps
 {
-    using CERTENROLLLib;
+    using Org.BouncyCastle.Asn1.X509;
+    using Org.BouncyCastle.Pkcs;
+    using Org.BouncyCastle.X509.Extension;
     using EapNetworkLib;
     using System;
     using System.Collections.Generic;
@@ -57,29 +59,23 @@ namespace MelteRo.Steps
         }
 
         /// <summary>
-        /// Decodes the CSR through the CertEnroll COM objects, so this works only on Windows, and a
-        /// malformed request throws from InitializeDecode.
+        /// Decodes the CSR (Base64, with or without its armour lines) and lists the names of its
+        /// subject alternative name extension (2.5.29.17); a malformed request throws.
         /// </summary>
         public static bool HasSubjectAlternativeNames(string CsrWithSans)
         {
             //// Load CSR
-            IX509CertificateRequestPkcs10 csrObject = (IX509CertificateRequestPkcs10)Activator.CreateInstance(Type.GetTypeFromProgID("X509Enrollment.CX509CertificateRequestPkcs10"));
-            csrObject.InitializeDecode(CsrWithSans, EncodingType.XCN_CRYPT_STRING_BASE64_ANY);
+            string base64 = CsrWithSans.Replace(BeginToken, string.Empty).Replace(EndToken, string.Empty);
+            var csrObject = new Pkcs10CertificationRequest(Convert.FromBase64String(base64));
 
             //// Check if CSR has San
             List<String> allSans = new List<String>();
-            foreach (IX509Extension extensions in csrObject.X509Extensions)
+            X509Extension extension = csrObject.GetRequestedExtensions()?.GetExtension(X509Extensions.SubjectAlternativeName);
+            if (extension != null)
             {
-                if (extensions.ObjectId.Value.Equals("2.5.29.17"))
+                foreach (GeneralName name in GeneralNames.GetInstance(X509ExtensionUtilities.FromExtensionValue(extension.Value)).GetNames())
                 {
-                    IX509ExtensionAlternativeNames objObjectId = (IX509ExtensionAlternativeNames)Activator.CreateInstance(Type.GetTypeFromProgID("X509Enrollment.CX509ExtensionAlternativeNames"));
-                    // The raw extension value is read as base64 and decoded again through the
-                    // alternative-names object to list each name.
-                    objObjectId.InitializeDecode(EncodingType.XCN_CRYPT_STRING_BASE64, extensions[EncodingType.XCN_CRYPT_STRING_BASE64]);
-                    foreach (IAlternativeName name in objObjectId.AlternativeNames)
-                    {
-                        allSans.Add(name.strValue);
-                    }
+                    allSans.Add(name.Name.ToString());
                 }
             }
             return allSans.Count > 0;

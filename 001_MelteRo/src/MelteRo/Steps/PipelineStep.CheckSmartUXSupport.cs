@@ -31,7 +31,7 @@ namespace MelteRo.Steps
       try
       {
         // A missing field in the JSON makes ToString throw, which is caught below.
-        response = JsonConvert.DeserializeObject<Androidsupport>(NetworkManager.GetRawDataFromUrl(Pipeline, url)).requestedAndroidPlatformEnabled.ToString();
+        response = JsonConvert.DeserializeObject<Androidsupport>(NetworkManager.GetRawData(Pipeline, url).Content).requestedAndroidPlatformEnabled.ToString();
       }
       catch (EapUnauthorizedAccessException ex)
       {

@@ -30,7 +30,7 @@ namespace MelteRo.Steps
 
       // The result starts with a dot, ready to append to an OID prefix.
       stepResult = resultAsString;
-      Log.Debug("  PipelineStep #{0}  ConvertAsciiToOid: {1} = {2}", Pipeline.ExecuteNextOrderNumber, inputStr, resultAsString);
+      Log.DebugFormat("  PipelineStep #{0}  ConvertAsciiToOid: {1} = {2}", Pipeline.ExecuteNextOrderNumber, inputStr, resultAsString);
 
       return true;
     }

@@ -31,7 +31,7 @@ namespace MelteRo.Steps
       Pipeline.ConditionCode = Pipeline.EventParameters.TryGetValue(indexInt, out object result);
       // A missing index gives a null result and a false condition code.
       stepResult = result;
-      Log.Debug("  PipelineStep #{0}  GetParameterAtIndex: {1} = {2}", Pipeline.ExecuteNextOrderNumber, indexInt, stepResult);
+      Log.DebugFormat("  PipelineStep #{0}  GetParameterAtIndex: {1} = {2}", Pipeline.ExecuteNextOrderNumber, indexInt, stepResult);
 
       return true;
     }

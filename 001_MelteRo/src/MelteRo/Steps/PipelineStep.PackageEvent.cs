@@ -1,5 +1,4 @@
 using MelteRo.Binding;
-using MelteRo.Interactibles;
 using MelteRo.Pipes;
 using EapNetworkLib;
 using EapXmlRepository;

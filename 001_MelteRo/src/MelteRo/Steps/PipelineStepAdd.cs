@@ -37,5 +37,23 @@ namespace MelteRo.Steps
     /// </summary>
     internal partial class PipelineStepSubtract : PipelineStep
     {
+        protected override bool Execute(out object stepResult)
+        {
+            string errorMessage;
+            if (!ValidateInput(typeof(string), out errorMessage))
+            {
+                stepResult = errorMessage;
+                return false;
+            }
+
+            int operand = Convert.ToInt32(Operand, CultureInfo.InvariantCulture);
+            int lastResult = Convert.ToInt32(Pipeline.LastResult, CultureInfo.InvariantCulture);
+            int result = lastResult - operand;
+            Log.DebugFormat("  PipelineStep #{0} Subtraction: {1} - {2} = {3}",
+                Pipeline.ExecuteNextOrderNumber, lastResult, operand, result);
+
+            stepResult = result.ToString(CultureInfo.InvariantCulture);
+            return true;
+        }
     }
 }

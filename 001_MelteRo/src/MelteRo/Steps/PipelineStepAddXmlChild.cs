@@ -1,12 +1,7 @@
 using System; 
 using System.Xml.Linq;
 
-using MelteRo.Access;
-using MelteRo.Resources;
-using MelteRo.Exceptions;
 using MelteRo.Pipes;
-using MelteRo.Translation;
-using MelteRo.Objects;
 
 namespace MelteRo.Steps
 {

@@ -3,13 +3,11 @@ namespace MelteRo.Steps
     using MelteRo.Pipes;
     using EapNetworkLib;
     using EapXmlRepository;
-    using McoRestfulWebCall;
     using McoTranslation.Message;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;
     using System.Linq;
-    using static McoTranslation.Message.McoConstants;
 
     /// <summary>
     /// Adds LastResult as a path segment to the url parameter for later steps in the pipeline.

@@ -11,6 +11,7 @@ using System.Net.Sockets;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
+using MelteRo.Pipes;
 
 namespace MelteRo.Steps
 {
@@ -182,7 +183,7 @@ namespace MelteRo.Steps
         {
             bool retVal = false;
 
-            string bodyText = NetworkManager.GetWebValue(this.Pipeline, certUrl, cookie, new MelteRo.Pipes.WebFormParams { FieldName = Body, IsTagFormField = false });
+            string bodyText = NetworkManager.GetWebValue(this.Pipeline, certUrl, cookie, new MelteRo.Pipes.WebFormParams { FieldName = Body, IsTagFormField = false }, null);
 
             Regex notInstalledRegex = new Regex(NotInstalled);
             Match notInstalledRegexMatch = notInstalledRegex.Match(bodyText);
@@ -306,7 +307,7 @@ namespace MelteRo.Steps
         /// <returns>CA cert installed result</returns>
         public bool IsCACertInstalledTPS()
         {
-            string bodyText = NetworkManager.GetWebValue(this.Pipeline, CertStatusUrlTps, null, new MelteRo.Pipes.WebFormParams { FieldName = Body, IsTagFormField = false });
+            string bodyText = NetworkManager.GetWebValue(this.Pipeline, CertStatusUrlTps, null, new MelteRo.Pipes.WebFormParams { FieldName = Body, IsTagFormField = false }, null);
 
             Regex notInstalledRegex = new Regex(NotInstalled);
             Regex viewCACert2Regex = new Regex(ViewCACert2);
@@ -322,7 +323,7 @@ namespace MelteRo.Steps
         /// <returns>CA cert installed result</returns>
         public bool IsCACertInstalledDJ()
         {
-            string bodyText = NetworkManager.GetWebValue(this.Pipeline, CertStatusUrlDJ, null, new MelteRo.Pipes.WebFormParams { FieldName = Body, IsTagFormField = false });
+            string bodyText = NetworkManager.GetWebValue(this.Pipeline, CertStatusUrlDJ, null, new MelteRo.Pipes.WebFormParams { FieldName = Body, IsTagFormField = false }, null);
 
             Regex notInstalledRegex = new Regex(NotInstalled);
             Match notInstalledRegexMatch = notInstalledRegex.Match(bodyText);

@@ -5,8 +5,6 @@ namespace MelteRo.Steps
     using System;
     using System.Collections.Generic;
 
-    using MelteRo.Configuration;
-    using MelteRo.Device;
     using MelteRo.Metadata;
 
     /// <summary>

@@ -524,20 +524,20 @@ namespace MelteRo.Steps
             {
                 // SNMPv3 credentials that authenticated select v2c for these reads. Any other case
                 // uses v1.
-                if (Pipeline.DeviceResponse.AuthenticationResponses.SnmpV3Response == CredentialAuthenticationResponse.Success || Pipeline.Access.Credentials.NetworkLibraryCredentials.SnmpV3Status == EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Success)
+                if (Pipeline.DeviceResponse.AuthenticationResponses.SnmpV3Response == CredentialAuthenticationResponse.Success || Pipeline.Access.Credentials.NetworkLibraryCredentials.SnmpV3Status == EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Reading)
                 {
-                    snmpSettings = snmpSettings.Select(v => { v.Version = SnmpVersionType.SnmpV2C; return v; }).ToList();
+                    snmpSettings = snmpSettings.Select(v => { v.Version = SnmpVersionType.SnmpVersion2C; return v; }).ToList();
                 }
                 else
                 {
                     // device does not support snmpV3 :(
-                    snmpSettings = snmpSettings.Select(v => { v.Version = SnmpVersionType.SnmpV1; return v; }).ToList();
+                    snmpSettings = snmpSettings.Select(v => { v.Version = SnmpVersionType.SnmpVersion1; return v; }).ToList();
                 }
             }
             else
             {
                 // device does not support snmpV3 :(
-                snmpSettings = snmpSettings.Select(v => { v.Version = SnmpVersionType.SnmpV1; return v; }).ToList();
+                snmpSettings = snmpSettings.Select(v => { v.Version = SnmpVersionType.SnmpVersion1; return v; }).ToList();
             }
             
             try
@@ -547,7 +547,7 @@ namespace MelteRo.Steps
                 // Null, NoSuchInstance and blank values are dropped, and duplicates are removed,
                 // keeping the order of first appearance. The result is joined with '|'. If every
                 // value is dropped, the result is an empty string and the step still succeeds.
-                stepResult = string.Join("|", (from x in snmpSetting where (x.Oidtype != EapNetworkLib.SnmpOidType.Null && x.Oidtype != EapNetworkLib.SnmpOidType.NoSuchInstance && !string.IsNullOrWhiteSpace(x.Value)) select x.Value).Distinct());
+                stepResult = string.Join("|", (from x in snmpSetting where (x.Oidtype != EapNetworkLib.SnmpOidType.Null && x.Oidtype != EapNetworkLib.SnmpOidType.NoSuchInstanceException && !string.IsNullOrWhiteSpace(x.Value)) select x.Value).Distinct());
                 return true;
             }
             catch (Exception ot)

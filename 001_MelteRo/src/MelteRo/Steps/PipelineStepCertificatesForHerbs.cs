@@ -10,6 +10,7 @@ using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MelteRo;
+using EapNetworkLib;
 
 namespace MelteRo.Steps
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EapCommonLib.Common;
 using MelteRo.Pipes;
 using Newtonsoft.Json.Linq;
 using McoCommonLib.MCObjectModel;

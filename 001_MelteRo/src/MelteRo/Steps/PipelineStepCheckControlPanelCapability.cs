@@ -70,8 +70,8 @@ namespace MelteRo.Steps
                 string inactivityTimeoutValueObjectMin = $"$.validators[?(@.propertyPointer == '/inactivityTimeout')].min.value";
                 string inactivityTimeoutValueObjectMax = $"$.validators[?(@.propertyPointer == '/inactivityTimeout')].max.value";
                 
-                string min_range = this.JsonRest.GetJsonRestValue(this.Pipeline, "/cdm/power/v1/constraints", new Pipes.JsonSelectionParams { JsonPath = inactivityTimeoutValueObjectMin.ToString() });
-                string max_range = this.JsonRest.GetJsonRestValue(this.Pipeline, "/cdm/power/v1/constraints", new Pipes.JsonSelectionParams { JsonPath = inactivityTimeoutValueObjectMax.ToString() });
+                string min_range = this.JsonRest.GetJsonRestValue(this.Pipeline, "/cdm/power/v1/constraints", new Pipes.JsonSelectionParams { JsonPath = inactivityTimeoutValueObjectMin.ToString() }, null, null);
+                string max_range = this.JsonRest.GetJsonRestValue(this.Pipeline, "/cdm/power/v1/constraints", new Pipes.JsonSelectionParams { JsonPath = inactivityTimeoutValueObjectMax.ToString() }, null, null);
 
                 // If either bound or the value does not parse as an integer, the range check is
                 // skipped and the value is accepted.

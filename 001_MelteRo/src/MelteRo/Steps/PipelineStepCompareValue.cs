@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using MelteRo.Device;
 using MelteRo.Pipes;
 
 namespace MelteRo.Steps

@@ -1,10 +1,7 @@
 namespace MelteRo.Steps
 {
     using EapNetworkLib;
-    using EapNetworkLib.Communication;
-    using EapNetworkLib.Resources.HotFix;
     using EapXmlRepository;
-    using Extensions;
     using HtmlAgilityPack;
     using McoTranslation;
     using McoTranslation.Message;

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using EapCommonLib.Common;
 
 namespace MelteRo.Steps
 {

@@ -9,6 +9,7 @@ namespace MelteRo.Steps
     using System.Net.Http;
     using System.Xml;
     using System.Xml.Linq;
+    using MelteRo.Pipes;
 
     /// <summary>
     /// This class refers to Create Backup Method Details
@@ -78,7 +79,7 @@ namespace MelteRo.Steps
                 response = webClient.UploadString(requestMessage);
                 // response is non-null from here on, so the later handlers log the first device
                 // reply rather than null.
-                MelteRo.PipelineStep.Log.Info("Response from device after first POST request for Backup: " + response.Content);
+                MelteRo.Steps.PipelineStep.Log.Info("Response from device after first POST request for Backup: " + response.Content);
 
                 // Verifying response received from device for exceptions and success response
                 if (!this.VerifyResponse(response.Content))
@@ -95,7 +96,7 @@ namespace MelteRo.Steps
                 // ticket could not be built; it is treated as a device error.
                 if (!string.IsNullOrEmpty(responseTicketForStatus))
                 {
-                    MelteRo.PipelineStep.Log.Debug(string.Format("Delaying {0} millis", timeout));
+                    MelteRo.Steps.PipelineStep.Log.Debug(string.Format("Delaying {0} millis", timeout));
                     // The status is asked for exactly once after this wait, so a backup that takes
                     // longer than the delay comes back with whatever in-progress status the device
                     // reports at that moment.
@@ -104,7 +105,7 @@ namespace MelteRo.Steps
                     var statusRequestMessage = EapHttpRequestMessage.Create(HttpMethod.Post, url, new NetLibDeviceCredentials(this.Pipeline.Access.Credentials.NetworkLibraryCredentials));
                     statusRequestMessage.Content = new StringContent(responseTicketForStatus);
                     EapHttpResponseMessage<string> statusResponse = webClient.UploadString(statusRequestMessage);
-                    MelteRo.PipelineStep.Log.Info("statusResponse from device " + statusResponse.Content);
+                    MelteRo.Steps.PipelineStep.Log.Info("statusResponse from device " + statusResponse.Content);
 
                     // Verifying response received from device for exceptions and success response
                     if (!this.VerifyResponse(statusResponse.Content))
@@ -122,7 +123,7 @@ namespace MelteRo.Steps
                 else
                 {
                     string debugMessage = "PipelineStepCreateBackup failed with Null or Empty status from GetOperationStatusTicket";
-                    MelteRo.PipelineStep.Log.Info(debugMessage);
+                    MelteRo.Steps.PipelineStep.Log.Info(debugMessage);
                     this.AddResultDetails(debugMessage);
                     this.Pipeline.Result = McoResultCode.Failed;
                     this.Pipeline.ResultReason = McoResultReason.DeviceError;
@@ -137,17 +138,17 @@ namespace MelteRo.Steps
                 // stepResult holds the last successful device reply, or null when the first
                 // request itself failed.
                 stepResult = response;
-                MelteRo.PipelineStep.Log.Error(string.Format("Pipeline step CreateBackup threw an EapInternalServerErrorException. {0}", response));
+                MelteRo.Steps.PipelineStep.Log.Error(string.Format("Pipeline step CreateBackup threw an EapInternalServerErrorException. {0}", response));
                 return false;
             }
             catch (EapWebProtocolException ex)
             {
                 string errorMessage = string.Format("httpstatus={0} message={1}", ex.Status, ex.Message);
-                MelteRo.PipelineStep.Log.Error(errorMessage);
+                MelteRo.Steps.PipelineStep.Log.Error(errorMessage);
                 // For OAuth-authenticated devices, 401 and 403 are turned into access exceptions
                 // before the generic status handling runs; an empty 403 body counts as an access
                 // problem, and a 403 with a body counts as the operation being unsupported.
-                if (ex.AuthenticationType == AuthenticationType.Oauth10)
+                if (ex.AuthenticationType == AuthenticationType.Bearer)
                 {
                     if (ex.Status == HttpStatusCode.Unauthorized)
                     {
@@ -174,7 +175,7 @@ namespace MelteRo.Steps
                 {
                     this.Pipeline.Result = McoResultCode.Failed;
                     this.Pipeline.ResultReason = McoResultReason.InvalidInput;
-                    MelteRo.PipelineStep.Log.Error(errorMessage);
+                    MelteRo.Steps.PipelineStep.Log.Error(errorMessage);
                     // For a 400 error this adds the same detail text that is added again below, so
                     // the detail appears twice.
                     this.AddResultDetails(string.Format("PipelineStep {0} : {1}", this.Pipeline.ExecuteNextOrderNumber, ex.InnerException != null ? ex.InnerException.Message : ex.Message));
@@ -185,7 +186,7 @@ namespace MelteRo.Steps
                 }
                 else
                 {
-                    MelteRo.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: exceptionType= " + ex.GetType().Name + ", exceptionMessage= " + ex.Message);
+                    MelteRo.Steps.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: exceptionType= " + ex.GetType().Name + ", exceptionMessage= " + ex.Message);
                 }
 
                 this.AddResultDetails(string.Format("PipelineStep {0} : {1}", this.Pipeline.ExecuteNextOrderNumber, ex.InnerException != null ? ex.InnerException.Message : ex.Message));
@@ -195,7 +196,7 @@ namespace MelteRo.Steps
             }
             catch (Exception e)
             {
-                MelteRo.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: : exceptionType= " + e.GetType().Name + ", exceptionMessage= " + e.Message);
+                MelteRo.Steps.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: : exceptionType= " + e.GetType().Name + ", exceptionMessage= " + e.Message);
                 this.AddResultDetails(string.Format("PipelineStep {0} : {1}", this.Pipeline.ExecuteNextOrderNumber, e.InnerException != null ? e.InnerException.Message : e.Message));
                 // Rethrowing with "throw e" resets the stack trace to this line; the result
                 // details are recorded before the exception leaves the step.
@@ -313,12 +314,12 @@ namespace MelteRo.Steps
                 uncpath_Element.InnerText = uncpath;
                 backupJobElement.AppendChild(uncpath_Element);
 
-                MelteRo.PipelineStep.Log.Debug("Ticket Formed for Generating Zip file");
+                MelteRo.Steps.PipelineStep.Log.Debug("Ticket Formed for Generating Zip file");
                 responseInner = soapXMLDoc.InnerXml.ToString();
             }
             catch (Exception e)
             {
-                MelteRo.PipelineStep.Log.Error("Not able to create xml ticket " + e.Message);
+                MelteRo.Steps.PipelineStep.Log.Error("Not able to create xml ticket " + e.Message);
                 this.Pipeline.Result = McoResultCode.Failed;
                 // On failure this sets Result to Failed but returns null, and Execute goes on to
                 // post that null anyway.
@@ -413,12 +414,12 @@ namespace MelteRo.Steps
                 XmlElement envelopeGetBackupStatusBody_Element = soapXMLDoc.CreateElement("GetOperationStatus", "http://www.hp.com/schemas/imaging/con/bsi/2008/01/21");
                 envelopeBodyBackupStatus.AppendChild(envelopeGetBackupStatusBody_Element);
 
-                MelteRo.PipelineStep.Log.Debug("Ticket Formed for retreiving status");
+                MelteRo.Steps.PipelineStep.Log.Debug("Ticket Formed for retreiving status");
                 responseInner = soapXMLDoc.InnerXml.ToString();
             }
             catch (Exception e)
             {
-                MelteRo.PipelineStep.Log.Error("Not able to create xml ticket " + e.Message);
+                MelteRo.Steps.PipelineStep.Log.Error("Not able to create xml ticket " + e.Message);
                 this.Pipeline.Result = McoResultCode.Failed;
                 this.Pipeline.ResultReason = McoResultReason.None;
             }
@@ -458,7 +459,7 @@ namespace MelteRo.Steps
             if (string.IsNullOrEmpty(deviceResponse))
             {
                 string debugMessage = "PipelineStepCreateBackup Failed with Null or Empty response from device";
-                MelteRo.PipelineStep.Log.Error(debugMessage);
+                MelteRo.Steps.PipelineStep.Log.Error(debugMessage);
                 this.AddResultDetails(debugMessage);
                 return validateResponse;
             }
@@ -474,7 +475,7 @@ namespace MelteRo.Steps
             // well-formed reply counts as success.
             if (reason != null)
             {
-                MelteRo.PipelineStep.Log.Error("PipelineStepCreateBackup Failed with statusResponse " + reason);
+                MelteRo.Steps.PipelineStep.Log.Error("PipelineStepCreateBackup Failed with statusResponse " + reason);
                 this.AddResultDetails(reason);
             }
             else

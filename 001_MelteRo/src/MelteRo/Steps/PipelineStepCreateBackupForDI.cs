@@ -10,6 +10,7 @@ namespace MelteRo.Steps
     using McoTranslation.Message;
     using System.Text;
     using System.Xml;
+    using MelteRo.Pipes;
 
     /// <summary>
     /// This class refers to Create Backup Method Details
@@ -116,8 +117,8 @@ namespace MelteRo.Steps
             catch (EapWebProtocolException ex)
             {
                 string errorMessage = string.Format("httpstatus={0} message={1}", ex.Status, ex.Message);
-                MelteRo.PipelineStep.Log.Error(errorMessage);
-                if (ex.AuthenticationType == AuthenticationType.Oauth10)
+                MelteRo.Steps.PipelineStep.Log.Error(errorMessage);
+                if (ex.AuthenticationType == AuthenticationType.Bearer)
                 {
                     if (ex.Status == HttpStatusCode.Unauthorized)
                     {
@@ -142,7 +143,7 @@ namespace MelteRo.Steps
                 {
                     this.Pipeline.Result = McoResultCode.Failed;
                     this.Pipeline.ResultReason = McoResultReason.InvalidInput;
-                    MelteRo.PipelineStep.Log.Error(errorMessage);
+                    MelteRo.Steps.PipelineStep.Log.Error(errorMessage);
                     this.AddResultDetails(string.Format("PipelineStep {0} : {1}", this.Pipeline.ExecuteNextOrderNumber, ex.InnerException != null ? ex.InnerException.Message : ex.Message));
                 }
                 else if (ex.Status == HttpStatusCode.NotFound)
@@ -151,7 +152,7 @@ namespace MelteRo.Steps
                 }
                 else
                 {
-                    MelteRo.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: exceptionType= " + ex.GetType().Name + ", exceptionMessage= " + ex.Message);
+                    MelteRo.Steps.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: exceptionType= " + ex.GetType().Name + ", exceptionMessage= " + ex.Message);
                 }
 
                 this.AddResultDetails(string.Format("PipelineStep {0} : {1}", this.Pipeline.ExecuteNextOrderNumber, ex.InnerException != null ? ex.InnerException.Message : ex.Message));
@@ -161,7 +162,7 @@ namespace MelteRo.Steps
             }
             catch (Exception e)
             {
-                MelteRo.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: : exceptionType= " + e.GetType().Name + ", exceptionMessage= " + e.Message);
+                MelteRo.Steps.PipelineStep.Log.Error("The details of the error occurred for method CreateBackup: : exceptionType= " + e.GetType().Name + ", exceptionMessage= " + e.Message);
                 this.AddResultDetails(string.Format("PipelineStep {0} : {1}", this.Pipeline.ExecuteNextOrderNumber, e.InnerException != null ? e.InnerException.Message : e.Message));
                 throw e;
             }
@@ -220,12 +221,12 @@ namespace MelteRo.Steps
                 categoryScanToFolderSettings.InnerText = "scanToFolderSettings";
                 bkuprestElement.AppendChild(categoryScanToFolderSettings);
 
-                MelteRo.PipelineStep.Log.Debug("Ticket Formed for Generating Zip file");
+                MelteRo.Steps.PipelineStep.Log.Debug("Ticket Formed for Generating Zip file");
                 responseInner = soapXMLDoc.InnerXml.ToString();
             }
             catch (Exception e)
             {
-                MelteRo.PipelineStep.Log.Error("Not able to create xml ticket " + e.Message);
+                MelteRo.Steps.PipelineStep.Log.Error("Not able to create xml ticket " + e.Message);
                 this.Pipeline.Result = McoResultCode.Failed;
                 this.Pipeline.ResultReason = McoResultReason.None;
             }

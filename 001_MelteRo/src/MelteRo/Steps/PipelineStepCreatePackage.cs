@@ -1,6 +1,7 @@
 using MelteRo.Binding;
 using EapXmlRepository;
 using System.Collections.Generic;
+using EapNetworkLib;
 using Package = EapXmlRepository.PackageDocumentCreator;
 
 namespace MelteRo.Steps

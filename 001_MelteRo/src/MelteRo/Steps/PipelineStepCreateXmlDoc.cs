@@ -1,11 +1,6 @@
 using System.Xml.Linq;
 
-using MelteRo.Access;
-using MelteRo.Resources;
-using MelteRo.Exceptions;
 using MelteRo.Pipes;
-using MelteRo.Translation;
-using MelteRo.Objects;
 
 namespace MelteRo.Steps
 {

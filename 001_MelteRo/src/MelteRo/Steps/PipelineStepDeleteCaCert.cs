@@ -1,8 +1,8 @@
 using System;
-using EapCommonLib.Common;
 using MelteRo.Pipes;
 using McoTranslation.Message;
 using Newtonsoft.Json.Linq;
+using EapNetworkLib;
 
 
 namespace MelteRo.Steps

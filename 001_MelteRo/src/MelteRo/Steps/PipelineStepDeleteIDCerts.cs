@@ -1,10 +1,10 @@
 using System;
-using EapCommonLib.Common;
 using MelteRo.Pipes;
 using McoTranslation.Message;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Linq;
+using EapNetworkLib;
 
 namespace MelteRo.Steps
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EapNetworkLib;
-using EapNetworkLib.Http;
 using McoTranslation.Message;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

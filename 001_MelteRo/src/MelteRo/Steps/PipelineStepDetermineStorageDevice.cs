@@ -1,11 +1,11 @@
 namespace MelteRo.Steps
 
 {
-    using EapNetworkLib.Extensions;
     using McoTranslation.Message;
     using Pipes;
     using System;
     using System.Collections.Generic;
+    using EapNetworkLib;
 
     /// <summary>
     /// step to read the make and model of the secure storage hard drive

@@ -1,13 +1,12 @@
 using MelteRo.Binding;
-using MelteRo.Exceptions;
 using MelteRo.Metadata;
 using McoCommonLib.MCObjectModel;
-using McoCommonLib.Response;
 using McoTranslation.Message;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using EapXmlRepository;
 
 namespace MelteRo.Steps
 {

@@ -1,5 +1,4 @@
 using MelteRo.Pipes;
-using MelteRo.Pipes.EapXmlRestManager;
 using EapNetworkLib;
 using McoTranslation.Message;
 using System;

@@ -1,10 +1,8 @@
 using EapXmlNode = System.Xml.XmlNode;
 using EapXmlDocument = System.Xml.XmlDocument;
 using EapNetworkLib;
-using EapXmlAdapter;
 using System;
 using System.Net;
-using MCO_Utils;
 using Newtonsoft.Json;
 using McoTranslation;
 using McoTranslation.Message;

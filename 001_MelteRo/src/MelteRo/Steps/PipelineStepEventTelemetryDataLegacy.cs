@@ -1,7 +1,6 @@
 using EapXmlNode = System.Xml.XmlNode;
 using EapXmlDocument = System.Xml.XmlDocument;
 using EapNetworkLib;
-using EapXmlAdapter;
 using Newtonsoft.Json;
 
 namespace MelteRo.Steps

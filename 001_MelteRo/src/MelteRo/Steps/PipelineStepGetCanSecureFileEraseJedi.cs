@@ -2,10 +2,8 @@ using System;
 using System.Management.Instrumentation;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using MelteRo.FleUtilities;
 using MelteRo.Metadata;
 using MelteRo.Binding;
-using MelteRo.Management;
 using MelteRo.Pipes;
 using EapNetworkLib;
 

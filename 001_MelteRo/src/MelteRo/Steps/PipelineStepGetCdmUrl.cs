@@ -99,9 +99,9 @@ namespace MelteRo.Steps
                 if (savedServiceData == null)
                 {
                     Pipeline.Parameters["useNullUrl"] = CdmServicesDiscoveryUrl;
-                    savedServiceData = (JToken)JsonRest.GetJsonRestValue(Pipeline, CdmServicesDiscoveryUrl, new JsonSelectionParams { JsonPath = "" });
+                    savedServiceData = (JToken)JsonRest.GetJsonRestValue(Pipeline, CdmServicesDiscoveryUrl, new JsonSelectionParams { JsonPath = "" }, null, null);
                     if (savedServiceData != null)
-                        EapDeviceManager.Instance.SetPersistedData(EapDeviceManager.GetCompositeKey(devAddr.HostAddress, ServicesDiscovery), savedServiceData);
+                        EapDeviceManager.Instance.SetPersistedData(EapDeviceManager.GetCompositeKey(devAddr.HostAddress, ServicesDiscovery), savedServiceData, null);
                 }
 
                 // Matches every version of the service, for example

@@ -42,11 +42,11 @@ namespace MelteRo.Steps
 			}
 			catch (JsonSerializationException jsonEx)
 			{
-				Log.Debug("Error in Json Serialization for GetCommunityNameEnabled Configuration", jsonEx);
+				Log.DebugFormat("Error in Json Serialization for GetCommunityNameEnabled Configuration {0}", jsonEx);
 			}
 			catch (System.Exception ex)
 			{
-				Log.Debug("Error while creating Json structure for GetCommunityNameEnabled Configuration ", ex);
+				Log.DebugFormat("Error while creating Json structure for GetCommunityNameEnabled Configuration {0}", ex);
 			}
 			return snmpV1V2RO;
 		}
@@ -78,7 +78,7 @@ namespace MelteRo.Steps
 					});
 				});
 				string RawData = SnmpV1V2ROAccessStructure(InputValue.ToString());
-				response = NetworkManager.SetRawDataFromUrl(Pipeline, urlnetworkinterface, RawData);
+				response = NetworkManager.SetRawData(Pipeline, urlnetworkinterface, RawData).Content;
 				// The step result depends on the read-back check, not only on the set call
 				// succeeding.
 				found = VerifyMethod(urlnetworkinterface, InputValue.ToString());
@@ -110,7 +110,7 @@ namespace MelteRo.Steps
 			Pipeline.Result = McoTranslation.Message.McoResultCode.Failed;
 			Pipeline.ResultReason = McoTranslation.Message.McoResultReason.SetVerifyFailed;
 			bool isVerified = false;
-			string devicevalue= NetworkManager.GetRawDataFromUrl(Pipeline, url);
+			string devicevalue= NetworkManager.GetRawData(Pipeline, url).Content;
 			SNMPv1v2 resultnew = JsonConvert.DeserializeObject<SNMPv1v2>(devicevalue);
 			if (resultnew.readOnlyPublicAllowed == value.ToLower())
 			{

@@ -6,7 +6,7 @@ using EapNetworkLib;
 using McoTranslation.Message;
 using Snmpv1 = MelteRo.Steps.Cdm.Snmp.Snmpv1v2;
 using Newtonsoft.Json;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 
 namespace MelteRo.Steps
 {

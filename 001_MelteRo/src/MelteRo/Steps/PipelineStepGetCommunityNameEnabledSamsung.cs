@@ -1,6 +1,5 @@
 using System.Text;
 using Newtonsoft.Json;
-using EapCredentialLib;
 using EapNetworkLib;
 using McoTranslation.Message;
 

@@ -1,7 +1,6 @@
 namespace MelteRo.Steps
 {
     using EapNetworkLib;
-    using EapNetworkLib.Resources;
     using EapXmlRepository;
     using HtmlAgilityPack;
     using Newtonsoft.Json;

@@ -1,17 +1,9 @@
 using System;
 
-using EapCore;
-using EapCore.Configuration;
 using MelteRo.Binding;
-using MelteRo.Device.Snmp;
-using MelteRo.Interfaces;
-using MelteRo.Management;
 using MelteRo.Metadata;
-using MelteRo.Parsing;
 using MelteRo.Pipes;
-using MelteRo.Prerequisites;
 
-using EapEncryptionDecryption;
 using EapNetworkLib;
 
 using log4net;

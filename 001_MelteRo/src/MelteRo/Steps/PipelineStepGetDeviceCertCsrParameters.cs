@@ -1,5 +1,4 @@
 using MelteRo.Steps;
-using McoTranslation.ValueMapping;
 using System.Collections.Concurrent;
 using MelteRo.Pipes;
 

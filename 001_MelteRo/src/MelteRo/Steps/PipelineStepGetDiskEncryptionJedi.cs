@@ -4,10 +4,8 @@ using System.Linq;
 using System.Management.Instrumentation;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using MelteRo.FleUtilities;
 using MelteRo.Metadata;
 using MelteRo.Binding;
-using MelteRo.Management;
 using MelteRo.Pipes;
 using EapNetworkLib;
 

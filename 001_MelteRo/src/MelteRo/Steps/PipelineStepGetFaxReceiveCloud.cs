@@ -1,5 +1,4 @@
 using System;
-using EapLib;
 using EapNetworkLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

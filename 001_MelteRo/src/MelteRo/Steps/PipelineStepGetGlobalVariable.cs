@@ -1,5 +1,4 @@
 using System;
-using MelteRo.FleUtilities;
 
 namespace MelteRo.Steps
 {

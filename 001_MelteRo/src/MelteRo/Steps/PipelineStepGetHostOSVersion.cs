@@ -1,5 +1,4 @@
 using System;
-using MelteRo.Configuration;
 
 namespace MelteRo.Steps
 {

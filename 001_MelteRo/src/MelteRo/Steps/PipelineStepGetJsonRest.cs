@@ -5,7 +5,6 @@ using log4net;
 
 using McoTranslation.Message;
 
-using McoUtilities;
 
 using Newtonsoft.Json.Linq;
 
@@ -82,7 +81,7 @@ namespace MelteRo.Steps
             }
 
             // We don't pass any additional input value at the current version
-            object input = null;
+            HttpRequestOptions input = null;
 
             try
             {

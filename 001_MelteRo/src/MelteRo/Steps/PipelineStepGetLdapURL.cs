@@ -37,16 +37,16 @@ namespace MelteRo.Steps
         {
             try
             {
-                var jsonObj = JObject.Parse(JsonRest.GetJsonRestValue(Pipeline, AuthenticationAgentsUrl, new JsonSelectionParams { JsonPath = "$" }));
+                var jsonObj = JObject.Parse(JsonRest.GetJsonRestValue(Pipeline, AuthenticationAgentsUrl, new JsonSelectionParams { JsonPath = "$" }, null, null));
                 // Takes the first link of the agent whose type is ldap; if there is none, ldapUrl
                 // is null and the next request is made with a null url.
                 var jsonPath = "$.authenticationAgents[?(@.agentType=='ldap')].links[0].href";
                 var ldapUrl = jsonObj.SelectToken(jsonPath)?.ToString();
-                string defaultRole = JsonRest.GetJsonRestValue(Pipeline, ldapUrl, new JsonSelectionParams { JsonPath = "ldapSignInConfig.defaultRole" });
+                string defaultRole = JsonRest.GetJsonRestValue(Pipeline, ldapUrl, new JsonSelectionParams { JsonPath = "ldapSignInConfig.defaultRole" }, null, null);
                 // The role id is appended as a path segment, e.g. role "admin" gives
                 // "/cdm/security/v1/roles/admin".
                 string rolesUrl = $"{RolesUrlPath}/{defaultRole}";
-                JToken localizedNameValue = (JToken)JsonRest.GetJsonRestValue(Pipeline, rolesUrl, new JsonSelectionParams { JsonPath = "localizedName" });
+                JToken localizedNameValue = (JToken)JsonRest.GetJsonRestValue(Pipeline, rolesUrl, new JsonSelectionParams { JsonPath = "localizedName" }, null, null);
 
                 stepResult = localizedNameValue;
                 return true;

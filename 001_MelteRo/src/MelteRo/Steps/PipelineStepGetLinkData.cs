@@ -4,11 +4,10 @@ using System.Collections.Generic;
 using MelteRo.Metadata;
 using MelteRo.Pipes;
 using log4net;
-using McoCommonLib.Response;
 using McoTranslation.Message;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using EapItemNotSupportedException = MelteRo.Exceptions.ItemNotSupportedException;
+using EapNetworkLib;
 
 #endregion
 

@@ -4,7 +4,6 @@ using System.Linq;
 using MelteRo.Pipes;
 using MelteRo.Metadata;
 using MelteRo.Binding;
-using MelteRo.Configuration;
 
 namespace MelteRo.Steps
 {

@@ -1,5 +1,4 @@
 using System;
-using EapCommonLib.Common;
 using MelteRo.Pipes;
 using System.Collections.Generic;
 using System.Linq;

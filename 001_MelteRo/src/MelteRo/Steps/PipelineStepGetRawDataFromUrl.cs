@@ -3,10 +3,8 @@
 using System;
 using MelteRo.Pipes;
 using log4net;
-using McoCommonLib.Response;
 using McoTranslation.Message;
 using Newtonsoft.Json.Linq;
-using EapItemNotSupportedException = MelteRo.Exceptions.ItemNotSupportedException;
 using EapNetworkLib;
 
 #endregion

@@ -72,11 +72,11 @@ namespace MelteRo.Steps
             }
             catch (JsonSerializationException ex)
             {
-                Log.Debug("Error in Json Serialization for SNMPV3 Configuration", ex);
+                Log.DebugFormat("Error in Json Serialization for SNMPV3 Configuration {0}", ex);
             }
             catch (Exception ex)
             {
-                Log.Debug("Error while creating Json structure for SNMPV3 Configuration ", ex);
+                Log.DebugFormat("Error while creating Json structure for SNMPV3 Configuration {0}", ex);
             }
 
             return returnvalue;
@@ -114,7 +114,7 @@ namespace MelteRo.Steps
                     });
                 });
 
-                var responseGetRaw = NetworkManager.GetRawDataFromUrl(Pipeline, snmpurl);
+                var responseGetRaw = NetworkManager.GetRawData(Pipeline, snmpurl).Content;
                 result = this.SnmpStructure(responseGetRaw);
             }
             catch (Exception ex)

@@ -2,8 +2,6 @@ using System;
 using System.Management.Instrumentation;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using MelteRo.FleUtilities;
-using MelteRo.Management;
 using MelteRo.Metadata;
 using MelteRo.Pipes;
 using EapNetworkLib;

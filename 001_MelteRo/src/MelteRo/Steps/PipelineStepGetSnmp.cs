@@ -98,7 +98,7 @@ namespace MelteRo.Steps
                             deviceCredentials.SnmpReadCommunityName = snmpCommunity;
                             break;
                         case ReadWriteCommunityNameOverride:
-                            deviceCredentials.SnmpV1V2ReadWriteReadStatus = NetLibDeviceCredentials.NetLibCredentialStatus.ReadWrite;
+                            deviceCredentials.SnmpV1V2ReadWriteReadStatus = NetLibDeviceCredentials.NetLibCredentialStatus.Reading;
                             deviceCredentials.SnmpReadWriteCommunityName = snmpCommunity;
                             break;
                     }

@@ -2,11 +2,8 @@
 
 using System.Collections.Generic;
 using System.Linq;
-using MelteRo.Exceptions;
 using McoCommonLib.MCObjectModel;
-using McoCommonLib.Response;
 using McoTranslation.Message;
-using EapItemNotSupportedException = MelteRo.Exceptions.ItemNotSupportedException;
 using ValueType = McoCommonLib.MCObjectModel.ValueType;
 using EapNetworkLib;
 using System;
@@ -120,7 +117,7 @@ namespace MelteRo.Steps
                                 if (submco_oid != "NoIdentifier")
                                 {
                                     string deviceValueType = (string)deviceValueTypeObject;
-                                    SnmpSetting snmpSetting = NetworkManager.CreateSnmpSetting(Pipeline, submco_oid, deviceValueType, null, null, SnmpGetOperationType.GetNext);
+                                    SnmpSetting snmpSetting = NetworkManager.CreateSnmpSetting(Pipeline, submco_oid, deviceValueType, null, null, SnmpGetOperationType.SnmpGetNext);
                                     varbindList.Add(snmpSetting);
                                 }
                                 
@@ -142,7 +139,7 @@ namespace MelteRo.Steps
                                 if (submco_oid != "NoIdentifier")
                                 {
                                     string deviceValueType = (string)deviceValueTypeObject;
-                                    SnmpSetting snmpSetting = NetworkManager.CreateSnmpSetting(Pipeline, submco_oid, deviceValueType, null, null, SnmpGetOperationType.GetNext);
+                                    SnmpSetting snmpSetting = NetworkManager.CreateSnmpSetting(Pipeline, submco_oid, deviceValueType, null, null, SnmpGetOperationType.SnmpGetNext);
                                     varbindList.Add(snmpSetting);
                                 }
 
@@ -165,7 +162,7 @@ namespace MelteRo.Steps
                         string deviceValueType = (string)deviceValueTypeObject;
                         if (valueType == ValueType.McoCollection || valueType == ValueType.McoCollectionSet)
                         {
-                            SnmpSetting snmpSetting = NetworkManager.CreateSnmpSetting(Pipeline, oid, deviceValueType, null, null, SnmpGetOperationType.GetNext);
+                            SnmpSetting snmpSetting = NetworkManager.CreateSnmpSetting(Pipeline, oid, deviceValueType, null, null, SnmpGetOperationType.SnmpGetNext);
                             varbindList.Add(snmpSetting);
                         }
                         else if (valueType == ValueType.McoSet)

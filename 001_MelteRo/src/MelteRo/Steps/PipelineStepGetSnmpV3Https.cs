@@ -1,11 +1,8 @@
 using System;
 using EapNetworkLib;
-using EapNetworkLib.Interrogator;
-using EapNetworkLib.Parser;
 using McoTranslation.Message;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using Newtonsoft.Json;
-using EapNetworkLib.Parser.Request;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,4 @@
-using MelteRo.Steps.Cdm.Snmp;
-using JamXmlDb.InternalBase;
+using static MelteRo.Steps.Cdm.Snmp;
 using log4net;
 using McoTranslation.Message;
 using Newtonsoft.Json;

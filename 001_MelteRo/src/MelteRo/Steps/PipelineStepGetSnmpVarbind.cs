@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelteRo.Model;
 using MelteRo.Pipes;
 using MelteRo.Reflection;
 using EapNetworkLib;
@@ -76,9 +75,9 @@ namespace MelteRo.Steps
                 // alter the shared list's settings in place.
                 foreach (SnmpSetting snmpSetting in snmpSettingList)
                 {
-                    if ((snmpSetting.Version == SnmpVersionType.V2W) && (snmpSetting.GetOperation != SnmpGetOperationType.Walk))
+                    if ((snmpSetting.Version == SnmpVersionType.SnmpVersion2C) && (snmpSetting.GetOperation != SnmpGetOperationType.SnmpWalk))
                     {
-                        snmpSetting.Version = SnmpVersionType.V1;
+                        snmpSetting.Version = SnmpVersionType.SnmpVersion1;
                         snmpV1Settings.Add(snmpSetting);
                     }
                     else
@@ -124,7 +123,7 @@ namespace MelteRo.Steps
                         {
                             // Each fallback request goes out on its own with the setting switched
                             // back to V2W.
-                            snmpSetting.Version = SnmpVersionType.V2W;
+                            snmpSetting.Version = SnmpVersionType.SnmpVersion2C;
                             resultsSnmpSetting = SnmpManager.GetSnmpVarbindValues(Pipeline, new List<SnmpSetting>() { snmpSetting });
                             
                         }
@@ -136,7 +135,7 @@ namespace MelteRo.Steps
                             if (e.NoSuchNameToItemNotSupported() == true)
                             {
                                 PipelineStep.Log.VerboseFormat("PipelineStepSnmpVarbind.Execute encountered NoSuch for snmp oid = {0}", snmpSetting.Oid);
-                                snmpSetting.Oidtype = SnmpOidType.NotSupported;
+                                snmpSetting.Oidtype = SnmpOidType.NoSuchInstanceException;
                                 snmpSetting.Value = McoResultCode.McoNotSupported.ToString();
                                 resultsSnmpSetting.Add(snmpSetting);
                             }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EapCommonLib.Common;
 using Newtonsoft.Json;
 using System.Linq;
 using Newtonsoft.Json.Linq;

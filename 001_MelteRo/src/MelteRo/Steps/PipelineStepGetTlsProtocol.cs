@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using MelteRo.Pipes;
 using EapNetworkLib;
-using EapTraceLib;
-using SdkApi.Framework;
 
 namespace MelteRo.Steps
 {

@@ -1,10 +1,6 @@
 using System.Xml.Linq;
 
-using MelteRo.Access;
-using MelteRo.Resources;
-using MelteRo.Exceptions;
 using MelteRo.Pipes;
-using MelteRo.Translation;
 
 namespace MelteRo.Steps
 {

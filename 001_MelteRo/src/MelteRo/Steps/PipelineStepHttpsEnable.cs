@@ -4,6 +4,8 @@ using System.Web;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using EapNetworkLib;
+using MelteRo.Pipes;
 
 namespace MelteRo.Steps
 {
@@ -73,7 +75,7 @@ namespace MelteRo.Steps
 
                 // For OAuth sessions, a 403 with an empty body is an access failure, while a 403
                 // with content means the device refuses this item.
-                if (exception.AuthenticationType == EapNetworkLib.AuthenticationType.OAuth)
+                if (exception.AuthenticationType == EapNetworkLib.AuthenticationType.Bearer)
                 {
                     if (exception.Status == System.Net.HttpStatusCode.Unauthorized)
                     {

@@ -1,4 +1,5 @@
 using System;
+using EapNetworkLib;
 
 namespace MelteRo.Steps
 {
@@ -40,7 +41,7 @@ namespace MelteRo.Steps
                 string msg = string.Format("httpstatus={0} message={1}", eapNetworkLibWebexception.Status, eapNetworkLibWebexception.Message);
                 PipelineStep.Log.Error(msg);
 
-                if (eapNetworkLibWebexception.AuthenticationType == EapNetworkLib.AuthenticationType.OAuth)
+                if (eapNetworkLibWebexception.AuthenticationType == EapNetworkLib.AuthenticationType.Bearer)
                 {
                     if (eapNetworkLibWebexception.Status == System.Net.HttpStatusCode.Unauthorized)
                     {

@@ -1,10 +1,8 @@
 using Newtonsoft.Json.Linq;
 using System;
 using McoTranslation.Message;
-using McoTranslation.Message.Translators;
 using MelteRo.Pipes;
 using System.Web.UI.WebControls;
-using EapXmlRepository.EvisionAuthenticationService;
 
 namespace MelteRo.Steps
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MelteRo.Pipes;
 using MelteRo.Metadata;
-using MelteRo.Configuration;
 
 namespace MelteRo.Steps
 {

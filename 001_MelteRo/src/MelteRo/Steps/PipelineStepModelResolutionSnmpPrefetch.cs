@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using MelteRo.Model;
 using MelteRo.Pipes;
 using MelteRo.Reflection;
 using EapNetworkLib;
@@ -52,7 +51,7 @@ namespace MelteRo.Steps
             return new SnmpSetting(setting.Oid)
             { 
                 DeviceCredentials = new NetLibDeviceCredentials(setting.DeviceCredentials),
-                GetOperation = SnmpGetOperationType.Get, 
+                GetOperation = SnmpGetOperationType.SnmpGet, 
                 Timeout = PipelineStepModelResolutionSnmpPrefetch.GetTimeoutForVarbindCount(varbindCount, setting.Timeout.TimeoutMillis),
                 Version = version,
                 TotalAttempts = 1

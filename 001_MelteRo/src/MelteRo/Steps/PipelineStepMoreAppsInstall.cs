@@ -229,9 +229,9 @@ namespace MelteRo.Steps
             try
             {
                 var localizedApplicationDescriptions = JArray.Parse(decriptions)
-                        .Select(item => new z<string, string>((string)item["Locale"], (string)item["Text"])).ToList();
+                        .Select(item => (locale: (string)item["Locale"], text: (string)item["Text"])).ToList();
                 var localizedApplicationTitles = JArray.Parse(titles)
-                        .Select(item => new z<string, string>((string)item["Locale"], (string)item["Text"])).ToList();
+                        .Select(item => (locale: (string)item["Locale"], text: (string)item["Text"])).ToList();
                 XmlDocument document = new XmlDocument();
                 XmlElement envelope = document.CreateElement("s", "Envelope", sSchemas);
                 envelope.SetAttribute("xmlns:xsi", xsiSchemas);

@@ -9,8 +9,6 @@ namespace MelteRo.Steps
     using System.Xml.Linq;
     using log4net;
 
-    using MelteRo.Configuration;
-    using MelteRo.Device;
     using MelteRo.Metadata;
 
     /// <summary>

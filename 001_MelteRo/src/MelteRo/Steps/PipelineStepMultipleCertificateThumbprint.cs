@@ -8,8 +8,6 @@ namespace MelteRo.Steps
 
     using EapXmlRepository;
 
-    using MelteRo.Configuration;
-    using MelteRo.Device;
     using MelteRo.Metadata;
 
     /// <summary>

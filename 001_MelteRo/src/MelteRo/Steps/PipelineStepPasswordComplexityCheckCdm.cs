@@ -65,7 +65,7 @@ namespace MelteRo.Steps
             }
             try
             {
-                passwordComplexityNode = JsonRest.GetJsonRestValue(this.Pipeline, cdmUrl, new JsonSelectionParams() { JsonPath = jsonPath });
+                passwordComplexityNode = JsonRest.GetJsonRestValue(this.Pipeline, cdmUrl, new JsonSelectionParams() { JsonPath = jsonPath }, null, null);
 
                 if (passwordComplexityNode == null)
                 {

@@ -2,7 +2,6 @@ namespace MelteRo.Steps
 {
     using MelteRo.Pipes;
     using EapNetworkLib;
-    using McoRestfulWebCall;
     using McoTranslation.Message;
     using Newtonsoft.Json;
     using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MelteRo.Pipes;
 using MelteRo.Metadata;
-using MelteRo.Configuration;
 
 namespace MelteRo.Steps
 {

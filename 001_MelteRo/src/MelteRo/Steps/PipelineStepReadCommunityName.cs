@@ -39,11 +39,11 @@ namespace MelteRo.Steps
 			}
 			catch (JsonSerializationException jsonEx)
 			{
-				Log.Debug("Error in Json Serialization for CommunityName Configuration", jsonEx);
+				Log.DebugFormat("Error in Json Serialization for CommunityName Configuration {0}", jsonEx);
 			}
 			catch (System.Exception ex)
 			{
-				Log.Debug("Error while creating Json structure for CommunityName Configuration ", ex);
+				Log.DebugFormat("Error while creating Json structure for CommunityName Configuration {0}", ex);
 			}
 
 			return snmpV1V2RW;
@@ -60,7 +60,7 @@ namespace MelteRo.Steps
 		bool found = false;
         string response = string.Empty;
 
-		List<ConfigItem> ConfigItems = Pipeline.DeviceResponse.DeviceRequest.ClientRequest.ConfigItems;
+		List<ConfigItem> ConfigItems = Pipeline.DeviceResponse.DeviceRequest.ClientRequest.ConfigItems.ToList();
        
 			object url;
 			object InputValue;
@@ -87,7 +87,7 @@ namespace MelteRo.Steps
 				// Sent as a JSON body holding only readOnlyCommunityName.
 				string RawData = SnmpV1V2RWAccessStructure(InputValue.ToString());
 
-				response = NetworkManager.SetRawDataFromUrl(Pipeline, urlnetworkinterface, RawData);
+				response = NetworkManager.SetRawData(Pipeline, urlnetworkinterface, RawData).Content;
 			found = true;
 			if (found)
 			{

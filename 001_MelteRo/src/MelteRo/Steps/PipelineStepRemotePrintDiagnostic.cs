@@ -1,12 +1,9 @@
 using System;
 using System.Net;
-using EapCredentialManagement;
 using MelteRo.Pipes;
 using EapNetworkLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SdkApi.Framework;
-using EapTraceLib;
 using Microsoft.IdentityModel.Tokens;
 using System.IdentityModel.Tokens.Jwt;
 using Jose;

@@ -1,7 +1,5 @@
 using System;
 using MelteRo.Pipes;
-using SdkApi.Framework;
-using EapTraceLib;
 using Zebra.Sdk.Comm;
 using EapNetworkLib;
 using Zebra.Sdk.Printer;

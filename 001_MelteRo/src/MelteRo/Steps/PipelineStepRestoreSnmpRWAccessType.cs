@@ -1,8 +1,6 @@
 using System;
 using MelteRo.Pipes;
 using EapNetworkLib;
-using EapTraceLib;
-using SdkApi.Framework;
 
 namespace MelteRo.Steps
 {

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using McoCommonLib.MCObjectModel;
+using EapNetworkLib;
 using ValueType = McoCommonLib.MCObjectModel.ValueType;
 
 
@@ -318,7 +319,7 @@ namespace MelteRo.Steps
                     case ValueType.McoSet:
                         {
                             var mcoMembers = mco.Value as List<Mco>;
-                            var mcoList = new List<Mco>();
+                            var mcoSetList = new List<Mco>();
 
                             foreach (var mcoMember in mcoMembers)
                             {
@@ -361,11 +362,11 @@ namespace MelteRo.Steps
                                         newMcoItem.Value = RetrieveComplexMcoValuesFromJson(jToken, mcoMember, newMcoValueType);
                                     }
 
-                                    mcoList.Add(newMcoItem);
+                                    mcoSetList.Add(newMcoItem);
                                 }
                             }
 
-                            value = mcoList;
+                            value = mcoSetList;
                             break;
                         }
                     default:

@@ -4,18 +4,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using McoCommonLib.Helpers;
 using McoTranslation.Message;
 using EapXmlRepository;
 
 namespace MelteRo.Steps
 {
-    using MelteRo.Access;
-    using MelteRo.Exceptions;
-    using MelteRo.Objects;
     using MelteRo.Pipes;
-    using MelteRo.Resources;
-    using MelteRo.Translation;
     using McoCommonLib.MCObjectModel;
 
     /// <summary>

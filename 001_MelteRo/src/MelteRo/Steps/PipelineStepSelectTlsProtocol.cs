@@ -1,9 +1,7 @@
 using System;
 using MelteRo.Pipes;
 using EapNetworkLib;
-using EapTraceLib;
 using McoTranslation.Message;
-using SdkApi.Framework;
 
 namespace MelteRo.Steps
 {

@@ -7,7 +7,6 @@ using System.Linq;
 namespace MelteRo.Steps
 {
     using EapNetworkLib;
-    using McoRestfulWebCall;
     using McoTranslation.Message;
 
     /// <summary>

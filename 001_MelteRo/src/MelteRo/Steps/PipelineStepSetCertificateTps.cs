@@ -1,17 +1,9 @@
 using System;
 
-using EapCore;
-using EapCore.Configuration;
 using MelteRo.Binding;
-using MelteRo.Device.Snmp;
-using MelteRo.Interfaces;
-using MelteRo.Management;
 using MelteRo.Metadata;
-using MelteRo.Parsing;
 using MelteRo.Pipes;
-using MelteRo.Prerequisites;
 
-using EapEncryptionDecryption;
 using EapNetworkLib;
 
 using log4net;
@@ -22,10 +14,7 @@ namespace MelteRo.Steps
     using System.Text;
     using System.Text.RegularExpressions;
 
-    using MelteRo.Device.Snmp.Baton;
-    using MelteRo.Exceptions;
 
-    using EapNetworkLib.Exceptions;
 
     /// <summary>
     ///     SDK Pipline Step for setting certificate on TPs printers
@@ -154,7 +143,7 @@ namespace MelteRo.Steps
         {
             // The results page is fetched first so the OK form it holds is present before the
             // chain below posts it.
-            NetworkManager.GetWebValue(this.Pipeline, certResultsUrl, null, new WebFormParams() { FieldName = Body, IsTagFormField = false });
+            NetworkManager.GetWebValue(this.Pipeline, certResultsUrl, null, new WebFormParams() { FieldName = Body, IsTagFormField = false }, null);
             var settingChain = new WebSettingChain(certResultsUrl, Body)
             {
                 DeviceCredentials = this.Pipeline.Access.Credentials.NetworkLibraryCredentials, 

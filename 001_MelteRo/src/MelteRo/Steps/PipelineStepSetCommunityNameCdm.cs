@@ -1,5 +1,5 @@
 using MelteRo.Pipes;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

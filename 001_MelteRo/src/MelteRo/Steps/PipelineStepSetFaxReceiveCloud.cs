@@ -1,5 +1,4 @@
 using System;
-using EapLib;
 using EapNetworkLib;
 using McoTranslation.Message;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using MelteRo.Pipes;
-using MelteRo.Configuration;
 using MelteRo.Metadata;
 using System.Collections.Generic;
 using MelteRo.Binding;

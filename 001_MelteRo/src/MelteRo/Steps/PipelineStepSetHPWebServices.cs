@@ -2,6 +2,7 @@ using EapNetworkLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using MelteRo.Pipes;
 
 namespace MelteRo.Steps
 {

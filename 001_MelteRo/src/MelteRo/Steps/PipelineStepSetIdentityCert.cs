@@ -1,11 +1,9 @@
 using System;
-using EapCommonLib.Common;
 using McoTranslation.Message;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using MelteRo.Pipes;
 using EapNetworkLib;
-using EapScriptContent;
 
 namespace MelteRo.Steps
 {

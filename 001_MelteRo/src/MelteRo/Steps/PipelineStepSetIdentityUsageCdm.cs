@@ -1,4 +1,3 @@
-using EapCommonLib.Common;
 using MelteRo.Pipes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

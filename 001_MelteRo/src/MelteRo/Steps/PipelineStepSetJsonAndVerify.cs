@@ -1,5 +1,4 @@
 using EapNetworkLib;
-using EapXmlRepository.McoCommand;
 using McoTranslation.Message;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using log4net;
 
 using McoTranslation.Message;
-using McoUtilities.Extensions;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

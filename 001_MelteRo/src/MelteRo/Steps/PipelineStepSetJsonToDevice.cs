@@ -10,14 +10,9 @@ namespace MelteRo.Steps
 {
     using MelteRo.Pipes;
     using EapNetworkLib;
-    using EapOsLib;
-    using McoRestfulWebCall;
     using McoTranslation.Message;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using Sdk.Common.Model;
-    using Sdk.Data.Config.Mod.Ws.Config;
-    using Sdk.Symbols;
     using System;
     using System.Net;
     using System.Runtime.Caching;

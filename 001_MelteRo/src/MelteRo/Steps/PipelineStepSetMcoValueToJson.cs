@@ -1,15 +1,11 @@
 using log4net;
-using EapNetworkLib.Http;
-using EapNetworkLib.Model;
 using McoTranslation;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MCOStepLibrary.Utilities;
 using System.Security.Cryptography.X509Certificates;
-using MCOStepLibrary;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MelteRo.Pipes;
@@ -597,6 +593,7 @@ namespace MelteRo.Steps
         /// </summary>
         private Dictionary<string, object> ConstructJsonDictionaryFromJsonpath(string jsonPath, Dictionary<string, object> parentElement = null)
         {
+            Dictionary<string, object> element;
             while (true)
             {
                 if (String.IsNullOrEmpty(jsonPath))
@@ -607,7 +604,7 @@ namespace MelteRo.Steps
                 string key = (jsonPath.Contains('.')) ? jsonPath.Substring(0, jsonPath.IndexOf('.')) : jsonPath;
                 jsonPath = (jsonPath.Contains('.')) ? jsonPath.Substring(jsonPath.IndexOf('.') + 1) : string.Empty;
                 
-                Dictionary<string, object> element = new Dictionary<string, object>();
+                element = new Dictionary<string, object>();
                 element.Add(key, null);
 
                 if (parentElement == null)

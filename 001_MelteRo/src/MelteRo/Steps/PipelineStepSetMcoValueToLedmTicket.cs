@@ -306,7 +306,7 @@ namespace MelteRo.Steps
 
 							if (childElement != null)
 							{
-								if (((Mco)mcoCollection).Type == McoType.Primitive)
+								if (((Mco)mcoCollection).Type == McoType.Simple)
 								{
 									childElement.Value = (string)((Mco)mcoCollection).Value;
 								}

@@ -1,6 +1,5 @@
 using MelteRo.Pipes;
 using EapNetworkLib;
-using EapLib;
 using McoTranslation.Message;
 using System;
 using System.Collections.Generic;

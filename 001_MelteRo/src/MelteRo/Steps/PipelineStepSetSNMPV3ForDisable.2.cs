@@ -38,11 +38,11 @@ namespace MelteRo.Steps
             }
             catch (JsonSerializationException ex)
             {
-                Log.Debug("Error in Json Serialization for SNMPV3 Configuration", ex);
+                Log.DebugFormat("Error in Json Serialization for SNMPV3 Configuration {0}", ex);
             }
             catch (Exception ex)
             {
-                Log.Debug("Error while creating Json structure for SNMPV3 Configuration ", ex);
+                Log.DebugFormat("Error while creating Json structure for SNMPV3 Configuration {0}", ex);
             }
 
             return result;
@@ -83,7 +83,7 @@ namespace MelteRo.Steps
                 if (value.Equals("False"))
                 {
                     var test = this.SnmpV3SetStructureForDisabled((string)value);
-                    setResult = NetworkManager.SetRawDataFromUrl(Pipeline, snmpurl, test);
+                    setResult = NetworkManager.SetRawData(Pipeline, snmpurl, test).Content;
                     verifyMethodDisable = VerifyMethod(snmpurl, value.ToString());
                 }
 
@@ -92,7 +92,7 @@ namespace MelteRo.Steps
                     // Nothing is written on "True"; credentials cannot be supplied here, so a
                     // device that is not already enabled fails with the non-compliant-password
                     // reason.
-                    setResult = NetworkManager.GetRawDataFromUrl(Pipeline, snmpurl);
+                    setResult = NetworkManager.GetRawData(Pipeline, snmpurl).Content;
                     SNMP getSnmp = JsonConvert.DeserializeObject<SNMP>(setResult);
                     if (getSnmp.snmpv3Enabled == value.ToString().ToLower())
                     {
@@ -143,7 +143,7 @@ namespace MelteRo.Steps
             bool verifyMethodDisable = false;
             string setResult = string.Empty;
 
-            var response = NetworkManager.GetRawDataFromUrl(Pipeline, url);
+            var response = NetworkManager.GetRawData(Pipeline, url).Content;
             SNMP snmp = JsonConvert.DeserializeObject<SNMP>(response);
             if (snmp.snmpv3Enabled == value.ToLower())
             {

@@ -37,11 +37,11 @@ namespace MelteRo.Steps
             }
             catch (JsonSerializationException ex)
             {
-                Log.Debug("Error in Json Serialization for SNMPV3 Configuration", ex);
+                Log.DebugFormat("Error in Json Serialization for SNMPV3 Configuration {0}", ex);
             }
             catch (Exception ex)
             {
-                Log.Debug("Error while creating Json structure for SNMPV3 Configuration ", ex);
+                Log.DebugFormat("Error while creating Json structure for SNMPV3 Configuration {0}", ex);
             }
 
             return result;
@@ -102,7 +102,7 @@ namespace MelteRo.Steps
                 });
 
                 dataValue = SnmpV3SetStructureForEnabled((string)username, (string)authProtocol, (string)authPassword, (string)privacyProtocol, (string)privacyPassword);
-                setResult = NetworkManager.SetRawDataFromUrl(Pipeline, snmpUrl, dataValue);
+                setResult = NetworkManager.SetRawData(Pipeline, snmpUrl, dataValue).Content;
                 // The protocols are read with ToString, so a missing "authProtocol" or
                 // "privacyProtocol" parameter throws here and the step fails through the general
                 // handler.
@@ -124,9 +124,9 @@ namespace MelteRo.Steps
             catch (EapUnauthorizedAccessException)
             {
                 string hardcodedData = JsonConvert.SerializeObject(new SNMP { version = "1.0.0", snmpv3Enabled = "FALSE", securityName = "", keyType = "", authenticationAlgorithm = "", authenticationPassword = "", privacyAlgorithm = "", privacyPassword = "" });
-                setResult = NetworkManager.SetRawDataFromUrl(Pipeline, snmpUrl, hardcodedData);
+                setResult = NetworkManager.SetRawData(Pipeline, snmpUrl, hardcodedData).Content;
                 // dataValue is still empty if the exception came before the body was built.
-                setResult = NetworkManager.SetRawDataFromUrl(Pipeline, snmpUrl, dataValue);
+                setResult = NetworkManager.SetRawData(Pipeline, snmpUrl, dataValue).Content;
                 verifyMethod = VerifyMethod(snmpUrl, authProtocol.ToString(), privacyProtocol.ToString());
                 if (verifyMethod == true)
                 {
@@ -183,7 +183,7 @@ namespace MelteRo.Steps
             bool verifyMethod = false;
             string setResult = string.Empty;
 
-            var response = NetworkManager.GetRawDataFromUrl(Pipeline, url);
+            var response = NetworkManager.GetRawData(Pipeline, url).Content;
             SNMP snmp = JsonConvert.DeserializeObject<SNMP>(response);
             if (snmp.snmpv3Enabled == "true" && snmp.authenticationAlgorithm == (authenticationAlgorithm == "SHA" ? "sha1" : "md5") && snmp.privacyAlgorithm == (privacyAlgorithm == "AES" ? "aes" : "des"))
             {

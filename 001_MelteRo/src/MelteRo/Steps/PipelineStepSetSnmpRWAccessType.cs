@@ -43,11 +43,11 @@ namespace MelteRo.Steps
 			}
 			catch (JsonSerializationException jsonEx)
 			{
-				Log.Debug("Error in Json Serialization for SnmpRWAcces Configuration", jsonEx);
+				Log.DebugFormat("Error in Json Serialization for SnmpRWAcces Configuration {0}", jsonEx);
 			}
 			catch (System.Exception ex)
 			{
-				Log.Debug("Error while creating Json structure for SnmpRWAcces Configuration ", ex);
+				Log.DebugFormat("Error while creating Json structure for SnmpRWAcces Configuration {0}", ex);
 			}
 
 			return snmpV1V2RW;
@@ -115,13 +115,13 @@ namespace MelteRo.Steps
                         }
                     });
                 });
-				response = NetworkManager.GetRawDataFromUrl(Pipeline, urlnetworkinterface);
+				response = NetworkManager.GetRawData(Pipeline, urlnetworkinterface).Content;
                 
                 // The current config is fetched first so that "disable" can carry over the
                 // existing access option.
                 string RawData = SnmpV1V2RWAccessStructure(response, InputValue.ToString());
 
-                response = NetworkManager.SetRawDataFromUrl(Pipeline, urlnetworkinterface, RawData);
+                response = NetworkManager.SetRawData(Pipeline, urlnetworkinterface, RawData).Content;
 				// The return value is ignored; the step still returns true, and the verify outcome
 				// is reported only through Pipeline.Result and ResultReason.
 				VerifyMethod(urlnetworkinterface, InputValue.ToString());
@@ -160,7 +160,7 @@ namespace MelteRo.Steps
 			// compare against the config read before the change.
 			string accessOption = Values(value, out snmpv1v2Enabled);
 
-			string devicevalue = NetworkManager.GetRawDataFromUrl(Pipeline, url);
+			string devicevalue = NetworkManager.GetRawData(Pipeline, url).Content;
 			SNMPv1v2 resultnew = JsonConvert.DeserializeObject<SNMPv1v2>(devicevalue);
 
 			// Both the enabled flag and the access option must match the expected values for the

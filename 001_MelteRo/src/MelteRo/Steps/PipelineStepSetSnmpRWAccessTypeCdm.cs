@@ -1,5 +1,5 @@
 using MelteRo.Pipes;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using log4net;
 using log4net.Config;
 using Newtonsoft.Json.Linq;

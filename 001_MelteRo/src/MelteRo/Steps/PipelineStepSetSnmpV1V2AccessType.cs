@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
-using EapCredentialLib;
 using EapNetworkLib;
 using McoTranslation.Message;
 

@@ -1,5 +1,4 @@
 using System.Text;
-using EapCredentialLib;
 using EapNetworkLib;
 using McoTranslation.Message;
 

@@ -1,10 +1,9 @@
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using log4net;
 using McoTranslation.Message;
 using Newtonsoft.Json;
 using System;
 using System.Management;
-using static McoTranslation.Message.McoFactory;
 
 namespace MelteRo.Steps
 {

@@ -1,5 +1,4 @@
-using MelteRo.Steps.Cdm.Pjl;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using EapNetworkLib;
 using log4net;
 using McoTranslation.Message;

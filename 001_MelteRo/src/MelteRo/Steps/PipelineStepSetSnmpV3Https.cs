@@ -1,5 +1,5 @@
 using MelteRo.Pipes;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using EapNetworkLib;
 using log4net;
 using McoTranslation.Message;

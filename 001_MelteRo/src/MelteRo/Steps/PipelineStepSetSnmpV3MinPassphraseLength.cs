@@ -1,7 +1,7 @@
 using System;
 using MelteRo.Pipes;
 using MelteRo.Reflection;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using Newtonsoft.Json;
 using EapNetworkLib;
 

@@ -2,6 +2,7 @@ using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MelteRo.Pipes;
+using EapNetworkLib;
 
 
 namespace MelteRo.Steps

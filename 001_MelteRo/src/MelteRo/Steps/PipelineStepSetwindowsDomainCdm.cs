@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using EapLib.Messages;
 using EapNetworkLib;
 using McoTranslation.Message;
 using Newtonsoft.Json;

@@ -3,7 +3,7 @@ using System;
 using EapNetworkLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using MelteRo.Steps.Cdm.Snmp;
+using static MelteRo.Steps.Cdm.Snmp;
 using Message = McoTranslation.Message;
 
 namespace MelteRo.Steps
@@ -368,7 +368,7 @@ namespace MelteRo.Steps
                     case ReadWriteCommunityName:
                         // The read-write name is marked verified up front so that the read-write
                         // community is used for the read.
-                        creds.SnmpV1V2ReadWriteReadStatus = EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Verified;
+                        creds.SnmpV1V2ReadWriteReadStatus = EapNetworkLib.NetLibDeviceCredentials.NetLibCredentialStatus.Reading;
                         creds.SnmpReadWriteCommunityName = updatedMatchValue;
                         break;
                 }

@@ -2,11 +2,9 @@ using Zebra.Sdk.Comm;
 using Zebra.Sdk.Device;
 using Zebra.Sdk.Printer;
 using System;
-using MelteRo.Availability;
 using Newtonsoft.Json;
 using System.Web.Script.Serialization;
 using System.Net.Sockets;
-using MelteRo.Credentials;
 using System.Text;
 
 namespace MelteRo.Steps

@@ -11,7 +11,6 @@ using Zebra.Sdk.Printer;
 using Newtonsoft.Json;
 using System.Diagnostics;
 using Newtonsoft.Json.Serialization;
-using MelteRo.Availability;
 
 namespace MelteRo.Steps
 {

@@ -1,5 +1,4 @@
 using McoTranslation.Message;
-using SdkApi.Core.PJL;
 using System;
 
 namespace MelteRo.Steps

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using McoTranslation.Message;
 using EapNetworkLib;
-using EapNetworkLib.Http;
 
 namespace MelteRo.Steps
 {
@@ -243,7 +242,7 @@ namespace MelteRo.Steps
                 Pipeline.ConfigItemResponse.Value = checkingForConflicts;
                 // If every category failed, the reason is Failed; otherwise it is PartialSuccess.
                 // For example, 1 failure out of 3 categories gives PartialSuccess.
-                Pipeline.ResultReason = count == eventCategory.Count() ? McoResultReason.Failed : McoResultReason.PartialSuccess;
+                Pipeline.ResultReason = count == eventCategory.Count() ? McoResultReason.DeviceError : McoResultReason.AtLeastOneItemFailed;
                 AddResultDetails(String.Format("PipelineStep {0} : {1}", Pipeline.ExecuteNextOrderNumber, Pipeline.ResultReason));
                 return false;
             }

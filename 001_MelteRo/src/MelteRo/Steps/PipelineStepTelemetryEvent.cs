@@ -1,7 +1,5 @@
-using Events;
 using IXVEVO.JamServices.Libraries.Wpp;
 using Newtonsoft.Json;
-using SdkApi.Core;
 using System;
 using System.Text;
 
@@ -20,7 +18,7 @@ namespace MelteRo.Steps
 
             // The event category comes from the step Operand. A missing DetailsContentType leaves
             // DetailContentType null.
-            var parsedObj = JsonConvert.SerializeObject(new EventsLegacy()
+            var parsedObj = JsonConvert.SerializeObject(new Events.EventsLegacy()
             {
                 EventCategory = Operand,
                 DetailContentType = detailsContentType?.ToString(),

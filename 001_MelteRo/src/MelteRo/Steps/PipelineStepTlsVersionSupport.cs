@@ -1,5 +1,4 @@
 using IXVEVO.JamServices.Libraries.Wpp;
-using SdkApi.Core;
 using System;
 using System.Linq;
 

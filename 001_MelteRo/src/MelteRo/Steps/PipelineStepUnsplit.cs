@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Globalization;
-using MelteRo.Model;
 using MelteRo.Reflection;
 
 namespace MelteRo.Steps

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelteRo.Availability;
 using MelteRo.Pipes;
 using IXVEVO.JamServices.Libraries.Wpp;
 using McoTranslation.Message;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SdkApi.Core;
 using System.Xml.Linq;
 
 namespace MelteRo.Steps

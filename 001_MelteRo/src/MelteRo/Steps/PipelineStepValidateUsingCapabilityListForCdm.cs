@@ -235,7 +235,7 @@ namespace MelteRo.Steps
                         {
                             foreach (Mco mcoItem in mcoList)
                             {
-                                if (mcoItem.Type == McoType.Single)
+                                if (mcoItem.Type == McoType.Simple)
                                 {
                                     result = this.CheckInputInCapability(mcoItem.Metadata, mcoItem.Value);
                                     if (!result)

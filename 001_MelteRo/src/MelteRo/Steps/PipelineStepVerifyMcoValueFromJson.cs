@@ -6,6 +6,7 @@ using System.Linq;
 using McoTranslation.Message;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using EapNetworkLib;
 using ValueType = McoCommonLib.MCObjectModel.ValueType;
 
 namespace MelteRo.Steps

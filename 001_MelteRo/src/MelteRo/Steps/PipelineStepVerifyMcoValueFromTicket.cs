@@ -161,8 +161,8 @@ namespace MelteRo.Steps
                     // Ticket complex value will not match Mco Complex config value
                     // so we send the same Mco complex value as response if complex value verification success
                     config.Response.Value = config.ConfigItem.Value;
-                    config.Response.Result = isComplexValid ? McoResultCode.Success : McoResultCode.ModifiedOnDevice;
-                    config.Response.ResultReason = isComplexValid ? McoResultReason.None : McoResultReason.InvalidValueTypeOrRange;
+                    config.Response.Result = isComplexValid ? McoResultCode.Success : McoResultCode.Failed;
+                    config.Response.ResultReason = isComplexValid ? McoResultReason.None : McoResultReason.ValueNotSupported;
                 }
                 else
                 {

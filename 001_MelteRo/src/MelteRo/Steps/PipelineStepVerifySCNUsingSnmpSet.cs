@@ -50,7 +50,7 @@ namespace MelteRo.Steps
             netLibCredentials = new NetLibDeviceCredentials();
             try
             {
-                netLibCredentials.SnmpV1V2ReadWriteReadStatus = NetLibDeviceCredentials.NetLibCredentialStatus.ReadWrite;
+                netLibCredentials.SnmpV1V2ReadWriteReadStatus = NetLibDeviceCredentials.NetLibCredentialStatus.Reading;
                 netLibCredentials.SnmpReadWriteCommunityName = snmpPasswordV1V2;
 
                 // Success of this write proves that the community name has write access on the

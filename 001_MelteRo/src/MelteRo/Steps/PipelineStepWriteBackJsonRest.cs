@@ -1,7 +1,6 @@
 using log4net;
 
 using McoTranslation.Message;
-using McoUtilities.Extensions;
 
 using EapNetworkLib;
 

@@ -2,7 +2,6 @@ namespace MelteRo.Steps
 {
     using System;
     using System.Linq;
-    using MelteRo.Diagnostics;
     using MelteRo.Pipes;
     using EapNetworkLib;
     using McoTranslation.Message;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Management.Instrumentation;
-using MelteRo.FleUtilities;
 using MelteRo.Metadata;
 using MelteRo.Binding;
-using MelteRo.Management;
 using EapNetworkLib;
 
 namespace MelteRo.Steps

@@ -1,5 +1,4 @@
 using EapXmlRepository;
-using MelteRo.Data;
 using EapNetworkLib;
 using MelteRo.Metadata;
 using MelteRo.Pipes;
@@ -9,7 +8,6 @@ using System.Linq;
 using System;
 using System.Globalization;
 using IXVEVO.JamServices.Libraries.Wpp;
-using MelteRo.Data.Domain;
 using System.Web;
 using McoTranslation.Message;
 
@@ -324,12 +322,12 @@ namespace MelteRo.Steps
             {
                 DeviceCredentials = Pipeline.Access.Credentials.NetworkLibraryCredentials,
                 Oid = oid,
-                Oidtype = EapNetworkLib.SnmpOidType.NotSpecified,
+                Oidtype = EapNetworkLib.SnmpOidType.Null,
                 Timeout = Pipeline.Options.SnmpTimeout,
                 TotalAttempts = Pipeline.Options.RetryLimit + 1
             };
             settingList.Add(setting);
-            setting.GetOperation = EapNetworkLib.SnmpGetOperationType.GetList;
+            setting.GetOperation = EapNetworkLib.SnmpGetOperationType.SnmpWalk;
             return manager.GetValues(device, settingList);
         }
     }

@@ -2,15 +2,12 @@ using System;
 using System.Text.RegularExpressions;
 using EapNetworkLib;
 using EapXmlRepository;
-using MelteRo.Data;
 using MelteRo.Metadata;
 using System.Collections.Generic;
 using MelteRo.Pipes;
 using MelteRo.Binding;
 using System.Linq;
 using IXVEVO.JamServices.Libraries.Wpp;
-using MelteRo.Data.Domain;
-using MelteRo.Utility;
 using McoTranslation.Message;
 
 namespace MelteRo.Steps

@@ -157,7 +157,7 @@ namespace McoTranslation.CustomProcessors.A4EquivalentImpressionsCounts
                                     // four bytes makes ToSingle throw.
                                     var digitalBytesSimplexUnits = System.Text.Encoding.Default.GetBytes(submcoitem.Value.ToString());
                                     if (BitConverter.IsLittleEndian)
-                                        digitalBytesSimplexUnits = digitalBytesSimplexUnits.Reverse().ToArray();
+                                        digitalBytesSimplexUnits = Enumerable.Reverse(digitalBytesSimplexUnits).ToArray();
                                     // Replaced rather than summed: it is the A4 weight for this
                                     // size, not a counter.
                                     simplexUnits = BitConverter.ToSingle(digitalBytesSimplexUnits, 0);

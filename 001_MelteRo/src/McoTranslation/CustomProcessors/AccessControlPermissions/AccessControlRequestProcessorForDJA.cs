@@ -1,7 +1,6 @@
 using MelteRo;
 using EapNetworkLib;
 using EapXmlRepository;
-using McoCommonLib.Interfaces;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.AccessControlPermissionsCdm
 {
@@ -91,7 +92,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsCdm
                     {
                         try
                         {
-                            GetCdmUrlRequestProcessor.SetValuesToDevice(getCdmUrlRBACRoles + "/" + deleteId, this.McoRequest, string.Empty, JsonRestOperationType.Delete, false, null);
+                            GetCdmUrlRequestProcessor.SetValuesToDevice(getCdmUrlRBACRoles + "/" + deleteId, this.McoRequest, string.Empty, JsonRestOperationType.HttpDelete, false, null);
                         }
                         catch (Exception ex)
                         {
@@ -138,7 +139,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsCdm
                                     LocalizedName = rbacSubMco.Value?.ToString()
                                 });
 
-                                JsonRestResponse postResponseWithNewRole = GetCdmUrlRequestProcessor.SetValuesToDevice(getCdmUrlRBACRoles, this.McoRequest, sendNewRole, JsonRestOperationType.Post, false, "Cdm.Dune");
+                                JsonRestResponse postResponseWithNewRole = GetCdmUrlRequestProcessor.SetValuesToDevice(getCdmUrlRBACRoles, this.McoRequest, sendNewRole, JsonRestOperationType.HttpPost, false, "Cdm.Dune");
 
                                 // A null response is parsed as an empty object, so roleId becomes
                                 // null here instead of throwing.

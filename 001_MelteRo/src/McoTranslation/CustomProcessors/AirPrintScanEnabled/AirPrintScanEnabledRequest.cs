@@ -14,7 +14,7 @@ namespace McoTranslation.CustomProcessors.AirPrintScanEnabled
     //declare the class based on the mco  
     public class AirPrintScanEnabledRequest : McoRequestProcessor
     {
-        protected static readonly log4net.ILog Log = EapLog.McoTranslationLog;
+        protected static readonly IEapLogger Log = EapLog.McoTranslationLog;
 
         public AirPrintScanEnabledRequest(McoDeviceRequest mcoRequest, RequestOperationType operationType)
             : base(mcoRequest, operationType)

@@ -93,7 +93,7 @@ namespace McoTranslation.CustomProcessors.CACertificate
             // or a parse exception escapes Process.
             var dict = new XmlRestSetting(url, "//s:Envelope/s:Body/cert:CACertificateInfoList");
             dict.GetTicketId = "GetRequestJedi.CertificateManagementCACertificateInfoList";
-            dict.GetOperation = XmlRestOperationType.Get;
+            dict.GetOperation = XmlRestOperationType.HttpGet;
             dict.Port = 7627;
             dict.DeviceCredentials = mcoRequest.DeviceCredentials.NetworkLibraryCredentials;
             return mgr.GetSettingValue(address, dict);

@@ -3,7 +3,6 @@ using EapNetworkLib;
 using EapXmlRepository;
 using IXVEVO.JamServices.Libraries.Wpp;
 using McoCommonLib;
-using McoTranslation.Extensions;
 using McoTranslation.Message;
 using McoCommonLib.MCObjectModel;
 using System.Collections.Generic;

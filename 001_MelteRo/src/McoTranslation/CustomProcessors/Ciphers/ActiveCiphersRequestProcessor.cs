@@ -10,7 +10,7 @@ namespace McoTranslation.CustomProcessors.Ciphers
 {
     internal class ActiveCiphersRequestProcessor : McoRequestProcessor
     {
-        protected static readonly ILog Log = EapLog.McoTranslationLog;
+        protected static readonly IEapLogger Log = EapLog.McoTranslationLog;
 
         public ActiveCiphersRequestProcessor(McoDeviceRequest mcoRequest, RequestOperationType operationType) : base(mcoRequest, operationType)
         {

@@ -49,7 +49,7 @@ namespace McoTranslation.CustomProcessors.Ciphers
                     }
                     
                 }
-                if (operationType == RequestOperationType.Query)
+                if (operationType == RequestOperationType.Get)
                 {
                     var mco = mcoResponse.McoResponses.Keys.FirstOrDefault(subMco => subMco.Name.Equals(mcoName));
                     string[] listCipher = null;

@@ -2,7 +2,6 @@ using MelteRo;
 using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.CustomProcessors.CommonCloudIntegration;
 using McoTranslation.Message;
 using System;
 using System.Collections.Generic;

@@ -75,7 +75,7 @@ namespace McoTranslation.CustomProcessors.Ciphers
                             // always runs after this, so its value is the one that is kept.
                             if (mcoRequest.DeviceCredentials.SnmpV3PrivacyPassword != String.Empty)
                             {
-                                setting.Version = SnmpVersionType.Version3;
+                                setting.Version = SnmpVersionType.SnmpVersion3;
                                 result = snmpManagerSet.GetSettingValue(address, setting);
 
                             }

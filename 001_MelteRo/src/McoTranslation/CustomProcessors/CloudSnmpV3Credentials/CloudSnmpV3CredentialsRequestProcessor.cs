@@ -3,12 +3,11 @@ using EapNetworkLib;
 using IXVEVO.JamServices.Libraries.Wpp;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.CustomProcessors.CommonCloudIntegration;
-using McoTranslation.Extensions;
 using McoTranslation.Message;
 using System.Linq;
 using System;
 using System.Collections.Generic;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.CloudSnmpV3Credentials
 {

@@ -2,8 +2,6 @@ using MelteRo;
 using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.CustomProcessors.CommonCloudIntegration;
-using McoTranslation.Extensions;
 using McoTranslation.Message;
 using System.Collections.Generic;
 using System.Linq;

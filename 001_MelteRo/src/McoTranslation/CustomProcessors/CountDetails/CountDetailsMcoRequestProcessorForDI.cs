@@ -55,7 +55,7 @@ namespace McoTranslation.CustomProcessors.CountDetails
             this.mcoRequest.AddMco(scms);
 
             // Determine wether to add or remove the ScannerSubunitCountsByMediaSize MCO depending on the type of device.
-            if (this.mcoRequest.MCInfo == null || this.mcoRequest.MCInfo.Type != ModelClassificationType.Consumer)
+            if (this.mcoRequest.MCInfo == null || this.mcoRequest.MCInfo.Type != MCType.Printer)
             {
                 // Added unless the device is known to be Consumer; missing model info still adds
                 // it. The response processor uses the same test.

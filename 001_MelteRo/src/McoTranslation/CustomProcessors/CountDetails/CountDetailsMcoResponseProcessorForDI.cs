@@ -90,7 +90,7 @@ namespace McoTranslation.CustomProcessors.CountDetails
             // Consumer device don't report ScannerSubunit CountsByMediaSize (SSCbyMS) and so, that property will be 'null' for 
             // Non-Enterprise devices. However, if we're processing an Enterprise model that does report the
             // SSCbyMS property, we need to allow processing it so as to include the results in the "CountDetails". 
-            if (mcoResponse.MCInfo == null || mcoResponse.MCInfo.Type != ModelClassificationType.Consumer)
+            if (mcoResponse.MCInfo == null || mcoResponse.MCInfo.Type != MCType.Printer)
             {
                 // Consumer devices do not report scanner counts; missing model info still
                 // processes them.

@@ -10,7 +10,6 @@ using McoTranslation.CustomProcessors.TotalScannerSubunitCounts;
 using McoTranslation.CustomProcessors.TotalSheetCounts;
 using McoTranslation.CustomProcessors.TotalSmallImpressionsCounts;
 using McoTranslation.Message;
-using McoTranslation.Message.Processor;
 using McoTranslation.Utility;
 
 namespace McoTranslation.CustomProcessors.CountTotals
@@ -61,10 +60,9 @@ namespace McoTranslation.CustomProcessors.CountTotals
             McoRequest.AddMco(mcoItem);
             new TscMcoRequestProcessor(McoRequest, operationType).Process(mcoName);
 
-            // Only a known device type equal to TRADITIONAL_LASERSCANNER_MFP skips these four
-            // groups; when MCInfo is null they are still requested. The two enums are compared by
-            // integer value, so their numbering must stay aligned.
-            if( ( McoRequest.MCInfo == null ) || ( (int)McoRequest.MCInfo.Type != (int)HP.ScalableTest.Device.MachineInfo.DeviceType.TRADITIONAL_LASERSCANNER_MFP ) )
+            // Only a device known to be a printer skips these four groups; when MCInfo is null
+            // they are still requested.
+            if( ( McoRequest.MCInfo == null ) || ( McoRequest.MCInfo.Type != MCType.Printer ) )
             {
                 // None of these subunit groups runs a processor here.
                 mcoItem = McoHelper.GetMcos(MCFamily.EnterpriseMfp).Single(m => m.Name.Equals("TotalScannerSubunitCounts"));

@@ -184,11 +184,11 @@ namespace McoTranslation.CustomProcessors.CountTotals
             tscMcoRequestProcessorForDI.Process(mcoName);
 
             // Scanner counts are not gathered for print-only devices
-            if (mcoRequest.MCInfo == null || mcoRequest.MCInfo.Type != MachineType.PRINTER) 
+            if (mcoRequest.MCInfo == null || mcoRequest.MCInfo.Type != MCType.Printer) 
             {
                 // A null MCInfo counts as not a printer, so scanner and fax totals are still
                 // requested when the machine type is unknown. Only a device reported as
-                // MachineType.PRINTER skips them.
+                // MCType.Printer skips them.
                 Mco mco8 = McoHelper.GetMcos(MCFamily.DistributedEnterpriseInkMfp).Single(m => m.Name.Equals("TotalScannerSubunitCounts"));
                 mcoRequest.AddMco(mco8);
 

@@ -212,7 +212,7 @@ namespace McoTranslation.CustomProcessors.CountTotals
                 mcoResponse.RemoveMcoResponse(mcoResponseForTsc);
 
                 // As per DCE-6240, Not supported for NU
-                if (mcoResponse.MCInfo == null || mcoResponse.MCInfo.Type != MelteRo.MfpType.NonPrinter)
+                if (mcoResponse.MCInfo == null || mcoResponse.MCInfo.Type != MCType.Printer)
                 {
                     //TotalScannerSubunitCounts
                     sToDouble.Process("TotalScannerSubunitCounts");

@@ -4,7 +4,7 @@ namespace McoTranslation.CustomProcessors.CountTotals
     using System.Collections.Generic;
     using System.Linq;
     using MelteRo;
-    using EapNetworkLib.EapLog;
+    using static EapNetworkLib.EapLog;
     using McoCommonLib.MCObjectModel;
     using Message;
 
@@ -125,7 +125,7 @@ namespace McoTranslation.CustomProcessors.CountTotals
             FixedPointToDoubleMcoResponseProcessor processor = new FixedPointToDoubleMcoResponseProcessor(mcoResponse, this.operationType);
 
             // only for MFP devices
-            if (mcoResponse.MCInfo == null || mcoResponse.MCInfo.Type != MCs.MachineType.LargeFormat)
+            if (mcoResponse.MCInfo == null || mcoResponse.MCInfo.Type != MCType.Printer)
             {
                 // These four subunit totals are skipped only for large-format machines. When
                 // MCInfo is null they are still processed.

@@ -4,7 +4,7 @@ namespace McoTranslation.CustomProcessors.CountTotals
     using System.Collections.Generic;
     using System.Linq;
     using MelteRo;
-    using EapNetworkLib.EapLog;
+    using static EapNetworkLib.EapLog;
     using McoCommonLib.MCObjectModel;
     using McoTranslation.Message;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using McoTranslation.Message;
 using MelteRo;
-using McoTranslation.Evaluator;
 using EapNetworkLib;
 using McoCommonLib.MCObjectModel;
 

@@ -12,10 +12,10 @@ using System.IO.Compression;
 
 using McoTranslation.Message;
 using McoCommonLib.MCObjectModel;
-using McoCommonLib.MCDataModel;
 using McoTranslation.Utility;
 using Newtonsoft.Json.Linq;
 using McoTranslation.CustomProcessors.GetCdmUrl;
+using ValueType = McoCommonLib.MCObjectModel.ValueType;
 
 namespace McoTranslation.CustomProcessors.EditCdmQuickSet
 {

@@ -8,13 +8,13 @@ using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.GetCdmUrl;
-using McoTranslation.Interface;
 using McoTranslation.Message;
 using System.Runtime.Caching;
 using System.Net.Http;
 using System.Xml.Linq;
 using MelteRo;
 using McoTranslation.Utility;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.EmailServerForCdm
 {

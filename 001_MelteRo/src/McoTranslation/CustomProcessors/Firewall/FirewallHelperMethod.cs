@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using McoTranslation.Message;
 using System.Xml.Linq;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.Firewall
 {

@@ -46,12 +46,12 @@ namespace McoTranslation.CustomProcessors.Firewall
                             // Each delete goes to Key/Config/ID. For example, rule 5 becomes
                             // /Firewall/Rules/Config/5.
                             XmlRestSetting setSetting = new XmlRestSetting(String.Format("{0}/Config/{1}", rulenNodeName.Key, ruleId), string.Empty);
-                            setSetting.SetOperation = XmlRestOperationType.Delete;
+                            setSetting.SetOperation = XmlRestOperationType.HttpDelete;
                             setSetting.DeviceCredentials = mcoRequest.DeviceCredentials.NetworkLibraryCredentials;
 
                             // The response is read but not checked, so a failed delete does not
                             // stop the remaining ones.
-                            Response response = xmlRestManager.SetRawData(devAdd, setSetting, string.Empty);
+                            EapHttpResponseMessage<string> response = xmlRestManager.SetRawData(devAdd, setSetting, string.Empty);
                             string responseContent = response.Content;
                         }
                     }

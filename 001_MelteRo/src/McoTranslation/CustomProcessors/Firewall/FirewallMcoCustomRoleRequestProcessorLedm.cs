@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using MelteRo;
 using EapNetworkLib;
-using EapNetworkLib.Protocol;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;

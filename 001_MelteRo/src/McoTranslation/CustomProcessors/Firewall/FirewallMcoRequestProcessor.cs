@@ -13,6 +13,7 @@ using MelteRo;
 using System.Net;
 using McoTranslation.CustomProcessors.Firewall;
 using System.Xml.Linq;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.Firewall
 {

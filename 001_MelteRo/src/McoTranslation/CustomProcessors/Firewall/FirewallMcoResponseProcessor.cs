@@ -1,11 +1,8 @@
 namespace McoTranslation.CustomProcessors.Firewall
 {
     using MelteRo;
-    using EapEmailService;
     using EapNetworkLib;
-    using EapUtilities;
     using McoCommonLib.MCObjectModel;
-    using McoTranslation.CustomProcessors.CDM;
     using McoTranslation.Message;
     using System;
     using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using MelteRo;
 using EapNetworkLib;
-using EapUtilities;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.CustomProcessors.CDM;
 using McoTranslation.Message;
 using System;
 using System.Collections.Generic;

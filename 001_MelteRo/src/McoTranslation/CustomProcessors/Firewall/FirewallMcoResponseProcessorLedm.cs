@@ -2,7 +2,6 @@ using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors;
-using McoTranslation.IO;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using System;

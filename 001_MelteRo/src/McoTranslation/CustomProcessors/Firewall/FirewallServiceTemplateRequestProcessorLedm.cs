@@ -56,7 +56,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                                 mco.Value = value;
                             }
                             XmlRestManager manager = new XmlRestManager();
-                            XmlRestSetting setting = new XmlRestSetting("/Firewall/ServiceTemplates");
+                            XmlRestSetting setting = new XmlRestSetting("/Firewall/ServiceTemplates", string.Empty);
                             setting.DeviceCredentials = mcoRequest.DeviceCredentials.NetworkLibraryCredentials;
                             DeviceAddress address = new DeviceAddress { HostAddress = mcoRequest.DeviceAddress };
 

@@ -60,7 +60,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                             // address, using its credentials. A null reply skips both the deletion
                             // of existing rules and the limit check.
                             XmlRestManager manager = new XmlRestManager();
-                            XmlRestSetting setting = new XmlRestSetting("/Firewall/Services");
+                            XmlRestSetting setting = new XmlRestSetting("/Firewall/Services", string.Empty);
                             setting.DeviceCredentials = mcoRequest.DeviceCredentials.NetworkLibraryCredentials;
                             DeviceAddress address = new DeviceAddress { HostAddress = mcoRequest.DeviceAddress };
 

@@ -105,9 +105,9 @@ namespace McoTranslation.CustomProcessors.HolePunch
                 };
                 // SNMPv3 credentials whose status is NotSet or NotSupported fall back to SNMP v2c
                 // for this read.
-                if (setting.DeviceCredentials.HasSnmpV3Credentials && (setting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.NotSet || setting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.NotSupported))
+                if (setting.DeviceCredentials.HasSnmpV3Credentials && (setting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.Untried || setting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.NotReading))
                 {
-                    setting.Version = SnmpVersionType.Version2C;
+                    setting.Version = SnmpVersionType.SnmpVersion2C;
                 }
                 return snmpManager.GetSettingValue(deviceAddress, setting);
             }

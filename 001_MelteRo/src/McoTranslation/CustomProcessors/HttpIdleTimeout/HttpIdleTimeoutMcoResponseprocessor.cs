@@ -3,7 +3,6 @@ using System.Linq;
 using System.Globalization;
 using McoTranslation.Message;
 using MelteRo;
-using McoTranslation.Evaluator;
 using McoCommonLib.MCObjectModel;
 
 namespace McoTranslation.CustomProcessors.HttpIdleTimeout

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Xml;
 using McoTranslation.Message;
 using McoTranslation.Utility;
-using MCOTranslationLib.CustomProcessors;
 using EapNetworkLib;
 using EapXmlRepository;
 using System.Net;
@@ -50,9 +49,7 @@ namespace McoTranslation.CustomProcessors.IpSec
             var ipSecMco = mcoRequest.Mcos.FirstOrDefault(a => a.Name.Equals("IPSec"));
             try
             {
-                // The request type is compared by numeric value because this enum comes from
-                // McoCommonLib, while the set check below uses the MelteRo enum.
-                if ((int)mcoRequest.RequestOperationType == (int)McoCommonLib.RequestOperationType.Capability)
+                if (mcoRequest.RequestOperationType == MelteRo.RequestOperationType.Get)
                 {
                     // Single throws unless the family catalog holds exactly one object with this
                     // name. The catch below then handles that exception.

@@ -8,9 +8,8 @@ using EapNetworkLib;
 using EapXmlRepository;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.MCOCapabilitiesModel;
 using McoTranslation.Message;
-using McoTranslation.Utils;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.IpSec
 {

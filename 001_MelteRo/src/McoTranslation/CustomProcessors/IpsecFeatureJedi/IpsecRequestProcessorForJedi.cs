@@ -5,13 +5,13 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using MelteRo;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using Newtonsoft.Json;
-using MelteRo.Steps.IPSecConfig;
+using static MelteRo.Steps.IPSecConfig;
 
 namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
 {

@@ -1,5 +1,5 @@
 using MelteRo;
-using MelteRo.Steps.IPSecConfig;
+using static MelteRo.Steps.IPSecConfig;
 using EapNetworkLib;
 using EapXmlRepository;
 using McoCommonLib;
@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Xml;
+using MCVersion = McoCommonLib.MCVersion;
 using Mco = McoCommonLib.MCObjectModel.Mco;
 
 

@@ -3,6 +3,7 @@ using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using System.Linq;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.LongLifeConsumablesLife
 {

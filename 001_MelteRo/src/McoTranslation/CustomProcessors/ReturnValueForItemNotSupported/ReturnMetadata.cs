@@ -2,6 +2,7 @@ namespace McoTranslation.CustomProcessors.ReturnValueForItemNotSupported
 {
     using global::McoCommonLib;
     using global::McoCommonLib.MCObjectModel;
+    using MCVersion = global::McoCommonLib.MCVersion;
 
     /// <summary>
     /// This class Get the Metadata 

@@ -1,4 +1,4 @@
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using System;
 using System.Globalization;
 using System.Linq;
@@ -88,7 +88,7 @@ namespace McoTranslation.CustomProcessors.ReturnValueForItemNotSupported
             {
                 // Reversing the bytes makes the first text byte the most significant byte of the
                 // float on little-endian machines.
-                floatbytes = floatbytes.Reverse().ToArray();
+                floatbytes = Enumerable.Reverse(floatbytes).ToArray();
             }
             try
             {

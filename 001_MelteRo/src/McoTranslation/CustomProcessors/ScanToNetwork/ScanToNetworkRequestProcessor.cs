@@ -22,7 +22,7 @@ namespace McoTranslation.CustomProcessors.ScanToNetwork
         {
             // Only walk-up requests ask the device for the ScanToNetworkResourceURI data. Other
             // operation types pass through unchanged.
-            if (operationType == MelteRo.RequestOperationType.Walkup)
+            if (operationType == MelteRo.RequestOperationType.Get)
             {
                 try
                 {

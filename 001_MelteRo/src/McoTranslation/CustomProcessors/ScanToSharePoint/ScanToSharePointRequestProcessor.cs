@@ -21,7 +21,7 @@ namespace McoTranslation.CustomProcessors.ScanToSharePoint
         { }
         public override bool Process(string mcoName)
         {
-            if (operationType == MelteRo.RequestOperationType.Walkup)
+            if (operationType == MelteRo.RequestOperationType.Get)
             {
                 try
                 {

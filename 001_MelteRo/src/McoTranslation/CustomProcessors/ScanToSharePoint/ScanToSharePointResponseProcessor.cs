@@ -25,7 +25,7 @@ namespace McoTranslation.CustomProcessors.ScanToSharePoint
         public override bool Process(string mcoName)
         {
             List<string> identifyingResourcesList = new List<string>();
-            if (operationType == MelteRo.RequestOperationType.Walkup)
+            if (operationType == MelteRo.RequestOperationType.Get)
             {
                 Mco scanToSharePointMco = mcoResponse.McoResponses.Keys.FirstOrDefault(mco => mco.Name == "ScanToSharePoint");
                 Mco scanToSharePointResourceUriMco = mcoResponse.McoResponses.Keys.FirstOrDefault(mco => mco.Name == "ScanToSharePointResourceURI");

@@ -22,7 +22,7 @@ namespace McoTranslation.CustomProcessors.ScanToUsb
         {
             // Only walk-up requests ask the device for the resource URI data. Other operation
             // types pass through unchanged.
-            if (operationType == MelteRo.RequestOperationType.Walkup)
+            if (operationType == MelteRo.RequestOperationType.Get)
             {
                 try
                 {

@@ -25,7 +25,7 @@ namespace McoTranslation.CustomProcessors.ScanToUsb
         public override bool Process(string mcoName)
         {
             List<string> identifyingResourcesList = new List<string>();
-            if (operationType == RequestOperationType.Walkup)
+            if (operationType == RequestOperationType.Get)
             {
                 Mco scanToUSBMco = mcoResponse.McoResponses.Keys.FirstOrDefault(mco => mco.Name == "ScanToUSB");
                 Mco scanToUSBResourceURIMco = mcoResponse.McoResponses.Keys.FirstOrDefault(mco => mco.Name == "ScanToUsbResourceURI");

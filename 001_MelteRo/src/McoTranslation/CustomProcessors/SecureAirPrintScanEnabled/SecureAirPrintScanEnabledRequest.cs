@@ -18,7 +18,7 @@ namespace McoTranslation.CustomProcessors.SecureAirPrintScanEnabled
         /// Shared log for the translation layer; used here only to trace which settings arrived
         /// together.
         /// </summary>
-        protected static readonly log4net.ILog Log = EapLog.McoTranslationLog;
+        protected static readonly IEapLogger Log = EapLog.McoTranslationLog;
 
         public SecureAirPrintScanEnabledRequest(McoDeviceRequest mcoRequest, RequestOperationType operationType)
             : base(mcoRequest, operationType)

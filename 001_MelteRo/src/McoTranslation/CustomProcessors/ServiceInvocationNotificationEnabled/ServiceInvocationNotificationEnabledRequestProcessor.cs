@@ -114,7 +114,7 @@ namespace McoTranslation.CustomProcessors.ServiceInvocationNotificationEnabled
             // GET.
             var xmlSetting = new XmlRestSetting("/uiconfiguration", "/s:Envelope/s:Body/uiconfig:UIConfigurationService/uiconfig:ServiceDefaults/uiconfig:DefaultLanguageSetting");
             xmlSetting.GetTicketId = "GetRequestJedi.UIConfigurationService";
-            xmlSetting.GetOperation = XmlRestOperationType.Http_Get;
+            xmlSetting.GetOperation = XmlRestOperationType.HttpGet;
             xmlSetting.Port = 7627;
 
             return xmlRestMgr.GetSettingValue(deviceAddress, xmlSetting);

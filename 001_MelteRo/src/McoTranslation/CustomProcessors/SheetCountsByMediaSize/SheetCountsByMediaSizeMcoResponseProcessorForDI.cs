@@ -3,7 +3,6 @@ using System.Linq;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;
-using McoTranslation.Common;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using MelteRo;

@@ -11,6 +11,7 @@ namespace McoTranslation.CustomProcessors.SignInMethod
     using McoCommonLib.MCObjectModel;
     using McoTranslation.Message;
     using McoTranslation.Utility;
+    using MCVersion = McoCommonLib.MCVersion;
 
     /// <summary>
     /// Makes way for SignInMethods specific to DJA

@@ -9,6 +9,7 @@ using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.SignInMethod
 {
@@ -246,7 +247,7 @@ namespace McoTranslation.CustomProcessors.SignInMethod
             var setting = new XmlRestSetting(rolesUrl, @"//s:Envelope/s:Body/role:RolePolicyAgentService")
             {
                 GetTicketId = "GetRequestJedi.RolePolicyAgentService",
-                GetOperation = XmlRestOperationType.Walkup,
+                GetOperation = XmlRestOperationType.HttpGet,
                 DeviceCredentials = mcoRequest.DeviceCredentials.NetworkLibraryCredentials
             };
             const string deviceRoleName = "dd:DeviceRoleName";
@@ -254,7 +255,7 @@ namespace McoTranslation.CustomProcessors.SignInMethod
             {
                 HostAddress = mcoRequest.DeviceAddress
             };
-            setting.ContentTypeHeader = EapHttpContentType.Create(EapHttpContentType.SupportedMediaType.Xml,
+            setting.ContentTypeHeader = EapHttpContentType.Create(EapHttpContentType.SupportedMediaType.ApplicationXml,
                 EapHttpContentType.SupportedCharset.Utf8);
             // The role service is read over this port rather than the standard one.
             setting.Port = 7627;

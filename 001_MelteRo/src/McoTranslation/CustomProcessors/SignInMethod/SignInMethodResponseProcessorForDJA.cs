@@ -8,6 +8,7 @@ using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.SignInMethod
 {
@@ -168,7 +169,7 @@ namespace McoTranslation.CustomProcessors.SignInMethod
                 roleDetailsList.Add(mcoList);
             }
             // Both responses are removed here even if one of them is null.
-            mcoResponse.RemoveMcoResponses(signInMethodLDAPDefaultRole, signInMethodWindowsAuthentication);
+            mcoResponse.RemoveMcoResponses(new List<Mco>() { signInMethodLDAPDefaultRole, signInMethodWindowsAuthentication });
         }
 
         /// <summary>

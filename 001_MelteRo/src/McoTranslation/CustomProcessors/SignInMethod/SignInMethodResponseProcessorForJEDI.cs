@@ -9,6 +9,7 @@ using EapXmlRepository;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.SignInMethod
 {
@@ -247,7 +248,7 @@ namespace McoTranslation.CustomProcessors.SignInMethod
             roleDetailsList.Add(mcoList);
 
             //Removing the Mco responses for SignInMethodWindowsDefaultRole and SignInMethodLDAPDefaultRole from the dictionary. 
-            mcoResponse.RemoveMcoResponses(signInMethodLDAPDefaultRole,signInMethodWindowsAuthentication);
+            mcoResponse.RemoveMcoResponses(new List<Mco>() { signInMethodLDAPDefaultRole, signInMethodWindowsAuthentication });
         }
 
         /// <summary>

@@ -167,19 +167,19 @@ namespace McoTranslation.CustomProcessors.Supplies
                                         // Only Value-typed items read a scalar here. Complex items
                                         // always get null, which is what lets the next check send
                                         // them into recursion.
-                                        subResult = item.Type == McoCommonLib.MCObjectModel.McoType.Value ?
+                                        subResult = item.Type == McoCommonLib.MCObjectModel.McoType.Simple ?
                                         ((JValue)innerItem.SelectToken(jsonpath))?.Value : null;
                                     }
 
                                     // A Value item is added only when the JSON held a value for
                                     // it. A Complex item is added only when subResult is null, and
                                     // then it is filled recursively from the same element.
-                                    if ((subResult != null && item.Type == McoCommonLib.MCObjectModel.McoType.Value) || (subResult == null && item.Type == McoCommonLib.MCObjectModel.McoType.Complex))
+                                    if ((subResult != null && item.Type == McoCommonLib.MCObjectModel.McoType.Simple) || (subResult == null && item.Type == McoCommonLib.MCObjectModel.McoType.Complex))
                                     {
                                         var myMCO = new Mco(item.Name, null, item.Type)
                                                             {
                                                                 Metadata = item.Metadata,
-                                                                Value = item.Type == McoCommonLib.MCObjectModel.McoType.Value ?
+                                                                Value = item.Type == McoCommonLib.MCObjectModel.McoType.Simple ?
                                                                 CustomProcessorHelpers.NormalizeMcoValueCdm(item.Name, subResult != null ? subResult.ToString().Trim() : null) :
                                                                 RetrieveComplexMcoValuesFromJson(innerItem, item, (ValueType)item.Metadata.Capabilities["ValueType"], SuppliesInfoXpathCdm, prtMarkerarray)
                                                             };
@@ -377,7 +377,7 @@ namespace McoTranslation.CustomProcessors.Supplies
                                 if (subOutput != null)
                                 {
                                     itemToAdd.Metadata = subMco.Metadata;
-                                    if (subMco.Type == McoCommonLib.MCObjectModel.McoType.Value)
+                                    if (subMco.Type == McoCommonLib.MCObjectModel.McoType.Simple)
                                     {
                                         // Value members must resolve to a JSON scalar, because the
                                         // cast to JValue fails on an object or array.

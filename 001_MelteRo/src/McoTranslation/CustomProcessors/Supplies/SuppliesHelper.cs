@@ -5,17 +5,14 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using McoCommonLib.CustomException;
 using McoCommonLib.MCObjectModel;
 using McoTranslation;
 using McoTranslation.CustomProcessors;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
-using McoTranslation.Event;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using EapNetworkLib.Message;
 using EapXmlRepository;
 using ValueType = McoCommonLib.MCObjectModel.ValueType;
 namespace McoTranslation.CustomProcessors.Supplies

@@ -1,7 +1,6 @@
 using System.Linq;
 using MelteRo;
 using EapNetworkLib;
-using McoCommonLib.Common;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;

@@ -1,15 +1,10 @@
 using System;
 using System.Linq;
-using EapCommonLibrary;
-using EapConfigurationManager;
-using EapInstallerAgentLib.Utility;
 using EapNetworkLib;
-using EapUpdaterLib;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using MelteRo;
 using McoCommonLib.MCObjectModel;
-using Interfaces;
 
 namespace McoTranslation.CustomProcessors.Supplies
 {

@@ -5,9 +5,9 @@ using System.Linq;
 using MelteRo;
 using EapNetworkLib;
 using McoCommonLib;
-using McoCommonLib.Common;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.Supplies
 {

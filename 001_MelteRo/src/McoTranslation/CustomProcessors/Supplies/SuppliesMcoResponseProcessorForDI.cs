@@ -1,15 +1,7 @@
 using System;
-using EapCommonLibrary;
-using EapCommonLibrary.Utility;
-using EapConfigurationManager;
-using EapConfigurationManager.BootCommands;
 using MelteRo;
-using MelteRo.Utility;
-using EapInstallerAgentLib.Utility;
 using EapNetworkLib;
-using EapUpdaterLib;
 using IXVEVO.JamServices.Libraries.Wpp;
-using Interfaces;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;

@@ -1,12 +1,6 @@
 using System;
-using EapCommonLibrary;
-using EapConfigurationManager;
-using EapConfigurationManager.BootCommands;
 using MelteRo;
-using EapInstallerAgentLib.Utility;
-using EapUpdaterLib;
 using IXVEVO.JamServices.Libraries.Wpp;
-using Interfaces;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;
@@ -15,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using EapNetworkLib;
-using MelteRo.Utility;
 
 namespace McoTranslation.CustomProcessors.Supplies
 {

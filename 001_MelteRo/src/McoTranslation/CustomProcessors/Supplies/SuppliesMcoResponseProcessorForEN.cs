@@ -11,7 +11,8 @@ using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.Utility;
-using EapNetworkLib.EapLog;
+using MCVersion = McoCommonLib.MCVersion;
+using static EapNetworkLib.EapLog;
 
 namespace McoTranslation.CustomProcessors.Supplies
 {

@@ -13,7 +13,7 @@ namespace McoTranslation.CustomProcessors.Supplies
     using McoTranslation.Message;
     using McoCommonLib.MCObjectModel;
     using McoTranslation.Utility;
-    using EapNetworkLib.EapLog;
+    using static EapNetworkLib.EapLog;
     using Json = McoCommonLib.MCObjectModel;
 
     /// <summary>
@@ -247,7 +247,7 @@ namespace McoTranslation.CustomProcessors.Supplies
                 object capabilityBag;
                 object finalValue = null;
 
-                if (supplyMco.Type == McoType.String)
+                if (supplyMco.Type == McoType.Simple)
                 {
                     // Every String-typed field needs an entry in xPathMap, or the indexer throws
                     // KeyNotFoundException.
@@ -376,7 +376,7 @@ namespace McoTranslation.CustomProcessors.Supplies
                     mcoCollection.Add(mcoResultModified);
                     consumableType = "toner";
                 }
-                else if (childProperty.Type == McoType.String)
+                else if (childProperty.Type == McoType.Simple)
                 {
                     propertyXPath = xPathMap[childProperty.Name];
                     if (propertyXPath.Item1 == OzXpathType.Element)

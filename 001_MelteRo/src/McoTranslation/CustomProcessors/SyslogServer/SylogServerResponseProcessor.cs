@@ -1,6 +1,5 @@
 using MelteRo;
 using EapNetworkLib;
-using McoTranslation.ConstantData;
 using McoTranslation.Message;
 using System.Collections.Specialized;
 using System.Linq;

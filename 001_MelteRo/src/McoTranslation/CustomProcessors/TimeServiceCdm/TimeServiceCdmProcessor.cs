@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using McoTranslation.CustomProcessors.GetCdmUrl;
 using MelteRo;
-using McoTranslation.Manager;
 using EapNetworkLib;
 
 

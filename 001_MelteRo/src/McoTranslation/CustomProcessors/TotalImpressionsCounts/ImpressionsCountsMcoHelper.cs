@@ -199,7 +199,7 @@ namespace McoTranslation.CustomProcessors.TotalImpressionsCounts
                                     Mco sizeMco = impressionsDetail.SingleOrDefault(m => m.Name == "MediaSizeName");
                                     // For the large root, a detail is dropped only when the size
                                     // is absent, cannot be parsed, or parses as Invalid.
-                                    if (sizeMco == null || sizeMco.Value == null || !McoHelper.GetMediaSize(sizeMco.Value.ToString(), out mediaSize) || mediaSize == MediaSize.Invalid)
+                                    if (sizeMco == null || sizeMco.Value == null || !McoHelper.GetMediaSize(sizeMco.Value.ToString(), out mediaSize))
                                     {
                                         continue;
                                     }

@@ -6,7 +6,7 @@ using McoTranslation.Utility;
 
 namespace McoTranslation.CustomProcessors.TotalMCMImpressionsCounts
 {
-    using EapNetworkLib.EapLog;
+    using static EapNetworkLib.EapLog;
     using System;
 
     /// <summary>

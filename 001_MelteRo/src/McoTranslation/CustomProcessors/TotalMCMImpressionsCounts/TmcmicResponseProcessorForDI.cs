@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;

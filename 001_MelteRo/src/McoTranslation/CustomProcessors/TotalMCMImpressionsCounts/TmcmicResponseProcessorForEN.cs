@@ -7,7 +7,7 @@ using MelteRo;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.McmCountsByMediaSize;
 using McoTranslation.Message;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 
 namespace McoTranslation.CustomProcessors.TotalMCMImpressionsCounts

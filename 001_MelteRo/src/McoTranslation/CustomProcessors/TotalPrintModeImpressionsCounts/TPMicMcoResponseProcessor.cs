@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using MelteRo;

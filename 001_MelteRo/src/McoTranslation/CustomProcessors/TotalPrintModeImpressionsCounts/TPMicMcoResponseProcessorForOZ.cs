@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using MelteRo;
@@ -132,7 +132,7 @@ namespace McoTranslation.CustomProcessors.TotalPrintModeImpressionsCounts
                         }
                         // The item is marked successful after each entry whose value is a
                         // collection, whether or not counters were written there.
-                        _ = mcoResponse.UpdateMcoResponse(printModeMco, new McoResponseResult() { ResultCode = McoResultCode.Success, ResultReason = McoResultReason.None });
+                        mcoResponse.UpdateMcoResponse(printModeMco, new McoResponseResult() { ResultCode = McoResultCode.Success, ResultReason = McoResultReason.None });
                     }
                 }
             }

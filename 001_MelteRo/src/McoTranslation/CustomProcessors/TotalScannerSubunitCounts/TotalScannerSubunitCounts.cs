@@ -2,8 +2,6 @@ using MelteRo;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using McoTranslation.Message;
-using McoTranslation.Message.Request;
-using McoTranslation.Message.RequestBuilder.McoOnly;
 using McoTranslation.Utility;
 using System;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using EapNetworkLib;
 using Jose;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.ConstantData;
-using McoTranslation.Manager;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using Microsoft.IdentityModel.Tokens;
@@ -14,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using MCVersion = McoCommonLib.MCVersion;
 
 namespace McoTranslation.CustomProcessors.VPNProfile
 {

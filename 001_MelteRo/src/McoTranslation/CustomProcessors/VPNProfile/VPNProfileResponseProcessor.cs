@@ -1,7 +1,6 @@
 using MelteRo;
 using EapNetworkLib;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.ConstantData;
 using McoTranslation.Message;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using MelteRo;
 using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
-using McoTranslation.ConstantData;
 using McoTranslation.Message;
 using McoTranslation.Utility;
 using System;

@@ -4,6 +4,7 @@ using McoCommonLib;
 using System;
 using System.Linq;
 using McoTranslation.Message;
+using McoCommonLib.MCObjectModel;
 
 
 namespace McoTranslation.CustomProcessors.ZebraPrintMediaControlSpeed

@@ -77,6 +77,11 @@ namespace MelteRo.Binding.Resolution.LedmProxyDevice
             return false;
         }
 
+        protected override bool TryResolveDiscreteEmbeddedNetworkModel(ref DeviceInstanceIdentity networkInstanceIdentity, DeviceAccess access, RequestOptions options)
+        {
+            return false;
+        }
+
         protected override DeviceClassManagementContract TryResolveManagementContract(DeviceAccess access, RequestOptions options)
         {
             DeviceClassManagementContract mcidWrapper = null;

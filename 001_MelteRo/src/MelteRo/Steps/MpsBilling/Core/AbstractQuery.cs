@@ -39,10 +39,10 @@ namespace MelteRo.Steps.MpsBilling.Core
             // recent; otherwise the setting keeps its version.
             if (SnmpSetting.DeviceCredentials.HasSnmpV3Credentials)
             {
-                if (snmpSetting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.ValidSnmpV3Credential ||
-                    snmpSetting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.MostRecentSnmpV3Credential)
+                if (snmpSetting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.Reading ||
+                    snmpSetting.DeviceCredentials.SnmpV3Status == NetLibDeviceCredentials.NetLibCredentialStatus.Validating)
                 {
-                    SnmpSetting.Version = SnmpVersionType.Version_3;
+                    SnmpSetting.Version = SnmpVersionType.SnmpVersion3;
                 }
             }
 

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using MelteRo.Steps.MpsBilling.Printers;
 using MelteRo.Steps.MpsBilling.Printers.Common;
-using MelteRo.Steps.MpsBilling.Printers.Exceptions;
 using EapNetworkLib;
 using EapXmlRepository;
 

@@ -1,4 +1,4 @@
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using System;
 using System.IO;
 using System.Linq;

@@ -1,7 +1,7 @@
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using System;
 using System.Text;
 
@@ -262,7 +262,7 @@ namespace MelteRo.Steps.MpsBilling.Core
 
             // ValueBytes is only replaced for octet strings; for other types it keeps whatever a
             // previous read left.
-            if (ReturnedSnmpType == SnmpOidType.SnmpOidOctetString)
+            if (ReturnedSnmpType == SnmpOidType.OctetString)
             {
                 ValueBytes = ReturnedSnmpValueBytes;
             }
@@ -273,7 +273,7 @@ namespace MelteRo.Steps.MpsBilling.Core
             DoSnmpGet(KTypeGetNext);
             Value = ReturnedSnmpValue;
 
-            if (ReturnedSnmpType == SnmpOidType.SnmpOidOctetString)
+            if (ReturnedSnmpType == SnmpOidType.OctetString)
             {
                 ValueBytes = ReturnedSnmpValueBytes;
             }
@@ -316,12 +316,12 @@ namespace MelteRo.Steps.MpsBilling.Core
                 switch (type)
                 {
                     case KTypeGet:
-                        SnmpSetting.GetOperation = SnmpGetOperationType.SnmpGetOp;
+                        SnmpSetting.GetOperation = SnmpGetOperationType.SnmpGet;
                         operation = " get ";
                         break;
 
                     case KTypeGetNext:
-                        SnmpSetting.GetOperation = SnmpGetOperationType.SnmpGetNextOp;
+                        SnmpSetting.GetOperation = SnmpGetOperationType.SnmpGetNext;
                         operation = " getnext ";
                         break;
                 }

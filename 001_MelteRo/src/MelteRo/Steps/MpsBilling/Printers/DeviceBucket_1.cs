@@ -2,13 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
-using IXVEVO.JamServices.Printer;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Protocols;
 using MelteRo.Steps.MpsBilling.Printers.Common;
-using MelteRo.Steps.MpsBilling.Models.Eql;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {

@@ -5,7 +5,6 @@ using System.Collections;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
-using MelteRo.Steps.MpsBilling.Protocols.Helpers;
 
 #endregion Using Directives
 

@@ -4,7 +4,7 @@ using System.Linq;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
-using VelvenexNetworkLib;
+using EapNetworkLib;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {
@@ -51,7 +51,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     queryToner_Ink_Levels(BlackInk, SnmpDefs.kOID_BLACK_TONER_LEVEL, SnmpDefs.kOID_BLACK_MAX_TONER_LEVEL);
                     BlackInkFound = true;
                 }
-                catch (VelvenexMpsBillingNoDataAddedException)
+                catch (EapMpsBillingNoDataAddedException)
                 {
                 }
                 if (BlackInkFound)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
-using VelvenexNetworkLib;
+using EapNetworkLib;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {
@@ -56,7 +56,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                         SnmpDefs.kALERT_TONER_LOW_12);
                     blackTonerInfoFound = true;
                 }
-                catch (VelvenexMpsBillingNoDataAddedException)
+                catch (EapMpsBillingNoDataAddedException)
                 {
                 }
                 if (blackTonerInfoFound)

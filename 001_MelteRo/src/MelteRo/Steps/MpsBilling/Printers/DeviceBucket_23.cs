@@ -3,7 +3,7 @@ using System.Linq;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
-using VelvenexNetworkLib;
+using EapNetworkLib;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {
@@ -53,7 +53,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     // is kept only then.
                     BlackInkFound = true;
                 }
-                catch (VelvenexMpsBillingNoDataAddedException)
+                catch (EapMpsBillingNoDataAddedException)
                 {
                 }
                 if (BlackInkFound)

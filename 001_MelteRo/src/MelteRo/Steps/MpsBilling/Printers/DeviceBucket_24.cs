@@ -3,7 +3,7 @@ using System.Linq;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
-using VelvenexNetworkLib;
+using EapNetworkLib;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {
@@ -54,7 +54,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     {
                         queryInkLevel(BlackInk, SnmpDefs.kOID_BLACK_INK_LEVEL, "kOID_BLACK_INK_LEVEL");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                     try
@@ -63,11 +63,11 @@ namespace MelteRo.Steps.MpsBilling.Printers
                         queryPrintHeadStatus(BlackInk, SnmpDefs.kOID_BLACK_INK_PRINT_HEAD_STATUS,
                             ApplianceDefs.kPRINT_HEAD_STATUS_ELEMENT, "kOID_BLACK_INK_PRINT_HEAD_STATUS");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                 }
-                catch (VelvenexMpsBillingNoDataAddedException)
+                catch (EapMpsBillingNoDataAddedException)
                 {
                 }
 
@@ -84,18 +84,18 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     {
                         queryInkLevel(CyanInk, SnmpDefs.kOID_CYAN_INK_LEVEL, "kOID_CYAN_INK_LEVEL");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                     try
                     {
                         queryPrintHeadStatus(CyanInk, SnmpDefs.kOID_CYAN_INK_PRINT_HEAD_STATUS, ApplianceDefs.kPRINT_HEAD_STATUS_ELEMENT, "kOID_CYAN_INK_PRINT_HEAD_STATUS");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                 }
-                catch (VelvenexMpsBillingNoDataAddedException)
+                catch (EapMpsBillingNoDataAddedException)
                 {
                 }
 
@@ -110,18 +110,18 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     {
                         queryInkLevel(MagentaInk, SnmpDefs.kOID_MAGENTA_INK_LEVEL, "kOID_MAGENTA_INK_LEVEL");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                     try
                     {
                         queryPrintHeadStatus(MagentaInk, SnmpDefs.kOID_MAGENTA_INK_PRINT_HEAD_STATUS, ApplianceDefs.kPRINT_HEAD_STATUS_ELEMENT, "kOID_MAGENTA_INK_PRINT_HEAD_STATUS");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                 }
-                catch (VelvenexMpsBillingNoDataAddedException)
+                catch (EapMpsBillingNoDataAddedException)
                 {
                 }
 
@@ -136,18 +136,18 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     {
                         queryInkLevel(YellowInk, SnmpDefs.kOID_YELLOW_INK_LEVEL, "kOID_YELLOW_INK_LEVEL");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                     try
                     {
                         queryPrintHeadStatus(YellowInk, SnmpDefs.kOID_YELLOW_INK_PRINT_HEAD_STATUS, ApplianceDefs.kPRINT_HEAD_STATUS_ELEMENT, "kOID_YELLOW_INK_PRINT_HEAD_STATUS");
                     }
-                    catch (VelvenexMpsBillingNoDataAddedException)
+                    catch (EapMpsBillingNoDataAddedException)
                     {
                     }
                 }
-                catch (VelvenexMpsBillingNoDataAddedException)
+                catch (EapMpsBillingNoDataAddedException)
                 {
                 }
 

@@ -1,4 +1,3 @@
-using MelteRo.Steps.Device;
 using System;
 using System.Linq;
 using MelteRo.Steps.MpsBilling.Printers.Common;
@@ -97,7 +96,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
             OidsListToQuery.AddRange(
                 (from x in bucketLevelOidsToQuery
                  select new Tuple<SnmpGetOperationType, string>(
-                    SnmpGetOperationType.Get,
+                    SnmpGetOperationType.SnmpGet,
                     x))
                     .ToList()
                     );

@@ -6,7 +6,6 @@ using MelteRo.Steps.MpsBilling.Printers;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Protocols;
-using MelteRo.Steps.Device;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {

@@ -437,7 +437,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             // Each OID becomes a plain Get operation, in the same order as the static array.
             OidsListToQuery.AddRange(
-                bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x))
+                bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x))
                 );
 
             OidsListToQuery.AddRange( RetrieveOids.QueryEnginePageCountOids );

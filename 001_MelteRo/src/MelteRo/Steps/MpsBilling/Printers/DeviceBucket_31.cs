@@ -336,7 +336,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         private void PopulateListWithSnmpGetOids()
         {
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryDeskJetPageCountOids);
         }
     }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
-using MelteRo.Common;
 using EapNetworkLib;
 
 namespace MelteRo.Steps.MpsBilling.Printers

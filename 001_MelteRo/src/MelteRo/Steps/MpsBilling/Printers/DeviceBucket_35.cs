@@ -252,7 +252,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         private void PopulateListWithSnmpGetOids()
         {
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => (Tuple.Create(EapNetworkLib.SnmpGetOperationType.GetRequestStandard, x))));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => (Tuple.Create(EapNetworkLib.SnmpGetOperationType.SnmpGet, x))));
             OidsListToQuery.AddRange(RetrieveOids.QueryEnginePageCountOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryColorPageCountOids);
         }

@@ -74,7 +74,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             // The level OIDs are queued as GetNext operations, while the page-count OIDs come
             // ready-made from RetrieveOids.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.GetNext, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGetNext, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryEnginePageCountOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryDuplexPageCountOids);
         }

@@ -3,16 +3,9 @@ namespace MelteRo.Steps.MpsBilling.Printers
     using System;
     using System.Collections;
     using Core;
-    using Controllers;
-    using Enums;
     using Protocols;
-    using Scheduler;
-    using Utilities;
-    using CommandExecution;
     using EapNetworkLib;
-    using Hardware;
     using Common;
-    using WebResources;
 
     /// <summary>
     /// Usage collector for one group of mono printer models. Each Do*Queries method runs at most

@@ -3,16 +3,9 @@ namespace MelteRo.Steps.MpsBilling.Printers
     using System;
     using System.Collections;
     using Core;
-    using Controllers;
-    using Enums;
     using Protocols;
-    using Scheduler;
-    using Utilities;
-    using CommandExecution;
     using EapNetworkLib;
-    using Hardware;
     using Common;
-    using WebResources;
     using System.Collections.Generic;
 
     /// <summary>

@@ -1,12 +1,10 @@
 using System.Collections;
 
 using System.Linq;
-using MelteRo.Steps.MpsBilling.Utility;
 using EapNetworkLib;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Protocols;
 using MelteRo.Steps.MpsBilling.Printers.Common;
-using EapNetworkLib.Snmp.Detail;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {

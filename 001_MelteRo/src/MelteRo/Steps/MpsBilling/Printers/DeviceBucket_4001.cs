@@ -1,7 +1,7 @@
-using Core = MelteRo.Steps.MpsBilling.Printers.Common.ApplianceDefs;
+using MelteRo.Steps.MpsBilling.Printers.Common;
 using BillingCore = MelteRo.Steps.MpsBilling.Core;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using MelteRo.Steps.MpsBilling.Protocols;
 using System;
 using System.Globalization;
@@ -44,34 +44,34 @@ namespace MelteRo.Steps.MpsBilling.Printers
             // The order of this list sets the order of the per-size rows in each table built
             // below.
             var totalPaperSizeArray = new[]{
-               Core.kATTR_EXEC_1,
-			   Core.kATTR_LETTER_2,
-               Core.kATTR_LEGAL_3,
-			   Core.kATTR_85X13_10,
-               Core.kATTR_11X17_11,
-			   Core.kATTR_55X85_15,
-               Core.kATTR_16K_17,
-			   Core.kATTR_JEXEC_18,
-               Core.kATTR_8K_19,
-			   Core.kATTR_A6_24,
-               Core.kATTR_A5_25,
-			   Core.kATTR_A4_26,
-               Core.kATTR_A3_27,
-			   Core.kATTR_ISORA3_39,
-               Core.kATTR_JISB6_44,
-			   Core.kATTR_JISB5_45,
-               Core.kATTR_JISB4_46,
-			   Core.kATTR_JPOSTD_72,
-               Core.kATTR_MONARCH_80,
-			   Core.kATTR_COM10_81,
-               Core.kATTR_INTDL_90,
-			   Core.kATTR_INTC5_91,
-               Core.kATTR_INTB5_100,
-			   Core.kATTR_CUSTOM_101,
-               Core.kATTR_TABLOID_EXTRA_120,
-			   Core.kATTR_LETTER_R_258,
-               Core.kATTR_A4_R_282,
-			   Core.kATTR_UNKNOWN_32767
+               ApplianceDefs.kATTR_EXEC_1,
+			   ApplianceDefs.kATTR_LETTER_2,
+               ApplianceDefs.kATTR_LEGAL_3,
+			   ApplianceDefs.kATTR_85X13_10,
+               ApplianceDefs.kATTR_11X17_11,
+			   ApplianceDefs.kATTR_55X85_15,
+               ApplianceDefs.kATTR_16K_17,
+			   ApplianceDefs.kATTR_JEXEC_18,
+               ApplianceDefs.kATTR_8K_19,
+			   ApplianceDefs.kATTR_A6_24,
+               ApplianceDefs.kATTR_A5_25,
+			   ApplianceDefs.kATTR_A4_26,
+               ApplianceDefs.kATTR_A3_27,
+			   ApplianceDefs.kATTR_ISORA3_39,
+               ApplianceDefs.kATTR_JISB6_44,
+			   ApplianceDefs.kATTR_JISB5_45,
+               ApplianceDefs.kATTR_JISB4_46,
+			   ApplianceDefs.kATTR_JPOSTD_72,
+               ApplianceDefs.kATTR_MONARCH_80,
+			   ApplianceDefs.kATTR_COM10_81,
+               ApplianceDefs.kATTR_INTDL_90,
+			   ApplianceDefs.kATTR_INTC5_91,
+               ApplianceDefs.kATTR_INTB5_100,
+			   ApplianceDefs.kATTR_CUSTOM_101,
+               ApplianceDefs.kATTR_TABLOID_EXTRA_120,
+			   ApplianceDefs.kATTR_LETTER_R_258,
+               ApplianceDefs.kATTR_A4_R_282,
+			   ApplianceDefs.kATTR_UNKNOWN_32767
             };
 
             // All three tables share one list of sizes, so a size added to that list appears in
@@ -107,7 +107,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 String strOid = getDynamicOid("MULTI-FUNCTIONAL DEVICE", KCounterTypeDocument, 60);
                 // The total entry is created first because the duplex count is attached to it, not
                 // to the mono or colour totals.
-                TrackedInfo pageEnt = CreatePageCounts(Core.kATTR_PRINT, Core.kATTR_ALL, Core.kATTR_TOTAL);
+                TrackedInfo pageEnt = CreatePageCounts(ApplianceDefs.kATTR_PRINT, ApplianceDefs.kATTR_ALL, ApplianceDefs.kATTR_TOTAL);
                 String duplex = SharpTemplate.KOidSharpPageCounterBase + ".1.4.75";
                 // The duplex OID is passed as both the OID and the label for the query.
                 AddTextInfo(pageEnt, Core.kTOTALDUPLEXCOUNT_ELEMENT, QueryIntegerObject(duplex, duplex));
@@ -116,13 +116,13 @@ namespace MelteRo.Steps.MpsBilling.Printers
 				
 				// pagecount for total black(all sizes)
                 strOid = getDynamicOid("MULTI-FUNCTIONAL DEVICE", KCounterTypeDocument, 61);
-                pageEnt = CreatePageCounts(Core.kATTR_PRINT, Core.kATTR_MONOCHROME, Core.kATTR_TOTAL);
+                pageEnt = CreatePageCounts(ApplianceDefs.kATTR_PRINT, ApplianceDefs.kATTR_MONOCHROME, ApplianceDefs.kATTR_TOTAL);
                 querySharpPageCount(pageEnt, strOid);
                 thePile.addElement(pageEnt);
 
                 // pagecount for total color (all sizes)
                 strOid = getDynamicOid("MULTI-FUNCTIONAL DEVICE", KCounterTypeDocument, 63);
-                pageEnt = CreatePageCounts(Core.kATTR_PRINT, Core.kATTR_COLOR, Core.kATTR_TOTAL);
+                pageEnt = CreatePageCounts(ApplianceDefs.kATTR_PRINT, ApplianceDefs.kATTR_COLOR, ApplianceDefs.kATTR_TOTAL);
                 querySharpPageCount(pageEnt, strOid);
                 thePile.addElement(pageEnt);
 
@@ -154,10 +154,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 // The pile is published before it is filled. Callers therefore always get this
                 // call's pile, not a leftover one from an earlier run.
                 TonerInfoPile = pile;
-                TrackedInfo ink = CreateTonerInfo(Core.kATTR_BLACK);
-                TrackedInfo cyan = CreateTonerInfo(Core.kATTR_CYAN);
-                TrackedInfo magenta = CreateTonerInfo(Core.kATTR_MAGENTA);
-                TrackedInfo yellow = CreateTonerInfo(Core.kATTR_YELLOW);
+                TrackedInfo ink = CreateTonerInfo(ApplianceDefs.kATTR_BLACK);
+                TrackedInfo cyan = CreateTonerInfo(ApplianceDefs.kATTR_CYAN);
+                TrackedInfo magenta = CreateTonerInfo(ApplianceDefs.kATTR_MAGENTA);
+                TrackedInfo yellow = CreateTonerInfo(ApplianceDefs.kATTR_YELLOW);
                 // Each colour flag is set before any query runs. Because of this, the toner entry
                 // is added to the pile even when neither the level nor the model could be read.
                 bool blacktaken = false;
@@ -357,16 +357,16 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     switch (oid)
                     {
                         case KOidSharpBlackDeveloper:
-                            attribute = Core.kATTR_BLACK_DEVELOPER;
+                            attribute = ApplianceDefs.kATTR_BLACK_DEVELOPER;
                             break;
                         case KOidSharpCyanDeveloper:
-                            attribute = Core.kATTR_CYAN_DEVELOPER;
+                            attribute = ApplianceDefs.kATTR_CYAN_DEVELOPER;
                             break;
                         case KOidSharpMagentaDeveloper:
-                            attribute = Core.kATTR_MAGENTA_DEVELOPER;
+                            attribute = ApplianceDefs.kATTR_MAGENTA_DEVELOPER;
                             break;
                         case KOidSharpYellowDeveloper:
-                            attribute = Core.kATTR_YELLOW_DEVELOPER;
+                            attribute = ApplianceDefs.kATTR_YELLOW_DEVELOPER;
                             break;
                     }
 
@@ -452,16 +452,16 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     switch (oid)
                     {
                         case KOidSharpBlackDrum:
-                            attribute = Core.kATTR_BLACK_DRUM;
+                            attribute = ApplianceDefs.kATTR_BLACK_DRUM;
                             break;
                         case KOidSharpCyanDrum:
-                            attribute = Core.kATTR_CYAN_DRUM;
+                            attribute = ApplianceDefs.kATTR_CYAN_DRUM;
                             break;
                         case KOidSharpMagentaDrum:
-                            attribute = Core.kATTR_MAGENTA_DRUM;
+                            attribute = ApplianceDefs.kATTR_MAGENTA_DRUM;
                             break;
                         case KOidSharpYellowDrum:
-                            attribute = Core.kATTR_YELLOW_DRUM;
+                            attribute = ApplianceDefs.kATTR_YELLOW_DRUM;
                             break;
                     }
 

@@ -346,7 +346,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             // Every entry here is queued as a WalkNext operation.
             this.OidsListToQuery.AddRange(
-                bucketLevelOidsToQuery.Select(x => new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.WalkNext, x))); 
+                bucketLevelOidsToQuery.Select(x => new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, x))); 
 
             // Adds the OIDs that QueryEnginePageCount reads.
             this.OidsListToQuery.AddRange(RetrieveOids.QueryEnginePageCountOids);

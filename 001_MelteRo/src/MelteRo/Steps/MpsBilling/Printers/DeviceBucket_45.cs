@@ -4,7 +4,6 @@ using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
 using EapNetworkLib;
-using EapXmlRepository.Repositories;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {

@@ -362,7 +362,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
             OidsListToQuery.AddRange(
                 bucketLevelOidsToQuery.Select(
                     x
-                        => Tuple.Create(SnmpGetOperationType.SnmpGetRequest, x)));
+                        => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
 
             OidsListToQuery.AddRange(RetrieveOids.QueryEnginePageCountOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryDuplexPageCountOids);

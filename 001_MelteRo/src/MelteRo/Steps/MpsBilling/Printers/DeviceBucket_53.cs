@@ -206,7 +206,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 			OidsListToQuery.AddRange(
 				bucketLevelOidsToQuery.Select(
 					x
-						=> Tuple.Create(SnmpGetOperationType.SnmpGetRequest, x)));
+						=> Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
 		}
 
 		#endregion

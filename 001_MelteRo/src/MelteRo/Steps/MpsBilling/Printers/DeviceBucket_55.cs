@@ -68,7 +68,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
             // Bucket OIDs are queued as GetBulk, while the page count OIDs keep the operation
             // types RetrieveOids gives them. This list must stay in step with the OIDs
             // DoTonerInfoQueries reads.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => new Tuple<EapNetworkLib.SnmpGetOperationType, string>(EapNetworkLib.SnmpGetOperationType.GetBulk, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => new Tuple<EapNetworkLib.SnmpGetOperationType, string>(EapNetworkLib.SnmpGetOperationType.SnmpWalk, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryEnginePageCountOids);
         }
 

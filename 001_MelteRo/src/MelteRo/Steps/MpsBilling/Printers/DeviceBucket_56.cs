@@ -159,7 +159,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             // Bucket OIDs are queued as GetBulk, and the page count OIDs follow with their own
             // operation types.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => new Tuple<EapNetworkLib.SnmpGetOperationType, string>(EapNetworkLib.SnmpGetOperationType.GetBulk, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => new Tuple<EapNetworkLib.SnmpGetOperationType, string>(EapNetworkLib.SnmpGetOperationType.SnmpWalk, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryDeskJetPageCountOids);
         }
 

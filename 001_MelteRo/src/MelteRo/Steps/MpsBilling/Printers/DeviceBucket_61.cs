@@ -178,7 +178,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         private void PopulateListWithSnmpGetOids()
         {
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.V1, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryEnginePageCountOids);
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelteRo.Core;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Protocols;
 using MelteRo.Steps.MpsBilling.Printers.Common;
@@ -129,7 +128,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		{
 			// Every bucket OID becomes a Get operation ahead of the shared engine and duplex OID
 			// lists.
-			OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x)));
+			OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
 			OidsListToQuery.AddRange(RetrieveOids.QueryEnginePageCountOids);
 			OidsListToQuery.AddRange(RetrieveOids.QueryDuplexPageCountOids);
 		}

@@ -1,5 +1,4 @@
 using System;
-using MelteRo.Core;
 using MelteRo.Steps.MpsBilling.Core;
 using EapNetworkLib;
 using MelteRo.Steps.MpsBilling.Printers.Common;

@@ -1048,7 +1048,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             // Every fixed bucket OID is requested with the GetMultipleBit operation. Each one has
             // a matching read in the Do...Queries methods.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.GetMultipleBit, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
 
             OidsListToQuery.AddRange(RetrieveOids.QueryMonoDimplexPageCountsOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryColorDimplexPageCountsOids);

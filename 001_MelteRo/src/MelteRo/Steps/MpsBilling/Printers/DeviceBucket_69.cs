@@ -1037,7 +1037,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         private void PopulateListWithSnmpGetOids()
         {
             OidsListToQuery.AddRange(bucketLevelOidsToQuery
-                .Select(x => Tuple.Create(SnmpGetOperationType.SyncChained, x)));
+                .Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryMonoDimplexPageCountsOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryColorDimplexPageCountsOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryDiskTotalPageCountOids);

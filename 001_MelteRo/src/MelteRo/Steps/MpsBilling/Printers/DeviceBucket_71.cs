@@ -1,13 +1,11 @@
 namespace MelteRo.Steps.MpsBilling.Printers
 {
     using EapNetworkLib;
-    using EapNetworkLib.Snmp;
     using MelteRo;
     using MelteRo.Steps;
     using MelteRo.Steps.MpsBilling;
     using MelteRo.Steps.MpsBilling.Core;
     using MelteRo.Steps.MpsBilling.Protocols;
-    using MelteRo.Steps.MpsBilling.Protocols.Jdf;
     using MelteRo.Steps.MpsBilling.Printers;
     using MelteRo.Steps.MpsBilling.Printers.Common;
     using System;

@@ -6,7 +6,7 @@ using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 
 namespace MelteRo.Steps.MpsBilling.Printers
 {
@@ -373,7 +373,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         private void PopulateListWithSnmpGetOids()
         {
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
             OidsListToQuery.AddRange(RetrieveOids.TonerInfoForEachCartridgeOids(kMAX_COLORS, false));
             OidsListToQuery.AddRange(RetrieveOids.TonerInfoForEachPrintHeadOids(kMAX_COLORS, false));
             OidsListToQuery.AddRange(RetrieveOids.QueryDeskJetPageCountOids);

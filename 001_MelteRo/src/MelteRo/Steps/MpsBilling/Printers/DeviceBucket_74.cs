@@ -664,7 +664,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         private void PopulateListWithSnmpGetOids()
         {
             // Every fixed OID in the list is requested as a plain Get, not a walk.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryDiskTotalPageCountOids);
             // This depends on _combinedPaperSizes, which the constructor has already built.
             OidsListToQuery.AddRange(RetrieveOids.QueryPaperSizeComboPageCounts(_combinedPaperSizes, KComboSimplexCount, KComboDuplexCount, KComboSimplexUnit));

@@ -383,7 +383,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
     private void PopulateListWithSnmpGetOids()
     {
-	  OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x=>Tuple.Create(SnmpGetOperationType.Standard, x)));
+	  OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x=>Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
       OidsListToQuery.AddRange(RetrieveOids.TonerInfoForEachCartridgeOids(kMAX_COLORS, false));
       OidsListToQuery.AddRange(RetrieveOids.QueryDeskJetPageCountOids);
     }

@@ -3,7 +3,6 @@ using System;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Protocols;
-using MelteRo.ConfigurationSectionHandlers;
 using EapNetworkLib;
 
 namespace MelteRo.Steps.MpsBilling.Printers

@@ -393,7 +393,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
             // The alert registers are listed even though some are read only when their summary bit
             // is set.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
 
             OidsListToQuery.AddRange(RetrieveOids.TonerInfoForEachCartridgeOids(kMAX_COLORS, false));
 

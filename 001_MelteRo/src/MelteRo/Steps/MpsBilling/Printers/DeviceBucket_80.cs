@@ -581,7 +581,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         private void PopulateListWithSnmpGetOids()
         {
             // Every direct OID is wrapped as a plain SNMP Get operation.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryDiskTotalPageCountOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryPaperSizeComboPageCounts(_combinedPaperSizes, 
                 KComboSimplexCount, KComboDuplexCount, KComboSimplexUnit));

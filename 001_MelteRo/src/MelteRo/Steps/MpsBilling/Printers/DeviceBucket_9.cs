@@ -2,7 +2,6 @@ namespace MelteRo.Steps.MpsBilling.Printers
 {
     using MelteRo.Steps.MpsBilling.Printers.Common;
     using EapNetworkLib;
-    using SimpleMib;
 
 	public class DeviceBucket_9: SolvoZo
 	{

@@ -2,7 +2,6 @@ using MelteRo.Steps.MpsBilling;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Protocols;
-using MelteRo.Steps.MpsBilling.Utils;
 using EapNetworkLib;
 using System;
 using System.Collections;
@@ -102,7 +101,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		{
 			EapNetworkLib.SnmpSetting snmpSetting = CreateSnmpSetting(oidToQuery);
 			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 4, snmpSetting, credentials, DeviceAddress);
-			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.ENUMERATED;
+			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.Integer;
 			return query.Read();
 		}
 
@@ -120,7 +119,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		{
 			EapNetworkLib.SnmpSetting snmpSetting = CreateSnmpSetting(oidToQuery);
 			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 3, snmpSetting, credentials, DeviceAddress);
-			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.ENUMERATED;
+			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.Integer;
 			string str = query.Read();
 			SetTimeoutMillis(query.GetQueryTimeoutMillis());
 			return str;
@@ -136,7 +135,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		{
 			EapNetworkLib.SnmpSetting snmpSetting = CreateSnmpSetting(oidToQuery);
 			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 3, snmpSetting, credentials, DeviceAddress);
-			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.ENUMERATED;
+			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.Integer;
 			return query.Read();
 		}
 
@@ -149,7 +148,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		{
 			EapNetworkLib.SnmpSetting snmpSetting = CreateSnmpSetting(oidToQuery);
 			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 6, snmpSetting, credentials, DeviceAddress);
-			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.OCTETSTRING;
+			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.OctetString;
 			return query.Read();
 		}
 
@@ -157,7 +156,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		{
 			EapNetworkLib.SnmpSetting snmpSetting = CreateSnmpSetting(oidToQuery);
 			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 7, snmpSetting, credentials, DeviceAddress);
-			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.OCTETSTRING;
+			snmpSetting.Oidtype = EapNetworkLib.SnmpOidType.OctetString;
 			return query.Read();
 		}
 
@@ -167,7 +166,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		/// </summary>
 		protected internal virtual sbyte[] QueryBinaryObject(string oidToQuery, string debugInfo)
 		{
-			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 2, CreateSnmpSetting(oidToQuery, EapNetworkLib.SnmpOidType.OCTETSTRING), credentials, DeviceAddress);
+			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 2, CreateSnmpSetting(oidToQuery, EapNetworkLib.SnmpOidType.OctetString), credentials, DeviceAddress);
 			return query.ReadBytes();
 		}
 
@@ -177,7 +176,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		/// </summary>
 		protected internal virtual sbyte[] QueryGetNexBinaryObject(string oidToQuery, string debugInfo)
 		{
-			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 2, CreateSnmpSetting(oidToQuery, EapNetworkLib.SnmpOidType.OCTETSTRING), credentials, DeviceAddress);
+			IQuery query = new MelteRo.Steps.MpsBilling.Core.Query(SnmpManager, debugInfo, 2, CreateSnmpSetting(oidToQuery, EapNetworkLib.SnmpOidType.OctetString), credentials, DeviceAddress);
 			return query.ReadGetNextBytes();
 		}
 

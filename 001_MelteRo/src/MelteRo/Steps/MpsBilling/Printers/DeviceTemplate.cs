@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using MelteRo.Steps.MpsBilling.Accounting;
 using MelteRo.Steps.MpsBilling.Core;
-using MelteRo.Steps.MpsBilling.Core.Parsers;
 using MelteRo.Steps.MpsBilling.Protocols;
 using EapNetworkLib;
-using HP.Enterprise.EapXmlRepository;
 using ApplianceLogger = MelteRo.Steps.MpsBilling.Core.ApplianceLogger;
-using ContentType = EapNetworkLib.ContentType;
 using NetworkCredential = System.Net.NetworkCredential;
 
 namespace MelteRo.Steps.MpsBilling.Printers

@@ -10,12 +10,12 @@ namespace MelteRo.Steps.MpsBilling.Printers
     {
         internal static readonly List<Tuple<SnmpGetOperationType, string>> PaperSizeCountSupportedOids = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_LETTER_SIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_LETTER_SIMPLEX_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> DiskTotalPageCountSupportedOids = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TOTAL_DISK_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TOTAL_DISK_PAGE_COUNT),
         };
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryDiskTotalPageCountOids = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TOTAL_DISK_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TOTAL_DISK_PAGE_COUNT),
         };
 
         /// <summary>
@@ -33,92 +33,92 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> ImpressionBasedDuplexCountsAreEnabledOids = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_IMPRESSION_BASED_DUPLEX_COUNT_SUPPORTED),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_IMPRESSION_BASED_DUPLEX_COUNT_SUPPORTED),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryMonoDimplexPageCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_LETTER_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_LETTER_R_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_LEGAL_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A4_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A4_R_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A3_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_EXEC_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_11X17_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_16K_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_JEXEC_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_8K_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A5_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_JISB5_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_ISOB5_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_85X13_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_55X85_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_JISB4_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CUSTOM_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_ISORA3_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_ISO_SRA3_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TABLOID_EXTRA_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_8K_270X390_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_8K_260X368_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_16K_195X270_MONO_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_16K_184X260_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_LETTER_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_LETTER_R_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_LEGAL_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A4_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A4_R_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A3_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_EXEC_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_11X17_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_16K_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_JEXEC_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_8K_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A5_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_JISB5_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_ISOB5_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_85X13_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_55X85_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_JISB4_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CUSTOM_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_ISORA3_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_ISO_SRA3_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TABLOID_EXTRA_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_8K_270X390_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_8K_260X368_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_16K_195X270_MONO_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_16K_184X260_MONO_DIMPLEX_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryColorDimplexPageCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_LETTER_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_LETTER_R_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_LEGAL_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A4_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A4_R_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A3_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_EXEC_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_11X17_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_16K_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_JEXEC_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_8K_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_A5_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_JISB5_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_ISOB5_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_85X13_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_55X85_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_JISB4_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CUSTOM_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_ISORA3_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_ISO_SRA3_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TABLOID_EXTRA_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_8K_270X390_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_8K_260X368_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_16K_195X270_COLOR_DIMPLEX_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_16K_184X260_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_LETTER_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_LETTER_R_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_LEGAL_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A4_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A4_R_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A3_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_EXEC_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_11X17_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_16K_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_JEXEC_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_8K_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_A5_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_JISB5_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_ISOB5_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_85X13_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_55X85_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_JISB4_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CUSTOM_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_ISORA3_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_ISO_SRA3_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TABLOID_EXTRA_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_8K_270X390_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_8K_260X368_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_16K_195X270_COLOR_DIMPLEX_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_16K_184X260_COLOR_DIMPLEX_COUNT),
         };
 
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryTotalCopyPrintedCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TOTAL_COPY_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TOTAL_COPY_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCopyJobScanCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPY_JOB_SCAN_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPY_JOB_SCAN_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryDigitalSendCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TOTAL_SEND_JOB_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TOTAL_SEND_JOB_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryInFaxCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_FAX_PRINT_PAGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_FAX_UPLOAD_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_FAX_PRINT_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_FAX_UPLOAD_PAGE_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryEnginePageCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TOTAL_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TOTAL_PAGE_COUNT),
         };
 
         /// <summary>
@@ -126,54 +126,54 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// can tell how that count is to be read.
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryDuplexPageCountOids = new List<Tuple<SnmpGetOperationType, string>> { 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_DUPLEX_PAGE_COUNT), 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_IMPRESSION_BASED_DUPLEX_COUNT_SUPPORTED), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_DUPLEX_PAGE_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_IMPRESSION_BASED_DUPLEX_COUNT_SUPPORTED), 
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryScannerCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SCANNER_FLATBED_PAGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SCANNER_ADF_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SCANNER_FLATBED_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SCANNER_ADF_PAGE_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCopierCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPIER_PRINT_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPIER_PRINT_PAGE_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryMopyScanCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_FLATBED_SCAN),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_ADF_SCAN),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_FLATBED_SCAN),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_ADF_SCAN),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCopyScanCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPIER_FLATBED_PAGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPIER_ADF_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPIER_FLATBED_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPIER_ADF_PAGE_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryOutFaxCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_FAX_ADF_SCAN_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_FAX_DOWNLOAD_PAGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_FAX_FLATBED_SCAN_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_FAX_ADF_SCAN_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_FAX_DOWNLOAD_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_FAX_FLATBED_SCAN_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryToFolderScanCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SCAN_FLATBED_PAGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SCAN_ADF_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SCAN_FLATBED_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SCAN_ADF_PAGE_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryColorPageCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COLOR_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COLOR_PAGE_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryAllCopierCountOids = new List<Tuple<SnmpGetOperationType, string>> { 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPIER_PRINT_PAGE_COUNT), 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPIER_PRINT_COLOR_PAGE_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPIER_PRINT_PAGE_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPIER_PRINT_COLOR_PAGE_COUNT), 
         };
 
         /// <summary>
@@ -181,13 +181,13 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCalculateColorPageCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_TOTAL_PAGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_MONO_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_TOTAL_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_MONO_PAGE_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryMonoPageCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_MONO_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_MONO_PAGE_COUNT),
         };
 
         /// <summary>
@@ -195,15 +195,15 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// list.
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryAllInOneCountsOids = new List<Tuple<SnmpGetOperationType, string>> { 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SCANNER_ADF_PAGE_COUNT), 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SCAN_ADF_PAGE_COUNT), 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPIER_ADF_PAGE_COUNT), 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_COPIER_PRINT_PAGE_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SCANNER_ADF_PAGE_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SCAN_ADF_PAGE_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPIER_ADF_PAGE_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_COPIER_PRINT_PAGE_COUNT), 
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryDeskJetPageCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_DESKJET_TOTAL_PAGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_DESKJET_TOTAL_PAGE_COUNT),
         };
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
             {
                 // The total charge is added for every row without a null check, so each row must
                 // carry a total-charge OID.
-                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KPaperTotalCharge]));
+                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KPaperTotalCharge]));
                 // A count is only useful together with its unit, so the pair is added only when
                 // both are present. A row with just one of the two adds neither, which keeps count
                 // and unit side by side in the result. For example, with two rows, the first full
@@ -227,14 +227,14 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 // trailing flag, 9 in all.
                 if ((oidArray[i][KPaperSimplexCount] != null) && (oidArray[i][KPaperSimplexUnit] != null))
                 {
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KPaperSimplexCount]));
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KPaperSimplexUnit]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KPaperSimplexCount]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KPaperSimplexUnit]));
                 }
                 // Same pairing rule as simplex: both duplex OIDs or none.
                 if ((oidArray[i][KPaperDuplexCount] != null) && (oidArray[i][KPaperDuplexUnit] != null))
                 {
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KPaperDuplexCount]));
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KPaperDuplexUnit]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KPaperDuplexCount]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KPaperDuplexUnit]));
                 }
             }
             // The impression-based duplex flag always comes last, after all paper rows, so it sits
@@ -256,9 +256,9 @@ namespace MelteRo.Steps.MpsBilling.Printers
             var oidList = new List<Tuple<SnmpGetOperationType, string>>();
             for (int i = 0; i < oidArray.Length; i++)
             {
-                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KComboSimplexCount]));
-                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KComboDuplexCount]));
-                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, oidArray[i][KComboSimplexUnit]));
+                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KComboSimplexCount]));
+                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KComboDuplexCount]));
+                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, oidArray[i][KComboSimplexUnit]));
             }
             // The duplex flag is appended last here as well, so readers of the reply can find it
             // at the end.
@@ -279,24 +279,24 @@ namespace MelteRo.Steps.MpsBilling.Printers
             {
                 // The combined total charge is taken from comboArray and added for every row
                 // without a check.
-                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, comboArray[i][KPaperTotalCharge]));
+                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, comboArray[i][KPaperTotalCharge]));
                 // The three simplex entries are added only when the mono count, the mono unit and
                 // the color count all exist, so a size never contributes part of a set. Each set
                 // is ordered mono unit, mono count, then color count. The paper-size builder puts
                 // count before unit, so code that reads these replies must follow this order.
                 if ((monoArray[i][KPaperSimplexCount] != null) && (monoArray[i][KPaperSimplexUnit] != null) && (colorArray[i][KPaperSimplexCount] != null))
                 {
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, monoArray[i][KPaperSimplexUnit]));
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, monoArray[i][KPaperSimplexCount]));
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, colorArray[i][KPaperSimplexCount]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, monoArray[i][KPaperSimplexUnit]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, monoArray[i][KPaperSimplexCount]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, colorArray[i][KPaperSimplexCount]));
                 }
                 // The duplex set follows the same all-or-nothing rule and the same order. A row
                 // with every OID present adds 1 + 3 + 3 = 7 entries.
                 if ((monoArray[i][KPaperDuplexCount] != null) && (monoArray[i][KPaperDuplexUnit] != null) && (colorArray[i][KPaperDuplexCount] != null))
                 {
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, monoArray[i][KPaperDuplexUnit]));
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, monoArray[i][KPaperDuplexCount]));
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, colorArray[i][KPaperDuplexCount]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, monoArray[i][KPaperDuplexUnit]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, monoArray[i][KPaperDuplexCount]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, colorArray[i][KPaperDuplexCount]));
                 }
             }
             // As in the other paper-size builders, the impression-based duplex flag closes the
@@ -316,13 +316,13 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             var oidList = new List<Tuple<SnmpGetOperationType, string>>
             {
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_OCV_CONSUMABLE_MANUFACTURER_DIGITAL_SIGNATURE + "." + cartridgeColorIndex + ".0"),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_CARTRIDGE_MODEL + "." + cartridgeColorIndex + ".0"),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_TOTAL_CAPACITY + "." + cartridgeColorIndex + ".0"),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_MANUFACTURING_DATE + "." + cartridgeColorIndex + ".0"),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_SERIAL_NUMBER + "." + cartridgeColorIndex + ".0"),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_OCV_CONSUMABLE_CURRENT_STATE + "." + cartridgeColorIndex + ".0"),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_OCV_FIRMWARE_DATE_CODE)
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_OCV_CONSUMABLE_MANUFACTURER_DIGITAL_SIGNATURE + "." + cartridgeColorIndex + ".0"),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_CARTRIDGE_MODEL + "." + cartridgeColorIndex + ".0"),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_TOTAL_CAPACITY + "." + cartridgeColorIndex + ".0"),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_MANUFACTURING_DATE + "." + cartridgeColorIndex + ".0"),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_OCV_CONSUMABLE_STATUS_SERIAL_NUMBER + "." + cartridgeColorIndex + ".0"),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_OCV_CONSUMABLE_CURRENT_STATE + "." + cartridgeColorIndex + ".0"),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_OCV_FIRMWARE_DATE_CODE)
             };
             return oidList;
         }
@@ -343,7 +343,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 // the prefix and postfix constants must supply any dots.
                 tonerInfoForEachCartridgeOids.Add(
                     Tuple.Create<SnmpGetOperationType, string>(
-                        SnmpGetOperationType.KRAW_MSP_SNMP_GET,
+                        SnmpGetOperationType.SnmpGet,
                         SnmpDefs.kOID_PREFIX_AGENT_SUPPLYx
                         + i.ToString()
                         + SnmpDefs.kOID_POSTFIX_AGENT_SUPPLYx_COLORS
@@ -352,7 +352,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
                 tonerInfoForEachCartridgeOids.Add(
                     Tuple.Create<SnmpGetOperationType, string>(
-                        SnmpGetOperationType.KRAW_MSP_SNMP_GET,
+                        SnmpGetOperationType.SnmpGet,
                         SnmpDefs.kOID_PREFIX_AGENT_SUPPLYx
                         + i.ToString()
                         + SnmpDefs.kOID_POSTFIX_AGENT_SUPPLYx_LEVELS
@@ -364,7 +364,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 {
                     tonerInfoForEachCartridgeOids.Add(
                         Tuple.Create<SnmpGetOperationType, string>(
-                            SnmpGetOperationType.KRAW_MSP_SNMP_GET,
+                            SnmpGetOperationType.SnmpGet,
                             SnmpDefs.kOID_PREFIX_AGENT_SUPPLYx
                             + i.ToString()
                             + SnmpDefs.kOID_POSTFIX_AGENT_SUPPLYx_PART_NUM
@@ -372,7 +372,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     );
                     tonerInfoForEachCartridgeOids.Add(
                         Tuple.Create<SnmpGetOperationType, string>(
-                            SnmpGetOperationType.KRAW_MSP_SNMP_GET,
+                            SnmpGetOperationType.SnmpGet,
                             SnmpDefs.kOID_PREFIX_AGENT_SUPPLYx
                             + i.ToString()
                             + SnmpDefs.kOID_POSTFIX_AGENT_SUPPLYx_SERIAL_NUM
@@ -396,7 +396,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
             {
                 thisList.Add(
                     Tuple.Create<SnmpGetOperationType, string>(
-                        SnmpGetOperationType.KRAW_MSP_SNMP_GET,
+                        SnmpGetOperationType.SnmpGet,
                         SnmpDefs.kOID_PREFIX_AGENTx
                         + i.ToString()
                         + SnmpDefs.kOID_POSTFIX_AGENTx_COLORS
@@ -405,7 +405,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
                 thisList.Add(
                     Tuple.Create<SnmpGetOperationType, string>(
-                        SnmpGetOperationType.KRAW_MSP_SNMP_GET,
+                        SnmpGetOperationType.SnmpGet,
                         SnmpDefs.kOID_PREFIX_AGENTx
                         + i.ToString()
                         + SnmpDefs.kOID_POSTFIX_AGENTx_TEST_STATUS
@@ -417,7 +417,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 {
                     thisList.Add(
                         Tuple.Create<SnmpGetOperationType, string>(
-                            SnmpGetOperationType.KRAW_MSP_SNMP_GET,
+                            SnmpGetOperationType.SnmpGet,
                             SnmpDefs.kOID_PREFIX_AGENTx
                             + i.ToString()
                             + SnmpDefs.kOID_POSTFIX_AGENTx_USAGE_COUNT
@@ -455,9 +455,9 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             var oidList = new List<Tuple<SnmpGetOperationType, string>>()
             {
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_HP_EIO + eioSlotNumber + SnmpDefs.kOID_HP_EIO_TYPE),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_HP_EIO + eioSlotNumber + SnmpDefs.kOID_HP_EIO_MODEL_NAME),
-                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_HP_EIO + eioSlotNumber + SnmpDefs.kOID_HP_EIO_MANUFACT_INFO),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_HP_EIO + eioSlotNumber + SnmpDefs.kOID_HP_EIO_TYPE),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_HP_EIO + eioSlotNumber + SnmpDefs.kOID_HP_EIO_MODEL_NAME),
+                Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_HP_EIO + eioSlotNumber + SnmpDefs.kOID_HP_EIO_MANUFACT_INFO),
             };
             return oidList;
         }
@@ -571,7 +571,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
             {
                 // Total charge and copied-media count are added for every size, so each row must
                 // fill columns 1 and 4.
-                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, attrsOidsMatrix[i][KPaperTotalCharge]));
+                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, attrsOidsMatrix[i][KPaperTotalCharge]));
 
                 // The 5.5x8.5 row skips the printed-media count and charge, so it adds 2 entries
                 // where the other rows add 4. With the 13 rows above, that gives 12 * 4 + 2 = 50
@@ -580,19 +580,19 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 // attribute value, not on the reference.
                 if (!attrsOidsMatrix[i][KPaperSize].Equals(ApplianceDefs.kATTR_55X85_15))
                 {
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, attrsOidsMatrix[i][KPaperCount]));
-                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, attrsOidsMatrix[i][KPaperCharge]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, attrsOidsMatrix[i][KPaperCount]));
+                    oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, attrsOidsMatrix[i][KPaperCharge]));
                 }
 
-                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, attrsOidsMatrix[i][KPaperCopy]));
+                oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, attrsOidsMatrix[i][KPaperCopy]));
             }
 
             // These four mono counters are device-wide, not tied to a paper size, so they are
             // added once after all size rows.
-            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_DUPLEX_1_TO_2_MONO_PAGE_COUNT));
-            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_DUPLEX_2_TO_2_MONO_PAGE_COUNT));
-            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SIMPLEX_1_TO_1_MONO_PAGE_COUNT));
-            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_SIMPLEX_2_TO_1_MONO_PAGE_COUNT));
+            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_DUPLEX_1_TO_2_MONO_PAGE_COUNT));
+            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_DUPLEX_2_TO_2_MONO_PAGE_COUNT));
+            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SIMPLEX_1_TO_1_MONO_PAGE_COUNT));
+            oidList.Add(new Tuple<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_SIMPLEX_2_TO_1_MONO_PAGE_COUNT));
 
             return oidList;
         }
@@ -607,8 +607,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
             var oidList = new List<Tuple<SnmpGetOperationType, string>>();
             foreach (string value in valuesArray)
             {
-                oidList.Add(Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, koid_sharp_prtmarkersippliesdescrip + value));
-                oidList.Add(Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, koid_sharp_prtmarkersupplieslevel + value));
+                oidList.Add(Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, koid_sharp_prtmarkersippliesdescrip + value));
+                oidList.Add(Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, koid_sharp_prtmarkersupplieslevel + value));
             }
 
             return oidList;
@@ -622,18 +622,18 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryTrapTableToner = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_CODE),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUPINDEX)
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_CODE),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUPINDEX)
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryTrapTableBiStateToner = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_CODE),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUPINDEX)
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_CODE),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUPINDEX)
         };
 
         /// <summary>
@@ -642,11 +642,11 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> Query4550ControlPanelAlertOids = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_CODE),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUPINDEX),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_DESCRIPTION),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_CODE),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUPINDEX),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_DESCRIPTION),
         };
 
         /// <summary>
@@ -654,10 +654,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> Query45008500ControlPanelAlertOids = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_CODE),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_DESCRIPTION),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_CODE),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_DESCRIPTION),
         };
 
         /// <summary>
@@ -666,10 +666,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// </summary>
         internal static readonly List<Tuple<SnmpGetOperationType, string>> Query8550ControlPanelAlertOids = new List<Tuple<SnmpGetOperationType, string>>()
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL_CLJ8550),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP_CLJ8550),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_CODE_CLJ8550),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUPINDEX_CLJ8550),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL_CLJ8550),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP_CLJ8550),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_CODE_CLJ8550),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUPINDEX_CLJ8550),
         };
 
 		#region canon
@@ -679,10 +679,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		/// </summary>
 		internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonTrapTableTonerOids = new List<Tuple<SnmpGetOperationType, string>>()
 		{
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_DESCRIP),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_CODE)
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_DESCRIP),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_CODE)
 		};
 
 
@@ -692,10 +692,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		/// </summary>
 		internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonTrapTableTonerBucket3003Oids = new List<Tuple<SnmpGetOperationType, string>>()
 		{
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_CODE),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_CODE)
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_CODE),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_CODE)
 		};
 
 		/// <summary>
@@ -704,54 +704,54 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		/// </summary>
 		internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonTrapTableWasteTonerBottleOids = new List<Tuple<SnmpGetOperationType, string>>()
 		{
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_TRAININGLEVEL),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_DESCRIP),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_CODE),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_STATUS_CODE),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_CANON_MFP_ALERT_TRAINING),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_GROUP),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_DESCRIPTION),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_PRTALERT_CODE),
-			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET_NEXT, SnmpDefs.kOID_HR_PRINTER_DETECT_ERROR_STATE)
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_SEVERITYLEVEL),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_TRAININGLEVEL),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_DESCRIP),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_CODE),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_STATUS_CODE),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_SEVERITY),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_CANON_MFP_ALERT_TRAINING),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_GROUP),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_DESCRIPTION),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_PRTALERT_CODE),
+			Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGetNext, SnmpDefs.kOID_HR_PRINTER_DETECT_ERROR_STATE)
 		};
 
 		internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonEnginePageCountOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_TOTAL1_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_TOTAL1_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonDuplexPageCountOids = new List<Tuple<SnmpGetOperationType, string>> { 
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_DUPLEX_COUNT), 
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_DUPLEX_COUNT), 
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonBlackPageCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_BLACK_LARGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_BLACK_SMALL_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_BLACK_LARGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_BLACK_SMALL_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonCopyTotalOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_COPY_TOTAL1_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_COPY_TOTAL1_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonScanTotalOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_SCAN_TOTAL_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_SCAN_TOTAL_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonInFaxCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_FAX_REC_TOTAL1_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_FAX_REC_TOTAL1_COUNT),
         };
 
         internal static readonly List<Tuple<SnmpGetOperationType, string>> QueryCanonColorPageCountsOids = new List<Tuple<SnmpGetOperationType, string>>() 
         {
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_COLOR_LARGE_COUNT),
-            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.KRAW_MSP_SNMP_GET, SnmpDefs.kOID_CANON_COLOR_SMALL_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_COLOR_LARGE_COUNT),
+            Tuple.Create<SnmpGetOperationType, string>(SnmpGetOperationType.SnmpGet, SnmpDefs.kOID_CANON_COLOR_SMALL_COUNT),
         };
         #endregion
 

@@ -2,7 +2,7 @@ using MelteRo.Steps.MpsBilling.Printers.Common;
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Protocols;
 using EapNetworkLib;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

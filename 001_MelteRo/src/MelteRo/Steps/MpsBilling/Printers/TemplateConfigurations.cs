@@ -705,7 +705,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         {
             // Each plain OID is wrapped as a Get operation so it matches the tuple form used by
             // the other registered lists.
-            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.Get, x)));
+            OidsListToQuery.AddRange(bucketLevelOidsToQuery.Select(x => Tuple.Create(SnmpGetOperationType.SnmpGet, x)));
             OidsListToQuery.AddRange(RetrieveOids.QueryHawksTotalPaperSizeCountsOids());
             OidsListToQuery.AddRange(RetrieveOids.QueryDigitalSendCountOids);
             OidsListToQuery.AddRange(RetrieveOids.QueryEioInfoOids());

@@ -22,7 +22,7 @@ namespace MelteRo.Steps.MpsBilling.Protocols {
       private string queriedFwVersion = "";
       private string queriedFwDateCode = "";
 
-      public LedmBucket(UsageDeviceAccess deviceAccess, BucketGatherer.Identity deviceIdentity, IXmlRestManager xmlRestManager = null) {
+      public LedmBucket(UsageDeviceAccess deviceAccess, Identity deviceIdentity, IXmlRestManager xmlRestManager = null) {
          deviceAddress = deviceAccess.Address;
          deviceGuid = deviceAccess.DeviceGuid;
          getDelay = deviceAccess.GetDelay;
@@ -162,15 +162,15 @@ namespace MelteRo.Steps.MpsBilling.Protocols {
          return new XmlRestSetting(urlPath, @"/") {
             Port = scheme == @"https" ? 443 : 80,
             Scheme = scheme == @"https" ? Uri.UriSchemeHttps : Uri.UriSchemeHttp,
-            GetOperation = XmlRestOperationType.Get,
+            GetOperation = XmlRestOperationType.HttpGet,
             DeviceCredentials = new NetLibDeviceCredentials() {
                AdminUserName = null,
                AdminPassword = null
             },
             Verify = false,
             ContentTypeHeader = EapHttpContentType.Create(
-               EapHttpContentType.SupportedMediaType.xml,
-               EapHttpContentType.SupportedCharset.utf8),
+               EapHttpContentType.SupportedMediaType.ApplicationXml,
+               EapHttpContentType.SupportedCharset.Utf8),
             KeepAlive = useHttpKeepAlives,
             GetDelay = getDelay > 0 ? getDelay : 0
          };

@@ -1,10 +1,11 @@
 using MelteRo.Steps.MpsBilling.Core;
 using MelteRo.Steps.MpsBilling.Printers;
 using MelteRo.Steps.MpsBilling.Printers.Common;
-using EapNetworkLib.EapLog;
+using static EapNetworkLib.EapLog;
 using System;
 using System.Diagnostics;
 using System.Xml;
+using EapNetworkLib;
 
 namespace MelteRo.Steps.MpsBilling.Protocols
 {

@@ -279,7 +279,7 @@ namespace MelteRo.Steps.MpsBilling.Protocols
             {
                 Port = 7627,
                 Scheme = Uri.UriSchemeHttps,
-                GetOperation = XmlRestOperationType.Get,
+                GetOperation = XmlRestOperationType.HttpGet,
                 DeviceCredentials =
                 {
                     OAuthToken = Credentials.OAuthToken,

@@ -10,7 +10,6 @@ namespace MelteRo.Steps.MpsBilling.Printers.Common
     using System;
     using System.Xml.Serialization;
 
-    using EapNetworkLib.DataXmlSchema;
 
 
 

@@ -1,0 +1,18 @@
+using System;
+
+namespace McoCommonLib.MCObjectModel
+{
+    /// <summary>
+    /// Reads the type part of an absolute MCO identifier ("type:ticket:id").
+    /// </summary>
+    public static class IdentifierTypeExtensions
+    {
+        /// <summary>
+        /// The identifier type named by the text, in any case; throws for a name that is no IdentifierType.
+        /// </summary>
+        public static IdentifierType ToIdentifierType(this string identifierType)
+        {
+            return (IdentifierType)Enum.Parse(typeof(IdentifierType), identifierType.Trim(), true);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXVEVO.JamServices.Libraries.Wpp
+{
+    public enum EntityUriResponseStatus
+    {
+        Found,
+        NotFound,
+        Failed
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using EapNetworkLib;
+using McoCommonLib.MCObjectModel;
+using McoTranslation.Message;
+using MelteRo;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// MelteRo (001) with its XML repository (040): the MCO device request job, typed configuration item values
+    /// read through BindingItems.xml, and package tickets built from PackageDocumentDescriptions.xml.
+    /// One class, so the singletons that load the XML data once see the data written here first.
+    /// </summary>
+    public class MelteRoTests
+    {
+        private static readonly string DataDirectory = CreateDataDirectory();
+
+        private static string CreateDataDirectory()
+        {
+            string dataRoot = Path.Combine(Path.GetTempPath(), "melte-tests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            string directory = Path.Combine(dataRoot, "eap", "xml") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(directory);
+            File.WriteAllText(directory + "BindingItems.xml",
+                @"<ozbind:BindingItems xmlns:ozbind='urn:test:binding' xmlns:ozdevice='urn:test:device'>
+                    <ozbind:ConfigurationItem ozbind:Id='Copies'>
+                      <ozbind:ValueType>Int</ozbind:ValueType>
+                      <ozbind:ValueContents>List</ozbind:ValueContents>
+                    </ozbind:ConfigurationItem>
+                    <ozbind:ConfigurationItem ozbind:Id='Duplex'>
+                      <ozbind:ValueType>Bool</ozbind:ValueType>
+                      <ozbind:ValueContents>Value</ozbind:ValueContents>
+                      <ozbind:ItemDependencies><ozbind:ItemDependency>Copies</ozbind:ItemDependency></ozbind:ItemDependencies>
+                    </ozbind:ConfigurationItem>
+                  </ozbind:BindingItems>");
+            File.WriteAllText(directory + "PackageDocumentDescriptions.xml",
+                @"<PackageDocumentDescriptions xmlns='urn:test:packages'>
+                    <Package id='Margins'>
+                      <Document id='Set' default='true'><m:Margins xmlns:m='urn:test:device'><m:To><ValueHint name='ToHeader' type='StringType'/></m:To><m:Top><ValueHint name='TopMargin' type='StringType'/></m:Top><m:Bottom><ValueHint name='BottomMargin' type='StringType'/></m:Bottom><m:Tray><ValueHint name='Trays' type='StringListType'/></m:Tray></m:Margins></Document>
+                    </Package>
+                  </PackageDocumentDescriptions>");
+            EapDeviceManager.InitializeDirectories(AppDomain.CurrentDomain.BaseDirectory, dataRoot, Path.Combine(dataRoot, "log") + Path.DirectorySeparatorChar);
+            return dataRoot;
+        }
+
+        [Fact]
+        public void McoDeviceRequest_RunsOnTheDeviceManagerAndCompletes()
+        {
+            Assert.NotNull(DataDirectory);
+            var request = new McoDeviceRequest(
+                new DeviceInformation { DeviceAddress = "127.0.0.1", DeviceCredentials = new DeviceCredentials(), RequestOperationType = RequestOperationType.Get },
+                new List<Mco> { new Mco("DeviceName") })
+            { Options = new RequestOptions { EnablePrePing = false } };
+            Guid completedId = Guid.Empty;
+            request.DeviceRequestHandler.McoDeviceRequestCompleted += (sender, e) => completedId = e.McoDeviceRequestId;
+
+            Assert.True(request.GetResponseAsync(CancellationToken.None).Wait(60000));
+
+            Assert.Equal(request.Id, completedId);
+            McoDeviceResponse response = request.GetRequestedMcoDeviceResponse();
+            Assert.NotNull(response);
+            Assert.Contains(response.McoResponses.Keys, mco => mco.Name == "DeviceName");
+        }
+
+        [Fact]
+        public void ConfigItemTypedValue_FollowsTheBindingItemTypes()
+        {
+            var copies = new ConfigItem("Copies", "1|2|3");
+            var duplex = new ConfigItem("Duplex", "True");
+
+            Assert.Equal(new List<object> { 1, 2, 3 }, (List<object>)copies.TypedValue);
+            Assert.Equal(true, duplex.TypedValue);
+            MelteRo.Binding.ItemConfigOz duplexItem;
+            Assert.True(MelteRo.Binding.BindingFactory.Instance.GetConfigItem("Duplex", out duplexItem));
+            Assert.True(duplexItem.IsDependentItem);
+            Assert.Equal(new[] { "Copies" }, duplexItem.ItemDependencies);
+        }
+
+        [Fact]
+        public void SetXmlTicket_FillsThePackageDocument()
+        {
+            var device = new DeviceAddress { HostAddress = "127.0.0.1" };
+            var settings = new List<XmlRestSetting>
+            {
+                new XmlRestSetting("/margins", "/m:Margins/m:Top", null, "Margins.Set.TopMargin", "10"),
+                new XmlRestSetting("/margins", "/m:Margins/m:Tray", null, "Margins.Set.Trays", "A4|Letter"),
+            };
+
+            XDocument ticket = new XmlRestManager().GenerateSetXmlTicket(device, settings);
+
+            XNamespace m = "urn:test:device";
+            Assert.Equal("10", ticket.Root.Element(m + "Top").Value);
+            Assert.Equal(string.Empty, ticket.Root.Element(m + "Bottom").Value);
+            Assert.Equal(new[] { "A4", "Letter" }, ticket.Root.Elements(m + "Tray").Select(e => e.Value));
+            Assert.Equal("https://127.0.0.1:443/margins", ticket.Root.Element(m + "To").Value);
+        }
+
+        [Fact]
+        public void McoGetRequest_NeedsAFamilyOrAModel()
+        {
+            var response = (McoGetResponse)new McoGetRequest(MCFamily.Unknown, null).GetResponse();
+
+            Assert.Equal(ResponseResultCode.Failed, response.ResponseResultCode);
+            Assert.Equal(ResponseResultReason.UnknownMCFamilyAndEmptyOrNullDeviceModelName, response.ResponseResultReason);
+            Assert.Empty(response.Mcos);
+        }
+    }
+}
