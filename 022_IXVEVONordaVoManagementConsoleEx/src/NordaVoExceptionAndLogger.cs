@@ -40,7 +40,29 @@ namespace IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging
 
         NordaVoThrowNewExceptionPolicy = 0,
 
-        NordaVoNotifyRethrowExceptionPolicy = 1
+        NordaVoNotifyRethrowExceptionPolicy = 1,
+
+        // Names used by callers from other versions. Each one logs and leaves the rethrow to the
+        // caller, so it is the notify-rethrow policy under another name.
+        LOG_AND_SUPPRESS = NordaVoNotifyRethrowExceptionPolicy,
+        NotifyRethrow = NordaVoNotifyRethrowExceptionPolicy,
+        LogOnlyPolicy = NordaVoNotifyRethrowExceptionPolicy,
+        Default = NordaVoNotifyRethrowExceptionPolicy,
+        ClientPublicMethods = NordaVoNotifyRethrowExceptionPolicy,
+        LogAndComponentRethrow = NordaVoNotifyRethrowExceptionPolicy,
+        RethrowExceptionPolicy = NordaVoNotifyRethrowExceptionPolicy,
+        Rethrow = NordaVoNotifyRethrowExceptionPolicy,
+        UIPolicy = NordaVoNotifyRethrowExceptionPolicy,
+        Policy = NordaVoNotifyRethrowExceptionPolicy,
+        ExceptionPolicyEntry = NordaVoNotifyRethrowExceptionPolicy,
+        AppSuperStop = NordaVoNotifyRethrowExceptionPolicy,
+        ReThrow = NordaVoNotifyRethrowExceptionPolicy,
+        PublicFacingExceptionPolicy = NordaVoNotifyRethrowExceptionPolicy,
+        Notify = NordaVoNotifyRethrowExceptionPolicy,
+        LogAndRethrow = NordaVoNotifyRethrowExceptionPolicy,
+        LogAndNotify = NordaVoNotifyRethrowExceptionPolicy,
+        ClientPolicy = NordaVoNotifyRethrowExceptionPolicy,
+        General = NordaVoNotifyRethrowExceptionPolicy
 
     }
 
@@ -64,6 +86,39 @@ namespace IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging
         Audit = 2,
 
         Error = 3,
+
+        // Names used by callers from other versions, each joined to the level it stands for:
+        // tracing, debug and informational names log as Information (general log, DEBUG mode
+        // only), error and exception names as Error.
+        General = Information,
+        GeneralInformation = Information,
+        Info = Information,
+        INFO = Information,
+        Informational = Information,
+        Informational_Msg = Information,
+        General_Msg = Information,
+        Debug = Information,
+        debug = Information,
+        TRACE = Information,
+        Trace = Information,
+        Verbose = Information,
+        VerboseLevel = Information,
+        EnterExit = Information,
+        FunctionEntryExit = Information,
+        functionEntryExit = Information,
+        Flow = Information,
+        Other = Information,
+        APPLICATION = Information,
+        Computer = Information,
+        HttpHandlerApplication = Information,
+        Confidential = Audit,
+        ERROR = Error,
+        error = Error,
+        ErrorLevel = Error,
+        Error_Msg = Error,
+        Exception = Error,
+        ExceptionLevel = Error,
+        Emergency = Error
 
     }
 

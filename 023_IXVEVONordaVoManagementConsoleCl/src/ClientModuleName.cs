@@ -24,6 +24,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         RegistrationManager,
         Scheduler,
         VersionManager,
-        ClientService
+        ClientService,
+        // The name the executer of another version reports under.
+        ExecutorModule = Executer
     }
 }

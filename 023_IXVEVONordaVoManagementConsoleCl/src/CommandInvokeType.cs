@@ -8,6 +8,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         COMMAND = 0,
         SYSTEMTRAY,
         STANDALONE,
-
+        AgentLite
     }
 }

@@ -16,7 +16,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         Pending,
         InProgress,
         Completed,
-        Error
+        Error,
+        // Names other versions use for the same states.
+        NotStarted = Pending,
+        NotInitiated = Pending,
+        New = Pending,
+        Done = Completed,
+        Success = Completed,
+        Failed = Error
     }
 
     /// <summary>
@@ -47,7 +54,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         /// <summary>
         /// Update already downloaded and ready for Reinstallation.
         /// </summary>
-        ReInstall
+        ReInstall,
+        // Names other versions use for the same states.
+        NotSet = NoInformation,
+        InstallationNotRequired = UpdatesNotRequired,
+        InstallationRequired = UpdatesAvailable,
+        AbortInstallationAsMaxDownloadExceeded = UpdateLimitCrossed,
+        CurrentVersionNotFound = VersionNotFound,
+        ReInstallationRequired = ReInstall,
+        PushErrorInformation
     }
 
     /// <summary>
@@ -127,7 +142,35 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
          /// <summary>
         /// Error related to File extraction failed
         /// </summary>
-        FileExtractFailed
+        FileExtractFailed,
+        // Names other versions use for the same errors.
+        None = NoError,
+        NotSet = NoError,
+        ChecksumError = ChecksumFailed,
+        SignatureFailed = InvalidSignature,
+        JAMCRegisterationFailure = JAMCRegistrationFailure,
+        PermissionDenied = AccessDenied,
+        // Errors other versions report that have no name here yet.
+        ArgumentError = FileExtractFailed + 1,
+        ConnectionRefused,
+        CurrentVersionNotFound,
+        DecryptionFailed,
+        DownloadCompletionAccessDeniedError,
+        DownloadCompletionError,
+        DownloadCompletionFileNotFoundError,
+        DownloadFileSizeNotMatch,
+        ExecuteQuarantineFailed,
+        InstallationExecutionException,
+        InvalidDownloadSite,
+        InvalidNordaVoDownloadUrl,
+        MaximumDownloadCountExceeded,
+        QuarantineFilesAlreadyAvailable,
+        ServerConnectionFailed,
+        SocketConnectionClosed,
+        TimeoutOccurred,
+        ValidationFailed,
+        ZipExtractionFailed,
+        ZipFileNotFound
     }
 
     /// <summary>
@@ -146,7 +189,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         /// <summary>
         /// Warning event
         /// </summary>
-        Warning
+        Warning,
+        // Event types other versions report.
+        Operation,
+        Success,
+        Update
     }
 
     #endregion

@@ -1,9 +1,6 @@
 using System.Web.Http;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using System.Net.Http;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {

@@ -729,13 +729,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 		{
             NordaVoExceptionAndLogger.Log(NordavoLogCategory.VerboseLevel, "::ConnectorClient:SerializeAsync");
 
-            return JsonConvert.SerializeObjectAsync(
+            // Json.NET 13 has no SerializeObjectAsync; the serialization runs as a task instead.
+            return Task.Run(() => JsonConvert.SerializeObject(
 				value,
 				Formatting.Indented,
 				new JsonSerializerSettings
 				{
 					ContractResolver = new CamelCasePropertyNamesContractResolver()
-				});
+				}));
 		}
 
         //Converting normal string to secure string

@@ -1,11 +1,6 @@
 using System.Windows;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using Microsoft.Practices.Prism.Events;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.HttpClient;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 using System.Net.Http;
 using System.ServiceModel;
 

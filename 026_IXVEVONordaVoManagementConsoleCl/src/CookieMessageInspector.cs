@@ -5,7 +5,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
     using System;
     using System.ServiceModel.Channels;
     using System.ServiceModel.Dispatcher;
-    using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Controllers;
     using System.Net;
     using System.Globalization;
 

@@ -1,9 +1,5 @@
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
 using System.Windows;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.HttpClient;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {

@@ -1,19 +1,7 @@
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Events;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
-using IXVEVO.NordaVo.MC.Logging;
 using Microsoft.Practices.Prism.Events;
 using System.Windows.Controls;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
 using System.Windows;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.HttpClient;
-using IXVEVO.NordaVo.MC.Security.Cryptography;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {

@@ -9,7 +9,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 
     using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
     using System.ServiceModel;
-    using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Controllers;
 
     /// <summary>
     /// Serves both as the configuration element and as the endpoint behavior, so an endpoint's

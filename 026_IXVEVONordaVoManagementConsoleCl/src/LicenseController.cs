@@ -1,10 +1,6 @@
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
 using Microsoft.Practices.Prism.Events;
 using System.Data.SqlClient;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {

@@ -1,11 +1,6 @@
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using Microsoft.Practices.Prism.Events;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
 using System.Windows;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {

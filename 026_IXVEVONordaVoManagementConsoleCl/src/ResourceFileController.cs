@@ -1,8 +1,4 @@
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
-using static IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils.CommonEnums;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {

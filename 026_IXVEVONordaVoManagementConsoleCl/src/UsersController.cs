@@ -1,19 +1,11 @@
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Events;
 using System.ServiceModel;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
 using System.Xml.Serialization.Configuration;
 using System.Data.SqlClient;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
 using System.ComponentModel.Design;
 using System.Net.Http;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.HttpClient;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 using Microsoft.Practices.Prism.Events;
-using IXVEVO.NordaVo.MC.Logging;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
+using NotificationPayLoad = IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using IXVEVO.NordaVo.ManagementConsole.Security;
@@ -675,7 +676,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::BITSWrapper:ExtractDownloadedFile(string)");
                 if (!string.IsNullOrEmpty(filePath))
                 {
-                    filePath = string.Format("\"{0}\"", filePath);
+                    // The program name goes unquoted: the framework quotes it where the platform
+                    // needs it, and Mono finds no file under a name with quotes in it.
                     string path = string.Format("\"{0}\"", this.destinationPath);
                     string parameter = "-y" + " -o" + path;
                     var proc = new Process

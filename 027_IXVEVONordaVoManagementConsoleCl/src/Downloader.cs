@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using BitsWrapper = SharpBITS.Base;
 using System.Threading;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager;

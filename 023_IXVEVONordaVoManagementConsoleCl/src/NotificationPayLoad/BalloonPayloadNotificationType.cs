@@ -7,6 +7,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
     {
         Information = 0,
         Warning,
-        Error
+        Error,
+        // Names other versions use.
+        ErrorMessage = Error,
+        NewError = Error,
+        WindowOpen
     }
 }

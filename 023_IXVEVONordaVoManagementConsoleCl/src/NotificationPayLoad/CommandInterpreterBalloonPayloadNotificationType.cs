@@ -7,6 +7,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
     {
         Information = 0,
         Warning,
-        Error
+        Error,
+        OkayCancelChoice
     }
 }

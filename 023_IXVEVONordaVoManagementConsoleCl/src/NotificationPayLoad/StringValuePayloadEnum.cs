@@ -59,6 +59,55 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
         /// NotifyToStopWeeklyScheduler.
         /// </summary>
         NotifytoStartWeeklyScheduler,
-        NotifyToStopWeeklyScheduler
+        NotifyToStopWeeklyScheduler,
+        // Members used by callers from other versions, added at the end so earlier codes keep
+        // their values.
+        AdminUpdateAutotimer,
+        BackupRestoreRegistryValue,
+        CheckForUpdateDownloads,
+        CommandResult,
+        CommandUpdater,
+        DuplexConnect,
+        DuplexDisConnect,
+        HPMessage,
+        HeartBeat,
+        InitializeEverydayScheduler,
+        InitializeHeartbeat,
+        InstallationAlreadyInProgress,
+        InstallationRegistryValue,
+        KillEverydayScheduler,
+        KillMonthlyScheduler,
+        LOADWEPPLUGIN,
+        LSR_CancelOff,
+        LicenseNotification,
+        LogOut,
+        ModuleCheckInProgressPayload,
+        NewVersionRelease,
+        ProceedInstallation,
+        ProvisioningUpdater,
+        ReInitializeTaskAndFireHeartBeat,
+        ReStartScheduler,
+        RebootSystem,
+        RebootSystemPostInstall,
+        RefreshContractMenu,
+        Repicked,
+        STARTJAMSETTINGWIZARD,
+        STARTJAVAAPP,
+        SendCommandForUserAction,
+        SendServerConfig,
+        StartMonthlyScheduler,
+        StartScheduler,
+        UpdateJamConfig,
+        UpdatePackPath,
+        UpdateXmlDownloadPayload,
+        UploadFile,
+        UserLoggedIn,
+        VersionInfoObject,
+        WaitingTimeofInstallation,
+        // Heartbeat listens under this name for what ConfigManager publishes as InitializeHeartbeat.
+        StartHeartbeat = InitializeHeartbeat,
+        // WeeklyScheduler (once the monthly scheduler) starts under this name on what Heartbeat
+        // publishes as StartMonthlyScheduler when the month changes.
+        WeeklyScheduler = StartMonthlyScheduler
     }
 }

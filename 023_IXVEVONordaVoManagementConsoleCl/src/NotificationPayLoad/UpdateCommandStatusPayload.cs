@@ -17,7 +17,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
             InProcess = 5,// The command is triggered by command interpreter.
             ProcessCompleted = 6,// Command completed.
             ProcessFailed = 7,//Command is not successfully completed.
-            ProcessTimedOut = 8 //If provided timeout has elapsed while executing the specified command.
+            ProcessTimedOut = 8, //If provided timeout has elapsed while executing the specified command.
+            // Names the command interpreter of another version uses for the same states.
+            Accepted = CommandAccepted,
+            Repicked = CommandPicked,
+            Success = ProcessCompleted,
+            Failed = ProcessFailed,
+            Error = ProcessFailed,
+            NotAccepted = 9,
+            SuccessWithResultFile = 10
         }
 
         /// <summary>

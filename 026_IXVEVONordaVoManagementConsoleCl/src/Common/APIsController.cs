@@ -1,12 +1,7 @@
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Constants;
-using IXVEVO.NordaVo.ManagementConsole.Client.Controller.Constants;
 using System.Net.Http;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
 using System.Web.Http;
 using Newtonsoft.Json;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.HttpClient;
 using System.Web.Http.Results;
 
 

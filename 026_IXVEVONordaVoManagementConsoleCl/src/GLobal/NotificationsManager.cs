@@ -1,8 +1,4 @@
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Events;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Utils;
-using IXVEVO.NordaVo.MC.Logging;
-using IXVEVO.NordaVo.MC.NotificationManager;
 using Microsoft.Practices.Prism.Events;
 using System.IO.Packaging;
 using System.Xml.Serialization;

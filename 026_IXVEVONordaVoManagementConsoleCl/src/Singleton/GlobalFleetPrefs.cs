@@ -1,4 +1,3 @@
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.ModelObjects;
 
 namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller.Singleton
 {

@@ -1,0 +1,10 @@
+// Stand-in for Cassia.ITerminalServicesManager.
+namespace Cassia
+{
+    public interface ITerminalServicesManager
+    {
+        ITerminalServicesSession CurrentSession { get; }
+
+        ITerminalServer GetLocalServer();
+    }
+}
