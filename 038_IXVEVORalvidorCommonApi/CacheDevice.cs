@@ -26,7 +26,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
         public string OcvStatus { get; set; }
         public bool IsActiveDevice { get; set; }
         public bool IsAmvDevice { get; set; }
-        public bool IsMsku { get; set; }
+        public bool? IsMsku { get; set; }
         public bool IsLpdwwSupported { get; set; }
         public bool IsLinkForDeviceSupported { get; set; }
         public bool? IsLinkForDeviceEnabled { get; set; }
@@ -40,6 +40,13 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
         public string MskuLicenseResult { get; set; }
         public DateTime? MskuLicenseTimestamp { get; set; }
         public DateTime? MskuExpiration { get; set; }
+        public DateTime? LastCommTime { get; set; }
+        public string EnhancedTelemetryDataLicenseResult { get; set; }
+        public DateTime? EnhancedTelemetryDataLicenseTimestamp { get; set; }
+        public DateTime? EnhancedTelemetryDataLicenseExpiration { get; set; }
+        public string EnhancedServiceMessagingLicenseResult { get; set; }
+        public DateTime? EnhancedServiceMessagingLicenseTimestamp { get; set; }
+        public DateTime? EnhancedServiceMessagingLicenseExpiration { get; set; }
 
         /// <summary>
         /// Initializes an empty instance.

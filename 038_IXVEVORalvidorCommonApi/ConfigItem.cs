@@ -18,6 +18,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
         /// <summary>The name of a ConfigItemType member.</summary>
         public string ConfigItemType { get; set; }
         public List<string> DependentConfigItems { get; set; }
+        public bool PermitSnap { get; set; }
 
         private readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
 

@@ -9,9 +9,9 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
         public SnmpV1V2Read SnmpV1V2Read { get; set; }
         public SnmpV1V2ReadWrite SnmpV1V2ReadWrite { get; set; }
         public SnmpV3 SnmpV3 { get; set; }
-        public string PjlPassword { get; set; }
-        public string FileSystemPassword { get; set; }
-        public string BootloaderPassword { get; set; }
+        public PasswordCredentials PjlPassword { get; set; }
+        public PasswordCredentials FileSystemPassword { get; set; }
+        public PasswordCredentials BootloaderPassword { get; set; }
         public OAuthCredentials OAuthCredentials { get; set; }
 
         /// <summary>
@@ -46,9 +46,21 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
                 this.SnmpV1V2ReadWrite = new SnmpV1V2ReadWrite { Password = source.SnmpV1V2ReadWrite.Password };
             }
 
-            this.PjlPassword = source.PjlPassword;
-            this.FileSystemPassword = source.FileSystemPassword;
-            this.BootloaderPassword = source.BootloaderPassword;
+            if (source.PjlPassword != null)
+            {
+                this.PjlPassword = new PasswordCredentials { Password = source.PjlPassword.Password };
+            }
+
+            if (source.FileSystemPassword != null)
+            {
+                this.FileSystemPassword = new PasswordCredentials { Password = source.FileSystemPassword.Password };
+            }
+
+            if (source.BootloaderPassword != null)
+            {
+                this.BootloaderPassword = new PasswordCredentials { Password = source.BootloaderPassword.Password };
+            }
+
             if (source.OAuthCredentials != null)
             {
                 this.OAuthCredentials = new OAuthCredentials { Token = source.OAuthCredentials.Token };

@@ -7,7 +7,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
     /// </summary>
     public class RetrieveConnectorSettingsResponse
     {
-        public Dictionary<string, string> Settings { get; set; }
+        public Dictionary<string, string> Settings { get; set; } = new Dictionary<string, string>();
         public State State { get; set; }
     }
 }

@@ -44,6 +44,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
         GetConnectorSettings,
         UpdateConnectorSettings,
         RetrieveLogFiles,
-        ConnectorUpgradeV2
+        ConnectorUpgradeV2,
+        ConnectorRestart
     }
 }

@@ -28,6 +28,31 @@ namespace IXVEVO.Ralvidor.Connector.Base
         /// <summary>
         /// Connector is still in the process of stopping.
         /// </summary>
-        Stopping
+        Stopping,
+
+        /// <summary>
+        /// Connector module is initializing, before it starts.
+        /// </summary>
+        Initializing,
+
+        /// <summary>
+        /// Connector module is not running.
+        /// </summary>
+        NotRunning,
+
+        /// <summary>
+        /// Connector module is turned off by configuration.
+        /// </summary>
+        Off,
+
+        /// <summary>
+        /// Connector module has shut down.
+        /// </summary>
+        Shutdown,
+
+        /// <summary>
+        /// Connector module has started.
+        /// </summary>
+        Started
     }
 }

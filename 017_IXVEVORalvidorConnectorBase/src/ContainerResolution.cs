@@ -462,41 +462,41 @@ namespace IXVEVO.Ralvidor.Connector.Base
                     switch (arg.Key)
                     {
                         case "ENABLEDEFAULTAUTODISCOVERY":
-                            configKey = nameof(config.EnableDefaultAutoDiscovery);
+                            configKey = "EnableDefaultAutoDiscovery";
                             bool enableAutoDiscovery;
                             // Anything that doesn't parse as true is stored as "False": "TRUE"
                             // gives "True", while "yes" gives "False".
                             value = (bool.TryParse(arg.Value, out enableAutoDiscovery) && enableAutoDiscovery) ? bool.TrueString : bool.FalseString;
                             break;
                         case "FMSLOCATION":
-                            configKey = nameof(config.RalvidorLocation);
+                            configKey = "RalvidorLocation";
                             break;
                         case "REGISTRATIONKEY":
                             registrationKey = arg.Value;
                             break;
                         case "CUSTOMERSETSNMPRETRIES":
-                            configKey = nameof(config.CustomerSetSnmpRetries);
+                            configKey = "CustomerSetSnmpRetries";
                             break;
                         case "CUSTOMERSETSNMPTIMEOUT":
-                            configKey = nameof(config.CustomerSetSnmpTimeout);
+                            configKey = "CustomerSetSnmpTimeout";
                             break;
                         case "CUSTOMERSETASKFORWORKINTERVAL":
-                            configKey = nameof(config.CustomerSetAskForWorkInterval);
+                            configKey = "CustomerSetAskForWorkInterval";
                             break;
                         case "CUSTOMERSETPOSTWORKRESULTINTERVAL":
-                            configKey = nameof(config.CustomerSetPostWorkResultInterval);
+                            configKey = "CustomerSetPostWorkResultInterval";
                             break;
                         case "CUSTOMERSETINITIALPOLLINGSPREADINTERVAL":
-                            configKey = nameof(config.CustomerSetInitialPollingSpreadInterval);
+                            configKey = "CustomerSetInitialPollingSpreadInterval";
                             break;
                         case "DEVICELISTURI":
-                            configKey = nameof(config.DeviceListUri);
+                            configKey = "DeviceListUri";
                             break;
                         case "DEVICERESULTSURI":
-                            configKey = nameof(config.DeviceResultsUri);
+                            configKey = "DeviceResultsUri";
                             break;
                         case "DEVICERESULTSURIINTERVAL":
-                            configKey = nameof(config.DeviceResultsUriInterval);
+                            configKey = "DeviceResultsUriInterval";
                             break;
                     }
 
@@ -511,7 +511,7 @@ namespace IXVEVO.Ralvidor.Connector.Base
                 // given, not parsed as a Guid.
                 if (!string.IsNullOrWhiteSpace(registrationKey))
                 {
-                    config.SetConfigItem(nameof(config.RegistrationKey), registrationKey);
+                    config.SetConfigItem("RegistrationKey", registrationKey);
                     tracer.InfoMsg("Updated registration key from INI file.");
                 }
             }

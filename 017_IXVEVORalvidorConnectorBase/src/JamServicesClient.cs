@@ -7,9 +7,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using IXVEVO.Ralvidor.Common.Diagnostic;
-using IXVEVO.Ralvidor.Connector.Api.Proxy;
-using IXVEVO.Ralvidor.Connector.Api.Proxy.Diagnostic;
-using IXVEVO.Ralvidor.Connector.Base.Decorators;
 
 namespace IXVEVO.Ralvidor.Connector.Base
 {

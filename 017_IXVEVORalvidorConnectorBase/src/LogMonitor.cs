@@ -1,6 +1,5 @@
 using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Common.Utility;
-using IXVEVO.Ralvidor.Connector.Api.Proxy.Diagnostic;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

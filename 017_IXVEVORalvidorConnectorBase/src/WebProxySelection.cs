@@ -18,6 +18,11 @@ namespace IXVEVO.Ralvidor.Connector.Base
         /// <summary>
         /// A selection value indicating to use an auto-config script
         /// </summary>
-        UseAutoConfigScript
+        UseAutoConfigScript,
+
+        /// <summary>
+        /// A selection value indicating that the user chose no web proxy
+        /// </summary>
+        UseNone
     }
 }

@@ -48,6 +48,34 @@ namespace IXVEVO.Ralvidor.Connector.Base
             Guard.ArgumentNotNull(extension, "extension");
 
             var uriList = new List<Uri>();
+
+            // Mono's Format(true) does not write out distribution points, so elsewhere than on
+            // Windows the URIs are read from the extension's DER value.
+            if (OSPlatform.IsUnix())
+            {
+                var distributionPoints = Org.BouncyCastle.Asn1.X509.CrlDistPoint.GetInstance(
+                    Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(extension.RawData)).GetDistributionPoints();
+                foreach (var point in distributionPoints)
+                {
+                    var names = point.DistributionPointName;
+                    if (names == null || names.PointType != Org.BouncyCastle.Asn1.X509.DistributionPointName.FullName)
+                    {
+                        continue;
+                    }
+
+                    foreach (var name in Org.BouncyCastle.Asn1.X509.GeneralNames.GetInstance(names.Name).GetNames())
+                    {
+                        var text = name.TagNo == Org.BouncyCastle.Asn1.X509.GeneralName.UniformResourceIdentifier ? name.Name.ToString() : null;
+                        if (text != null && text.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+                        {
+                            uriList.Add(new Uri(text));
+                        }
+                    }
+                }
+
+                return uriList.ToArray();
+            }
+
             // URIs are parsed from the multi-line text that Format(true) produces, so the result
             // depends on how the platform formats this extension.
             string[] lines = extension.Format(true).Split(new[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);

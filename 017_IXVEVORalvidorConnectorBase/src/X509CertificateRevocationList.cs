@@ -72,6 +72,13 @@ namespace IXVEVO.Ralvidor.Connector.Base
         {
             Guard.ArgumentNotNullOrEmpty(fileName, "fileName");
 
+            // crypt32 is Windows only: elsewhere the CRL is read with BouncyCastle.
+            if (IXVEVO.Ralvidor.Common.Utility.OSPlatform.IsUnix())
+            {
+                ImportManaged(System.IO.File.ReadAllBytes(fileName));
+                return;
+            }
+
             // Both pointers start at zero so the finally block frees only what was actually
             // allocated.
             IntPtr pCrlContext = IntPtr.Zero;
@@ -135,6 +142,12 @@ namespace IXVEVO.Ralvidor.Connector.Base
             // An empty array is not rejected here; CryptQueryObject then fails and a
             // Win32Exception is thrown.
             Guard.ArgumentNotNull(rawData, "rawData");
+
+            if (IXVEVO.Ralvidor.Common.Utility.OSPlatform.IsUnix())
+            {
+                ImportManaged(rawData);
+                return;
+            }
 
             GCHandle pinnedBytesHandle = default(GCHandle);
             GCHandle pinnedBlobHandle = default(GCHandle);
@@ -313,6 +326,56 @@ namespace IXVEVO.Ralvidor.Connector.Base
             {
                 Extensions.Add(GetX509ExtensionFromNativePointer(pExtension));
                 pExtension = (IntPtr)(pExtension.ToInt64() + Marshal.SizeOf(typeof(NativeMethods.CERT_EXTENSION)));
+            }
+        }
+
+        /// <summary>
+        /// Reads a DER encoded CRL without crypt32, giving the same serial numbers (uppercase
+        /// big-endian hex of the encoded integer) and extensions as the native path.
+        /// </summary>
+        private void ImportManaged(byte[] rawData)
+        {
+            Org.BouncyCastle.X509.X509Crl crl;
+            try
+            {
+                crl = new Org.BouncyCastle.X509.X509CrlParser().ReadCrl(rawData);
+            }
+            catch (Exception ex)
+            {
+                throw new Win32Exception(ex.Message);
+            }
+
+            if (crl == null)
+            {
+                throw new Win32Exception("The data holds no CRL.");
+            }
+
+            var entries = crl.GetRevokedCertificates();
+            if (entries != null)
+            {
+                foreach (Org.BouncyCastle.X509.X509CrlEntry entry in entries)
+                {
+                    RevocationEntries.Add(new X509CertificateRevocationEntry
+                    {
+                        SerialNumber = BitConverter.ToString(entry.SerialNumber.ToByteArray()).Replace("-", string.Empty)
+                    });
+                }
+            }
+
+            AddManagedExtensions(crl, crl.GetCriticalExtensionOids(), true);
+            AddManagedExtensions(crl, crl.GetNonCriticalExtensionOids(), false);
+        }
+
+        private void AddManagedExtensions(Org.BouncyCastle.X509.X509Crl crl, System.Collections.ICollection oids, bool critical)
+        {
+            if (oids == null)
+            {
+                return;
+            }
+
+            foreach (string oid in oids)
+            {
+                Extensions.Add(new X509Extension(oid, crl.GetExtensionValue(new Org.BouncyCastle.Asn1.DerObjectIdentifier(oid)).GetOctets(), critical));
             }
         }
 

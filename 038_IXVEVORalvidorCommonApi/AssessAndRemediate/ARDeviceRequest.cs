@@ -9,7 +9,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy.AssessAndRemediate
     public class ARDeviceRequest
     {
         public DeviceIdentifier DeviceIdentifier { get; set; }
-        public IEnumerable<ConfigItem> ConfigItems { get; set; }
+        public IEnumerable<ARConfigItem> ConfigItems { get; set; }
         public List<string> GetOnlyConfigItems { get; set; }
         public List<string> SetOnlyConfigItems { get; set; }
         public Dictionary<string, string> AssessAndRemediateConfigItemMap { get; set; }

@@ -11,7 +11,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy.Poller
         public long DevicePollingWorkId { get; set; }
         public AROperationType OperationType { get; set; }
         public List<long> DeviceIds { get; set; }
-        public List<ConfigItem> ConfigItems { get; set; }
+        public List<AssessAndRemediate.ARConfigItem> ConfigItems { get; set; }
         public List<string> GetOnlyConfigItems { get; set; }
         public List<string> SetOnlyConfigItems { get; set; }
         public Dictionary<string, string> AssessAndRemediateConfigItemMap { get; set; }

@@ -1,13 +1,18 @@
 // Stand-in for Microsoft.AspNet.WebApi.Owin's UseWebApi: each request becomes an HttpRequestMessage
 // sent through Web API's HttpServer for the given configuration; the answer is copied to the OWIN
-// response. A request that matches no route goes on to the next middleware.
+// response. A request that matches no route goes on to the next middleware. Controller types are found
+// by Web API's own rule, skipping the types of loaded assemblies that Mono can't load (Mono throws
+// TypeLoadException for them, and Web API's resolver would answer every request with 500).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http;
+using System.Web.Http.Controllers;
+using System.Web.Http.Dispatcher;
 using System.Web.Http.Hosting;
 using Microsoft.Owin;
 
@@ -17,6 +22,7 @@ namespace Owin
     {
         public static IAppBuilder UseWebApi(this IAppBuilder builder, HttpConfiguration configuration)
         {
+            configuration.Services.Replace(typeof(IHttpControllerTypeResolver), new LoadableControllerTypeResolver());
             var invoker = new HttpMessageInvoker(new HttpServer(configuration));
             return builder.Use((context, next) => Invoke(invoker, context, next));
         }
@@ -59,6 +65,41 @@ namespace Owin
                         await response.Content.CopyToAsync(context.Response.Body).ConfigureAwait(false);
                     }
                 }
+            }
+        }
+    
+        private sealed class LoadableControllerTypeResolver : DefaultHttpControllerTypeResolver
+        {
+            public override ICollection<Type> GetControllerTypes(IAssembliesResolver assembliesResolver)
+            {
+                var controllerTypes = new List<Type>();
+                foreach (var assembly in assembliesResolver.GetAssemblies().Where(a => a != null && !a.IsDynamic))
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (System.Reflection.ReflectionTypeLoadException e)
+                    {
+                        types = e.Types;
+                    }
+                    catch (TypeLoadException)
+                    {
+                        continue;
+                    }
+                    foreach (var type in types)
+                    {
+                        try
+                        {
+                            if (type != null && type.IsVisible && IsControllerTypePredicate(type)) controllerTypes.Add(type);
+                        }
+                        catch (TypeLoadException)
+                        {
+                        }
+                    }
+                }
+                return controllerTypes;
             }
         }
     }

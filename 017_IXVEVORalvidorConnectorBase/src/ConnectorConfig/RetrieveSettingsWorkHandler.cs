@@ -61,15 +61,17 @@ namespace IXVEVO.Ralvidor.Connector.Base.ConnectorConfig
                 response = await RetrieveConfigSettingsAsync(request.RequestedSettings);
             }
 
-            // When the cloud tagged the work with a descriptor, the result is posted twice: once
-            // to the descriptor's event handler and once as the ordinary work result.
+            // When the cloud tagged the work with a descriptor, the result goes to the
+            // descriptor's event handler; otherwise it is the ordinary work result.
             string descriptor;
             if (correlationData.TryGetValue(CorrelationDataKeys.DescriptorKey, out descriptor))
             {
                 this.PostResult(descriptor, correlationData, response);
             }
-
-            this.PostResult(correlationData, response);
+            else
+            {
+                this.PostResult(correlationData, response);
+            }
         }
 
         /// <summary>

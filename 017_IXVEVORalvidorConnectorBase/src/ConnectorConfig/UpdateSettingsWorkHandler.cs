@@ -96,8 +96,10 @@ namespace IXVEVO.Ralvidor.Connector.Base.ConnectorConfig
             {
                 this.PostResult(descriptor, correlationData, response);
             }
-
-            this.PostResult(correlationData, response);
+            else
+            {
+                this.PostResult(correlationData, response);
+            }
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using IXVEVO.Ralvidor.Common.Diagnostic;
-using IXVEVO.Ralvidor.Common.SecurityLibrary;
 using IXVEVO.Ralvidor.Common.Utility;
 
 namespace IXVEVO.Ralvidor.Connector.Base.Crypto

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using IXVEVO.Ralvidor.Common.Diagnostic;
-using IXVEVO.Ralvidor.Common.SecurityLibrary;
 using IXVEVO.Ralvidor.Common.Utility;
 
 

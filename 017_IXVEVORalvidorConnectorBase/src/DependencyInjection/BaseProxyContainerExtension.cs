@@ -7,8 +7,10 @@ namespace IXVEVO.Ralvidor.Connector.Base.DependencyInjection
     using IXVEVO.Ralvidor.Common.Utility;
     using IXVEVO.Ralvidor.Connector.Base.Web;
     using Microsoft.AspNet.SignalR.Hubs;
-    using Microsoft.Practices.ObjectBuilder2;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
+    using Unity.Injection;
+    using Unity.Lifetime;
     using SDA;
     using Web.External;
 
@@ -43,8 +45,7 @@ namespace IXVEVO.Ralvidor.Connector.Base.DependencyInjection
                 .RegisterType<ILocalNetworkInfo, LocalNetworkInfo>()
                 .RegisterType<IFirmwareCache, FirmwareCache>(new ContainerControlledLifetimeManager())
                 .RegisterInstance<IConfigFile>(ConfigFile.Instance)
-                .RegisterType<IConnectorModule, Connector>("connector",
-                    new InjectionFactory(c => c.Resolve<IConnector>()));
+                .RegisterFactory<IConnectorModule>("connector", c => c.Resolve<IConnector>());
 
             this.Container.RegisterType<IDirectory, DirectoryWrapper>()
                 .RegisterType<IFile, FileWrapper>()
@@ -147,15 +148,13 @@ namespace IXVEVO.Ralvidor.Connector.Base.DependencyInjection
 
             // Unlike the diagnostics list, this factory runs at resolve time. Handlers registered
             // after this line, including the cloud config handlers, are still picked up.
-            this.Container.RegisterType<IEnumerable<IWorkHandler>, List<IWorkHandler>>(
-                new InjectionFactory(c => c.ResolveAll<IWorkHandler>()));
+            this.Container.RegisterFactory<IEnumerable<IWorkHandler>>(c => c.ResolveAll<IWorkHandler>());
 
             // WorkResultResponder is container-controlled. The named module below resolves through
             // the interface, so both registrations give the same instance.
             this.Container.RegisterType<IWorkResultResponderConfig, WorkResultResponderConfig>()
                 .RegisterType<IWorkResultResponder, WorkResultResponder>(new ContainerControlledLifetimeManager())
-                .RegisterType<IConnectorModule, WorkResultResponder>("workResultResponder",
-                    new InjectionFactory(c => c.Resolve<IWorkResultResponder>()));
+                .RegisterFactory<IConnectorModule>("workResultResponder", c => c.Resolve<IWorkResultResponder>());
 
             this.RegisterConnectorWorkTypes();
             this.RegisterGetSettingsWorkTypes();

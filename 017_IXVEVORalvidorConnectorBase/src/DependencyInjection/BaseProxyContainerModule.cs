@@ -1,7 +1,7 @@
 namespace IXVEVO.Ralvidor.Connector.Base.DependencyInjection
 {
     using Common.DependencyInjection;
-    using Microsoft.Practices.Unity;
+    using Unity.Extension;
 
     /// <summary>
     /// Hands the base connector registrations to a container as one module.

@@ -52,9 +52,8 @@ namespace IXVEVO.Ralvidor.Connector.Base.GetSettings
 
             if (IsRequestValid(request))
             {
-                // The synchronizer's result response is built but discarded; nothing is posted to
-                // the responder from this handler.
-                await RetrieveConnectorConfigurationSettingsAsync(request.RequestUrl);
+                var response = await RetrieveConnectorConfigurationSettingsAsync(request.RequestUrl);
+                PostResult(correlationData, response);
             }
             else
             {

@@ -9,7 +9,6 @@ using System.Web.Http.Description;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Common.Utility;
-using IXVEVO.Ralvidor.Connector.Base.Utilities;
 using IXVEVO.Ralvidor.Connector.Base.Web.External;
 
 namespace IXVEVO.Ralvidor.Connector.Base.Web

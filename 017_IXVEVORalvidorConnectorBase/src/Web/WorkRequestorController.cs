@@ -1,5 +1,4 @@
 using IXVEVO.Ralvidor.Common.Diagnostic;
-using IXVEVO.Ralvidor.Common.Code.ErrorHandling.Exceptions;
 using IXVEVO.Ralvidor.Common.Code.EventRouter;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Utility;

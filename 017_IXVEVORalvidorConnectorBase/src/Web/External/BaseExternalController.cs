@@ -4,8 +4,6 @@ using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Common.Utility;
 using System.Web.Http.Filters;
 using IXVEVO.Ralvidor.Connector.Base.Web;
-using IXVEVO.Ralvidor.Common.Code.Security;
-using IXVEVO.Ralvidor.Common.Code.Authentication;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using System.Net.Http;
 using Microsoft.Owin;

@@ -9,7 +9,6 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web.External
     using Microsoft.Owin.Hosting;
     using Common.Diagnostic;
     using Common.Utility;
-    using Microsoft.Practices.Unity;
     using Owin;
     using SDA;
 

@@ -1,0 +1,9 @@
+namespace IXVEVO.Ralvidor.Connector.Base
+{
+    /// <summary>
+    /// A diagnostic of the connector's configuration.
+    /// </summary>
+    public interface IConfigurationDiagnostic : IDiagnostic
+    {
+    }
+}
