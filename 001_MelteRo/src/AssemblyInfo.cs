@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 [assembly: AssemblyTitle("MelteRo")]
 [assembly: AssemblyDescription("MelteRo")]
@@ -8,3 +9,4 @@ using System.Reflection;
 
 [assembly: AssemblyVersion("3.122.3.0")]
 [assembly: AssemblyFileVersion("3.122.3.0")]
+[assembly: InternalsVisibleTo("Tests")]

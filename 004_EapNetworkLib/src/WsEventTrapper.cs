@@ -4,6 +4,7 @@ using System.Threading;
 using System.Xml.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
 using System.Collections.Generic;
 
 using System.Linq;
@@ -21,8 +22,9 @@ namespace EapNetworkLib
         [ServiceContract(Namespace = "http://www.hp.com/schemas/imaging/con/service/devicealerts/2009/06/16")]
         public interface IEventSink
         {
-            [OperationContract(Action = "*")]
-            ResponseMessage DeviceEvent(Message message);
+            // Message in and out: Mono's WCF dispatches an Action="*" operation only in this untyped form.
+            [OperationContract(Action = "*", ReplyAction = "*")]
+            Message DeviceEvent(Message message);
         }
 
         [ServiceBehavior(AddressFilterMode = AddressFilterMode.Any)]
@@ -36,7 +38,7 @@ namespace EapNetworkLib
             /// Runs on a WCF thread. It queues the event under the queue lock and signals the
             /// consumer, then replies straight away.
             /// </summary>
-            public ResponseMessage DeviceEvent(Message message)
+            public Message DeviceEvent(Message message)
             {
                 Log.Debug("WsEventSink: DeviceEvent called");
                 var retVal = new EventInfo();
@@ -56,7 +58,8 @@ namespace EapNetworkLib
                     Instance.EnqueueTrigger.Set();
                 }
 
-                return new ResponseMessage("WsEventSink: Message processed");
+                return TypedMessageConverter.Create(typeof(ResponseMessage), message.Headers.Action + "Response", new XmlSerializerFormatAttribute())
+                    .ToMessage(new ResponseMessage("WsEventSink: Message processed"), message.Version);
             }
         }
         // define message wrappers for serialization. Needed since we cannot pass MessageBodyMember wrapped string and int.

@@ -108,7 +108,8 @@ namespace MelteRo
     public enum RequestOperationType
     {
         Get,
-        Set
+        Set,
+        ToBeDetermined
     }
 
     public enum RequestStatusCode

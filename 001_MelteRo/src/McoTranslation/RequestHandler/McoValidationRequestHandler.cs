@@ -231,7 +231,7 @@ namespace McoTranslation.RequestHandler
                         // Set-style requests need write access plus value and constraint
                         // validation. Evaluate and GetMetadata skip all of this and take the
                         // supported value instead.
-                        if (ValidationType.GetMetadata != mcoValidationRequest.ValidationFor
+                        if (ValidationType.Get != mcoValidationRequest.ValidationFor
                             && ValidationType.GetMetadata != mcoValidationRequest.ValidationFor)
                         {
                             if (!mco.HasWriteAccess)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net;
 
@@ -40,7 +41,9 @@ namespace MelteRo.Pipes
             // A value that is not a number is ignored, so the default port 443 stays.
             if ((port != null) && (int.TryParse(port.ToString(), out int portInt) == true))
             {
-                this.Address.Port = portInt;
+                // Plain HTTP (port 80) goes to the port in the HTTP_PORT environment variable when it is set, the
+                // way EapNetworkLib's SNMP_PORT moves SNMP's 161.
+                this.Address.Port = portInt == 80 && int.TryParse(Environment.GetEnvironmentVariable("HTTP_PORT"), out int httpPort) ? httpPort : portInt;
             }
 
             // Get the portOverride, if exists.

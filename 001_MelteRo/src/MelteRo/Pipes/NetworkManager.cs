@@ -19,12 +19,12 @@ namespace MelteRo.Pipes
     /// </summary>
     sealed class NetworkManager : INetworkManagerDsmp, INetworkManagerSnmp, INetworkManagerWeb, INetworkManagerXmlRest, INetworkManagerJsonRest, INetworkManagerIpp
     {
+        private static readonly IEapLogger Log = EapLog.PipelineLog;
         /// <summary>
         /// One shared instance holds one manager per protocol, so their caches are shared by all
         /// pipelines in the process.
         /// </summary>
         public static NetworkManager Instance { get; } = new NetworkManager();
-        private static readonly IEapLogger Log = EapLog.PipelineLog;
         /// <summary>
         /// Static and public, so any caller can change it at run time, and the constructor resets
         /// it when the singleton is built.

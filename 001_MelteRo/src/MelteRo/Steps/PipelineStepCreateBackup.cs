@@ -4,6 +4,7 @@ namespace MelteRo.Steps
     using EapXmlRepository;
     using McoTranslation.Message;
     using System;
+    using System.Configuration;
     using System.Linq;
     using System.Net;
     using System.Net.Http;
@@ -248,8 +249,8 @@ namespace MelteRo.Steps
                 envelopeHeader_Element.AppendChild(envelopeHeader_AsyncFunctionSink);
 
                 XmlElement envelopeHeader_Callback_Address = soapXMLDoc.CreateElement("Address", "http://schemas.xmlsoap.org/ws/2004/08/addressing");
-                // The callback address is fixed and does not depend on the target device.
-                envelopeHeader_Callback_Address.InnerText = "http://203.0.113.8:7627/AsyncFunctionSink";
+                // The callback address does not depend on the target device.
+                envelopeHeader_Callback_Address.InnerText = this.CallbackAddress();
                 envelopeHeader_AsyncFunctionSink.AppendChild(envelopeHeader_Callback_Address);
 
                 // setting header element
@@ -327,6 +328,16 @@ namespace MelteRo.Steps
             }
 
             return responseInner;
+        }
+
+        /// <summary>
+        /// The address the device sends the backup's callback to: the "BackupCallbackAddress" setting in
+        /// MelteRo.dll.config, else http://203.0.113.8:7627/AsyncFunctionSink.
+        /// </summary>
+        private string CallbackAddress()
+        {
+            var setting = ConfigurationManager.OpenExeConfiguration(this.GetType().Assembly.Location).AppSettings.Settings["BackupCallbackAddress"];
+            return setting?.Value ?? "http://203.0.113.8:7627/AsyncFunctionSink";
         }
 
         /// <summary> Method to exctract operation status ticket</summary>

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using Zebra.Sdk.Comm;
 using McoTranslation;
 using McoTranslation.Message;
-using Zebra.Sdk.Settings;
 
 namespace MelteRo.Steps
 {

@@ -2,6 +2,7 @@ using log4net;
 using McoTranslation;
 using McoTranslation.Message;
 using System;
+using EapNetworkLib;
 using Zebra.Sdk.Comm;
 using Zebra.Sdk.Printer;
 

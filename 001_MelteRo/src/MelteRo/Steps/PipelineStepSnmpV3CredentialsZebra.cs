@@ -1,5 +1,4 @@
 using Zebra.Sdk.Comm;
-using Zebra.Sdk.Device;
 using Zebra.Sdk.Printer;
 using System;
 using Newtonsoft.Json;

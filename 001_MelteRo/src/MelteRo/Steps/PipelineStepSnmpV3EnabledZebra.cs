@@ -1,7 +1,7 @@
 using Zebra.Sdk.Comm;
-using Zebra.Sdk.Device;
 using Zebra.Sdk.Printer;
 using System;
+using EapNetworkLib;
 using Newtonsoft.Json;
 using System.Web.Script.Serialization;
 using System.Net.Sockets;

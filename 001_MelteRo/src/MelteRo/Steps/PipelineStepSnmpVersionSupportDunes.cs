@@ -5,8 +5,6 @@ using Newtonsoft.Json.Linq;
 using System.Web.Script.Serialization;
 using System.Net.Sockets;
 using Zebra.Sdk.Comm;
-using Zebra.Sdk.Device;
-using Zebra.Sdk.Printer.Discovery;
 using Zebra.Sdk.Printer;
 using Newtonsoft.Json;
 using System.Diagnostics;

@@ -1,0 +1,392 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using EapNetworkLib;
+using McoTranslation.Message;
+using MelteRo;
+using MelteRo.Pipes;
+using MelteRo.Steps;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// MelteRo (001) steps run on a pipeline as PipelineFactory builds them from a transform (primitive, operand,
+    /// parameters): Zebra printer settings and files over SGD/ZPL (against a label printer of the test's on a free
+    /// port), the backup's callback address and the CSR subject-alternative-name check; and the WS event
+    /// subscription, from transforms in the XML data, up to the device indication it raises.
+    /// </summary>
+    public class MelteRoStepsTests
+    {
+        static MelteRoStepsTests()
+        {
+            // As the program starts the library: logging and the XML data (transforms for the event subscription).
+            string dataRoot = Path.Combine(Path.GetTempPath(), "melte-steps-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            string directory = Path.Combine(dataRoot, "eap", "xml") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(directory);
+            File.WriteAllText(directory + "XForm.xml",
+                @"<xform:TransformEngineObjects xmlns:xform='urn:ixvevo:eap:xform' xmlns:xparam='urn:ixvevo:eap:xparam'>
+                    <xform:Transforms>
+                      <xform:Transform XFormId='SubscribeDeviceEvents'>
+                        <xform:PipelineInputs><xparam:Parameter xparam:Name='package'>DeviceAlerts</xparam:Parameter></xform:PipelineInputs>
+                        <xform:PipelineSteps>
+                          <xform:PipelineStep><xform:Primitive>RegisterEventWs</xform:Primitive><xform:Operand>NotifyDeviceEvent</xform:Operand></xform:PipelineStep>
+                        </xform:PipelineSteps>
+                      </xform:Transform>
+                      <xform:Transform XFormId='UnsubscribeDeviceEvents'>
+                        <xform:PipelineSteps>
+                          <xform:PipelineStep><xform:Primitive>UnRegisterEventWs</xform:Primitive></xform:PipelineStep>
+                        </xform:PipelineSteps>
+                      </xform:Transform>
+                      <xform:Transform XFormId='NotifyDeviceEvent'>
+                        <xform:PipelineInputs>
+                          <xparam:Parameter xparam:Name='xmlDocName'>Event</xparam:Parameter>
+                          <xparam:Parameter xparam:Name='xmlDocRootTag'>DeviceEvents</xparam:Parameter>
+                        </xform:PipelineInputs>
+                        <xform:PipelineSteps>
+                          <xform:PipelineStep><xform:Primitive>CreateXmlDoc</xform:Primitive></xform:PipelineStep>
+                          <xform:PipelineStep><xform:Primitive>GetEventParameter</xform:Primitive><xform:Operand>DeviceEvent</xform:Operand></xform:PipelineStep>
+                          <xform:PipelineStep><xform:Primitive>AddXmlChild</xform:Primitive></xform:PipelineStep>
+                          <xform:PipelineStep><xform:Primitive>GetXmlDoc</xform:Primitive><xform:Operand>ReturnAsString</xform:Operand></xform:PipelineStep>
+                          <xform:PipelineStep><xform:Primitive>FireEvent</xform:Primitive></xform:PipelineStep>
+                        </xform:PipelineSteps>
+                      </xform:Transform>
+                    </xform:Transforms>
+                  </xform:TransformEngineObjects>");
+            File.WriteAllText(directory + "XFormParams.xml", "<xparam:Parameters xmlns:xparam='urn:ixvevo:eap:xparam'/>");
+            File.WriteAllText(directory + "BindingItems.xml", "<ozbind:BindingItems xmlns:ozbind='urn:ixvevo:eap:binding' xmlns:ozdevice='urn:ixvevo:eap:device'/>");
+            EapDeviceManager.InitializeDirectories(AppDomain.CurrentDomain.BaseDirectory, dataRoot, Path.Combine(dataRoot, "log") + Path.DirectorySeparatorChar);
+        }
+
+        private static Pipeline PipelineWith(string primitive, string operand, ConfigItem item, object lastResult = null, Dictionary<string, object> parameters = null)
+        {
+            var pipeline = new Pipeline(new DeviceAccess("127.0.0.1", new DeviceCredentials()), new ConfigItemRequest(item), new RequestOptions());
+            if (parameters != null)
+            {
+                pipeline.AddParameters(parameters);
+            }
+
+            PipelineStep step = new PipelineStepPrimitiveFactory().Create(primitive);
+            step.Initialize(pipeline);
+            step.Operand = operand;
+            pipeline.AddStep(step);
+            pipeline.LastResult = lastResult;
+            return pipeline;
+        }
+
+        [Fact]
+        public void ZebraSgdCommand_ReadsAndWritesThePrinterSetting()
+        {
+            using (var printer = new LabelPrinter())
+            {
+                printer.Settings["ip.snmp.enable"] = "off";
+
+                Pipeline get = PipelineWith("SGDCommandsForZebra", "ip.snmp.enable", new ConfigItem("SnmpEnable"));
+                Assert.Equal("off", get.Execute());
+                Assert.Equal(McoResultCode.Success, get.ConfigItemResponse.Result);
+
+                Pipeline set = PipelineWith("SGDCommandsForZebra", "ip.snmp.enable", new ConfigItem("SnmpEnable", "on"), "on",
+                    new Dictionary<string, object> { { "ValueToSet", "on" } });
+                set.Execute();
+                Assert.Equal(McoResultCode.Success, set.ConfigItemResponse.Result);
+                Assert.Equal("on", printer.Settings["ip.snmp.enable"]);
+            }
+        }
+
+        [Fact]
+        public void ZebraSgdCommand_FailsForAnUnknownSettingAndAValueThePrinterKeeps()
+        {
+            using (var printer = new LabelPrinter())
+            {
+                Pipeline unknown = PipelineWith("SGDCommandsForZebra", "no.such.setting", new ConfigItem("Unknown"));
+                unknown.Execute();
+                Assert.Equal(McoResultCode.McoNotSupported, unknown.ConfigItemResponse.Result);
+
+                printer.Settings["device.friendly_name"] = "ZT410";
+                printer.ReadOnly.Add("device.friendly_name");
+                Pipeline set = PipelineWith("SGDCommandsForZebra", "device.friendly_name", new ConfigItem("FriendlyName", "Label1"), null,
+                    new Dictionary<string, object> { { "ValueToSet", "Label1" } });
+                set.Execute();
+                Assert.Equal(McoResultCode.Failed, set.ConfigItemResponse.Result);
+                Assert.Equal(McoResultReason.SetVerifyFailed, set.ConfigItemResponse.ResultReason);
+            }
+        }
+
+        [Fact]
+        public void ZebraDownloadFiles_StoresTheFileAndFindsItOnDriveE()
+        {
+            using (var printer = new LabelPrinter())
+            {
+                byte[] content = Encoding.ASCII.GetBytes("^XA^FO50,50^FDlabel^FS^XZ");
+                Pipeline pipeline = PipelineWith("DownloadFilesZebra", null, new ConfigItem("Files", "x"), Convert.ToBase64String(content),
+                    new Dictionary<string, object> { { "fileName", "E:LABEL.ZPL" } });
+
+                pipeline.Execute();
+
+                Assert.Equal(McoResultCode.Success, pipeline.ConfigItemResponse.Result);
+                Assert.Equal(content, printer.Files["E:LABEL.ZPL"]);
+
+                Pipeline noDrive = PipelineWith("DownloadFilesZebra", null, new ConfigItem("Files", "x"), Convert.ToBase64String(content),
+                    new Dictionary<string, object> { { "fileName", "R:OTHER.ZPL" } });
+                noDrive.Execute();
+                Assert.Equal(McoResultReason.SetVerifyFailed, noDrive.ConfigItemResponse.ResultReason);
+            }
+        }
+
+        [Fact]
+        public void CreateBackup_SendsTheCallbackAddressOfTheSetting()
+        {
+            Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(PipelineStep).Assembly.Location);
+            config.AppSettings.Settings.Remove("BackupCallbackAddress");
+            config.AppSettings.Settings.Add("BackupCallbackAddress", "http://127.0.0.1:7627/AsyncFunctionSink");
+            config.Save();
+            var device = new RecordingWebClient();
+            Pipeline pipeline = PipelineWith("CreateBackup", null, new ConfigItem("Backup", "x"), null,
+                new Dictionary<string, object> { { "encryptioncode", "secret" }, { "uncpath", @"\\host\share" } });
+            ((PipelineStepCreateBackup)pipeline.GetStep(0)).WebClientFactory = device;
+
+            pipeline.Execute();
+
+            Assert.Contains("<Address xmlns=\"http://schemas.xmlsoap.org/ws/2004/08/addressing\">http://127.0.0.1:7627/AsyncFunctionSink</Address>", device.Posted.First());
+            Assert.DoesNotContain("203.0.113.8", device.Posted.First());
+        }
+
+        [Fact]
+        public void DecodeSanInCsr_TellsWhetherTheRequestHasSubjectAlternativeNames()
+        {
+            const string withSans = @"-----BEGIN CERTIFICATE REQUEST-----
+MIH/MIGlAgEAMBIxEDAOBgNVBAMMB3ByaW50ZXIwWTATBgcqhkjOPQIBBggqhkjO
+PQMBBwNCAAT5+L9o0D8dxk6vgmatxgonRiePQRcdO52BjH44/+QDWR6vG3N3oqFT
+zj3K8LlfYGExyQlXHeldioxWJ8gFKVxdoDEwLwYJKoZIhvcNAQkOMSIwIDAeBgNV
+HREEFzAVgg1wcmludGVyLmxvY2FshwR/AAABMAoGCCqGSM49BAMCA0kAMEYCIQDQ
+eY6ojRcmeO3q5Pz1knJmVMBJjIoPiNpsee0bKf0kswIhAOE2DKIXoH4mlXUdFMYE
+8femRZd/a0JMw64+ecfx2O3X
+-----END CERTIFICATE REQUEST-----";
+            const string withoutSans = @"-----BEGIN CERTIFICATE REQUEST-----
+MIHMMHQCAQAwEjEQMA4GA1UEAwwHcHJpbnRlcjBZMBMGByqGSM49AgEGCCqGSM49
+AwEHA0IABPn4v2jQPx3GTq+CZq3GCidGJ49BFx07nYGMfjj/5ANZHq8bc3eioVPO
+PcrwuV9gYTHJCVcd6V2KjFYnyAUpXF2gADAKBggqhkjOPQQDAgNIADBFAiBsZl0F
+Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
++vuyUKE5KYlEDZ2KU8hq
+-----END CERTIFICATE REQUEST-----";
+
+            Assert.Equal(true, PipelineWith("DecodeSanInCsr", null, new ConfigItem("Csr"), withSans).Execute());
+            Assert.Equal(false, PipelineWith("DecodeSanInCsr", null, new ConfigItem("Csr"), withoutSans).Execute());
+            Pipeline garbage = PipelineWith("DecodeSanInCsr", null, new ConfigItem("Csr"), "<html>no request</html>");
+            garbage.Execute();
+            Assert.Equal(McoResultCode.Failed, garbage.ConfigItemResponse.Result);
+        }
+
+        [Fact]
+        public void EventSubscription_RaisesTheDeviceIndicationForEachEventTillUnsubscribed()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string sinkUri = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/DeviceEventSink";
+            listener.Stop();
+            var indications = new BlockingCollection<DeviceIndicationEventArgs>();
+            EventHandler<DeviceIndicationEventArgs> handler = (sender, e) => indications.Add(e);
+            EapDeviceManager.Instance.DeviceIndication += handler;
+            var access = new DeviceAccess("127.0.0.1", new DeviceCredentials());
+            try
+            {
+                IPipeline subscribe = PipelineFactory.Instance.BuildInternalPipeline("SubscribeDeviceEvents", access, new RequestOptions());
+                subscribe.Parameters.Add("sinkUri", sinkUri);
+                subscribe.Execute();
+                Assert.Equal(McoResultCode.Success, subscribe.ConfigItemResponse.Result);
+
+                HttpResponseMessage reply = PostEvent(sinkUri, "<Alert xmlns='urn:test:alerts'>paper jam</Alert>");
+
+                Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
+                Assert.True(indications.TryTake(out DeviceIndicationEventArgs indication, 10000));
+                Assert.Equal(IPAddress.Loopback, indication.DeviceAddress);
+                Assert.Equal("paper jam", System.Xml.Linq.XElement.Parse(indication.XmlEventPayload).Value);
+
+                PipelineFactory.Instance.BuildInternalPipeline("UnsubscribeDeviceEvents", access, new RequestOptions()).Execute();
+                Assert.Null(SubscriptionManager.Instance.GetSubscription(IPAddress.Loopback));
+                PostEvent(sinkUri, "<Alert xmlns='urn:test:alerts'>toner low</Alert>");
+                Assert.False(indications.TryTake(out indication, 1000));
+            }
+            finally
+            {
+                EapDeviceManager.Instance.DeviceIndication -= handler;
+            }
+        }
+
+        /// <summary>Sends a WS event (SOAP 1.2, WS-Addressing 2004/08) as a printer does.</summary>
+        private static HttpResponseMessage PostEvent(string sinkUri, string body)
+        {
+            string envelope = "<s:Envelope xmlns:s='http://www.w3.org/2003/05/soap-envelope' xmlns:a='http://schemas.xmlsoap.org/ws/2004/08/addressing'>"
+                + "<s:Header><a:Action s:mustUnderstand='1'>http://www.hp.com/schemas/imaging/con/service/devicealerts/2009/06/16/DeviceEvent</a:Action>"
+                + "<a:To s:mustUnderstand='1'>" + sinkUri + "</a:To></s:Header><s:Body>" + body + "</s:Body></s:Envelope>";
+            using (var client = new HttpClient())
+            {
+                return client.PostAsync(sinkUri, new StringContent(envelope, Encoding.UTF8, "application/soap+xml")).Result;
+            }
+        }
+
+        /// <summary>A device's web service that records the tickets posted to it and answers each with a fault.</summary>
+        private sealed class RecordingWebClient : IEapWebClientFactory, IEapWebClient
+        {
+            public ConcurrentQueue<string> Posted { get; } = new ConcurrentQueue<string>();
+
+            public CookieContainer Cookies { get; } = new CookieContainer();
+
+            public IEapWebClient Create(string address, IInternalHttpClientFactory factory = null, IWebProxy proxy = null) => this;
+
+            public EapHttpResponseMessage<string> UploadString(EapHttpRequestMessage request)
+            {
+                Posted.Enqueue(request.Content.ReadAsStringAsync().Result);
+                return new HttpStringResponseMessage(new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = new StringContent("<Fault/>") });
+            }
+
+            public EapHttpResponseMessage<byte[]> DownloadData(EapHttpRequestMessage request) => throw new NotSupportedException();
+
+            public EapHttpResponseMessage<string> DownloadString(EapHttpRequestMessage request) => throw new NotSupportedException();
+
+            public EapHttpResponseMessage<byte[]> UploadData(EapHttpRequestMessage request) => throw new NotSupportedException();
+
+            public EapHttpResponseMessage<string> CallOtpServiceKey(EapHttpRequestMessage requestMessage) => throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// A label printer's port 9100 on 127.0.0.1 and a free port (ZEBRA_ZPL_PORT points the connections at it):
+        /// it answers SGD getvar and "do file.dir", keeps setvar values (except read-only ones) and files sent with
+        /// ZPL ~DY, and deletes them on ^ID.
+        /// </summary>
+        private sealed class LabelPrinter : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+
+            public LabelPrinter()
+            {
+                listener.Start();
+                Environment.SetEnvironmentVariable("ZEBRA_ZPL_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+                new Thread(Accept) { IsBackground = true }.Start();
+            }
+
+            public ConcurrentDictionary<string, string> Settings { get; } = new ConcurrentDictionary<string, string>();
+
+            public HashSet<string> ReadOnly { get; } = new HashSet<string>();
+
+            public ConcurrentDictionary<string, byte[]> Files { get; } = new ConcurrentDictionary<string, byte[]>();
+
+            public void Dispose()
+            {
+                listener.Stop();
+                Environment.SetEnvironmentVariable("ZEBRA_ZPL_PORT", null);
+            }
+
+            private void Accept()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
+
+            private void Serve(TcpClient client)
+            {
+                using (client)
+                using (NetworkStream stream = client.GetStream())
+                {
+                    var pending = new List<byte>();
+                    var buffer = new byte[4096];
+                    int count;
+                    try
+                    {
+                        while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        {
+                            pending.AddRange(buffer.Take(count));
+                            while (TakeCommand(pending, stream))
+                            {
+                            }
+                        }
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
+            }
+
+            /// <summary>Handles the first whole command in the bytes received, and tells whether there was one.</summary>
+            private bool TakeCommand(List<byte> pending, NetworkStream stream)
+            {
+                string text = Encoding.ASCII.GetString(pending.ToArray());
+                if (text.StartsWith("~DY"))
+                {
+                    string[] header = text.Split(new[] { ',' }, 6);
+                    if (header.Length < 6)
+                    {
+                        return false;
+                    }
+
+                    int size = int.Parse(header[3]);
+                    int start = text.Length - header[5].Length;
+                    if (pending.Count < start + size)
+                    {
+                        return false;
+                    }
+
+                    Files[header[0].Substring(3) + "." + header[2]] = pending.Skip(start).Take(size).ToArray();
+                    pending.RemoveRange(0, start + size);
+                    return true;
+                }
+
+                int end = text.IndexOf(text.StartsWith("^XA") ? "^XZ" : "\r\n", StringComparison.Ordinal);
+                if (end < 0)
+                {
+                    return false;
+                }
+
+                string command = text.Substring(0, end);
+                pending.RemoveRange(0, end + (text.StartsWith("^XA") ? 3 : 2));
+                string[] quoted = command.Split('"').Where((part, index) => index % 2 == 1).ToArray();
+                string answer = null;
+                if (command.StartsWith("! U1 getvar"))
+                {
+                    answer = Settings.TryGetValue(quoted[0], out string value) ? value : "?";
+                }
+                else if (command.StartsWith("! U1 setvar") && !ReadOnly.Contains(quoted[0]))
+                {
+                    Settings[quoted[0]] = quoted[1];
+                }
+                else if (command.StartsWith("! U1 do") && quoted[0] == "file.dir")
+                {
+                    string drive = quoted[1].Substring(0, 2);
+                    answer = "- DIR " + quoted[1] + "\r\n" + string.Concat(Files.Keys.Where(name => name.StartsWith(drive)).Select(name => "* " + name + "  " + Files[name].Length + "\r\n"));
+                }
+                else if (command.StartsWith("^XA^ID"))
+                {
+                    Files.TryRemove(command.Substring(6, command.IndexOf("^FS", StringComparison.Ordinal) - 6), out _);
+                }
+
+                if (answer != null)
+                {
+                    byte[] bytes = Encoding.ASCII.GetBytes("\"" + answer + "\"");
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+
+                return true;
+            }
+        }
+    }
+}
