@@ -233,7 +233,14 @@ namespace IXVEVO.IndependentDiscovery
     {
         Succeeded,
         Failed,
-        Cancelled
+        Cancelled,
+        /// <summary>
+        /// The names the discovery agents and their callers use for the same three results; a
+        /// stopped discovery is a cancelled one.
+        /// </summary>
+        Success = Succeeded,
+        Failure = Failed,
+        Stopped = Cancelled
     }
 
     /// <summary>
@@ -360,7 +367,11 @@ namespace IXVEVO.IndependentDiscovery
         /// <summary>
         /// MD5 is 0, so a SnmpV3Credential whose protocol field is never set holds MD5.
         /// </summary>
-        MD5, SHA
+        MD5, SHA,
+        /// <summary>
+        /// The same protocols under the names the connector uses.
+        /// </summary>
+        Md5 = MD5, Sha = SHA
     }
 
     /// <summary>
@@ -371,7 +382,11 @@ namespace IXVEVO.IndependentDiscovery
         /// <summary>
         /// DES is 0, so a SnmpV3Credential whose privacy field is never set holds DES.
         /// </summary>
-        DES, AES
+        DES, AES,
+        /// <summary>
+        /// The same protocols under the names the connector uses.
+        /// </summary>
+        Des = DES, Aes = AES
     }
     #endregion
 }

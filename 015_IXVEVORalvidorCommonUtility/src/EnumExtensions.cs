@@ -18,7 +18,7 @@ namespace IXVEVO.Ralvidor.Common.Utility {
             }
             return null;
         }
-        public static TEnum? TryParse<TEnum>(string value) where TEnum : struct {
+        public static TEnum? TryParse<TEnum>(this string value) where TEnum : struct {
             TEnum result = default(TEnum);
 
             // This overload ignores case, so "red" matches Red; a string argument selects this

@@ -92,7 +92,7 @@ namespace IXVEVO.Imaging.Wjp.Communication
                 if (oTestResultSet != null)
                 {
                     SnmpVar oTest = oTestResultSet[oneWattWake];
-                    if (oTest != null && oTest.Error == SnmpErrors.NoError)
+                    if (oTest != null && oTest.Error == SnmpErrorType.NoError)
                     {
                         // Success means the device returned sysDescr as a string. Any other type
                         // or an SNMP error counts as not woken.
@@ -135,7 +135,7 @@ namespace IXVEVO.Imaging.Wjp.Communication
                 {
                     SnmpVar oTest = oTestResultSet[oneWattProbe];
 
-                    if (oTest != null && oTest.Error == SnmpErrors.NoError)
+                    if (oTest != null && oTest.Error == SnmpErrorType.NoError)
                     {
                         // Only an integer reply is mapped. Enum.Parse accepts any numeric string,
                         // so a number such as 42 becomes an unnamed PowerStates value rather than

@@ -2,7 +2,6 @@ using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Api.Proxy.AssessAndRemediate;
 using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Common.Plugins;
-using IXVEVO.Ralvidor.Connector.Base.Internal;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -220,8 +219,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.AssessAndRemediate
                             Name = requestConfig.Name,
                             Diagnostic = new ConfigItemResultDiagnostic()
                             {
-                                EapResultReason = McoTranslation.Message.McoResultReason.GenericUnexpectedResult.ToString(),
-                                EapResultCode = McoTranslation.Message.McoResultCode.Error.ToString(),
+                                EapResultReason = McoTranslation.Message.McoResultReason.Unknown.ToString(),
+                                EapResultCode = McoTranslation.Message.McoResultCode.Unknown.ToString(),
                             },
                             State = new State()
                             {

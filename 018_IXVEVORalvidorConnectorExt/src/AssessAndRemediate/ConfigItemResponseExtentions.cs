@@ -32,7 +32,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.AssessAndRemediate
         /// Only these three outcomes lead to remediation. Not-supported, failure, match and unknown
         /// outcomes never do.
         /// </summary>
-        static internal bool ProceedWithRemediatiton(AssessmentAction action)
+        static internal bool ProceedWithRemediatiton(this AssessmentAction action)
         {
             return action == AssessmentAction.RemediationNeededSecretsDoNotMatch
                     || action == AssessmentAction.RemediationNeededValueNotSet

@@ -15,7 +15,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.AssessAndRemediate
         /// </summary>
         /// <param name="obj">The object to stringifiy.</param>
         /// <returns>The string representation of the object. </returns>
-        public static string GetString(object obj)
+        public static string GetString(this object obj)
         {
             if (obj == null) { return null; }
 

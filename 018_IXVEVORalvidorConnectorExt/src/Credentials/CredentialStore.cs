@@ -6,7 +6,6 @@ using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Common.Utility;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
-using Microsoft.Practices.Unity;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Credentials
 {

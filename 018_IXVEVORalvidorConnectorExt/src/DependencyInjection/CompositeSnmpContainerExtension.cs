@@ -2,7 +2,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
 {
     using IXVEVO.Ralvidor.CommunicationLibrary.Snmp;
     using IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
 
     /// <summary>
     /// Composite SNMP container extension.

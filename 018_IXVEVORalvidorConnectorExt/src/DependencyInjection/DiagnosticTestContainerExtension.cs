@@ -7,7 +7,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
     using IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Ping;
     using IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Polling;
     using IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Snmp;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
+    using Unity.Injection;
 
     /// <summary>
     /// Diagnostic test container extension.

@@ -10,6 +10,6 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
         /// <summary>
         /// Gets diagnostic test container extension.
         /// </summary>
-        public Microsoft.Practices.Unity.UnityContainerExtension Extension { get; } = new DiagnosticTestContainerExtension();
+        public Unity.Extension.UnityContainerExtension Extension { get; } = new DiagnosticTestContainerExtension();
     }
 }

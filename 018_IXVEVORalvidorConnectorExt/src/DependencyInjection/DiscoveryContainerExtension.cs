@@ -1,7 +1,8 @@
 namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
 {
     using IXVEVO.IndependentDiscovery;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Extension;
 
     /// <summary>
     /// Discovery container extension.

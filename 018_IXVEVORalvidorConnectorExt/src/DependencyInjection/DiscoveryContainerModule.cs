@@ -10,6 +10,6 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
         /// <summary>
         /// Gets discovery container extension.
         /// </summary>
-        public Microsoft.Practices.Unity.UnityContainerExtension Extension { get; } = new DiscoveryContainerExtension();
+        public Unity.Extension.UnityContainerExtension Extension { get; } = new DiscoveryContainerExtension();
     }
 }

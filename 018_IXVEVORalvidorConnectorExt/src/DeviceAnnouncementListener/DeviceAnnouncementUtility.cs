@@ -10,6 +10,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceAnnouncementListener
     using IXVEVO.Ralvidor.Common.Api.Proxy;
     using IXVEVO.Ralvidor.Common.Diagnostic;
     using IXVEVO.Ralvidor.Common.Plugins;
+    using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
     using IXVEVO.Ralvidor.Common.Utility;
 
     /// <summary>

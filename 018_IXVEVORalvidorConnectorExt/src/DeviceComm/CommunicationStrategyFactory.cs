@@ -2,7 +2,6 @@ using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Plugins;
 using IXVEVO.Ralvidor.Connector.Base;
 using IXVEVO.Ralvidor.Connector.Ext.Credentials;
-using IXVEVO.Ralvidor.Connector.Ext.DI;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
 using IXVEVO.Ralvidor.Connector.Ext.Wpp;
 using IXVEVO.Ralvidor.Common.Utility;

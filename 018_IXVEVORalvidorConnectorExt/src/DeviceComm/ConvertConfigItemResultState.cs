@@ -25,7 +25,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             Tracer.DebugMsg("Converting to ConfigItemResultState: mcoResultCode [" + mcoResultCode + "] eapReason: [" + mcoResultReason + "]");
 
             // Status is computed first because ConvertToReason needs it to resolve
-            // McoResultReason_None into a concrete reason.
+            // McoResultReason.None into a concrete reason.
             ConfigItemResultStatus status = ConvertToStatus(mcoResultCode);
             ConfigItemResultReason reason = ConvertToReason(mcoResultReason, status);
             switch (status)
@@ -92,24 +92,17 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         {
             switch (resultCode)
             {
-                case McoResultCode.McoResultCode_CommFail:
+                case McoResultCode.Failed:
                     return ConfigItemResultStatus.Failed;
-                // DeviceResponseFail maps to Succeeded, so a failing device response is reported
-                // with a success status and no diagnostic; only the reason can still describe the
-                // failure.
-                case McoResultCode.McoResultCode_DeviceResponseFail:
+                case McoResultCode.Success:
                     return ConfigItemResultStatus.Succeeded;
-                // InternalError is grouped with InProgress, so an internal error code yields an
-                // InProgress status with no diagnostic attached.
-                case McoResultCode.McoResultCode_InProgress:
-                case McoResultCode.McoResultCode_InternalError:
-                    return ConfigItemResultStatus.InProgress;
-                case McoResultCode.McoResultCode_Success:
-                    return ConfigItemResultStatus.Succeeded;
-                case McoResultCode.McoResultCode_UserFail:
-                    return ConfigItemResultStatus.Failed;
-                case McoResultCode.McoResultCode_OperationPending:
-                    return ConfigItemResultStatus.Queued;
+                case McoResultCode.McoNotSupported:
+                case McoResultCode.TransformNotSupported:
+                    return ConfigItemResultStatus.NotSupported;
+                case McoResultCode.McoNotFound:
+                    return ConfigItemResultStatus.ItemNotFound;
+                case McoResultCode.Canceled:
+                    return ConfigItemResultStatus.Canceled;
             }
             // Any code without a case, including values added to McoResultCode later, is logged
             // and reported as Failed.
@@ -132,115 +125,92 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             // visible only through the diagnostic on non-credential failures.
             switch (resultReason)
             {
-                case McoResultReason.McoResultReason_AlreadyExists:
+                case McoResultReason.AclDuplicateServerAddress:
                     return ConfigItemResultReason.AlreadyExists;
-                case McoResultReason.McoResultReason_ConnectionAborted:
-                case McoResultReason.McoResultReason_Corrupt:
-                case McoResultReason.McoResultReason_PermanentError:
-                case McoResultReason.McoResultReason_Unexpected:
-                    return ConfigItemResultReason.FatalError;
-                case McoResultReason.McoResultReason_ErrCredentialVerifyFail:
-                case McoResultReason.McoResultReason_Err_LocalReset:
-                    // A local reset is reported the same way as a failed credential check, so
-                    // neither carries a diagnostic.
+                case McoResultReason.AdminPasswordVerificationFailed:
+                case McoResultReason.SnmpReadVerificationFailed:
+                case McoResultReason.SnmpReadWriteVerificationFailed:
+                case McoResultReason.SnmpV3VerificationFailed:
                     return ConfigItemResultReason.AccessDeniedByInvalidCredential;
-                case McoResultReason.McoResultReason_CredentialNotAuthorized:
-                case McoResultReason.McoResultReason_HttpUnauthorized:
+                case McoResultReason.HttpAuthorizationFailed:
+                case McoResultReason.SnmpSetAuthorizationFailed:
+                case McoResultReason.SnmpV1V2ReadAuthorizationFailed:
+                case McoResultReason.PjlAuthorizationFailed:
+                case McoResultReason.DsmpSetAuthorizationFailed:
+                case McoResultReason.FileSystemAccessAuthorizationFailed:
                     return ConfigItemResultReason.InvalidCredential;
-                case McoResultReason.McoResultReason_Failure:
-                case McoResultReason.McoResultReason_OperationFailed:
-                case McoResultReason.McoResultReason_Err_Gpf:
-                case McoResultReason.McoResultReason_Err_Posix:
-                case McoResultReason.McoResultReason_HttpInternalError:
+                case McoResultReason.DeviceError:
+                case McoResultReason.ErrorRetrievingDataFromDevice:
+                case McoResultReason.SetVerifyFailed:
                     return ConfigItemResultReason.DeviceError;
-                case McoResultReason.McoResultReason_Err_RuleViolation:
-                case McoResultReason.McoResultReason_Err_SyncMismatch:
-                case McoResultReason.McoResultReason_TooBig:
-                case McoResultReason.McoResultReason_UnsupportedValue:
-                case McoResultReason.McoResultReason_InvalidFormat:
-                case McoResultReason.McoResultReason_InvalidValue:
-                case McoResultReason.McoResultReason_IllegalRequest:
-                case McoResultReason.McoResultReason_IllegalValue:
-                case McoResultReason.McoResultReason_Invalid_Object:
-                case McoResultReason.McoResultReason_NotMatch:
-                case McoResultReason.McoResultReason_SyntaxError:
-                case McoResultReason.McoResultReason_UnknownObject:
-                case McoResultReason.McoResultReason_Err_ReadOnly:
-                case McoResultReason.McoResultReason_Err_AlreadyExist:
-                case McoResultReason.McoResultReason_TooSmall:
-                case McoResultReason.McoResultReason_OutOfRange:
-                case McoResultReason.McoResultReason_InvalidLength:
-                case McoResultReason.McoResultReason_InvalidType:
-                case McoResultReason.McoResultReason_InvalidParameter:
-                case McoResultReason.McoResultReason_Err_InvalidParam:
-                    // Err_AlreadyExist lands here as InvalidValue, while
-                    // McoResultReason_AlreadyExists maps to AlreadyExists; the two similarly named
-                    // reasons are kept separate.
+                case McoResultReason.ConstraintFailed:
+                case McoResultReason.InvalidJsonFormat:
+                case McoResultReason.InvalidInput:
+                case McoResultReason.McoValidationFailed:
+                case McoResultReason.OldPasswordMismatch:
+                case McoResultReason.ReadOnlyMco:
+                case McoResultReason.WriteOnlyMco:
+                case McoResultReason.DuplicateLocalizedValues:
+                case McoResultReason.ValueIsGreaterthanLockoutTime:
+                case McoResultReason.InvalidPasswordLength:
+                case McoResultReason.InvalidUserNameLength:
+                case McoResultReason.InvalidMcoType:
+                case McoResultReason.NonCompliantPassword:
+                case McoResultReason.PasswordShouldNotContainUserName:
                     return ConfigItemResultReason.InvalidValue;            
-                case McoResultReason.McoResultReason_DeviceNotSupportFeature:
-                case McoResultReason.McoResultReason_Err_NotSupport:
-                case McoResultReason.McoResultReason_Err_NotFound:
-                // McoResultReason_NotFound becomes NotSupported, never
-                // ConfigItemResultReason.NotFound, so it does not count as a credential error.
-                case McoResultReason.McoResultReason_NotFound:
-                case McoResultReason.McoResultReason_WrongSoftwareVersion:
-                case McoResultReason.McoResultReason_UnsupportedProtocol:
-                case McoResultReason.McoResultReason_UnsupportedOperation:
+                case McoResultReason.NotSupportedByModel:
+                case McoResultReason.NotSupportedByFirmware:
+                case McoResultReason.HardwareNotPresent:
+                case McoResultReason.SecureDiskNotInstalled:
+                case McoResultReason.OXPdNotInstalled:
+                case McoResultReason.ChannelNotSupported:
+                case McoResultReason.PrivacyProtocolNotSupported:
+                case McoResultReason.ZebraLinkOsVersionNotSupported:
+                case McoResultReason.ValueNotSupported:
+                case McoResultReason.ResourceNotFound:
+                case McoResultReason.FileNotFound:
                     return ConfigItemResultReason.NotSupported;
-                case McoResultReason.McoResultReason_None:
+                case McoResultReason.None:
                     Tracer.DebugMsg("Convert to reason - ConfigItemResultReason: " + resultReason + " ConfigItemResultStatus: " + resultStatus);
                     // None carries no reason of its own, so the reason is derived from the
                     // already-translated status rather than from the device reason.
                     ConfigItemResultReason reasonForNone = ConfigItemResultState.GetReasonForNoneUsingResultCode(resultStatus);
                     return reasonForNone;
                    
-                case McoResultReason.McoResultReason_CantDetermineStatus:
+                case McoResultReason.Unknown:
                     return ConfigItemResultReason.ResendNotRecommended;
-                case McoResultReason.McoResultReason_NoResponse:
+                case McoResultReason.NetworkError:
+                case McoResultReason.NetworkConnectionRefused:
+                case McoResultReason.ResourceAccessError:
                     return ConfigItemResultReason.DeviceCommunicationError;
-                case McoResultReason.McoResultReason_NotSupport:
-                    return ConfigItemResultReason.DeviceCommandNotSupported;
-                case McoResultReason.McoResultReason_InvalidConfiguration:
+                case McoResultReason.ItemNotSupportedByCurrentDeviceConfiguration:
+                case McoResultReason.SnmpV1V2Disabled:
+                case McoResultReason.HTTPSDisabled:
+                case McoResultReason.IppIppsDisabled:
+                case McoResultReason.TLSProtocolsDisabled:
+                case McoResultReason.PjlDeviceAccessCommandsDisabled:
+                case McoResultReason.SnmpReadOnlyMode:
                     return ConfigItemResultReason.NotFeatureConfiguredOnDevice;
-                case McoResultReason.McoResultReason_Busy:
-                case McoResultReason.McoResultReason_Err_Busy:
+                case McoResultReason.ServerBusy:
                     return ConfigItemResultReason.DeviceBusy;
-                case McoResultReason.McoResultReason_BadPassword:
-                    return ConfigItemResultReason.BadPassword;
-                case McoResultReason.McoResultReason_Obsolete:
-                    return ConfigItemResultReason.Deprecated;
-                case McoResultReason.McoResultReason_DeviceGuarded:
+                case McoResultReason.ManagedByDSS:
                     return ConfigItemResultReason.ResourceSharingViolation;
-                case McoResultReason.McoResultReason_PasswordChangeRequired:
-                    // PasswordChangeRequired is treated as a missing credential, so its result
+                case McoResultReason.InitialAdminPasswordRequired:
+                    // A required initial password is treated as a missing credential, so its result
                     // carries no diagnostic.
                     return ConfigItemResultReason.AccessDeniedByNoCredential;
-                case McoResultReason.McoResultReason_EmptyResponse:
+                case McoResultReason.ValueNotPresent:
                     return ConfigItemResultReason.EmptyResponse;
-                case McoResultReason.McoResultReason_AccountLocked:
-                    return ConfigItemResultReason.AccountLocked;
-                case McoResultReason.McoResultReason_SessionBusy:
-                    return ConfigItemResultReason.SessionBusy;
-                case McoResultReason.McoResultReason_ConnectionPending:
-                    return ConfigItemResultReason.PendingUserAction;
-                case McoResultReason.McoResultReason_Timeout:
-                case McoResultReason.McoResultReason_Err_Timeout:
-                case McoResultReason.McoResultReason_ConnectionTimeout:
-                case McoResultReason.McoResultReason_SessionTimeout:
-                case McoResultReason.McoResultReason_ResponseTimeout:
-                // An uncertain acknowledgement is reported as a timeout.
-                case McoResultReason.McoResultReason_UncertainAcknowledgement:
+                case McoResultReason.NetworkTimeout:
+                case McoResultReason.DsmpNetworkTimeout:
                     return ConfigItemResultReason.Timeout;
-                case McoResultReason.McoResultReason_Err_CantStartSession:
-                    return ConfigItemResultReason.SessionCreationFailed;
-                case McoResultReason.McoResultReason_Err_Canceled:
-                    return ConfigItemResultReason.Canceled;
-                case McoResultReason.McoResultReason_Err_NotImplemented:
+                case McoResultReason.NotImplemented:
                     return ConfigItemResultReason.NotImplemented;
-                case McoResultReason.McoResultReason_InsufficientAuthPrivilege:
+                case McoResultReason.MissingLicense:
                     return ConfigItemResultReason.NotAuthorized;
-                case McoResultReason.McoResultReason_Internal:
-                case McoResultReason.McoResultReason_Err_Internal:
+                case McoResultReason.ItemResponseProcessorFailed:
+                case McoResultReason.ItemRequestProcessorFailed:
+                case McoResultReason.MappingFailed:
                     return ConfigItemResultReason.InternalError;
             }
 

@@ -9,6 +9,8 @@ using IXVEVO.Ralvidor.Common.Plugins;
 using IXVEVO.Ralvidor.Common.Utility;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
+using DeviceResultReason = IXVEVO.Ralvidor.Common.Plugins.DeviceResultReason;
+using ConfigItemResponse = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItemResponse;
 
 // ReSharper disable PossibleMultipleEnumeration
 
@@ -25,7 +27,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// DeviceId(42). An empty, null or non-numeric value gives null; only the empty case is
         /// logged.
         /// </summary>
-        public static DeviceId GetDeviceId(IMcoDeviceResponse mcoDeviceResponse)
+        public static Common.Plugins.DeviceId GetDeviceId(IMcoDeviceResponse mcoDeviceResponse)
         {
             Guard.ArgumentNotNull(mcoDeviceResponse, "mcoDeviceResponse");
             if (string.IsNullOrEmpty(mcoDeviceResponse.CorrelationData))
@@ -35,7 +37,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             }
 
             int deviceId;
-            return int.TryParse(mcoDeviceResponse.CorrelationData, out deviceId) ? new DeviceId(deviceId) : null;
+            return int.TryParse(mcoDeviceResponse.CorrelationData, out deviceId) ? new Common.Plugins.DeviceId(deviceId) : null;
         }
 
         /// <summary>
@@ -51,11 +53,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         }
 
         /// <summary>
-        /// Every result code other than Success counts as failed.
+        /// Every result code other than DeviceSupported counts as failed.
         /// </summary>
         private static bool MelteRoDeviceResponseFailed(DeviceResultCode resultCode)
         {
-            return !(resultCode == DeviceResultCode.Success);
+            return !(resultCode == DeviceResultCode.DeviceSupported);
         }
 
         /// <summary>
@@ -82,10 +84,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                     Tracer.VerboseMsg("Converting configitem=" + configItemResult.Key.Name);
                     ConfigItemResultState resultState;
 
-                    // Note the test is MCO_SUCCESS with reason MCO_NO_RESULTS, not a failure code.
+                    // Note the test is Success with reason ValueNotPresent, not a failure code.
                     // In that case the item's own code and reason are not used; its state comes
                     // from the device-level result code and reason instead.
-                    if (configItemResult.Value.ResultCode == McoResultCode.MCO_SUCCESS && configItemResult.Value.ResultReason == McoResultReason.MCO_NO_RESULTS)
+                    if (configItemResult.Value.ResultCode == McoResultCode.Success && configItemResult.Value.ResultReason == McoResultReason.ValueNotPresent)
                     {
                         // If the result code is a failure, but the reason is NO_RESULTS, we must have received a spurious MessageServices irregularity.
                         // We want to ignore these due to a firmware regression introduced in HBP 2.7.x. This regression was fixed in the HBP release scheduled for FW 7.7.40.
@@ -105,11 +107,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                     }
 
                     // Only names in HyphenatedConfigItemsList get this handling, and only when the
-                    // reason is UNSUPPORTED_SERVICE. Any other item with that reason keeps
+                    // reason is NotSupportedByModel. Any other item with that reason keeps
                     // whatever ConvertConfigItemResultState produced.
                     if (HyphenatedConfigItemsList.Contains(configItemResult.Key.Name))
                     {
-                        if (McoResultReason.UNSUPPORTED_SERVICE.Equals(configItemResult.Value.ResultReason))
+                        if (McoResultReason.NotSupportedByModel.Equals(configItemResult.Value.ResultReason))
                         {
                             // An unsupported item in the list is reported as Success with reason
                             // NotSupported, so the roll-up counts it as a success and not as a
@@ -316,7 +318,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             return "unknown";
         }
 
-        private static void TraceInternalError(DeviceId deviceId, DeviceItemResponse deviceItem)
+        private static void TraceInternalError(Common.Plugins.DeviceId deviceId, DeviceItemResponse deviceItem)
         {
             Tracer.WarningMsg("InternalError on device=" + deviceId + " configItem=" + deviceItem.Name + " failed with reason=" + deviceItem.Reason + " and status=" + deviceItem.Status);
         }

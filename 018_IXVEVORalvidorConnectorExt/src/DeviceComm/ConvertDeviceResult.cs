@@ -25,22 +25,22 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             // branch, which logs an error and still returns Failed.
             switch (resultCode)
             {
-                case MelteRo.DeviceResultCode.Created:
+                case MelteRo.DeviceResultCode.DeviceSupported:
                     //// Map to Failed because no other match.
                     return DeviceResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Success:
+                case MelteRo.DeviceResultCode.DeviceNotReachable:
+                case MelteRo.DeviceResultCode.NameResolutionFailure:
                     //// Map to Failed because no other match.
                     return DeviceResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Timeout:
-                    //// Map to Failed because no other match.
-                    return DeviceResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.Fail:
+                case MelteRo.DeviceResultCode.SnmpReadAuthenticationFailure:
+                case MelteRo.DeviceResultCode.SnmpV3AuthenticationFailure:
+                case MelteRo.DeviceResultCode.OAuthAuthenticationFailure:
+                case MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure:
                     // Fail is the only code whose status depends on the reason. A lockout failure
                     // maps to Failed, and every other reason under Fail maps to NotSuccessful.
-                    if (MelteRo.DeviceResultReason.LockoutFail == resultReason)
+                    if (resultCode != MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure)
                     {
                         return DeviceResultStatus.Failed;
                     }
@@ -51,41 +51,24 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 
                 // UnSupported and Cancel are the only codes here with their own status rather than
                 // Failed.
-                case MelteRo.DeviceResultCode.UnSupported:
+                case MelteRo.DeviceResultCode.DeviceNotSupported:
+                case MelteRo.DeviceResultCode.UnrecognizableDevice:
                     return DeviceResultStatus.NotSupported;
 
-                case MelteRo.DeviceResultCode.Cancel:
+                case MelteRo.DeviceResultCode.Canceled:
                     return DeviceResultStatus.Cancelled;
 
-                case MelteRo.DeviceResultCode.Start:
+                case MelteRo.DeviceResultCode.InProcess:
                     //// Map to Failed because no other match.
                     return DeviceResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Error:
+                case MelteRo.DeviceResultCode.UnknownException:
+                case MelteRo.DeviceResultCode.ProxyError:
                     //// Map to Failed because no other match.
                     return DeviceResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Aborted:
-                    //// Map to Failed because no other match.
-                    return DeviceResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.PolicyViolation:
-                    //// Map to Failed because no other match.
-                    return DeviceResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.PluginError:
-                    //// Map to Failed because no other match.
-                    return DeviceResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationFail:
-                    //// Map to Failed because no other match.
-                    return DeviceResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationPending:
-                    //// Map to Failed because no other match.
-                    return DeviceResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.InvalidData:
+                case MelteRo.DeviceResultCode.InvalidSerialNumber:
+                case MelteRo.DeviceResultCode.DeviceNotSame:
                     return DeviceResultStatus.Failed;
 
                 // Skipped and any code added to the library later arrive here. The method never
@@ -108,25 +91,19 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             // resultReason. Skipped has no case and goes to the default branch.
             switch (resultCode)
             {
-                case MelteRo.DeviceResultCode.Created:
-                    // A Created result whose reason is NoModification reports ValidConfigurations.
-                    // Any other Created reason reports ConfigurationCreated.
-                    if (MelteRo.DeviceResultReason.NoModification == resultReason)
-                    {
-                        return DeviceResultReason.ValidConfigurations;
-                    }
-
-                    return DeviceResultReason.ConfigurationCreated;
-
-                case MelteRo.DeviceResultCode.Success:
+                case MelteRo.DeviceResultCode.DeviceSupported:
                     return DeviceResultReason.Success;
 
-                case MelteRo.DeviceResultCode.Timeout:
+                case MelteRo.DeviceResultCode.DeviceNotReachable:
+                case MelteRo.DeviceResultCode.NameResolutionFailure:
                     return DeviceResultReason.Timeout;
 
-                case MelteRo.DeviceResultCode.Fail:
+                case MelteRo.DeviceResultCode.SnmpReadAuthenticationFailure:
+                case MelteRo.DeviceResultCode.SnmpV3AuthenticationFailure:
+                case MelteRo.DeviceResultCode.OAuthAuthenticationFailure:
+                case MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure:
                     //// For lockout fail cases we map to incorrect access because the device will keep trying and retrying until it locks-out.
-                    if (MelteRo.DeviceResultReason.LockoutFail == resultReason)
+                    if (resultCode != MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure)
                     {
                         return DeviceResultReason.IncorrectAccess;
                     }
@@ -135,36 +112,22 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                         return DeviceResultReason.ModificationFail;
                     }
 
-                case MelteRo.DeviceResultCode.Cancel:
+                case MelteRo.DeviceResultCode.Canceled:
                     return DeviceResultReason.Cancelled;
 
-                case MelteRo.DeviceResultCode.Start:
+                case MelteRo.DeviceResultCode.InProcess:
                     return DeviceResultReason.IdentityFailure;
 
-                case MelteRo.DeviceResultCode.Error:
+                case MelteRo.DeviceResultCode.UnknownException:
+                case MelteRo.DeviceResultCode.ProxyError:
                     return DeviceResultReason.InternalError;
 
-                case MelteRo.DeviceResultCode.Aborted:
-                    return DeviceResultReason.OperationAborted;
-
-                case MelteRo.DeviceResultCode.PolicyViolation:
-                    return DeviceResultReason.PolicyConflict;
-
-                case MelteRo.DeviceResultCode.PluginError:
-                    return DeviceResultReason.PluginNotFound;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationFail:
-                    return DeviceResultReason.DefaultConfig;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationPending:
-                    return DeviceResultReason.ConfigurationPending;
-
-                // UnSupported shares ConfigurationCreated with the Created branch above, so
-                // callers cannot tell the two apart by reason alone.
-                case MelteRo.DeviceResultCode.UnSupported:
+                case MelteRo.DeviceResultCode.DeviceNotSupported:
+                case MelteRo.DeviceResultCode.UnrecognizableDevice:
                     return DeviceResultReason.ConfigurationCreated;
 
-                case MelteRo.DeviceResultCode.InvalidData:
+                case MelteRo.DeviceResultCode.InvalidSerialNumber:
+                case MelteRo.DeviceResultCode.DeviceNotSame:
                     return DeviceResultReason.DeviceError;
 
                 // Unmapped codes return IncorrectState, not Failed, so the reason value shows that
@@ -188,48 +151,33 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             {
                 // Created is the only code that gives ConfigItemResultStatus.Success. Fail is the
                 // only code that gives NotSuccessful.
-                case MelteRo.DeviceResultCode.Created:
-                    return ConfigItemResultStatus.Success;
-
-                case MelteRo.DeviceResultCode.Success:
+                case MelteRo.DeviceResultCode.DeviceSupported:
                     return ConfigItemResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Timeout:
+                case MelteRo.DeviceResultCode.DeviceNotReachable:
+                case MelteRo.DeviceResultCode.NameResolutionFailure:
                     return ConfigItemResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Fail:
+                case MelteRo.DeviceResultCode.SnmpReadAuthenticationFailure:
+                case MelteRo.DeviceResultCode.SnmpV3AuthenticationFailure:
+                case MelteRo.DeviceResultCode.OAuthAuthenticationFailure:
+                case MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure:
                     return ConfigItemResultStatus.NotSuccessful;
 
                 // Unlike the two per-device methods, this method has a case for Skipped, so
                 // Skipped does not reach the default branch or log an error here.
-                case MelteRo.DeviceResultCode.Skipped:
-                    return ConfigItemResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.Cancel:
+                case MelteRo.DeviceResultCode.Canceled:
                     return ConfigItemResultStatus.Cancelled;
 
-                case MelteRo.DeviceResultCode.Start:
+                case MelteRo.DeviceResultCode.InProcess:
                     return ConfigItemResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Error:
+                case MelteRo.DeviceResultCode.UnknownException:
+                case MelteRo.DeviceResultCode.ProxyError:
                     return ConfigItemResultStatus.Failed;
 
-                case MelteRo.DeviceResultCode.Aborted:
-                    return ConfigItemResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.PolicyViolation:
-                    return ConfigItemResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.PluginError:
-                    return ConfigItemResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationFail:
-                    return ConfigItemResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationPending:
-                    return ConfigItemResultStatus.Failed;
-
-                case MelteRo.DeviceResultCode.InvalidData:
+                case MelteRo.DeviceResultCode.InvalidSerialNumber:
+                case MelteRo.DeviceResultCode.DeviceNotSame:
                     return ConfigItemResultStatus.Failed;
 
                 // The default branch logs with the same message as the other methods, so the trace
@@ -253,18 +201,19 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             // code alone.
             switch (resultCode)
             {
-                case MelteRo.DeviceResultCode.Created:
-                    return ConfigItemResultReason.PreviouslyConfigured;
-
-                case MelteRo.DeviceResultCode.Success:
+                case MelteRo.DeviceResultCode.DeviceSupported:
                     return ConfigItemResultReason.ModificationSuccessful;
 
-                case MelteRo.DeviceResultCode.Timeout:
+                case MelteRo.DeviceResultCode.DeviceNotReachable:
+                case MelteRo.DeviceResultCode.NameResolutionFailure:
                     return ConfigItemResultReason.TimeoutPriorSuccess;
 
-                case MelteRo.DeviceResultCode.Fail:
+                case MelteRo.DeviceResultCode.SnmpReadAuthenticationFailure:
+                case MelteRo.DeviceResultCode.SnmpV3AuthenticationFailure:
+                case MelteRo.DeviceResultCode.OAuthAuthenticationFailure:
+                case MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure:
                     //// For lockout fail cases we map to incorrect access because the device will keep trying and retrying until it locks-out.
-                    if (MelteRo.DeviceResultReason.LockoutFail == resultReason)
+                    if (resultCode != MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure)
                     {
                         return ConfigItemResultReason.DeviceAccessFailure;
                     }
@@ -273,36 +222,20 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                         return ConfigItemResultReason.ModificationFail;
                     }
 
-                case MelteRo.DeviceResultCode.Cancel:
+                case MelteRo.DeviceResultCode.Canceled:
                     return ConfigItemResultReason.Cancelled;
 
-                case MelteRo.DeviceResultCode.Start:
+                case MelteRo.DeviceResultCode.InProcess:
                     return ConfigItemResultReason.IdentityFailure;
 
-                case MelteRo.DeviceResultCode.Error:
+                case MelteRo.DeviceResultCode.UnknownException:
+                case MelteRo.DeviceResultCode.ProxyError:
                     return ConfigItemResultReason.CannotRetrieveSettings;
 
                 // Skipped and Success both give ModificationSuccessful, so this reason alone
                 // cannot tell a skipped item from a successful one.
-                case MelteRo.DeviceResultCode.Skipped:
-                    return ConfigItemResultReason.ModificationSuccessful;
-
-                case MelteRo.DeviceResultCode.Aborted:
-                    return ConfigItemResultReason.OperationAborted;
-
-                case MelteRo.DeviceResultCode.PolicyViolation:
-                    return ConfigItemResultReason.RemovedForPolicy;
-
-                case MelteRo.DeviceResultCode.PluginError:
-                    return ConfigItemResultReason.PluginNotFound;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationFail:
-                    return ConfigItemResultReason.ConfigurationFailed;
-
-                case MelteRo.DeviceResultCode.DeviceConfigurationPending:
-                    return ConfigItemResultReason.ConfigurationPending;
-
-                case MelteRo.DeviceResultCode.InvalidData:
+                case MelteRo.DeviceResultCode.InvalidSerialNumber:
+                case MelteRo.DeviceResultCode.DeviceNotSame:
                     return ConfigItemResultReason.DeviceError;
 
                 // Unmapped codes give OperationAbortedError, which differs from the

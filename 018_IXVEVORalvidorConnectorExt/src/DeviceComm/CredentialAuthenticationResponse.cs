@@ -9,6 +9,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         Success,
         Failed,
         Inconclusive,
-        TimedOut
+        TimedOut,
+        NotTried
     }
 }

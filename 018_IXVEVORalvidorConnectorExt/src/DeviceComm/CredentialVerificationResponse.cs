@@ -1,5 +1,6 @@
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Plugins;
+using DeviceCredentials = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceCredentials;
 using IXVEVO.Ralvidor.Connector.Ext.Credentials;
 using System.Collections.Generic;
 

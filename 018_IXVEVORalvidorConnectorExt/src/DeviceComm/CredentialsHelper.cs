@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Common.Plugins;
+using DeviceCredentials = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceCredentials;
 using IXVEVO.Ralvidor.Common.Utility;
 using IXVEVO.Ralvidor.Connector.Ext.Credentials;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;

@@ -15,6 +15,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
     using IXVEVO.Ralvidor.Common.Code.EventRouter;
     using IXVEVO.Ralvidor.Common.Diagnostic;
     using IXVEVO.Ralvidor.Common.Plugins;
+    using DeviceCredentials = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceCredentials;
     using IXVEVO.Ralvidor.Common.Utility;
     using IXVEVO.Ralvidor.Connector.Base;
     using IXVEVO.Ralvidor.Connector.Ext.Persist;
@@ -272,11 +273,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             //always save the device - i.e., the credentials can change when update device is called
             // we want to save the new credentials, even if nothing else changed
 
-            var saveToDs = updateRequest.Action == DeviceCredentialsAction.Verify;
-
-            // force makes the save happen even when nothing but the credentials changed. The
-            // last-good cross-pool credentials are saved only when verifying.
-            return this.deviceDS.UpsertDevice(dsDevice, saveToLastGoodCredentials: false, saveToLastGoodCrossPool: saveToDs, force: true);
+            // The stored record takes the new cloud credentials and sync flag (stored ones are not
+            // kept) and loses its last-good credentials, as the device object above did.
+            return this.deviceDS.UpsertDevice(dsDevice, useExistingCredentials: false, isDeleteCredentialsRequest: false, resetLastGood: true);
         }
 
         public async Task UpdateDevicesAsync()

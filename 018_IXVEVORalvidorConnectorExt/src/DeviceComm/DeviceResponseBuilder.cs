@@ -9,6 +9,10 @@ using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Common.Plugins;
 using McoTranslation.Message;
 using Newtonsoft.Json;
+using DeviceResponse = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceResponse;
+using ConfigItemResponse = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItemResponse;
+using DeviceResultReason = IXVEVO.Ralvidor.Common.Plugins.DeviceResultReason;
+using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {

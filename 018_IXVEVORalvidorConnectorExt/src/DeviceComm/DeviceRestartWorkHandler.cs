@@ -9,6 +9,7 @@ using IXVEVO.Ralvidor.Common.Plugins;
 using IXVEVO.Ralvidor.Common.Utility;
 using IXVEVO.Ralvidor.Connector.Base;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
+using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {

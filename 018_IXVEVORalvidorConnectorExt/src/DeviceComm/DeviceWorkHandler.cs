@@ -1,15 +1,11 @@
 using MelteRo;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Diagnostic;
-using IXVEVO.Ralvidor.Common.Diagnostic.Instruments;
 using IXVEVO.Ralvidor.Common.Plugins;
-using IXVEVO.Ralvidor.Common.Protocol;
-using IXVEVO.Ralvidor.Common.Protocol.Eap;
 using IXVEVO.Ralvidor.Common.Utility;
 using IXVEVO.Ralvidor.Connector.Base;
 using IXVEVO.Ralvidor.Connector.Ext.DeviceAnnouncementListener;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
-using Microsoft.Practices.Unity;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -18,6 +14,11 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using DeviceRequest = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceRequest;
+using DeviceResponse = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceResponse;
+using ConfigItem = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItem;
+using DeviceResultReason = IXVEVO.Ralvidor.Common.Plugins.DeviceResultReason;
+using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {
@@ -110,8 +111,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 {
                     response.State = new State()
                     {
-                        Result = MelteRo.DeviceResultCode.InvalidAddressing.ToString(),
-                        Reason = MelteRo.DeviceResultReason.InvalidDeviceIdentifier.ToString()
+                        Result = "InvalidAddressing",
+                        Reason = DeviceResultReason.InvalidDeviceIdentifier.ToString()
                     };
                 }
                 else
@@ -264,8 +265,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 {
                     State = new State()
                     {
-                        Result = MelteRo.DeviceResultCode.Internal.ToString(),
-                        Reason = MelteRo.DeviceResultReason.InternalException.ToString()
+                        Result = "Internal",
+                        Reason = DeviceResultReason.InternalException.ToString()
                     }
                 };
             }

@@ -13,7 +13,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             {
                 // Names are upper-cased with the invariant culture so callers can match models
                 // without regard to case.
-                return DeviceManager.Instance.SupportedDevices.Select(x => x.ProductName.ToUpperInvariant());
+                return MelteRo.Binding.DeviceManager.Instance.SupportedDevices.Select(x => x.ProductName.ToUpperInvariant());
             }
         }
     }

@@ -16,6 +16,11 @@ using IXVEVO.Ralvidor.Connector.Base;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using McoTranslation.RequestHandler;
+using DeviceRequest = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceRequest;
+using DeviceResponse = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceResponse;
+using ConfigItem = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItem;
+using ConfigItemResponse = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItemResponse;
+using DeviceResultReason = IXVEVO.Ralvidor.Common.Plugins.DeviceResultReason;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {
@@ -274,7 +279,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 
         /// <summary>
         /// Logs only. Compares the serial and model reported in a DeviceUsageCounters reply that
-        /// has DataComplete status with those of the request, ignoring case. An absent or
+        /// has Success status with those of the request, ignoring case. An absent or
         /// unparsable reply, or one without Asset/Result, is skipped.
         /// </summary>
         private static void TraceUsageMismatch(McoDeviceResponse mcoDeviceResponse, EapDeviceRequestTaskContext context)
@@ -289,12 +294,12 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             // usageKvp has no value when McoResponses is null or has no matching key. A null entry
             // value makes the comparison null, not false, so processing continues.
             if (!usageKvp.HasValue ||
-                false == usageKvp.Value.Value?.ResultCode.Equals(McoResultCode.DataComplete))
+                false == usageKvp.Value.Value?.ResultCode.Equals(McoResultCode.Success))
             {
                 return;
             }
 
-            var usageXml = ParseUsageXml(usageKvp.Value.Key.Value);
+            var usageXml = ParseUsageXml(usageKvp.Value.Key.Value as string);
             var assetResultXml = usageXml?.Element(usageXml.Name.Namespace + "Asset")?.Element(usageXml.Name.Namespace + "Result");
             if (assetResultXml != null)
             {

@@ -5,6 +5,7 @@ using EapCommon = IXVEVO.Ralvidor.Common;
 using IXVEVO.Ralvidor.Common.Utility;
 using MelteRo;
 using System.Net;
+using DeviceRequest = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceRequest;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {

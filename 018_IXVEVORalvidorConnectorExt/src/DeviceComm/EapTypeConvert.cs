@@ -1,5 +1,5 @@
 using MelteRo;
-using IXVEVO.Ralvidor.Common.Api.Proxy.SnmpV3;
+using static IXVEVO.Ralvidor.Common.Api.Proxy.SnmpV3;
 using System;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
@@ -11,9 +11,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// </summary>
         public static DeviceCredentials.SnmpV3AuthenticationProtocolType ConvertToEapAuthenticationProtocolType(string type)
         {
-            // The default is MD5, used for blank or unparseable input and for any parsed value
-            // other than MD5 or SHA1. Both MD5 and SHA1 map to SHA1, so for example "md5" gives
-            // SHA1 while "xyz" gives MD5. Parsing ignores case.
+            // The default is MD5, used for blank or unparseable input. SHA and SHA1 map to SHA.
+            // Parsing ignores case.
             var convertedValue = DeviceCredentials.SnmpV3AuthenticationProtocolType.MD5;
             AuthenticationProtocolType requestAuthProtocolType;
             if (!string.IsNullOrWhiteSpace(type) &&
@@ -23,8 +22,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 switch (requestAuthProtocolType)
                 {
                     case AuthenticationProtocolType.MD5:
+                        convertedValue = DeviceCredentials.SnmpV3AuthenticationProtocolType.MD5;
+                        break;
+                    case AuthenticationProtocolType.SHA:
                     case AuthenticationProtocolType.SHA1:
-                        convertedValue = DeviceCredentials.SnmpV3AuthenticationProtocolType.SHA1;
+                        convertedValue = DeviceCredentials.SnmpV3AuthenticationProtocolType.SHA;
                         break;
                     default:
                         break;
@@ -39,9 +41,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// </summary>
         public static DeviceCredentials.SnmpV3PrivacyProtocolType ConvertToEapPrivacyProtocolType(string type)
         {
-            // The default is 3DES for blank, unparseable or other values; both AES and DES map to
-            // AES. Parsing ignores case.
-            var convertedValue = DeviceCredentials.SnmpV3PrivacyProtocolType.Encrypt3Des;
+            // The default is DES for blank or unparseable values. Parsing ignores case.
+            var convertedValue = DeviceCredentials.SnmpV3PrivacyProtocolType.DES;
             PrivacyProtocolType requestPrivacyProtocolType;
             if (!string.IsNullOrWhiteSpace(type) && Enum.TryParse(type, true, out requestPrivacyProtocolType))
             {
@@ -49,8 +50,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 switch (requestPrivacyProtocolType)
                 {
                     case PrivacyProtocolType.AES:
+                        convertedValue = DeviceCredentials.SnmpV3PrivacyProtocolType.AES;
+                        break;
                     case PrivacyProtocolType.DES:
-                        convertedValue = DeviceCredentials.SnmpV3PrivacyProtocolType.EncryptAes;
+                        convertedValue = DeviceCredentials.SnmpV3PrivacyProtocolType.DES;
                         break;
                     default:
                         break;

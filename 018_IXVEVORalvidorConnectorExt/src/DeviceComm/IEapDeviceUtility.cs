@@ -1,5 +1,6 @@
 using MelteRo;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
+using DeviceRequest = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceRequest;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {

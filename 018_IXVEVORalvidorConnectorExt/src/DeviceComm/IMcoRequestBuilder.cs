@@ -1,6 +1,7 @@
 using MelteRo;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using McoTranslation.Message;
+using DeviceRequest = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceRequest;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {

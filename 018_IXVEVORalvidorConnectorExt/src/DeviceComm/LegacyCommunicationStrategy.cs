@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Plugins;
+using DeviceCredentials = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceCredentials;
 using IXVEVO.Ralvidor.Common.Utility;
 using IXVEVO.Ralvidor.Connector.Ext.Credentials;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
@@ -86,12 +87,12 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                     {
                         Tracer.DebugMsg(
                             "EapSubmitAsync() already tried null (default) credentials. Skipping credentials for device={0}, CredentialsType={1}",
-                            deviceHostOrIp, creds.Key.ToString());
+                            null, deviceHostOrIp, creds.Key.ToString());
                         continue;
                     }
                     Tracer.DebugMsg(
                         "EapSubmitAsync() detected null (default) credentials to try for device={0}, CredentialsType={1}, deviceId={2}",
-                        deviceHostOrIp, creds.Key.ToString(), deviceId);
+                        null, deviceHostOrIp, creds.Key.ToString(), deviceId);
                     triedNullCreds = true;
                 }
 
@@ -106,7 +107,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 // caller.
                 if (deviceResponse?.State == null)
                 {
-                    Tracer.ErrorMsg("EapSubmitAsync() response or State was null for device={0}.", deviceHostOrIp);
+                    Tracer.ErrorMsg("EapSubmitAsync() response or State was null for device={0}.", null, deviceHostOrIp);
                     return internalDeviceResponse;
                 }
 
@@ -209,7 +210,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                         // report the successful credentials as a metric for analysis
                         Tracer.InfoMsg(
                             "EapSubmitAsync() credentials succeeded device={0}, CredentialsType={1}, response state={2}, configCount={3}, firstConfig={4}{5}",
-                            deviceHostOrIp,
+                            null, deviceHostOrIp,
                             key.ToString(), deviceResponse.State.Reason, deviceResponse.ConfigItems?.Count(),
                             deviceResponse.ConfigItems?.FirstOrDefault()?.Name, CredentialsHelper.WriteMetric(metric));
                     }
@@ -220,7 +221,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 
             Tracer.DebugMsg(
                 "EapSubmitAsync() credentials failed device={0}, CredentialsType={1}, response state={2}, acc={3}",
-                deviceHostOrIp, key.ToString(), deviceResponse.State.Reason,
+                null, deviceHostOrIp, key.ToString(), deviceResponse.State.Reason,
                 string.Join(", ", attemptedCredentialsCode));
             return false;
         }

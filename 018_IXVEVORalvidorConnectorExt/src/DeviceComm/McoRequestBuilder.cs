@@ -18,6 +18,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
     using McoTranslation.Message;
 
     using Newtonsoft.Json.Linq;
+    using DeviceRequest = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceRequest;
+    using ConfigItem = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItem;
+    using ConfigItemType = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItemType;
 
     /// <summary>
     ///     The mco request builder factory.
@@ -130,7 +133,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                                            Options =
                                                new RequestOptions
                                                    {
-                                                       WhiteListSetting = ListEnableType.None,
+                                                       WhiteListSetting = ListEnableType.Disable,
                                                        EnablePrePing =
                                                            Utility.GetUsePingToCheckRouteToDevice(
                                                                deviceRequest.DeviceIdentifier?.Addressing?.HostName),
@@ -204,7 +207,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             foreach (var configItem in configItems)
             {
                 object configItemValue;
-                if (ConvertToMcoType(configItem.ConfigItemType) == McoType.Collection && configItem.Value != null)
+                if (ConvertToMcoType(configItem.ConfigItemType) == McoType.Complex && configItem.Value != null)
                 {
                     // HACK - using string value instead of an ENUM for the ValueType in order to match existing RALVIDOR code that does similarly (as of 11/2/17)
                     if (configItem.ValueType == "McoCollectionSet")
@@ -272,8 +275,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// <returns></returns>
         private static McoType ConvertToMcoType(string type)
         {
-            // A null, blank, unknown or non-Collection type gives Value; the parse ignores case.
-            var mcoType = McoType.Value;
+            // A null, blank, unknown or non-Collection type gives Simple; the parse ignores case.
+            var mcoType = McoType.Simple;
 
             // HACK - using string value instead of an ENUM for the ConfigItemType in order to match existing RALVIDOR code that does similarly (as of 11/2/17)
             // there is an enum available in the products library as well named IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItemType
@@ -283,7 +286,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 {
                     if (configItemType == ConfigItemType.Collection)
                     {
-                        mcoType = McoType.Collection;
+                        mcoType = McoType.Complex;
                     }
                 }
             }

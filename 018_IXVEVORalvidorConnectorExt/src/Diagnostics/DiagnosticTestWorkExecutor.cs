@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using IXVEVO.Ralvidor.Connector.Base;
+using IXVEVO.Ralvidor.Common.Api.Proxy;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
-using Microsoft.Practices.ObjectBuilder2;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
 {
@@ -23,7 +22,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
             AccessType = accessType;
             // Names are added once at construction, in the fixed order SnmpV1V2Read,
             // SnmpV1V2ReadWrite, SnmpV3, Admin.
-            GetNonNullCredentials(credentials).ForEach(PassedCredentialTypes.Add);
+            foreach (var name in GetNonNullCredentials(credentials)) PassedCredentialTypes.Add(name);
         }
 
         /// <summary>

@@ -146,7 +146,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
             {
                 DiscoveryId = localJobId,
                 Initiated = DateTime.Now,
-                DiscoveryType = request.Ranges == null ? DiscoveryType.AutoDiscovery : DiscoveryType.IPDiscovery
+                DiscoveryType = request.Ranges == null ? DiscoveryType.Auto : DiscoveryType.Specified
             };
 
             // The initial status is Running, so the job counts as active until the engine reports

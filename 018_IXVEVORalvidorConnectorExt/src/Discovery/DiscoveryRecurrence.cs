@@ -13,6 +13,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
         EveryThreeDays,
         Weekly,
         Monthly,
-        FiveMinutes
+        FiveMinutes,
+        None
     }
 }

@@ -89,7 +89,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
                 DevicesPerResult = 1,
                 UseActiveDirectory = true,
                 Oids = cloudProxyData.MVDeviceOids,
-                Credentials = (credentialStore.GetCredentials(DSCredentialsType.Local) ?? new List<DeviceCredentials>()).Concat((credentialStore.GetCredentials(DSCredentialsType.Global)) ?? new List<DeviceCredentials>())
+                Credentials = (credentialStore.GetCredentials(Persist.DSDevice.DeviceDocIdLocal) ?? new List<DeviceCredentials>()).Concat((credentialStore.GetCredentials(Persist.DSDevice.DeviceDocIdGlobal)) ?? new List<DeviceCredentials>()).ToList()
             };
 
             // Addressing Info
@@ -207,7 +207,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
             ImportDeviceResolutionRequest request)
         {
             // The cached lookup result is not used in the response that follows.
-            var cachedDevice = await this.deviceCache.ResolveDeviceAsync(request.DeviceIdentifier);
+            var cachedDevice = await this.deviceCache.ResolveDeviceAsync(request.DeviceIdentifier, System.Threading.CancellationToken.None);
             DiscoveryResponse discoveryResponse = null;
             var autoResolveResponse = new ImportDeviceResolutionResponse();
                 

@@ -15,6 +15,7 @@ using IXVEVO.Ralvidor.Connector.Base;
 using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
 using Newtonsoft.Json.Linq;
+using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
 {
@@ -254,7 +255,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                 {
                     response.Details = "Step 5 of 10 - Staging file for local share";
                     Tracer.DebugMsg("et=FWUJ1.3 on-premise JAMC, cid={0}", cid);
-                    bool success = await firmwareCache.RegisterImageAsync(request.FirmwareInfo.ImageFileName, request.FirmwareInfo.Size, cancelToken);
+                    bool success = await firmwareCache.RegisterImageAsync(request.FirmwareInfo.ImageFileName, Convert.ToInt64(request.FirmwareInfo.Size, System.Globalization.CultureInfo.InvariantCulture), cancelToken);
 
                     if (!success)
                     {

@@ -11,6 +11,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
     using IXVEVO.Ralvidor.Connector.Base;
     using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
     using IXVEVO.Ralvidor.Connector.Ext.Persist;
+    using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
     
     /// <summary>
     /// Prepares a printer for firmware upgrade by switching on the raw port 9100 and remote upgrade

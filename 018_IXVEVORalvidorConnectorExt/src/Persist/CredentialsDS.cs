@@ -59,7 +59,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
           {
             var collection = db.GetCollection<DeviceDSCredentials>(collectionName);
             // Delete all credentials for the device id and credentialsType.
-            collection.Delete(x => x.DeviceDocumentId == deviceDocumentId && x.DSCredentialsType == credentialsType.ToString());
+            collection.DeleteMany(x => x.DeviceDocumentId == deviceDocumentId && x.DSCredentialsType == credentialsType.ToString());
             // This returns true even when no document matched.
             return true;
           }

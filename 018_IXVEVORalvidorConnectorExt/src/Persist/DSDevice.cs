@@ -80,6 +80,23 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
         {
         }
 
+        /// <summary>
+        /// Document ids that stand for no device: the connector's local credentials for every
+        /// device and the cloud's global credentials (CredentialsHelper reads them as -1 and -2).
+        /// Stored devices start at 1.
+        /// </summary>
+        public const int DeviceDocIdLocal = -1;
+        public const int DeviceDocIdGlobal = -2;
+
+        /// <summary>
+        /// The stored OCV status as the enum; text that does not parse gives Unknown.
+        /// </summary>
+        public IXVEVO.Ralvidor.Common.Api.Proxy.OcvStatus GetOcvStatus()
+        {
+            IXVEVO.Ralvidor.Common.Api.Proxy.OcvStatus status;
+            return System.Enum.TryParse(OcvStatus, out status) ? status : IXVEVO.Ralvidor.Common.Api.Proxy.OcvStatus.Unknown;
+        }
+
         public DeviceCredentials CloudCredentials {get;set;}
         public int Id { get; set; }
         public DeviceIntrinsicAttribute IntrinsicAttribute { get;set; }

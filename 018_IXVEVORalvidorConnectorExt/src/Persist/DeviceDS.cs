@@ -10,6 +10,7 @@ using IXVEVO.Ralvidor.Connector.Base;
 using IXVEVO.Ralvidor.Connector.Ext.Credentials;
 using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
 using LiteDB;
+using MemoryCache = System.Runtime.Caching.MemoryCache;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Persist
 {
@@ -97,7 +98,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
             {
                 using (LiteDatabase db = new LiteDatabase(this.connectionString))
                 {
-                    LiteCollection<DSDevice> col = db.GetCollection<DSDevice>(collectionName);
+                    ILiteCollection<DSDevice> col = db.GetCollection<DSDevice>(collectionName);
                     List<DSDevice> results =
                         col.Find(d => d.IntrinsicAttribute.ModelName == modelName &&
                                       d.IntrinsicAttribute.IntrinsicId == intrinsicId).ToList();
@@ -193,7 +194,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
                 {
                     using (LiteDatabase db = new LiteDatabase(this.connectionString))
                     {
-                        LiteCollection<DSDevice> col = db.GetCollection<DSDevice>(collectionName);
+                        ILiteCollection<DSDevice> col = db.GetCollection<DSDevice>(collectionName);
                         if (col == null)
                         {
                             return;
@@ -307,7 +308,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
             }
         }
 
-        private void UpdateDevice(DSDevice updateDevice, DSDevice existingDevice, bool useExistingCredentials, bool isDeleteCredentials, bool isDeleteReboot, bool resetLastGood, DateTime now, LiteCollection<DSDevice> col)
+        private void UpdateDevice(DSDevice updateDevice, DSDevice existingDevice, bool useExistingCredentials, bool isDeleteCredentials, bool isDeleteReboot, bool resetLastGood, DateTime now, ILiteCollection<DSDevice> col)
         {
             updateDevice.InsertTime = existingDevice.InsertTime;
             updateDevice.UpdateTime = now;
@@ -789,9 +790,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
             {
                 using (LiteDatabase db = new LiteDatabase(this.connectionString))
                 {
-                    LiteCollection<DSDevice> col = db.GetCollection<DSDevice>(collectionName);
+                    ILiteCollection<DSDevice> col = db.GetCollection<DSDevice>(collectionName);
                     var result =
-                        col.Delete(
+                        col.DeleteMany(
                             d =>
                                 d.IntrinsicAttribute.ModelName == device.IntrinsicAttribute.ModelName &&
                                 d.IntrinsicAttribute.IntrinsicId == device.IntrinsicAttribute.IntrinsicId);

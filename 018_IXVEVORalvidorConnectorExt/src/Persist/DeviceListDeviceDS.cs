@@ -132,7 +132,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
                             // Delete returns how many records matched; zero converts to false. A
                             // device with no stored record ends the loop, and later devices in the
                             // list are not removed.
-                            if (!Convert.ToBoolean(dbCollection.Delete(d => d.IPAddress == mDev.IPAddress)))
+                            if (!Convert.ToBoolean(dbCollection.DeleteMany(d => d.IPAddress == mDev.IPAddress)))
                             {
                                 tracer.ErrorMsg("Failed to remove device {0}", null, mDev.IPAddress);
                                 return;

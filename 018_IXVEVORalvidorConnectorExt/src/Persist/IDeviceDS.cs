@@ -1,5 +1,4 @@
 using IXVEVO.Ralvidor.Common.Api.Proxy;
-using IXVEVO.Ralvidor.Connector.Ext.Solutions;
 using System;
 using System.Collections.Generic;
 

@@ -158,7 +158,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
 						var collection = db.GetCollection<DSScheduledDiscovery>(CollectionName);
 						// Deleting a missing id returns false and logs a warning instead of
 						// throwing.
-						result = collection.Delete(d => d.Id == id) != 0;
+						result = collection.DeleteMany(d => d.Id == id) != 0;
 						if (result)
 							tracer.InfoMsg("Deleted scheduled discovery with Id: {0}", null, id);
 						else

@@ -78,7 +78,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
                     {
                         var col = db.GetCollection<DSSdaHolder>(CollectionName);
                         // Removes every document with this SdaId; none matching is a no-op.
-                        col.Delete(data => data.SdaId == sdaId);
+                        col.DeleteMany(data => data.SdaId == sdaId);
                     }
                 }
             }

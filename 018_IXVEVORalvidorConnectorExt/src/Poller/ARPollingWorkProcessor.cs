@@ -18,7 +18,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Poller
     /// <summary>
     /// The base class for processing async poller work against an existing device. 
     /// </summary>
-    public class ARPollingWorkProcessor : IXVEVO.Ralvidor.Connector.Base.IPollingWorkProcessor 
+    public class ARPollingWorkProcessor : IPollingWorkProcessor 
     {
         private const string CorrelationIdKey = "CorrelationId";
         private static readonly ITracer Tracer = InstrumentationFactory.CreateTracer("ARPollingWorkProcessor", typeof(ARPollingWorkProcessor));

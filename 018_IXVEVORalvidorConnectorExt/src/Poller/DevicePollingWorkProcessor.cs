@@ -14,6 +14,7 @@ using IXVEVO.Ralvidor.Connector.Base;
 using IXVEVO.Ralvidor.Connector.Ext.DeviceAnnouncementListener;
 using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
+using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Poller
 {

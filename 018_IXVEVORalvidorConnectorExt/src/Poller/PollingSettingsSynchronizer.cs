@@ -20,7 +20,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Poller
     ///     * Need to download the new settings from the server.
     ///     * Need to reboot the AIO.
     /// </summary>
-    public class PollingSettingsSynchronizer : IPollingSettingsSynchronizer
+    public class PollingSettingsSynchronizer : IPollingSettingsSynchronizer, IEventListener
     {
         private static readonly ITracer Tracer = InstrumentationFactory.CreateTracer("PollingSettingsSynchronizer", typeof(PollingSettingsSynchronizer));
         private static readonly TimeSpan RetryWaitTime = TimeSpan.FromMinutes(2);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using IXVEVO.Ralvidor.Common.Api.Plugin;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Api.Proxy.AssessAndRemediate;
 using IXVEVO.Ralvidor.Common.Diagnostic;

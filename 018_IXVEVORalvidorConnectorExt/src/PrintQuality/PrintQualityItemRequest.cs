@@ -1,6 +1,7 @@
 using System;
 using IXVEVO.Ralvidor.Common.Api.Proxy;
 using IXVEVO.Ralvidor.Common.Plugins;
+using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
 using IXVEVO.Ralvidor.Common.Utility;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.PrintQuality

@@ -145,7 +145,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.PrintQuality
             string guid = Guid.NewGuid().ToString();
             // 1. Get the state of inlineScanBarClientInstanceIdStatus
             PrintQualityWorkResponse inlineScanBarClientInstanceIdStatusResponse = await GetDeviceResponse(
-                    new InlineScanBarStateItemRequest(request, guid).CreateGet(),
+                    new InlineScanBarStateItemRequest(request, guid, timeout).CreateGet(),
                     device,
                     cancelToken);
 
@@ -157,14 +157,14 @@ namespace IXVEVO.Ralvidor.Connector.Ext.PrintQuality
                     // The SET that claims the bar is sent only after the GET reports "idle"; any
                     // other state ends the run as a failure.
                     PrintQualityWorkResponse inlineScanBarState = await GetDeviceResponse(
-                        new InlineScanBarStateItemRequest(request, guid).CreateSet(),
+                        new InlineScanBarStateItemRequest(request, guid, timeout).CreateSet(),
                         device,
                         cancelToken);
 
                     if (PrintQualityWorkHandlerHelper.IsSuccess(inlineScanBarState))
                     {
                         PrintQualityWorkResponse inlineScanBarPrintDataStatusResponse = await GetDeviceResponse(
-                                new InlineScanBarPrintDataStatusItemRequest(request, guid).CreateSet(),
+                                new InlineScanBarPrintDataStatusItemRequest(request, guid, timeout).CreateSet(),
                                 device,
                                 cancelToken);
                         // Read before the archive GET replaces the response, so the print-submit

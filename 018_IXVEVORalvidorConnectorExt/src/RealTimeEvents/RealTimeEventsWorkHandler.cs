@@ -14,7 +14,7 @@ using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
 using IXVEVO.Ralvidor.Connector.Ext.Firmware;
 using ConfigItem = IXVEVO.Ralvidor.Common.Api.Proxy.ConfigItem;
 using Event = IXVEVO.Ralvidor.Common.Api.Proxy.Event;
-using RalvidorException = IXVEVO.Ralvidor.Common.Plugins.RalvidorException;
+using DeviceItemOperation = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceItemOperation;
 
 /* 
  * This class will handle a deviceSubscription work item, specifically for polling of device real time events.

@@ -16,11 +16,12 @@ using IXVEVO.Ralvidor.Connector.Base;
 using JetBrains.Annotations;
 using Microsoft.AspNet.SignalR.Client;
 using Newtonsoft.Json;
-using JamServices = IXVEVO.JamServices.Libraries.Wpp;
 
 
 namespace IXVEVO.Ralvidor.Connector.Ext.RemoteEws
 {
+    using JamServices = IXVEVO.JamServices.Libraries.Wpp;
+
     public class RemoteEwsModule : IConnectorModule, IDisposable, IEventListener
     {
         private ConnectorModuleStatus status;
@@ -371,7 +372,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RemoteEws
 
                 tracer.DebugMsg("Deserialized request baseAddress={0}", null, request.BaseAddress);
 
-                using (var httpRequest = remoteEwsSerializableTypeConverter.ToHttpRequestMessage(request, addXForwardedForHeader: isWppDevice))
+                using (var httpRequest = remoteEwsSerializableTypeConverter.ToHttpRequestMessage(request, isWppDevice: isWppDevice))
                 {
 
                     string CsrfNotSupportedMessage = "CSRF Not Supported: " + remoteEwsEvent.WriteOperationsReason;

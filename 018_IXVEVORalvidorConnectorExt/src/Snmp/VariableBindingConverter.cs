@@ -31,8 +31,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Snmp
 			// Error and null types keep the type but leave the value unset.
 			switch (getResponse.ObjectIdentifierType)
 			{
-				case SnmpOidType.NoSuchInstance:
-				case SnmpOidType.NoSuchObject:
+				case SnmpOidType.NoSuchInstanceException:
+				case SnmpOidType.NoSuchObjectException:
 				case SnmpOidType.Null:
 					return variableBinding;
 				default:
@@ -41,11 +41,6 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Snmp
 						var valueType = getResponse.ObjectIdentifierType;
 						switch (valueType)
 						{
-							case SnmpOidType.BitString:
-								// Numeric values are cast directly; a boxed value of another type
-								// throws InvalidCastException.
-								variableBinding.value = ((uint)v.Value).ToString(CultureInfo.InvariantCulture);
-								break;
 							case SnmpOidType.Counter64:
 								variableBinding.value = ((ulong)v.Value).ToString(CultureInfo.InvariantCulture);
 								break;
@@ -63,19 +58,15 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Snmp
 									variableBinding.value = value == null ? null : Convert.ToBase64String(value);
 								}
 								break;
-							case SnmpOidType.UInt32_Gauge32_Unsigned32:
+							case SnmpOidType.Gauge32:
+							case SnmpOidType.UnsignedInteger:
 								variableBinding.value = ((uint)v.Value).ToString(CultureInfo.InvariantCulture);
 								break;
 							case SnmpOidType.TimeTicks:
 								variableBinding.value = ((uint)v.Value).ToString(CultureInfo.InvariantCulture);
 								break;
+							// The address comes as its dotted text.
 							case SnmpOidType.IPAddress:
-								{
-									var value = (byte[])v.Value;
-									variableBinding.value = value == null ? null : Convert.ToBase64String(value);
-								}
-								break;
-							case SnmpOidType.IpAddressString:
 								variableBinding.value = (string)v.Value;
 								break;
 							// Types with no case here, including Counter, get a null value
@@ -95,21 +86,17 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Snmp
 		{
 			switch (oidType)
 			{
-				case SnmpOidType.BitString:
-					return type.BitString;
-				case SnmpOidType.Counter:
+				case SnmpOidType.Counter32:
 					return type.Counter;
 				case SnmpOidType.Counter64:
 					return type.Counter64;
 				case SnmpOidType.Integer:
 					return type.Integer;
 				case SnmpOidType.IPAddress:
-					return type.IpAddress;
-				case SnmpOidType.IpAddressString:
 					return type.IpAddressString;
-				case SnmpOidType.NoSuchInstance:
+				case SnmpOidType.NoSuchInstanceException:
 					return type.NoSuchInstance;
-				case SnmpOidType.NoSuchObject:
+				case SnmpOidType.NoSuchObjectException:
 					return type.NoSuchObject;
 				case SnmpOidType.Null:
 					return type.Null;
@@ -117,7 +104,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Snmp
 					return type.ObjectIdentifier;
 				case SnmpOidType.OctetString:
 					return type.OctetString;
-				case SnmpOidType.UInt32_Gauge32_Unsigned32:
+				case SnmpOidType.Gauge32:
+				case SnmpOidType.UnsignedInteger:
 					return type.UnsignedInt32;
 				case SnmpOidType.TimeTicks:
 					return type.TimeTicks;

@@ -20,6 +20,7 @@ using System.Text.RegularExpressions;
 using System.Net.Http.Formatting;
 using System.Dynamic;
 using IXVEVO.Ralvidor.Connector.Base;
+using State = IXVEVO.Ralvidor.Common.Api.Proxy.State;
 
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Web

@@ -17,6 +17,10 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Client
         /// </summary>
         Running,
         Stopped,
-        Completed
+        Completed,
+        /// <summary>
+        /// A discovery that has started is running.
+        /// </summary>
+        Started = Running
     }
 }

@@ -2,7 +2,6 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Library
 {
     using System;
     using System.Net;
-    using IXVEVO.Imaging.Wjp.Discovery.Client.Model;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using System.Collections.Generic;

@@ -1,7 +1,6 @@
 namespace IXVEVO.Imaging.Wjp.Discovery.Library
 {
     using IXVEVO.Imaging.Wjp.Discovery.Client;
-    using IXVEVO.Imaging.Wjp.Discovery.Client.Model;
     using System.Net;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
     using IXVEVO.Imaging.Wjp.Core.Framework.Utility;

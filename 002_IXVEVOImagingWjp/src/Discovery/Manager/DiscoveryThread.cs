@@ -9,7 +9,6 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
     using IXVEVO.Imaging.Wjp.Core.Framework.Utility;
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using IXVEVO.Imaging.Wjp.Discovery.Library;
-    using IXVEVO.Imaging.Wjp.Discovery.WsDiscoveryClient;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 
     /// <summary>

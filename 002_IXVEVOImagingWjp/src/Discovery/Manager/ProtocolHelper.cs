@@ -107,14 +107,14 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
             switch (protocol)
             {
                 case Protocol.SnmpV3:
-                    configItem = new IXVEVO.Imaging.Wjp.Sdk.Core.Framework.ConfigurationItemString("DiscoveryManagerComponent.Snmpv3Enabled");
+                    configItem = new IXVEVO.Imaging.Wjp.Sdk.Core.Framework.ConfigurationItemString("DiscoveryManagerComponent.Snmpv3Enabled", null);
                     // bool.ToString gives "True" or "False", which Convert.ToBoolean in GetConfig
                     // accepts because it ignores case.
                     configItem.StringValue = enabled.ToString();
                     hlprConfig.SetConfigurationItem(configItem);
                     break;
                 case Protocol.LargeSubnetDiscovery: 
-                    configItem = new IXVEVO.Imaging.Wjp.Sdk.Core.Framework.ConfigurationItemString("DiscoveryManagerComponent.LargeSubnetDiscovery");
+                    configItem = new IXVEVO.Imaging.Wjp.Sdk.Core.Framework.ConfigurationItemString("DiscoveryManagerComponent.LargeSubnetDiscovery", null);
                     configItem.StringValue = enabled.ToString();
                     hlprConfig.SetConfigurationItem(configItem);
                     break;

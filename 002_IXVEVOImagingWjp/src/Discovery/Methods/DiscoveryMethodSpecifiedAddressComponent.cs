@@ -10,7 +10,6 @@ using IXVEVO.Imaging.Wjp.Discovery.Client;
 using IXVEVO.Imaging.Wjp.Discovery.Manager;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 using System.IO;
-using IXVEVO.Imaging.Wjp.Discovery.Library.BuiltIn;
 using IXVEVO.Imaging.Wjp.Communication;
 
 namespace IXVEVO.Imaging.Wjp.Discovery.Methods

@@ -7,7 +7,6 @@ using IXVEVO.Imaging.Wjp.Core.Framework;
 using IXVEVO.Imaging.Wjp.Discovery.Client;
 using IXVEVO.Imaging.Wjp.Discovery.Library;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
-using IXVEVO.Imaging.Wjp.Discovery.Library.BuiltIn;
 
 namespace IXVEVO.Imaging.Wjp.Discovery.Methods
 {

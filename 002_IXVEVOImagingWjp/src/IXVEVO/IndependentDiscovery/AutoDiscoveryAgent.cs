@@ -6,7 +6,6 @@ namespace IXVEVO.IndependentDiscovery
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;   // for ITracer, CredentialList, OidType
-    using IXVEVO.Imaging.Wjp.Sdk.Core.Identities;  // for DeviceIdentity
     using System.DirectoryServices; // for SearchScope
 
     /// <summary>
@@ -126,7 +125,7 @@ namespace IXVEVO.IndependentDiscovery
             DiscoverySettingsCollection discoSettings = GetDiscoverySettings();
             CredentialList              credentialList = GetCredentialList(_creds);
 
-            IDictionary<string, OidType> convertedOidCollection = DiscoveryHelper.ConvertOidCollection(_oidCollection);
+            IDictionary<string, Imaging.Wjp.Sdk.Core.Framework.OidType> convertedOidCollection = DiscoveryHelper.ConvertOidCollection(_oidCollection);
 
             // set the thread pool size
             _discoAgent.DiscoveryInstance.DiscoveryManager.ThreadPoolSize = _threadPoolSize;

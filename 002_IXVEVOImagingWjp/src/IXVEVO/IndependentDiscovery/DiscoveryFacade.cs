@@ -8,7 +8,6 @@ using IXVEVO.Imaging.Wjp.Core.Framework;
 using IXVEVO.Imaging.Wjp.Discovery.Client;
 using IXVEVO.Imaging.Wjp.Discovery.Manager;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
-using IXVEVO.Imaging.Wjp.Discovery.Client.Support;
 using IXVEVO.Imaging.Wjp.Communication.Throttle;
 
 namespace IXVEVO.IndependentDiscovery

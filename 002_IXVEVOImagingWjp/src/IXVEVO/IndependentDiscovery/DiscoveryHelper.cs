@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace IXVEVO.IndependentDiscovery
 {
-    using OidType = IXVEVO.Imaging.Wjp.Sdk.Core.Framework.OidType;
+    using SdkOidType = IXVEVO.Imaging.Wjp.Sdk.Core.Framework.OidType;
     using System;
 
     /// <summary>
@@ -16,7 +16,7 @@ namespace IXVEVO.IndependentDiscovery
         /// </summary>
         /// <param name="oidCollection">A dictionary of OIDs and their specified discovery type</param>
         /// <returns>A dictionary of OIDs taken from the SDK and their specified discovery type</returns>
-        internal static Dictionary<string, OidType> ConvertOidCollection(IDictionary<string, CommonDiscovery.Core.OidType> oidCollection)
+        internal static Dictionary<string, SdkOidType> ConvertOidCollection(IDictionary<string, OidType> oidCollection)
         {
             // Null and empty input both return null, not an empty dictionary, so callers must
             // check the result for null.
@@ -25,7 +25,7 @@ namespace IXVEVO.IndependentDiscovery
                 return null;
             }
 
-            Dictionary<string, OidType> oidCollectionSdk = new Dictionary<string, OidType>();
+            Dictionary<string, SdkOidType> oidCollectionSdk = new Dictionary<string, SdkOidType>();
 
             // Keys are copied unchanged, and dictionary keys are already unique, so Add never
             // meets a duplicate here.
@@ -34,23 +34,23 @@ namespace IXVEVO.IndependentDiscovery
                 // Convert wrapper enum to SDK enum
                 switch (oid.Value)
                 {
-                    case CommonDiscovery.Core.OidType.HP:
-                        oidCollectionSdk.Add(oid.Key, OidType.HP);
+                    case OidType.IXVEVO:
+                        oidCollectionSdk.Add(oid.Key, SdkOidType.HP);
                         break;
-                    case CommonDiscovery.Core.OidType.MultiVendor:
-                        oidCollectionSdk.Add(oid.Key, OidType.MultiVendor);
+                    case OidType.MultiVendor:
+                        oidCollectionSdk.Add(oid.Key, SdkOidType.MultiVendor);
                         break;
-                    case CommonDiscovery.Core.OidType.MultiVendorHex:
-                        oidCollectionSdk.Add(oid.Key, OidType.MuitiVendorHex);
+                    case OidType.MultiVendorHex:
+                        oidCollectionSdk.Add(oid.Key, SdkOidType.MuitiVendorHex);
                         break;
-                    case CommonDiscovery.Core.OidType.Common:
-                        oidCollectionSdk.Add(oid.Key, OidType.Common);
+                    case OidType.Common:
+                        oidCollectionSdk.Add(oid.Key, SdkOidType.Common);
                         break;
                     // A wrapper value with no matching case is mapped to IXVEVO rather than
                     // rejected.
                     default:
                         // If we are running v4.6.2 and get a new OID type, we will default it still to HP
-                        oidCollectionSdk.Add(oid.Key, OidType.HP);
+                        oidCollectionSdk.Add(oid.Key, SdkOidType.HP);
                         break;
                 }
             }

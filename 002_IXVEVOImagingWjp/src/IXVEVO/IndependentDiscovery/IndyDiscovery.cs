@@ -12,6 +12,7 @@ using IXVEVO.Imaging.Wjp.Discovery.Manager;
 using IXVEVO.Imaging.Wjp.Discovery.Methods;
 using IXVEVO.Imaging.Wjp.Moab.Resolver;
 using IXVEVO.Imaging.Wjp.Moab.Resolver.Methods;
+using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 
 namespace IXVEVO.IndependentDiscovery
 {
@@ -127,8 +128,8 @@ namespace IXVEVO.IndependentDiscovery
             // Reference implementation for the Snmp.
             iSnmp = new Snmp(throttle);
 
-            // 161 is the standard SNMP agent port.
-            SnmpResolver = new SnmpNetworkDeviceResolver(1000, 161, 3, iSnmp);
+            // The agent port is the Snmp component's SnmpPort setting, 161 (the standard SNMP agent port) by default.
+            SnmpResolver = new SnmpNetworkDeviceResolver(1000, iSnmp.DefaultPort, 3, iSnmp);
             ResolverManager = resolverManager;
 
             // Create a DeviceResolver and register it with ResolverManager.
@@ -189,7 +190,7 @@ namespace IXVEVO.IndependentDiscovery
             // The method is found by its MethodName text. If a method with that name is not a
             // DiscoveryMethodActiveDirectoryComponent, the as-cast gives null and the call throws.
             // After Dispose, DiscoveryManager is null and this line throws.
-            IDiscoveryMethod[] discoveryMethodArray = DiscoveryManager.GetDiscoveryMethods();
+            IDiscoveryMethod[] discoveryMethodArray = (IDiscoveryMethod[])DiscoveryManager.GetDiscoveryMethods().ToArray(typeof(IDiscoveryMethod));
 
             foreach (var discMethod in discoveryMethodArray)
             {

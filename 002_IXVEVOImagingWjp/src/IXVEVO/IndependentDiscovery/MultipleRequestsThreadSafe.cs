@@ -164,7 +164,7 @@ namespace IXVEVO.IndependentDiscovery
                 {
                     _tracer.Debug("OnComplete() - request was canceled while in queue. Do cleanup and remove from queue: " + next.DiscoveryId.ToString());
 
-                    next.Agent.SendDiscoveryComplete(next.DiscoveryId, Client.DiscoveryResult.Stopped, 0);  //To send a "cancell" event
+                    next.Agent.SendDiscoveryComplete(next.DiscoveryId, DiscoveryResult.Stopped, 0);  //To send a "cancell" event
                     _queue.Dequeue();
                     next = Peek();
                 }

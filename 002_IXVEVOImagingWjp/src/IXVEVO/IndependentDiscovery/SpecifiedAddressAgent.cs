@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 using IXVEVO.Imaging.Wjp.Discovery.Client;
 using IXVEVO.Imaging.Wjp.Moabdevice.Client;
-using IXVEVO.Imaging.Wjp.Discovery.Client.OneStep;
 using IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp;
 
 namespace IXVEVO.IndependentDiscovery

@@ -8,10 +8,8 @@ using NetToolWorks.Snmp;
 using IXVEVO.Imaging.Wjp.Communication;
 using IXVEVO.Imaging.Wjp.Communication.Protocol;
 using IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp;
-using IXVEVO.Imaging.Wjp.Communication.Protocol.WSManagement;
 using IXVEVO.Imaging.Wjp.Discovery.Client;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
-using IXVEVO.Imaging.Wjp.Sys.Exceptions;
 
 namespace IXVEVO.Imaging.Wjp.Moab.Resolver
 {

@@ -9,10 +9,7 @@ using IXVEVO.Imaging.Wjp.Communication;
 using IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp;
 using IXVEVO.Imaging.Wjp.Core.Framework;
 using IXVEVO.Imaging.Wjp.Discovery.Client;
-using IXVEVO.Imaging.Wjp.Discovery.Client.Notification;
 using IXVEVO.Imaging.Wjp.Discovery.Manager;
-using IXVEVO.Imaging.Wjp.Discovery.Manager.Notification;
-using IXVEVO.Imaging.Wjp.Discovery.Manager.Settings;
 using IXVEVO.Imaging.Wjp.Moabdevice.Client;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 using System.Collections.Generic;
@@ -227,7 +224,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver
                 Timeout = 500,
                 Type = SnmpRequestType.Get,
                 Address = address,
-                
+                Cred = v3Credential
             };
             args.Add(new SnmpVar(oid));
             return TryGet(oid, args, "SnmpV3", out snmpResults);

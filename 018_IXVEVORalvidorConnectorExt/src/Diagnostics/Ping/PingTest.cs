@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Connector.Ext.Diagnostics;
 using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
-using IXVEVO.OXPd.Common.Services.Communications.Discovery.Common.Types;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using IXVEVO.Ralvidor.Connector.Ext.Poller;
-using IXVEVO.OXPd.Common.Services.Communications.Discovery.Common.Types;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Polling
 {

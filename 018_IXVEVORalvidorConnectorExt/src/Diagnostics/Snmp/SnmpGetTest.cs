@@ -384,7 +384,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Snmp
 
         private static SnmpGetRequest ConvertToSnmpGetRequest(string oid)
         {
-            return new SnmpGetRequest { ObjectIdentifier = oid, ObjectIdentifierType = SnmpOidType.OidString };
+            return new SnmpGetRequest { ObjectIdentifier = oid, ObjectIdentifierType = SnmpOidType.ObjectIdentifier };
         }
     }
 }

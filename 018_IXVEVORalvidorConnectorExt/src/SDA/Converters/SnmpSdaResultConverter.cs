@@ -20,7 +20,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.SDA.Converters
             // Once an earlier variable in a V1 response has failed, every later one is also
             // reported as an error, because a V1 response carries one error status for the whole
             // message.
-            if (string.IsNullOrWhiteSpace(oidType) || version.Equals(SnmpVersion.V1) && hasError)
+            if (string.IsNullOrWhiteSpace(oidType) || version.Equals(SnmpVersion.Version1) && hasError)
             {
                 oidType = "NotSupported";
             }
@@ -91,7 +91,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.SDA.Converters
                 value = string.Empty;
             }
 
-            if (value == "NOTSUPPORTED" || value == "NOTFOUND" || version.Equals(SnmpVersion.V1) && hasError)
+            if (value == "NOTSUPPORTED" || value == "NOTFOUND" || version.Equals(SnmpVersion.Version1) && hasError)
             {
                 return CreateError(oid, version);
             }
@@ -155,7 +155,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.SDA.Converters
         /// </summary>
         private static SnmpSdaResult CreateError(string oid, SnmpVersion version)
         {
-            if (version == SnmpVersion.V1)
+            if (version == SnmpVersion.Version1)
             {
                 return new SnmpSdaResult { HasError = true, SnmpVariable = Resources.MessageClient.VariableFactory.CreateNull(oid) };
             }

@@ -89,13 +89,13 @@ namespace IXVEVO.Ralvidor.Connector.Ext.SDA.Converters
         {
             switch (version)
             {
-                case SnmpVersion.V1:
+                case SnmpVersion.Version1:
                     return Resources.MessageClient.MessageFactory.CreateV1Response();
-                case SnmpVersion.V2C:
+                case SnmpVersion.Version2C:
                     return Resources.MessageClient.MessageFactory.CreateV2CResponse();
                 // Only V1 and V2C responses are built here. V3 is rejected like any unknown
                 // version.
-                case SnmpVersion.V3:
+                case SnmpVersion.Version3:
                     throw new ArgumentOutOfRangeException("version");
                 default:
                     throw new ArgumentOutOfRangeException("version");

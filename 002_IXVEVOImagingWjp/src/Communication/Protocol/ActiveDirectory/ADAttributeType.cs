@@ -27,6 +27,14 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.ActiveDirectory
         ObjectGUID,
         UserAccountControlDisabled,
         OperatingSystem,
-        OperatingSystemVersion
+        OperatingSystemVersion,
+        /// <summary>
+        /// An attribute whose type has not been set.
+        /// </summary>
+        NotDefined,
+        /// <summary>
+        /// The LDAP "description" attribute, which a search result holds as Comment.
+        /// </summary>
+        Description = Comment
     }
 }

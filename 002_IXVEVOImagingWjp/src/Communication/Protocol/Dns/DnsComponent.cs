@@ -69,7 +69,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Dns
 
 			try
 			{
-				return Dns.GetHostName();
+				return System.Net.Dns.GetHostName();
 			}
 			catch (SocketException se)
 			{
@@ -95,7 +95,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Dns
 
 			try
 			{
-				return Dns.GetHostByAddress(ipAddr);
+				return System.Net.Dns.GetHostByAddress(ipAddr);
 			}
 			catch (SocketException se)
 			{
@@ -136,11 +136,11 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Dns
 				// resolved as a host name.
 				if (IPAddress.TryParse(hostNameOrAddress, out ipAddr))
 				{
-					return Dns.GetHostByAddress(ipAddr);
+					return System.Net.Dns.GetHostByAddress(ipAddr);
 				}
 				else
 				{
-					return Dns.GetHostEntry(hostNameOrAddress);
+					return System.Net.Dns.GetHostEntry(hostNameOrAddress);
 				}
 			}
 			catch (SocketException se)
@@ -180,7 +180,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Dns
 
 			try
 			{
-				return Dns.GetHostAddresses(hostNameOrAddress);
+				return System.Net.Dns.GetHostAddresses(hostNameOrAddress);
 			}
 			catch (SocketException se)
 			{

@@ -392,15 +392,15 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp
                         // given a context with no engine ID.
                         context.EngineID = this.GetEngineID(remoteAddress, v3Args);
 
-                        SnmpAuthenticationAlgorithm agreedAuthAlgorithm = SnmpAuthenticationAlgorithm.noAuth;
-                        // Only SHA and AES are mapped; any other protocol setting falls back to
-                        // noAuth or noPriv.
+                        SnmpAuthenticationAlgorithm agreedAuthAlgorithm = SnmpAuthenticationAlgorithm.MD5;
+                        // The credential's protocols are used as they are: MD5 or SHA for
+                        // authentication, DES or AES for privacy.
                         if (v3Args.AuthProtocolType == SnmpV3AuthenticationProtocolType.SHA)
                         {
                             agreedAuthAlgorithm = SnmpAuthenticationAlgorithm.Sha1Authentication;
                         }
 
-                        SnmpPrivacyAlgorithm agreedPrivacyAlgorithm = SnmpPrivacyAlgorithm.noPriv;
+                        SnmpPrivacyAlgorithm agreedPrivacyAlgorithm = SnmpPrivacyAlgorithm.DES;
                         if (v3Args.PrivacyProtocolType == SnmpV3PrivacyProtocolType.AES)
                         {
                             agreedPrivacyAlgorithm = SnmpPrivacyAlgorithm.AesPrivacy;
@@ -563,9 +563,9 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp
                 svd = this.protocolHelper.IsValidIPv6Address(address) ? new NetToolWorks.Snmp.Management.SnmpVersion3Discovery(new IPEndPoint(IPAddress.IPv6Any, 0))
                                                                        : new NetToolWorks.Snmp.Management.SnmpVersion3Discovery();
                 
-                // Discovery always uses port 161 and a 6000 ms timeout, ignoring args.Port and the
-                // configured timeouts.
-                return svd.Discover(address, new NetToolWorks.Snmp.SnmpUser(v3Args.Username), defaultPort, 6000, null).ContextEngineID;
+                // Discovery goes to the port of the request (the SnmpPort setting when it has none)
+                // with a 6000 ms timeout, ignoring the configured timeouts.
+                return svd.Discover(address, new NetToolWorks.Snmp.SnmpUser(v3Args.Username), v3Args.Port == 0 ? this.DefaultPort : v3Args.Port, 6000, null).ContextEngineID;
             }
             catch (Exception ex)
             {

@@ -3,8 +3,6 @@ using IXVEVO.Imaging.Wjp.Discovery.Client;
 using IXVEVO.Imaging.Wjp.Communication;
 using IXVEVO.Imaging.Wjp.Communication.Protocol;
 using IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp;
-using IXVEVO.Imaging.Wjp.Communication.Protocol.WSManagement;
-using IXVEVO.Imaging.Wjp.Sys.Exceptions;
 using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 
 namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Manager

@@ -2,7 +2,6 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
 {
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using IXVEVO.Imaging.Wjp.Discovery.Library;
-    using IXVEVO.Imaging.Wjp.Discovery.Library.Methods;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 

@@ -5,16 +5,12 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
     using System.Linq;
     using System.Text.RegularExpressions;
     using IXVEVO.Imaging.Wjp.Communication;
-    using IXVEVO.Imaging.Wjp.Communication.Conversion;
-    using IXVEVO.Imaging.Wjp.Communication.ObjectModel.Interfaces;
     using IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp;
     using IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services;
-    using IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services.Interfaces;
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using IXVEVO.Imaging.Wjp.Discovery.Library;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
-    using IXVEVO.Imaging.Wjp.Sdk.Core.Framework.ObjectModel;
 
     /// <summary>
     /// Implements an <strong>IResolverMethod</strong> that can SNMP resolve a 

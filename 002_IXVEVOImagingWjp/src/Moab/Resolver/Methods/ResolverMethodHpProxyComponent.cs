@@ -2,15 +2,11 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
 {
     using System;
     using System.Collections.Concurrent;
-    using IXVEVO.Imaging.Wjp.Common.Framework;
     using IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp;
-    using IXVEVO.Imaging.Wjp.Communication.Protocol.Wsd;
     using IXVEVO.Imaging.Wjp.Core.Framework.Utility;
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using IXVEVO.Imaging.Wjp.Discovery.Library;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client;
-    using IXVEVO.Imaging.Wjp.Moabdevice.Client.ProxyDevice2ndGen;
-    using IXVEVO.Imaging.Wjp.Moabdevice.Client.ProxyDeviceRetailTablet;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client.Pcconnect;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 

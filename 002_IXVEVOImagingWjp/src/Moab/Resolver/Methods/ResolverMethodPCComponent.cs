@@ -2,14 +2,11 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
 {
     using System;
     using System.Collections.Generic;
-    using IXVEVO.Imaging.Wjp.Common.Framework;
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using IXVEVO.Imaging.Wjp.Discovery.Library;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client;
-    using IXVEVO.Imaging.Wjp.Moabdevice.Client.ProxyDevice2ndGen;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client.Pcconnect;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
-    using IXVEVO.Imaging.Wjp.Moabdevice.Client.ProxyDeviceRetailTablet;
 
     /// <summary>
     /// ResolverMethodPCComponent -- the component that coordinates

@@ -6,8 +6,6 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
     using IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp;
     using IXVEVO.Imaging.Wjp.Discovery.Client;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client;
-    using IXVEVO.Imaging.Wjp.Moabdevice.Client.ProxyDevice2ndGen;
-    using IXVEVO.Imaging.Wjp.Moabdevice.Client.ProxyDeviceRetailTablet;
     using IXVEVO.Imaging.Wjp.Moabdevice.Client.Pcconnect;
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 

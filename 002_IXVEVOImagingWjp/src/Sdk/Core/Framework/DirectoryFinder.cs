@@ -18,7 +18,7 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
     const string PLUGINS_DIRECTORY_PATH = "plugins";
     const string TRACING_DIRECTORY_PATH = "tracing";
     const string VIEWS_DIRECTORY_PATH = "views";
-    const string DATA_DIRECTORY_NAME = @"IXVEVO\EAP";
+    static readonly string DATA_DIRECTORY_NAME = Path.Combine("IXVEVO", "EAP");
     const string DISCOVERY_FOLDER_NAME = "Discovery";
 
     private static string appDataDirectory = null;

@@ -31,6 +31,11 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
         /// This member has no explicit value and takes 3 from following Common = 2. Give it an
         /// explicit value before inserting any member above it.
         /// </summary>
-        MuitiVendorHex = 3
+        MuitiVendorHex = 3,
+
+        /// <summary>
+        /// The OID was given no type; it is queried with the common ones
+        /// </summary>
+        NotSet = 4
     }
 }

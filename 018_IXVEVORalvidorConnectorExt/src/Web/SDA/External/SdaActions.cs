@@ -363,7 +363,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.External
             {
                 // The first two characters of the decoded value are cut off. A value shorter than
                 // two characters throws here, and nothing in this method catches it.
-                return Encoding.UTF8.GetString(variable.Value).Remove(0, 2);
+                return Encoding.UTF8.GetString((byte[])variable.Value).Remove(0, 2);
             }
 
             return string.Empty;

@@ -172,7 +172,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
                 };
                 var jmsdReq = new InternalDeviceRequest { DeviceRequest = new DeviceRequest { ConfigItems = configItems, DeviceIdentifier = diIdentifier } };
 
-                var jmdRsp = await eapDeviceManager.SubmitAsync(jmsdReq);
+                var jmdRsp = await eapDeviceManager.SubmitAsync(jmsdReq, false, System.Threading.CancellationToken.None);
                 var result = jmdRsp?.Response?.ConfigItems.FirstOrDefault();
                 if (result != null)
                 {

@@ -5,6 +5,7 @@ using System.Web.Http;
 using System.Web.Http.Description;
 using IXVEVO.Ralvidor.Common.Diagnostic;
 using IXVEVO.Ralvidor.Connector.Base.SDA;
+using IXVEVO.Ralvidor.Connector.Base.SDA.Models;
 using IXVEVO.Ralvidor.Connector.Base.Web;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
 using IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Models;

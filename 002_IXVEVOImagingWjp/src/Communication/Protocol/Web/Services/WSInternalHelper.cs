@@ -58,9 +58,9 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
             XmlElement prolog = doc.CreateElement("s", "Envelope", "http://www.w3.org/2003/05/soap-envelope");
             prolog.SetAttribute("xmlns:a", "http://schemas.xmlsoap.org/ws/2004/08/addressing");
             prolog.SetAttribute("xmlns:d", "http://schemas.xmlsoap.org/ws/2005/04/discovery");
-            prolog.SetAttribute("xmlns:hpd", "http://www.vendor.example/schemas/imaging/con/discovery/2006/09/19");
+            prolog.SetAttribute("xmlns:hpd", WSConstants.UriHPDiscovery);
             prolog.SetAttribute("xmlns:wsdp", "http://schemas.xmlsoap.org/ws/2006/02/devprof");
-            prolog.SetAttribute("xmlns:ledm", "http://www.vendor.example/schemas/imaging/con/ledm/discoverytree/2007/07/01");
+            prolog.SetAttribute("xmlns:ledm", WSConstants.UriLedm);
 
 
             // Header

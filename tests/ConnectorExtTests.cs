@@ -1,0 +1,196 @@
+namespace Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using System.Threading.Tasks;
+    using IXVEVO.Ralvidor.Common.Api.Proxy;
+    using IXVEVO.Ralvidor.CommunicationLibrary.Snmp;
+    using IXVEVO.Ralvidor.Connector.Base;
+    using IXVEVO.Ralvidor.Connector.Base.Web;
+    using IXVEVO.Ralvidor.Connector.Ext.Credentials;
+    using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
+    using IXVEVO.Ralvidor.Connector.Ext.Discovery;
+    using IXVEVO.Ralvidor.Connector.Ext.Persist;
+    using IXVEVO.Ralvidor.Connector.Ext.Snmp;
+    using IXVEVO.Ralvidor.Connector.Ext.Web;
+    using Xunit;
+    using DeviceCredentials = IXVEVO.Ralvidor.Common.Api.Proxy.DeviceCredentials;
+
+    /// <summary>
+    /// Jobs of the connector extension (018): its local routes' storage in LiteDB and the
+    /// conversions between the cloud contract and the device libraries.
+    /// </summary>
+    [Collection("ConnectorData.db")]
+    public class ConnectorExtTests
+    {
+        [Fact]
+        public void DeviceStore_UpdatesADeviceInPlaceAndRemovesIt()
+        {
+            var store = new DeviceDS(Inert<IWorkResultResponder>.Create(), Inert<ICloudProxyData>.Create());
+            var serial = "SN" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            var first = new DSDevice
+            {
+                IntrinsicAttribute = new DeviceIntrinsicAttribute("Model 42", serial),
+                DeviceIdentity = new DeviceIdentity { SerialNumber = serial, DeviceId = 4242 },
+                Addressing = new Addressing { IPAddress = "127.0.0.1" },
+                P9100Enabled = "true"
+            };
+            Assert.True(store.UpsertDevice(first));
+
+            var second = new DSDevice
+            {
+                IntrinsicAttribute = new DeviceIntrinsicAttribute("Model 42", serial),
+                DeviceIdentity = new DeviceIdentity { SerialNumber = serial },
+                Addressing = new Addressing { IPAddress = "127.0.0.2" }
+            };
+            Assert.True(store.UpsertDevice(second));
+
+            var stored = store.GetDevice("Model 42", serial);
+            Assert.Equal("127.0.0.2", stored.Addressing.IPAddress);
+            Assert.Equal(4242, stored.DeviceIdentity.DeviceId);
+            Assert.Equal("true", stored.P9100Enabled);
+            Assert.Single(store.RetrieveDevices(), d => d.IntrinsicAttribute.IntrinsicId == serial);
+
+            store.RemoveDevice(stored);
+            Assert.Null(store.GetDevice("Model 42", serial));
+        }
+
+        [Fact]
+        public void CredentialsRoute_StoresReadsAndDeletesTheLocalCredentials()
+        {
+            var store = new CredentialStore(new CredentialsDS(), Inert<IDeviceDS>.Create());
+            var controller = new CredentialsController(store, Inert<IWebAppShutdown>.Create(), Inert<IEapDeviceManager>.Create());
+            var credentials = new DeviceCredentials
+            {
+                SnmpV1V2Read = new SnmpV1V2Read { Password = "community-" + Guid.NewGuid().ToString("N") },
+                Admin = new AdminCredentials { UserName = "admin", Password = "secret" }
+            };
+
+            controller.Put(DSDevice.DeviceDocIdLocal, credentials);
+            var stored = controller.Get(DSDevice.DeviceDocIdLocal);
+
+            Assert.Equal(credentials.SnmpV1V2Read.Password, stored.SnmpV1V2Read.Password);
+            Assert.Equal("secret", stored.Admin.Password);
+
+            controller.Delete(DSDevice.DeviceDocIdLocal);
+            var gone = Assert.Throws<System.Web.Http.HttpResponseException>(() => controller.Get(DSDevice.DeviceDocIdLocal));
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, gone.Response.StatusCode);
+        }
+
+        [Fact]
+        public void ScheduledDiscoveryRoute_CreatesListsAndDeletesASchedule()
+        {
+            var manager = new DiscoveryScheduleManager(Inert<IDiscoveryManager>.Create(), new ScheduledDiscoveryDS(),
+                Inert<ICloudProxyData>.Create(), Inert<IWorkResultResponder>.Create(), Inert<IDeviceDS>.Create());
+            var controller = new ScheduledDiscoveryController(manager);
+
+            var id = controller.Post(new DeviceDiscoverySettings
+            {
+                DiscoveryType = DiscoveryType.Specified,
+                Recurrence = DiscoveryRecurrence.Daily,
+                AddressRanges = new List<IPAddressRange> { new IPAddressRange { StartAddress = "127.0.0.1", EndAddress = "127.0.0.3" } }
+            });
+
+            var listed = controller.Get().Results.Single(s => s.ScheduleId == id.ScheduleId);
+            Assert.Equal(DiscoveryType.Specified, listed.Settings.DiscoveryType);
+            Assert.Equal("127.0.0.3", listed.Settings.AddressRanges.Single().EndAddress);
+            Assert.NotNull(listed.Info.NextRun);
+
+            controller.Delete(id.ScheduleId);
+            Assert.DoesNotContain(controller.Get().Results, s => s.ScheduleId == id.ScheduleId);
+        }
+
+        [Fact]
+        public void ScheduledDiscoveryRoute_RefusesAOneTimeSchedule()
+        {
+            var controller = new ScheduledDiscoveryController(Inert<IDiscoveryScheduleManager>.Create());
+
+            Assert.Throws<ArgumentException>(() => controller.Post(new DeviceDiscoverySettings
+            {
+                DiscoveryType = DiscoveryType.Auto,
+                Recurrence = DiscoveryRecurrence.Once
+            }));
+        }
+
+        [Theory]
+        [InlineData("md5", MelteRo.DeviceCredentials.SnmpV3AuthenticationProtocolType.MD5)]
+        [InlineData("SHA1", MelteRo.DeviceCredentials.SnmpV3AuthenticationProtocolType.SHA)]
+        [InlineData("", MelteRo.DeviceCredentials.SnmpV3AuthenticationProtocolType.MD5)]
+        public void SnmpV3Credentials_KeepTheAuthenticationProtocolTheCloudGave(string given, MelteRo.DeviceCredentials.SnmpV3AuthenticationProtocolType expected)
+        {
+            Assert.Equal(expected, EapTypeConvert.ConvertToEapAuthenticationProtocolType(given));
+        }
+
+        [Theory]
+        [InlineData("DES", MelteRo.DeviceCredentials.SnmpV3PrivacyProtocolType.DES)]
+        [InlineData("aes", MelteRo.DeviceCredentials.SnmpV3PrivacyProtocolType.AES)]
+        public void SnmpV3Credentials_KeepThePrivacyProtocolTheCloudGave(string given, MelteRo.DeviceCredentials.SnmpV3PrivacyProtocolType expected)
+        {
+            Assert.Equal(expected, EapTypeConvert.ConvertToEapPrivacyProtocolType(given));
+        }
+
+        [Fact]
+        public void SnmpGetDiagnostic_ReportsAddressesAndGaugesAsText()
+        {
+            var factory = new SnmpV1V2MessageClient().VariableFactory;
+
+            var address = VariableBindingConverter.ConvertToVariableBinding(new SnmpGetResponse
+            {
+                ObjectIdentifierType = SnmpOidType.IPAddress,
+                SnmpVariable = factory.CreateIPAddress("1.3.6.1.2.1.4.20.1.1.0", "192.0.2.7")
+            });
+            var gauge = VariableBindingConverter.ConvertToVariableBinding(new SnmpGetResponse
+            {
+                ObjectIdentifierType = SnmpOidType.Gauge32,
+                SnmpVariable = factory.CreateGauge32("1.3.6.1.2.1.2.2.1.5.1", 100000000u)
+            });
+
+            Assert.Equal("192.0.2.7", address.value);
+            Assert.Equal(type.IpAddressString, address.type);
+            Assert.Equal("100000000", gauge.value);
+            Assert.Equal(type.UnsignedInt32, gauge.type);
+        }
+
+        /// <summary>
+        /// An object for an interface the job under test receives but does not use: every call
+        /// returns the default of its type (a completed task for tasks).
+        /// </summary>
+        private class Inert<T> : RealProxy
+        {
+            private Inert() : base(typeof(T))
+            {
+            }
+
+            public static T Create()
+            {
+                return (T)new Inert<T>().GetTransparentProxy();
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+                object result = null;
+                if (returnType == typeof(Task))
+                {
+                    result = Task.FromResult(0);
+                }
+                else if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(Task<>))
+                {
+                    var inner = returnType.GetGenericArguments()[0];
+                    result = typeof(Task).GetMethod("FromResult").MakeGenericMethod(inner)
+                        .Invoke(null, new[] { inner.IsValueType ? Activator.CreateInstance(inner) : null });
+                }
+                else if (returnType.IsValueType && returnType != typeof(void))
+                {
+                    result = Activator.CreateInstance(returnType);
+                }
+
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
