@@ -62,7 +62,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
 
         #region Private Members
         private bool disposed;
-        private BITSWrapper nordaVoBitsWrapper = new BITSWrapper();
+        private BITSWrapper nordaVoBitsWrapper;
         #endregion
 
         #region Constructor and Destructor
@@ -73,11 +73,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
         /// </summary>
         private Downloader()
         {
-            // Any failure in subscription or job recovery goes to the AppSuperStop policy. The log
-            // text mentions pending jobs whatever step actually failed.
+            // Any failure in creating the BITS wrapper, subscription or job recovery goes to the
+            // AppSuperStop policy, so a host without BITS does not stop the service. The log text
+            // mentions pending jobs whatever step actually failed.
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::Downloader:Downloader()");
+                nordaVoBitsWrapper = new BITSWrapper();
                 Initialize();
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "End::Downloader:Downloader()");
             }

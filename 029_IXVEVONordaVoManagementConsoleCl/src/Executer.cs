@@ -1224,7 +1224,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                     }
 
                     //// Failed due to Interuppted call - Installation Exceptionat 'Backup_Restore_Status':'5'
-                    else if (installstatus == Installation_Status.Error.ToString())
+                    //// (the executer service writes InstallationFailed when it cannot start the setup)
+                    else if (installstatus == Installation_Status.Error.ToString() || installstatus == Installation_Status.InstallationFailed.ToString())
                     {
                         if (restorestatus == Backup_Restore_Status.BackupFailed.ToString())
                         {
@@ -1337,7 +1338,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                         }
 
                         //// Default - Backup Not started due to unfinished uninterupted call
-                        else if (restorestatus == Backup_Restore_Status.Not_Performed.ToString())
+                        else if (restorestatus == Backup_Restore_Status.Not_Performed.ToString() || restorestatus == Backup_Restore_Status.Default.ToString())
                         {
                             this.UpdateStatus(this.currVersionNum, VersionExecutionStatus.Error, Installation_Status.Error);
                             this.versionInfo.ExecutionErrorInfo = NotificationErrorType.InstallationExecutionException;

@@ -201,7 +201,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 }
                 finally
                 {
-                    CloseChannel(clientToServerMessagesProxy);
+                    CloseChannel((ICommunicationObject)clientToServerMessagesProxy);
                 }
             }
         }
@@ -230,7 +230,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 }
                 finally
                 {
-                    CloseChannel(clientToServerMessagesProxy);
+                    CloseChannel((ICommunicationObject)clientToServerMessagesProxy);
                 }
             }
         }
@@ -257,7 +257,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 }
                 finally
                 {
-                    CloseChannel(clientToServerMessagesProxy);
+                    CloseChannel((ICommunicationObject)clientToServerMessagesProxy);
                 }
             }
         }
@@ -284,7 +284,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 }
                 finally
                 {
-                    CloseChannel(clientToServerMessagesProxy);
+                    CloseChannel((ICommunicationObject)clientToServerMessagesProxy);
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 }
                 finally
                 {
-                    CloseChannel(clientToServerMessagesProxy);
+                    CloseChannel((ICommunicationObject)clientToServerMessagesProxy);
                 }
             }
         }
@@ -340,7 +340,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                 }
                 finally
                 {
-                    CloseChannel(clientToServerMessagesProxy);
+                    CloseChannel((ICommunicationObject)clientToServerMessagesProxy);
                 }
             }
         }
@@ -378,7 +378,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                     }
                     finally
                     {
-                        CloseChannel(clientToServerMessagesProxy);
+                        CloseChannel((ICommunicationObject)clientToServerMessagesProxy);
                     }
                 }
             }

@@ -1,8 +1,6 @@
 using System;
-using IXVEVO.NordaVo.ClientLogging;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls.Primitives;
-using IXVEVO.NordaVo.ManagementConsole.CommunicationManager;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using System.Windows;
 

@@ -4,9 +4,7 @@ using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataC
 using IXVEVO.NordaVo.MC.Client.CommunicationManagerContractForServerCallbackTrayPipes.ServiceContracts;
 using IXVEVO.NordaVo.ManagementConsole.ClientSystemTray;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
-using IXVEVO.NordaVo.ManagementConsole.Client.Common.Helpers;
 using System.Web;
-using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManager;
 
 namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
 {

@@ -50,6 +50,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
 
                 NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(this.AddCommands, ThreadOption.PublisherThread, true, i => i != null && i.StringPayloadEnum == StringValuePayloadEnum.NotifyCommandInQueueToUser);
                 NotificationManager.NotificationManagerInstance.Subscribe<UpdateCommandStatusPayload>(this.UpdateStatus, ThreadOption.PublisherThread, true, i => i != null);
+                CommandInterpreter interpreter = CommandInterpreter.CommandInterpreterInstance;
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::CommandQueue:CommandQueue()");
             }
             catch (Exception ex)
@@ -160,6 +161,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                     SaveQueue();
                 }
 
+                if (payload.CommandStatus == UpdateCommandStatusPayload.PayLoadCommandStatus.CommandAccepted)
+                {
+                    this.SendCommandToProcess(payload.Guid);
+                }
+
                 if (IsFinished(status))
                 {
                     this.SendNextCommand();
@@ -205,6 +211,31 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload
             {
                 StringPayloadEnum = StringValuePayloadEnum.SendCommandForUserAction,
+                StringValue = single.ToString(SaveOptions.DisableFormatting)
+            });
+        }
+
+        /// <summary>
+        /// A command the users accepted goes to the interpreter to be run.
+        /// </summary>
+        private void SendCommandToProcess(string guid)
+        {
+            XElement command;
+            lock (queueSync)
+            {
+                command = XmlDocCommandQueue.Descendants("Command").FirstOrDefault(c => (string)c.Attribute("Guid") == (guid ?? string.Empty).Trim());
+                if (command == null)
+                {
+                    return;
+                }
+
+                command = new XElement(command);
+            }
+
+            var single = new XDocument(new XElement("NordaVoCommandQueue", new XElement("Commands", command)));
+            NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload
+            {
+                StringPayloadEnum = StringValuePayloadEnum.NotifyCommandElementToProcess,
                 StringValue = single.ToString(SaveOptions.DisableFormatting)
             });
         }

@@ -1,4 +1,5 @@
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
+using NotificationPayLoad = IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManager;
 using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;

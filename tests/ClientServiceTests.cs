@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
+using IXVEVO.NordaVo.ManagementConsole.Client.LicenseManager;
+using IXVEVO.NordaVo.ManagementConsole.ClientService;
+using ManagementServerStandIn;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Win32;
+using Xunit;
+using ClientCommunicationManager = IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManager.CommunicationManager;
+using NotificationManager = IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager.NotificationManager;
+
+namespace Tests
+{
+    /// <summary>
+    /// The client service (006) built as its Program builds it, in its trial state, against the
+    /// management-server stand-in on a free port. The registry key is the tests' own, seeded unregistered.
+    /// </summary>
+    public sealed class ClientServiceFixture : IDisposable
+    {
+        public const string RegistryPath = @"SOFTWARE\IXVEVO\NordaVoServiceTests\Client";
+
+        public ClientServiceFixture()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryPath))
+            {
+                foreach (string name in key.GetValueNames())
+                {
+                    key.DeleteValue(name);
+                }
+
+                key.SetValue("Registered", "N");
+                key.SetValue("JAMRegistered", "N");
+                key.SetValue("InstallTypeSWOnly", "1");
+                key.SetValue("TrialPeriod", "30");
+                key.SetValue("TimeRemaining", "0");
+                key.SetValue("InstallDate", DateTime.Now.AddDays(-10).ToString("M/d/yyyy", CultureInfo.InvariantCulture));
+                foreach (string name in new[] { "RegistrationKey", "InstanceID", "CustomerID", "AuthorizationKey", "Proxy", "BITSCredential", "BITSDomain" })
+                {
+                    key.SetValue(name, string.Empty);
+                }
+
+                key.SetValue("NordaVoVersion", "1.0.0");
+                key.SetValue("JAMVersion", string.Empty);
+                key.SetValue("Installation_Status", "Not_Installed");
+                key.SetValue("Backup_Restore_Status", "Default");
+            }
+
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IXVEVO\NordaVoServiceTests\Public").Close();
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandQueue.xml"));
+
+            // The service reads its endpoints from its configuration, which Mono reads once per
+            // domain: the service runs in a domain of its own whose configuration names the
+            // stand-in's free port.
+            Server = new ManagementServer(0);
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+            string configFile = Path.Combine(baseDirectory, "ClientService.test.config");
+            File.WriteAllText(configFile, Regex.Replace(File.ReadAllText(Path.Combine(baseDirectory, "ClientService.config")), @"http://127\.0\.0\.1:\d+/(NordaVo\w+Service)", Server.BaseAddress + "$1"));
+            Server.Start();
+            domain = AppDomain.CreateDomain("ClientService", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = configFile });
+            Service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+            Service.Start();
+        }
+
+        public ManagementServer Server { get; }
+
+        private readonly AppDomain domain;
+
+        public ServiceDomain Service { get; }
+
+        public static string RegistryValue(string name)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryPath))
+            {
+                return (string)key.GetValue(name);
+            }
+        }
+
+        public static void WaitFor(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition() && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(100);
+            }
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The client service inside its own domain: built as Program.Main builds it, and the
+    /// notifications and contract calls the tests make there.
+    /// </summary>
+    public sealed class ServiceDomain : MarshalByRefObject
+    {
+        private readonly List<string> balloons = new List<string>();
+        private NordaVoClientService service;
+
+        public void Start()
+        {
+            NotificationManager.NotificationManagerInstance.Subscribe<BalloonNotificationPayload>(p => { lock (balloons) { balloons.Add(p.Message); } }, ThreadOption.PublisherThread, true, p => p != null);
+            service = new NordaVoClientService();
+        }
+
+        public string[] Balloons()
+        {
+            lock (balloons)
+            {
+                return balloons.ToArray();
+            }
+        }
+
+        /// <summary>What the heartbeat timer publishes once the instance is registered.</summary>
+        public void PublishCommandUpdater()
+        {
+            NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.CommandUpdater, StringValue = string.Empty });
+        }
+
+        public void SendRegistrationKeyToServer(string key)
+        {
+            ClientCommunicationManager.CommunicationManagerInstance.SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key, InstanceName = "host1" });
+        }
+
+        public void NotifyCommandExecutionStatus(bool isSuccess, string guid, string message)
+        {
+            ClientCommunicationManager.CommunicationManagerInstance.NotifyCommandExecutionStatus(isSuccess, guid, message, string.Empty);
+        }
+
+        public bool IsRegistered()
+        {
+            return LicenseManager.LicenseManagerInstance.IsRegistered;
+        }
+
+        public string Unprotect(string value)
+        {
+            return Utility.UtilityInstance.GetData(value);
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+
+    [CollectionDefinition("ClientService")]
+    public class ClientServiceCollection : ICollectionFixture<ClientServiceFixture>
+    {
+    }
+
+    [Collection("ClientService")]
+    public class ClientServiceTests
+    {
+        private readonly ClientServiceFixture fixture;
+
+        public ClientServiceTests(ClientServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void TrialCountsDownFromTheRegistryAndTellsTheDaysLeft()
+        {
+            // Installed 10 days ago with a 30-day trial: about 20 days are left.
+            ClientServiceFixture.WaitFor(() => fixture.Service.Balloons().Any(m => m.Contains("trial period")), 10);
+            string message = fixture.Service.Balloons().LastOrDefault(m => m.Contains("trial period"));
+
+            Assert.NotNull(message);
+            int days = int.Parse(Regex.Match(message, @"expire in (\d+) days").Groups[1].Value);
+            Assert.InRange(days, 19, 20);
+            double remaining = double.Parse(ClientServiceFixture.RegistryValue("TimeRemaining"), CultureInfo.InvariantCulture);
+            Assert.InRange(remaining / 86400, 19, 20.01);
+            using (var log = new StreamReader(new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                Assert.Contains("will expire in " + days + " days", log.ReadToEnd());
+            }
+
+            Assert.Equal("N", ClientServiceFixture.RegistryValue("Registered"));
+        }
+
+        [Fact]
+        public void HeartbeatReachesTheServerAndItsNotificationCommandIsProcessedAndReported()
+        {
+            string guid = Guid.NewGuid().ToString();
+            fixture.Server.GiveCommands("<NordaVoCommandQueue><Commands><Command Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Name=\"UPDATEAUTHKEY\" Parameters=\"auth-key-7\" /></Commands></NordaVoCommandQueue>");
+            int heartbeats = fixture.Server.Heartbeats.Count;
+
+            fixture.Service.PublishCommandUpdater();
+
+            ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+            Assert.True(fixture.Server.Heartbeats.Count > heartbeats);
+            Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            Assert.Equal("auth-key-7", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
+
+            // The next call carries the new key in its cookie.
+            fixture.Service.PublishCommandUpdater();
+            ClientServiceFixture.WaitFor(() => fixture.Server.Heartbeats.Any(h => h[2].Contains("AuthorizationKey~auth-key-7|")), 10);
+            Assert.Contains(fixture.Server.Heartbeats, h => h[2].Contains("AuthorizationKey~auth-key-7|"));
+        }
+
+        [Fact]
+        public void RegistrationIsRefusedAndTheTrialGoesOn()
+        {
+            fixture.Service.SendRegistrationKeyToServer("REG-KEY-1");
+
+            Assert.Contains("REG-KEY-1", fixture.Server.Registrations);
+            Assert.Equal("N", ClientServiceFixture.RegistryValue("Registered"));
+            Assert.Equal(string.Empty, ClientServiceFixture.RegistryValue("RegistrationKey"));
+            Assert.False(fixture.Service.IsRegistered());
+            int count = fixture.Service.Balloons().Length;
+            ClientServiceFixture.WaitFor(() => fixture.Service.Balloons().Skip(count).Any(m => m.Contains("trial period")), 10);
+            Assert.Contains(fixture.Service.Balloons().Skip(count), m => m.Contains("trial period"));
+        }
+
+        [Fact]
+        public void CommandStatusFromTheExecuterReachesTheServer()
+        {
+            string guid = Guid.NewGuid().ToString();
+            fixture.Service.NotifyCommandExecutionStatus(false, guid, "exited with code 3");
+
+            ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed), 10);
+            Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed));
+        }
+
+        private bool HasStatus(string guid, UpdateCommandStatusPayload.PayLoadCommandStatus status)
+        {
+            return fixture.Server.CommandStatuses.ToArray().Any(s => !string.IsNullOrEmpty(s[0])
+                && (string)System.Xml.Linq.XElement.Parse(s[0]).Attribute("Guid") == guid
+                && (string)System.Xml.Linq.XElement.Parse(s[0]).Attribute("Status") == ((int)status).ToString());
+        }
+    }
+}

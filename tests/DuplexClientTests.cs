@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient;
+using Microsoft.AspNet.SignalR.Client;
+using Microsoft.AspNet.SignalR.Client.Hubs;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Notifications = IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager.NotificationManager;
+
+namespace Tests
+{
+    /// <summary>
+    /// 028's duplex channel. It connects only for a registered instance (the licence check stays in
+    /// force, so no test registers one): the client's hub connection is made the way it is made
+    /// before connecting, and a server call arrives on its hub proxy as the connection hands it over.
+    /// </summary>
+    public class DuplexClientTests : IDisposable
+    {
+        private const string RegistryPath = @"SOFTWARE\NORDAVOSCRATCHTESTS";
+
+        public DuplexClientTests()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryPath + @"\CLIENT"))
+            {
+                key.SetValue("Registered", "N");
+                key.SetValue("InstanceID", "instance-1");
+                key.SetValue("Proxy", string.Empty);
+            }
+        }
+
+        public void Dispose()
+        {
+            // The client's handlers may still be writing a value on their threads; Mono's registry
+            // then refuses to remove the key's folder until they are done.
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(RegistryPath, false);
+                    break;
+                }
+                catch (IOException) when (attempt < 20)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        [Fact]
+        public void ServerMessageOnTheHubIsPublishedAsHPMessage()
+        {
+            DuplexClient client = DuplexClient.DuplexClientInstance;
+            Assert.Null(typeof(DuplexClient).GetField("hubConnection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client));
+
+            typeof(DuplexClient).GetMethod("CreateConnection", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(client, null);
+            var connection = (HubConnection)typeof(DuplexClient).GetField("hubConnection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client);
+            Assert.Equal("instanceid=instance-1", connection.QueryString);
+
+            string received = null;
+            Action<StringValuePayload> handler = payload => received = payload.StringValue;
+            Notifications.NotificationManagerInstance.Subscribe(handler, ThreadOption.PublisherThread, true, payload => payload.StringPayloadEnum == StringValuePayloadEnum.HPMessage);
+            try
+            {
+                // The hub's proxy (the one the client subscribed on) hands over the server's call.
+                var hub = (HubProxy)connection.CreateHubProxy("MgtSMCHub");
+                hub.InvokeEvent("SendMessage", new JToken[] { "<Command Name=\"HEARTBEAT\"/>" });
+                Assert.Equal("<Command Name=\"HEARTBEAT\"/>", received);
+            }
+            finally
+            {
+                Notifications.NotificationManagerInstance.Unsubscribe(handler);
+            }
+        }
+    }
+}
