@@ -10,6 +10,13 @@
 //   out at GET /ProxyAPI/Work?limit=N as {"Results":[...]};
 // - the work results the connector posts (POST /ProxyAPI/WorkResults, a list) are kept and can
 //   be read at GET /standin/results.
+// - signaling: the connectivity configuration a test or a person gives (PUT /standin/connectivity)
+//   is handed out at POST /ProxyAPI/Connectivity (the connector's profile) and GET
+//   /ProxyAPI/Connectivity (404 while none was given); the entity key is taken from the Basic
+//   Authorization of those calls (signaling id:entity key). The signals given (POST
+//   /standin/signal {"flag":N,"bits":[i,...]}) are answered at POST /ProxyAPI/Signal in TLV, the
+//   flags and bitmaps AES-GCM encrypted under that key, until the connector acknowledges the flag;
+//   with nothing new since the reply time the request names, the answer is No_Update.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,6 +40,10 @@ namespace CloudStandIn
         private readonly List<JToken> results = new List<JToken>();
         private readonly List<JObject> requests = new List<JObject>();
         private JToken settings;
+        private JToken connectivity;
+        private readonly Dictionary<string, string> signalKeys = new Dictionary<string, string>();
+        private readonly SortedDictionary<int, byte[]> signals = new SortedDictionary<int, byte[]>();
+        private long signalTime;
         private Task loop;
 
         public CloudStandInServer(int port)
@@ -104,7 +115,8 @@ namespace CloudStandIn
             try
             {
                 var request = context.Request;
-                string body = ReadBody(request);
+                byte[] raw = ReadBody(request);
+                string body = Encoding.UTF8.GetString(raw);
                 string path = request.Url.AbsolutePath.TrimEnd('/');
                 string method = request.HttpMethod.ToUpperInvariant();
 
@@ -120,6 +132,12 @@ namespace CloudStandIn
                             ["Body"] = body
                         });
                     }
+                }
+
+                if (method + " " + path.ToLowerInvariant() == "POST /proxyapi/signal")
+                {
+                    AnswerSignal(context.Response, raw);
+                    return;
                 }
 
                 Answer(context, method, path, body);
@@ -153,6 +171,48 @@ namespace CloudStandIn
                         settings = JToken.Parse(body);
                     }
                     Write(response, 204, null);
+                    return;
+                case "PUT /standin/connectivity":
+                    lock (sync)
+                    {
+                        connectivity = JToken.Parse(body);
+                    }
+                    Write(response, 204, null);
+                    return;
+                case "POST /standin/signal":
+                    var signal = JObject.Parse(body);
+                    lock (sync)
+                    {
+                        int flag = (int)signal["flag"];
+                        byte[] bitmap;
+                        if (!signals.TryGetValue(flag, out bitmap))
+                        {
+                            bitmap = new byte[8];
+                            signals[flag] = bitmap;
+                        }
+                        foreach (int bit in signal["bits"])
+                        {
+                            bitmap[bit / 8] |= (byte)(0x80 >> (bit % 8));
+                        }
+                        signalTime = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), signalTime + 1);
+                    }
+                    Write(response, 204, null);
+                    return;
+                case "POST /proxyapi/connectivity":
+                case "GET /proxyapi/connectivity":
+                    lock (sync)
+                    {
+                        var auth = context.Request.Headers["Authorization"];
+                        if (auth != null && auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+                        {
+                            var pair = Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6))).Split(new[] { ':' }, 2);
+                            if (pair.Length == 2)
+                            {
+                                signalKeys[pair[0]] = pair[1];
+                            }
+                        }
+                        Write(response, connectivity == null ? 404 : 200, connectivity);
+                    }
                     return;
                 case "GET /standin/results":
                     lock (sync)
@@ -226,11 +286,11 @@ namespace CloudStandIn
             }
         }
 
-        private static string ReadBody(HttpListenerRequest request)
+        private static byte[] ReadBody(HttpListenerRequest request)
         {
             if (!request.HasEntityBody)
             {
-                return string.Empty;
+                return new byte[0];
             }
 
             Stream stream = request.InputStream;
@@ -239,10 +299,114 @@ namespace CloudStandIn
                 stream = new GZipStream(stream, CompressionMode.Decompress);
             }
 
-            using (var reader = new StreamReader(stream, Encoding.UTF8))
+            using (var copy = new MemoryStream())
             {
-                return reader.ReadToEnd();
+                stream.CopyTo(copy);
+                return copy.ToArray();
             }
+        }
+
+        // A signal request: TLV fields (type in the upper five bits of the first byte; length in
+        // the lower three, or 6/7 there and the length in the next byte). Read: 2 collection id,
+        // 6 cloud id, 8 time of the last valid reply, 18 acknowledged flag.
+        private void AnswerSignal(HttpListenerResponse response, byte[] request)
+        {
+            var fields = new Dictionary<int, byte[]>();
+            for (int offset = 0; offset < request.Length;)
+            {
+                int type = request[offset] >> 3;
+                bool extended = (request[offset] & 6) == 6;
+                int length = extended ? ((request[offset] & 1) << 8) | request[offset + 1] : request[offset] & 7;
+                offset += extended ? 2 : 1;
+                fields[type] = request.Skip(offset).Take(length).ToArray();
+                offset += length;
+            }
+
+            byte[] collectionId = fields.ContainsKey(2) ? fields[2] : new byte[0];
+            string cloudId = fields.ContainsKey(6) ? Encoding.UTF8.GetString(fields[6]) : string.Empty;
+            long lastValid = fields.ContainsKey(8) ? fields[8].Aggregate(0L, (v, b) => (v << 8) | b) : 0;
+            var reply = new MemoryStream();
+            lock (sync)
+            {
+                string key;
+                if (!signalKeys.TryGetValue(cloudId, out key))
+                {
+                    WriteTlv(reply, 4, new byte[] { 134 });
+                    WriteBytes(response, reply.ToArray());
+                    return;
+                }
+
+                if (fields.ContainsKey(18))
+                {
+                    signals.Remove((int)fields[18].Aggregate(0L, (v, b) => (v << 8) | b));
+                }
+
+                WriteTlv(reply, 1, new byte[] { 1 });
+                WriteTlv(reply, 2, collectionId);
+                WriteTlv(reply, 9, Minimal(signalTime));
+                if (signals.Count == 0 || lastValid >= signalTime)
+                {
+                    WriteTlv(reply, 4, new byte[] { 2 });
+                    WriteBytes(response, reply.ToArray());
+                    return;
+                }
+
+                var plain = new MemoryStream();
+                WriteTlv(plain, 4, new byte[] { 1 });
+                foreach (var signal in signals)
+                {
+                    WriteTlv(plain, 12, Minimal(signal.Key));
+                    // Run-length form "regular": 0x80 | (count - 1), then the bytes as they are.
+                    WriteTlv(plain, 11, new[] { (byte)(0x80 | (signal.Value.Length - 1)) }.Concat(signal.Value).ToArray());
+                }
+
+                byte[] plainBytes = plain.ToArray();
+                reply.WriteByte((byte)((16 << 3) | 6 | (plainBytes.Length >> 8)));
+                reply.WriteByte((byte)plainBytes.Length);
+                byte[] aad = reply.ToArray();
+                byte[] iv = collectionId.Concat(BitConverter.GetBytes(signalTime).Reverse()).ToArray();
+                var gcm = new Org.BouncyCastle.Crypto.Modes.GcmBlockCipher(new Org.BouncyCastle.Crypto.Engines.AesEngine());
+                gcm.Init(true, new Org.BouncyCastle.Crypto.Parameters.AeadParameters(
+                    new Org.BouncyCastle.Crypto.Parameters.KeyParameter(Convert.FromBase64String(key)), 96, iv, aad));
+                var sealedBytes = new byte[gcm.GetOutputSize(plainBytes.Length)];
+                gcm.DoFinal(sealedBytes, gcm.ProcessBytes(plainBytes, 0, plainBytes.Length, sealedBytes, 0));
+                reply.Write(sealedBytes, 0, plainBytes.Length);
+                reply.WriteByte((15 << 3) | 6);
+                reply.WriteByte(12);
+                reply.Write(sealedBytes, plainBytes.Length, 12);
+            }
+
+            WriteBytes(response, reply.ToArray());
+        }
+
+        private static byte[] Minimal(long value)
+        {
+            var bytes = BitConverter.GetBytes(value).Reverse().SkipWhile(b => b == 0).ToArray();
+            return bytes.Length == 0 ? new byte[] { 0 } : bytes;
+        }
+
+        private static void WriteTlv(Stream stream, int type, byte[] value)
+        {
+            if (value.Length <= 5)
+            {
+                stream.WriteByte((byte)((type << 3) | value.Length));
+            }
+            else
+            {
+                stream.WriteByte((byte)((type << 3) | 6 | (value.Length >> 8)));
+                stream.WriteByte((byte)value.Length);
+            }
+
+            stream.Write(value, 0, value.Length);
+        }
+
+        private static void WriteBytes(HttpListenerResponse response, byte[] bytes)
+        {
+            response.StatusCode = 200;
+            response.ContentType = "application/octet-stream";
+            response.ContentLength64 = bytes.Length;
+            response.OutputStream.Write(bytes, 0, bytes.Length);
+            response.Close();
         }
 
         private static void Write(HttpListenerResponse response, int status, JToken body)

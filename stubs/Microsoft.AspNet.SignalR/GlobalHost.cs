@@ -1,5 +1,5 @@
 // Stand-in for SignalR's GlobalHost: the process-wide resolver (where the hub activator is
-// registered) and the connection settings.
+// registered), the connection settings and the connection manager.
 namespace Microsoft.AspNet.SignalR
 {
     public static class GlobalHost
@@ -7,5 +7,7 @@ namespace Microsoft.AspNet.SignalR
         public static DefaultDependencyResolver DependencyResolver { get; } = new DefaultDependencyResolver();
 
         public static ConfigurationManager Configuration { get; } = new ConfigurationManager();
+
+        public static Infrastructure.IConnectionManager ConnectionManager { get; } = new Infrastructure.ConnectionManager();
     }
 }

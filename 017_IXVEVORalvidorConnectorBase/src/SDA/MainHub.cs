@@ -31,9 +31,13 @@ namespace IXVEVO.Ralvidor.Connector.Base.SDA
             this.workStreamManager.RemoveWorkStream(sdaId);
         }
 
+        /// <summary>
+        /// The agents' clients. A hub made by the container for a controller is not in a hub call
+        /// and has no Clients of its own, so it reaches them through the hub context.
+        /// </summary>
         public IHubConnectionContext<object> GetClients()
         {
-            return this.Clients;
+            return this.Clients ?? GlobalHost.ConnectionManager.GetHubContext<MainHub>().Clients;
         }
 
         public void HttpMessageResult(HttpWorkResponse workResponse)

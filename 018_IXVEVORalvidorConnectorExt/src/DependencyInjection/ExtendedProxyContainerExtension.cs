@@ -51,9 +51,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
             RegisterDeviceComm();  // 1st
             RegisterDiscovery();   // 2nd
             RegisterDeviceCache(); // 3rd
-            RegisterWorkTypes(); //4th
             RegisterCredentialStore();
             RegisterWpp();   
+            RegisterWorkTypes(); //4th
             RegisterDeviceRestart();
             RegisterJamCredentials();
             RegisterCredentialsSync();
@@ -111,7 +111,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
                 .RegisterType<ICommunicationStrategyFactory, CommunicationStrategyFactory>()
                 .RegisterType<IConnectorModule, DeviceMonitorModule>("DeviceMonitor")
                 .RegisterType<IDeviceWorkExecutor, DeviceWorkExecutor>()
-                .RegisterType<IDeviceListDeviceManager, DeviceListDeviceManager>()
+                .RegisterType<IDeviceListDeviceManager, DeviceListDeviceManager>(new ContainerControlledLifetimeManager())
                 .RegisterType<ISdaHolderDs, SdaHolderDs>()
                 .RegisterType<IDeviceListDeviceDS, DeviceListDeviceDS>()
                 .RegisterType<IDeviceDS, DeviceDS>()

@@ -256,7 +256,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RealTimeEvents
             return item;
         }
 
-        public override WorkType WorkType => WorkType.DevicePollRealTimeEvents;
+        public override WorkType WorkType => WorkType.RealTimeEventNotification;
        
         private int MaxConcurrentRealTimeEventProcessess
         {

@@ -16,8 +16,20 @@ namespace Microsoft.AspNet.SignalR.Hubs
 
         public static IHub Connect<THub>(string connectionId, object client) where THub : IHub
         {
+            return Connect<THub>(connectionId, client, null);
+        }
+
+        /// <summary>
+        /// Connects with the query string the client's connection URL carried.
+        /// </summary>
+        public static IHub Connect<THub>(string connectionId, object client, System.Collections.Specialized.NameValueCollection queryString) where THub : IHub
+        {
             Clients[connectionId] = client;
             var hub = CreateHub(typeof(THub), connectionId);
+            if (queryString != null)
+            {
+                hub.Context.QueryString.Add(queryString);
+            }
             hub.OnConnected().Wait();
             return hub;
         }
