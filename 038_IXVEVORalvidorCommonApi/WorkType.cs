@@ -45,6 +45,9 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
         UpdateConnectorSettings,
         RetrieveLogFiles,
         ConnectorUpgradeV2,
-        ConnectorRestart
+        ConnectorRestart,
+        CancelDiscovery,
+        FirmwareUpgrade,
+        SmartUX
     }
 }

@@ -15,13 +15,16 @@ namespace NetToolWorks.Snmp
             this.ValueByteArray = Copy(value);
         }
 
-        /// <summary>Gets the octets as a UTF-8 string.</summary>
+        private string text;
+
+        /// <summary>Gets the octets as a UTF-8 string, or the text a caller set (a decoded form of the octets).</summary>
         public string Value
         {
-            get { return FromBytes(this.ValueByteArray); }
+            get { return this.text ?? FromBytes(this.ValueByteArray); }
+            set { this.text = value; }
         }
 
-        public byte[] ValueByteArray { get; }
+        public byte[] ValueByteArray { get; set; }
 
         public override object GetObjectValue()
         {

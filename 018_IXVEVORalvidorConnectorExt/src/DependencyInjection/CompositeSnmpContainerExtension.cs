@@ -4,6 +4,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
     using IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite;
     using Unity;
     using Unity.Extension;
+    using Unity.Injection;
 
     /// <summary>
     /// Composite SNMP container extension.
@@ -15,7 +16,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
         /// </summary>
         protected override void Initialize()
         {
-            this.Container.RegisterType<ICompositeSnmp, CompositeSnmp>();
+            // The public constructor: Unity 5 would also take the internal one, whose argument is this same mapping.
+            this.Container.RegisterType<ICompositeSnmp, CompositeSnmp>(new InjectionConstructor());
         }
     }
 }

@@ -13,9 +13,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DependencyInjection
         /// </summary>
         public override void AddDefaultModules()
         {
+            // DiagnosticTest resolves, while it registers, diagnostics built on ExtendedProxy's types.
+            this.AddModule(new DiagnosticTestContainerModule());
             this.AddModule(new ExtendedProxyContainerModule());
             this.AddModule(new CompositeSnmpContainerModule());
-            this.AddModule(new DiagnosticTestContainerModule());
             this.AddModule(new BaseProxyContainerModule());
         }
     }

@@ -30,7 +30,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             ConfigItemResultReason reason = ConvertToReason(mcoResultReason, status);
             switch (status)
             {
-                case ConfigItemResultStatus.Succeeded:
+                case ConfigItemResultStatus.Success:
                 case ConfigItemResultStatus.PartialSucceeded:
                     break;
                 default:
@@ -95,7 +95,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 case McoResultCode.Failed:
                     return ConfigItemResultStatus.Failed;
                 case McoResultCode.Success:
-                    return ConfigItemResultStatus.Succeeded;
+                    return ConfigItemResultStatus.Success;
                 case McoResultCode.McoNotSupported:
                 case McoResultCode.TransformNotSupported:
                     return ConfigItemResultStatus.NotSupported;

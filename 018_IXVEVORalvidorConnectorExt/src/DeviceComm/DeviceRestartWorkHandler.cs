@@ -250,7 +250,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// <summary>
         /// The work type for the device restart request.
         /// </summary>
-        public override WorkType WorkType => WorkType.DeviceRestart;
+        public override WorkType WorkType => WorkType.DiscoveryMonitor;
 
         /// <summary>
         /// Posts the device restart results, either to the WorkType or the specific Descriptor queue,

@@ -291,9 +291,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 
             var usageKvp = mcoDeviceResponse?.McoResponses?
                 .FirstOrDefault(r => r.Key.Name == "DeviceUsageCounters");
-            // usageKvp has no value when McoResponses is null or has no matching key. A null entry
-            // value makes the comparison null, not false, so processing continues.
-            if (!usageKvp.HasValue ||
+            // usageKvp has no value when McoResponses is null, and a null Key when it has no
+            // matching key. A null entry value makes the comparison null, not false, so processing
+            // continues.
+            if (!usageKvp.HasValue || usageKvp.Value.Key == null ||
                 false == usageKvp.Value.Value?.ResultCode.Equals(McoResultCode.Success))
             {
                 return;

@@ -11,6 +11,7 @@ using IXVEVO.Ralvidor.CommunicationLibrary;
 using IXVEVO.Ralvidor.CommunicationLibrary.Snmp;
 using IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite;
 using IXVEVO.Ralvidor.Connector.Base;
+using IXVEVO.Ralvidor.Connector.Ext.Snmp;
 
 namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 {
@@ -74,7 +75,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                         item.Oids.Select(oid => new SnmpGetRequest { ObjectIdentifier = oid, ObjectIdentifierType = SnmpOidType.ObjectIdentifier }),
                         this.cloudProxyData.SnmpTimeout,
                         this.cloudProxyData.SnmpRetries);
-                    response.State.ResultDetails[item.Name] = values.Select(v => Convert.ToString(v.SnmpVariable?.Value)).ToList();
+                    response.State.ResultDetails[item.Name] = values.Select(v => VariableBindingConverter.ConvertToVariableBinding(v).value).ToList();
                 }
             }
             catch (OperationCanceledException)

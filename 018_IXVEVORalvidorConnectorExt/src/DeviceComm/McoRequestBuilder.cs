@@ -166,12 +166,12 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             SetRetryAndTimeout(mcoDeviceRequest);
 
             // The whole request takes its operation type from the first item only. Any operation
-            // other than Get is treated as Set.
+            // other than Get or Read is treated as Set.
             var firstConfigItem = deviceRequest.ConfigItems.FirstOrDefault();
             if (firstConfigItem != null)
             {
                 mcoDeviceRequest.RequestOperationType =
-                    firstConfigItem.Operation == DeviceItemOperation.Get
+                    firstConfigItem.Operation == DeviceItemOperation.Get || firstConfigItem.Operation == DeviceItemOperation.Read
                         ? RequestOperationType.Get
                         : RequestOperationType.Set;
             }

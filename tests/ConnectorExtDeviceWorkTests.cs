@@ -1,0 +1,448 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using CloudStandIn;
+using IXVEVO.Ralvidor.Common.Api.Proxy;
+using IXVEVO.Ralvidor.Common.Api.Proxy.Firmware;
+using IXVEVO.Ralvidor.Common.DependencyInjection;
+using IXVEVO.Ralvidor.Common.Utility;
+using IXVEVO.Ralvidor.Common.Utility.Limiters;
+using IXVEVO.Ralvidor.Connector.Base;
+using IXVEVO.Ralvidor.Connector.Base.DependencyInjection;
+using IXVEVO.Ralvidor.Connector.Base.Web;
+using IXVEVO.Ralvidor.Connector.Ext.Credentials;
+using IXVEVO.Ralvidor.Connector.Ext.DeviceAnnouncementListener;
+using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
+using IXVEVO.Ralvidor.Connector.Ext.DependencyInjection;
+using IXVEVO.Ralvidor.Connector.Ext.Discovery;
+using IXVEVO.Ralvidor.Connector.Ext.Firmware;
+using IXVEVO.Ralvidor.Connector.Ext.Persist;
+using IXVEVO.Ralvidor.Connector.Ext.RealTimeEvents;
+using IXVEVO.Ralvidor.Connector.Ext.SmartUX;
+using Newtonsoft.Json.Linq;
+using Unity;
+using Unity.Extension;
+using Unity.Lifetime;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The connector's modules started as the service starts them (017's ContainerResolution over 018's
+    /// ExtendedContainer), pointed at the cloud stand-in, and the printer stand-in (snmpd and LEDM on 127.0.0.1) as the
+    /// printer; the work of each job is queued on the cloud stand-in and its result read back from it.
+    /// </summary>
+    public sealed class DeviceWorkFixture : IDisposable
+    {
+        public const string ReadCommunity = "fleet-ro";
+        public const string WriteCommunity = "fleet-rw";
+
+        private readonly DeviceWorkContainer container;
+        private readonly IContainerResolutionData started;
+
+        public DeviceWorkFixture()
+        {
+            DataDirectory = Path.Combine(Path.GetTempPath(), "connector-ext-device-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataDirectory);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDirectory);
+            IXVEVO.Ralvidor.Common.Diagnostic.InstrumentationFactory.CreateTracer(typeof(DeviceWorkFixture));
+            var appender = new log4net.Appender.FileAppender { File = Path.Combine(DataDirectory, "test.log"), Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline%exception") };
+            appender.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(log4net.LogManager.GetRepository("IXVEVO.Ralvidor.Common.Diagnostics"), appender);
+
+            Printer = new PrinterStandIn.PrinterStandIn { ReadCommunity = ReadCommunity, WriteCommunity = WriteCommunity };
+            Printer.SetResource(PrinterStandIn.Program.DeviceAnnouncementPath, PrinterStandIn.Program.DeviceAnnouncement);
+            Printer.Start();
+            Environment.SetEnvironmentVariable("SNMP_PORT", Printer.SnmpPort.ToString());
+            Environment.SetEnvironmentVariable("HTTP_PORT", Printer.HttpPort.ToString());
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite.CompositeSnmp).Assembly
+                .GetType("IXVEVO.Ralvidor.CommunicationLibrary.Settings").GetProperty("Default").GetValue(null);
+            settings["SnmpPort"] = Printer.SnmpPort;
+
+            Cloud = new CloudStandInServer(0);
+            Cloud.Start();
+            Give("PUT", "standin/settings", new JObject
+            {
+                ["ConnectorId"] = "connector-18",
+                ["AskForWorkInterval"] = "1",
+                ["PostWorkResultInterval"] = "1",
+                ["InitialPollingSpreadInterval"] = "00:00:00",
+                ["SnmpTimeout"] = "2000",
+                ["SnmpRetry"] = "1",
+                ["DiscoveryRouterHops"] = "1",
+                ["DiscoveryResultsCount"] = "10",
+                ["MVDeviceOids"] = new JArray(),
+                ["JamServicesUri"] = Cloud.BaseAddress,
+                ["PollingRetryReasons"] = "DeviceConnectFailed"
+            });
+
+            var data = new CloudProxyData(ConfigFile.Instance, new LocalNetworkInfo());
+            data.RalvidorLocation = Cloud.BaseAddress;
+            data.ConnectorGuid = Guid.NewGuid();
+            data.AuthorizationKey = Encoding.UTF8.GetBytes("test-authorization-key");
+            ConfigFile.Instance.SetConfigItem("WebUIUrls", "http://127.0.0.1:" + FreePort() + "/");
+            ConfigFile.Instance.SetConfigItem("WebApiPort", FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("MonitorPort", FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("EnableDefaultAutoDiscovery", "False");
+
+            Location = "Lab " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Queue(ReadWork, "Device", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["ConfigItems"] = new JArray(
+                    new JObject { ["Name"] = "DeviceName", ["Operation"] = "Get" },
+                    new JObject { ["Name"] = "SerialNumber", ["Operation"] = "Get" })
+            });
+            Queue(WriteWork, "Device", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceLocation", ["Operation"] = "Set", ["Value"] = Location })
+            });
+            Queue(WrongCommunityWork, "Device", new JObject
+            {
+                ["DeviceIdentifier"] = Device("not-the-community", "not-the-community"),
+                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceName", ["Operation"] = "Get" })
+            });
+            Queue(MVWork, "MVGetDeviceDataRequest", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["MVSnmpItems"] = new JArray(new JObject { ["Name"] = "contact", ["Oids"] = new JArray("1.3.6.1.2.1.1.4.0", "1.3.6.1.2.1.43.5.1.1.17.1") })
+            });
+
+            Queue(SmartUXWork, "SmartUX", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceContact", ["Operation"] = "Get" })
+            });
+
+            container = new DeviceWorkContainer();
+            started = new ContainerResolution().ResolveContainerModules(new[] { "connector-ext-device-tests" }, container);
+            started.RunningTask.Wait(TimeSpan.FromSeconds(30));
+        }
+
+        public PrinterStandIn.PrinterStandIn Printer { get; }
+
+        public CloudStandInServer Cloud { get; }
+
+        public string DataDirectory { get; }
+
+        private static readonly HttpClient Client = new HttpClient();
+
+        private void Give(string method, string path, JToken body)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), Cloud.BaseAddress + path)
+            {
+                Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json")
+            };
+            Client.SendAsync(request).Result.EnsureSuccessStatusCode();
+        }
+
+        private JToken Read(string path)
+        {
+            return JToken.Parse(Client.GetStringAsync(Cloud.BaseAddress + path).Result);
+        }
+
+        public T Resolve<T>()
+        {
+            return container.Resolve<T>();
+        }
+
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        public const string ReadWork = "read-work";
+        public const string WriteWork = "write-work";
+        public const string WrongCommunityWork = "wrong-community-work";
+        public const string MVWork = "mv-work";
+        public const string SmartUXWork = "smartux-work";
+
+        public string Location { get; }
+
+        private void Queue(string correlationId, string workType, JObject request)
+        {
+            Give("POST", "standin/work", new JObject
+            {
+                ["WorkType"] = workType,
+                ["CorrelationData"] = new JObject { ["CorrelationId"] = correlationId },
+                ["Request"] = request
+            });
+        }
+
+        /// <summary>
+        /// The first result the connector posted for the work queued under that correlation id.
+        /// </summary>
+        public JObject ResultFor(string correlationId)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(120);
+            while (DateTime.UtcNow < deadline)
+            {
+                var result = Read("standin/results").Children<JObject>()
+                    .FirstOrDefault(r => (string)r["CorrelationData"]?["CorrelationId"] == correlationId);
+                if (result != null)
+                {
+                    return result;
+                }
+
+                Thread.Sleep(500);
+            }
+
+            throw new TimeoutException("No result for " + correlationId);
+        }
+
+        public static JObject Device(string readCommunity, string writeCommunity)
+        {
+            return new JObject
+            {
+                ["Addressing"] = new JObject { ["IPAddress"] = "127.0.0.1" },
+                ["DeviceCredentials"] = new JObject
+                {
+                    ["SnmpV1V2Read"] = new JObject { ["Password"] = readCommunity },
+                    ["SnmpV1V2ReadWrite"] = new JObject { ["Password"] = writeCommunity }
+                }
+            };
+        }
+
+        public void Dispose()
+        {
+            foreach (var module in started.Modules)
+            {
+                module.Stop();
+            }
+
+            container.Dispose();
+            Cloud.Dispose();
+            Printer.Dispose();
+            Environment.SetEnvironmentVariable("SNMP_PORT", null);
+            Environment.SetEnvironmentVariable("HTTP_PORT", null);
+            try
+            {
+                Directory.Delete(DataDirectory, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The service's container.
+        /// </summary>
+        private sealed class DeviceWorkContainer : ExtendedContainer
+        {
+        }
+    }
+
+    [CollectionDefinition("connector-ext-device")]
+    public class DeviceWorkCollection : ICollectionFixture<DeviceWorkFixture>
+    {
+    }
+
+    [Collection("connector-ext-device")]
+    public class ConnectorExtDeviceWorkTests
+    {
+        private readonly DeviceWorkFixture fixture;
+
+        public ConnectorExtDeviceWorkTests(DeviceWorkFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private static JToken Item(JObject result, string name)
+        {
+            return result["Response"]["ConfigItems"].Children<JObject>().Single(i => (string)i["Name"] == name);
+        }
+
+        [Fact]
+        public void DeviceWork_ReadsTwoItemsAndWritesOneOnThePrinter()
+        {
+            var read = fixture.ResultFor(DeviceWorkFixture.ReadWork);
+            var write = fixture.ResultFor(DeviceWorkFixture.WriteWork);
+
+            Assert.Equal("Device", (string)read["WorkType"]);
+            Assert.Equal("Success", (string)read["Response"]["State"]["Result"]);
+            Assert.Equal(fixture.Printer.DeviceName, (string)Item(read, "DeviceName")["Value"]);
+            Assert.Equal(fixture.Printer.SerialNumber, (string)Item(read, "SerialNumber")["Value"]);
+            Assert.Equal("Success", (string)write["Response"]["State"]["Result"]);
+            Assert.Equal("Success", (string)Item(write, "DeviceLocation")["State"]["Result"]);
+            Assert.Equal(fixture.Location, SnmpGet("1.3.6.1.2.1.1.6.0"));
+        }
+
+        [Fact]
+        public void DeviceWork_WithAWrongCommunity_ReportsTheCredentialFailure()
+        {
+            var result = fixture.ResultFor(DeviceWorkFixture.WrongCommunityWork);
+
+            Assert.Equal("Fail", (string)result["Response"]["State"]["Result"]);
+            Assert.Equal("Failed", (string)result["Response"]["State"]["ResultDetails"]["SnmpV1ReadResponse"][0]);
+            Assert.Null((string)Item(result, "DeviceName")["Value"]);
+        }
+
+        [Fact]
+        public void MVDeviceWork_ReadsTheItemsOidsFromThePrinter()
+        {
+            var result = fixture.ResultFor(DeviceWorkFixture.MVWork);
+
+            Assert.Equal("MVDeviceResponse", (string)result["WorkType"]);
+            Assert.Equal("Success", (string)result["Response"]["State"]["Result"]);
+            Assert.Equal(new[] { fixture.Printer.Contact, fixture.Printer.SerialNumber }, result["Response"]["State"]["ResultDetails"]["contact"].Values<string>().Select(v => Encoding.UTF8.GetString(Convert.FromBase64String(v))));
+        }
+
+        [Fact]
+        public void SmartUXWork_RunsItsItemsOnThePrinter()
+        {
+            var result = fixture.ResultFor(DeviceWorkFixture.SmartUXWork);
+
+            Assert.Equal("SmartUX", (string)result["WorkType"]);
+            Assert.Equal("Success", (string)result["Response"]["State"]["Result"]);
+            Assert.Equal(fixture.Printer.Contact, (string)Item(result, "DeviceContact")["Value"]);
+        }
+
+        [Fact]
+        public void DefaultStrategy_SkipsEmptySourcesAndUsesTheCommonCredentials()
+        {
+            foreach (var id in new[] { DeviceWorkFixture.ReadWork, DeviceWorkFixture.WriteWork, DeviceWorkFixture.WrongCommunityWork, DeviceWorkFixture.MVWork, DeviceWorkFixture.SmartUXWork })
+            {
+                fixture.ResultFor(id);
+            }
+
+            var store = fixture.Resolve<ICredentialStore>();
+            var settings = fixture.Resolve<ICloudProxyData>();
+            store.StoreCredentials(DSDevice.DeviceDocIdLocal, new DeviceCredentials
+            {
+                SnmpV1V2Read = new SnmpV1V2Read { Password = DeviceWorkFixture.ReadCommunity },
+                SnmpV1V2ReadWrite = new SnmpV1V2ReadWrite { Password = DeviceWorkFixture.WriteCommunity }
+            }, DSCredentialsType.Local);
+            settings.LegacyCommStrategy = false;
+            try
+            {
+                var response = fixture.Resolve<IDeviceWorkExecutor>().PerformDeviceWorkAsync(new DeviceRequest
+                {
+                    DeviceIdentifier = new DeviceIdentifier { Addressing = new Addressing { IPAddress = "127.0.0.1" } },
+                    ConfigItems = new List<ConfigItem> { new ConfigItem { Name = "DeviceName", Operation = DeviceItemOperation.Get } }
+                }, CancellationToken.None).Result;
+
+                Assert.Equal("Success", response.State.Result);
+                Assert.Equal(fixture.Printer.DeviceName, response.ConfigItems.Single().Value);
+                Assert.Contains("COM=Default", response.PerformanceMetrics);
+            }
+            finally
+            {
+                settings.LegacyCommStrategy = true;
+                store.StoreCredentials(DSDevice.DeviceDocIdLocal, new DeviceCredentials(), DSCredentialsType.Local);
+            }
+        }
+
+        [Fact]
+        public void CancelDiscoveryWork_CancelsTheRunningCloudJob()
+        {
+            var manager = fixture.Resolve<IDiscoveryManager>();
+            var localJobId = manager.Start(new Dictionary<string, string>(), new DiscoveryRequest
+            {
+                JobId = 77,
+                Ranges = new List<DiscoveryRange> { new DiscoveryRange { StartIP = "127.0.0.1", EndIP = "127.0.0.1" } }
+            }, (c, r) => { });
+            var handler = fixture.Resolve<IEnumerable<IWorkHandler>>().Single(h => h.WorkType == WorkType.CancelDiscovery);
+            Assert.Contains(manager.GetCloudJobs().Values, j => j.JobId == 77);
+
+            handler.HandleAsync(new Work(WorkType.CancelDiscovery, new Dictionary<string, string> { ["CorrelationId"] = "cancel-work" }, new JObject { ["JobId"] = 77 }), CancellationToken.None).Wait();
+            var result = fixture.ResultFor("cancel-work");
+
+            Assert.NotNull(localJobId);
+            Assert.DoesNotContain(manager.GetCloudJobs().Values, j => j.JobId == 77);
+            Assert.Equal("CancelDiscovery", (string)result["WorkType"]);
+            Assert.Equal("Done", (string)result["Response"]["Status"]);
+        }
+
+        [Fact]
+        public void DeviceRestartWork_ReachesTheRestartHandlerAndPostsItsResult()
+        {
+            var handler = fixture.Resolve<IEnumerable<IWorkHandler>>().Single(h => h.WorkType == WorkType.DiscoveryMonitor);
+            var restartDevice = DeviceWorkFixture.Device(DeviceWorkFixture.ReadCommunity, DeviceWorkFixture.WriteCommunity);
+            restartDevice["DeviceIdentity"] = new JObject { ["DeviceId"] = 4242 };
+
+            handler.HandleAsync(new Work(WorkType.DiscoveryMonitor, new Dictionary<string, string> { ["CorrelationId"] = "restart-work" }, new JObject
+            {
+                ["CustomerId"] = "customer-1",
+                ["DeviceId"] = restartDevice
+            }), CancellationToken.None).Wait();
+            var result = fixture.ResultFor("restart-work");
+
+            Assert.IsType<DeviceRestartWorkHandler>(handler);
+            Assert.Equal("DiscoveryMonitor", (string)result["WorkType"]);
+            Assert.Equal(4242, (long)result["Response"]["DeviceId"]["DeviceIdentity"]["DeviceId"]);
+        }
+
+        [Fact]
+        public void FirmwarePush_SendsTheCachedImageToThePrintersPort()
+        {
+            var cache = fixture.Resolve<IFirmwareCache>();
+            byte[] image = Enumerable.Range(0, 200000).Select(i => (byte)(i % 251)).ToArray();
+            Assert.True(cache.RegisterImageAsync("push-test.bdl.pjl", image.Length, CancellationToken.None).Result);
+            File.WriteAllBytes(cache.FileNameForImage("push-test.bdl.pjl"), image);
+            var printerPort = new TcpListener(IPAddress.Loopback, 0);
+            printerPort.Start();
+            int port = ((IPEndPoint)printerPort.LocalEndpoint).Port;
+            var received = Task.Run(() =>
+            {
+                using (var client = printerPort.AcceptTcpClient())
+                using (var buffer = new MemoryStream())
+                {
+                    client.GetStream().CopyTo(buffer);
+                    return buffer.ToArray();
+                }
+            });
+
+            var job = new FirmwareJob(new FirmwareImageInfo { ImageFileName = "push-test.bdl.pjl" }, null, null, "127.0.0.1", AddressType.IPv4);
+            bool sent = fixture.Resolve<IFirmwareUpgrade>().SendFirmwareToDeviceAsync(job, new PrinterStreamFactory("127.0.0.1", AddressType.IPv4, TimeSpan.FromSeconds(30), port)).Result;
+            printerPort.Stop();
+
+            Assert.True(sent);
+            Assert.Equal(image, received.Result);
+            Assert.Equal(4, job.fileBlocks);
+        }
+
+        /// <summary>
+        /// Reads an object from the printer stand-in with Debian's snmpget.
+        /// </summary>
+        private string SnmpGet(string oid)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("snmpget", $"-v2c -c {DeviceWorkFixture.ReadCommunity} -Oqv 127.0.0.1:{fixture.Printer.SnmpPort} {oid}")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false
+            };
+            using (var process = System.Diagnostics.Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output.Trim().Trim('"');
+            }
+        }
+
+        [Fact]
+        public void RealTimeEvents_PostedToTheEventSink_ReachTheRealTimeEventsHandler()
+        {
+            var controller = fixture.Resolve<RealTimeEventsController>();
+
+            var response = controller.Post(new RealTimeEvent
+            {
+                Token = "JAMSUBSCRIPTION:42",
+                Events = new List<Event> { new Event { SequenceNumber = 1, EventCategory = "Alerts" } }
+            });
+
+            Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
+        }
+    }
+}
