@@ -7,6 +7,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
     using Microsoft.Practices.Prism.Events;
     using System;
     using System.IO;
+    using System.Linq;
     using System.ServiceModel;
     using System.Xml.Linq;
 
@@ -15,7 +16,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
     /// NordaVoFileTransferService endpoints of the configuration). One instance per process; on
     /// creation it takes over what the other components publish for the server:
     /// - CommandUpdater (Heartbeat timer): the heartbeat call; the commands it brings back go to
-    ///   the command queue as NotifyCommandInQueueToUser;
+    ///   the command queue as NotifyCommandInQueueToUser, and the version list it brings back
+    ///   (NordavoVersion elements) to the downloader as UpdateXmlDownloadPayload;
     /// - UpdateCommandStatusPayload and CommandResult: UpdateCommandStatus;
     /// - NotificationInfo: NotifyInfoOrError;
     /// - UploadFile (a file path): UploadFile.
@@ -131,6 +133,16 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                         StringPayloadEnum = StringValuePayloadEnum.NotifyCommandInQueueToUser,
                         StringValue = commandXml
                     });
+
+                    // The server's version list comes back in the same XML; it goes to the downloader.
+                    if (XDocument.Parse(commandXml).Descendants("NordavoVersion").Any())
+                    {
+                        NotificationManager.NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload
+                        {
+                            StringPayloadEnum = StringValuePayloadEnum.UpdateXmlDownloadPayload,
+                            StringValue = commandXml
+                        });
+                    }
                 }
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:SendHeartbeat()");

@@ -3,6 +3,8 @@
 // was sent and given:
 // - every heartbeat is kept (registration key, user, the NordaVoClientCookie it carried); the
 //   command XML a test or a person gave (GiveCommands) goes out with the next heartbeat, once;
+// - the version list given (GiveVersions, <NordavoVersions><NordavoVersion>...) goes out with
+//   every heartbeat, in the same XML as the commands, until another is given;
 // - command statuses, info/error notices and uploaded files are kept;
 // - registration (RegisterClient, RegisterClientInstance, JAMRegisterClient) is recorded and
 //   refused: the stand-in grants no registration;
@@ -14,6 +16,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Xml.Linq;
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference;
 
 namespace ManagementServerStandIn
@@ -29,6 +32,7 @@ namespace ManagementServerStandIn
         private readonly Queue<string> commands = new Queue<string>();
         private ServiceHost host;
         private TaskConfig taskConfig = new TaskConfig();
+        private string versions = string.Empty;
 
         public ManagementServer(int port)
         {
@@ -95,6 +99,15 @@ namespace ManagementServerStandIn
             }
         }
 
+        /// <summary>The version list (&lt;NordavoVersions&gt;&lt;NordavoVersion&gt;...) announced with every heartbeat from now on.</summary>
+        public void GiveVersions(string versionXml)
+        {
+            lock (sync)
+            {
+                versions = versionXml ?? string.Empty;
+            }
+        }
+
         public void GiveTaskConfig(TaskConfig config)
         {
             lock (sync)
@@ -112,6 +125,11 @@ namespace ManagementServerStandIn
                 if (commands.Count > 0)
                 {
                     commandXml = commands.Dequeue();
+                }
+
+                if (versions.Length > 0)
+                {
+                    commandXml = new XElement("HeartbeatResponse", commandXml.Length > 0 ? XElement.Parse(commandXml) : null, XElement.Parse(versions)).ToString(SaveOptions.DisableFormatting);
                 }
             }
 
