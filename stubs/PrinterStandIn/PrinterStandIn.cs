@@ -3,7 +3,11 @@
 // sysObjectID, model as hrDeviceDescr.1, serial number as prtGeneralSerialNumber.1, firmware version) and with
 // sysName/sysLocation/sysContact as writable objects ("override -rw"), so an SNMP set changes what a later get returns.
 // HTTP: the LEDM resources (XML documents) on plain HTTP; a GET returns a resource as it stands, a PUT or POST
-// changes the elements the sent document names.
+// changes the elements the sent document names. A set of ResetType "PowerCycleReset" on the device reset resource
+// restarts the printer: snmpd starts over, so sysUpTime counts again from zero.
+// Firmware update (JSON under /hp/device/cdm/common/firmwareUpdate/v1/): a directed update POST makes the printer
+// fetch the image from the downloadUrl it was given and wait for the install (pauseAfterDownload); a PATCH with
+// status installProcessing installs the pulled image and restarts the printer.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -13,6 +17,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web.Script.Serialization;
 using System.Xml.Linq;
 
 namespace PrinterStandIn
@@ -42,6 +47,22 @@ namespace PrinterStandIn
 
         public string Contact { get; set; } = "admin@example.test";
 
+        public const string DeviceResetPath = "/DevMgmt/DeviceReset.xml";
+
+        public const string DeviceReset =
+            "<dr:DeviceReset xmlns:dr=\"urn:ixvevo:ledm:devicereset\"><dr:ResetType></dr:ResetType></dr:DeviceReset>";
+
+        public const string FirmwareUpdatePath = "/hp/device/cdm/common/firmwareUpdate/v1/";
+
+        private readonly Dictionary<string, Dictionary<string, object>> firmwareOperations = new Dictionary<string, Dictionary<string, object>>();
+        private Dictionary<string, object> lastFirmwareOperation;
+        private byte[] pulledImage;
+
+        /// <summary>
+        /// The firmware image the printer pulled and installed last (null before any install).
+        /// </summary>
+        public byte[] InstalledImage { get; private set; }
+
         public int SnmpPort { get; private set; }
 
         public int HttpPort { get; private set; }
@@ -64,6 +85,7 @@ namespace PrinterStandIn
         {
             SnmpPort = snmpPort != 0 ? snmpPort : FreePort(SocketType.Dgram, ProtocolType.Udp);
             HttpPort = httpPort != 0 ? httpPort : FreePort(SocketType.Stream, ProtocolType.Tcp);
+            SetResource(DeviceResetPath, DeviceReset);
             StartSnmpd();
             StartHttp();
         }
@@ -77,6 +99,15 @@ namespace PrinterStandIn
                 listener = null;
             }
 
+            StopSnmpd();
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private void StopSnmpd()
+        {
             if (snmpd != null)
             {
                 if (!snmpd.HasExited)
@@ -88,11 +119,6 @@ namespace PrinterStandIn
                 snmpd.Dispose();
                 snmpd = null;
             }
-
-            if (Directory.Exists(folder))
-            {
-                Directory.Delete(folder, true);
-            }
         }
 
         private void StartSnmpd()
@@ -100,6 +126,11 @@ namespace PrinterStandIn
             Directory.CreateDirectory(folder);
             string config = Path.Combine(folder, "agent.conf");
             string log = Path.Combine(folder, "snmpd.log");
+            if (File.Exists(log))
+            {
+                File.Delete(log);
+            }
+
             File.WriteAllLines(config, new[]
             {
                 "rocommunity " + ReadCommunity + " 127.0.0.1",
@@ -170,6 +201,12 @@ namespace PrinterStandIn
         private void Answer(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath;
+            if (path.StartsWith(FirmwareUpdatePath, StringComparison.OrdinalIgnoreCase))
+            {
+                AnswerFirmwareUpdate(context, path.Substring(FirmwareUpdatePath.Length));
+                return;
+            }
+
             XDocument resource;
             lock (resourceLock)
             {
@@ -206,16 +243,154 @@ namespace PrinterStandIn
                         return;
                     }
 
+                    string reset;
                     lock (resourceLock)
                     {
                         Update(resource.Root, sent.Root);
+                        reset = path.Equals(DeviceResetPath, StringComparison.OrdinalIgnoreCase) ? resource.Root.Elements().FirstOrDefault()?.Value : null;
                     }
 
                     Reply(context.Response, 200, string.Empty, "text/plain");
+                    if (reset == "PowerCycleReset")
+                    {
+                        StopSnmpd();
+                        StartSnmpd();
+                    }
                     break;
                 default:
                     Reply(context.Response, 405, "Method not allowed", "text/plain");
                     break;
+            }
+        }
+
+        private void AnswerFirmwareUpdate(HttpListenerContext context, string resource)
+        {
+            var json = new JavaScriptSerializer();
+            string method = context.Request.HttpMethod;
+            Dictionary<string, object> sent = null;
+            if (method == "POST" || method == "PATCH" || method == "PUT")
+            {
+                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                {
+                    sent = json.Deserialize<Dictionary<string, object>>(reader.ReadToEnd());
+                }
+            }
+
+            lock (resourceLock)
+            {
+                if (resource == "capabilities" && method == "GET")
+                {
+                    Reply(context.Response, 200, json.Serialize(new Dictionary<string, object> { ["version"] = "1.0.0", ["pauseAfterDownloadSupported"] = true }), "application/json");
+                }
+                else if (resource == "directedUpdate" && method == "GET")
+                {
+                    Reply(context.Response, 200, lastFirmwareOperation == null ? "null" : json.Serialize(lastFirmwareOperation), "application/json");
+                }
+                else if (resource == "directedUpdate" && method == "POST")
+                {
+                    string url = sent != null && sent.ContainsKey("downloadUrl") ? sent["downloadUrl"] as string : null;
+                    if (string.IsNullOrEmpty(url))
+                    {
+                        Reply(context.Response, 400, "{\"errors\":[{\"code\":\"invalidDownloadUrl\"}]}", "application/json");
+                        return;
+                    }
+
+                    bool pause = string.Equals(Convert.ToString(sent.ContainsKey("pauseAfterDownload") ? sent["pauseAfterDownload"] : null), "true", StringComparison.OrdinalIgnoreCase);
+                    string operationId = Guid.NewGuid().ToString("N");
+                    var operation = new Dictionary<string, object>
+                    {
+                        ["operationId"] = operationId,
+                        ["ticket"] = new Dictionary<string, object> { ["downloadUrl"] = url, ["pauseAfterDownload"] = pause ? "true" : "false" },
+                        ["status"] = "downloading",
+                        ["downloadProgressPercent"] = "0",
+                        ["downloadStartTime"] = DateTime.UtcNow.ToString("o"),
+                    };
+                    firmwareOperations[operationId] = operation;
+                    lastFirmwareOperation = operation;
+                    new Thread(() => Pull(operation, url, pause)) { IsBackground = true, Name = "PrinterStandIn firmware pull" }.Start();
+                    Reply(context.Response, 200, json.Serialize(new Dictionary<string, object> { ["operationId"] = operationId }), "application/json");
+                }
+                else if (resource.StartsWith("directedUpdate/", StringComparison.Ordinal) && (method == "GET" || method == "PATCH"))
+                {
+                    if (!firmwareOperations.TryGetValue(resource.Substring("directedUpdate/".Length), out var operation))
+                    {
+                        Reply(context.Response, 404, "{\"errors\":[{\"code\":\"operationNotExists\"}]}", "application/json");
+                        return;
+                    }
+
+                    string status = sent != null && sent.ContainsKey("status") ? sent["status"] as string : null;
+                    if (method == "PATCH" && status == "installProcessing" && (string)operation["status"] == "installReady")
+                    {
+                        operation["status"] = "installProcessing";
+                        new Thread(() => Install(operation)) { IsBackground = true, Name = "PrinterStandIn firmware install" }.Start();
+                    }
+                    else if (method == "PATCH" && status == "cancelProcessing")
+                    {
+                        operation["status"] = "cancelled";
+                    }
+                    else if (method == "PATCH")
+                    {
+                        Reply(context.Response, 409, "{\"errors\":[{\"code\":\"invalidState\"}]}", "application/json");
+                        return;
+                    }
+
+                    Reply(context.Response, 200, json.Serialize(operation), "application/json");
+                }
+                else
+                {
+                    Reply(context.Response, 404, "Not found", "text/plain");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fetches the image of a directed update from the url it was given; with pauseAfterDownload the operation
+        /// then waits for the install, otherwise it installs at once.
+        /// </summary>
+        private void Pull(Dictionary<string, object> operation, string url, bool pause)
+        {
+            try
+            {
+                byte[] image;
+                using (var client = new WebClient())
+                {
+                    image = client.DownloadData(url);
+                }
+
+                lock (resourceLock)
+                {
+                    pulledImage = image;
+                    operation["downloadProgressPercent"] = "100";
+                    operation["downloadCompleteTime"] = DateTime.UtcNow.ToString("o");
+                    operation["status"] = pause ? "installReady" : "installProcessing";
+                }
+
+                if (!pause)
+                {
+                    Install(operation);
+                }
+            }
+            catch (WebException e)
+            {
+                lock (resourceLock)
+                {
+                    operation["status"] = "failed";
+                    operation["failureReason"] = "downloadFailed: " + e.Message;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Installs the pulled image: the printer restarts (snmpd starts over) and the operation completes.
+        /// </summary>
+        private void Install(Dictionary<string, object> operation)
+        {
+            StopSnmpd();
+            StartSnmpd();
+            lock (resourceLock)
+            {
+                InstalledImage = pulledImage;
+                operation["status"] = "installComplete";
             }
         }
 

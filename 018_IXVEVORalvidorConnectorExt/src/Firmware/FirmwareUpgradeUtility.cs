@@ -394,7 +394,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                         {
                             // Version may be null if the device value is not a string.
                             result.Version = deviceResponse.Value as string;
-                            result.Reason = DeviceResultReason.Applied;
+                            result.Reason = DeviceResultReason.Success;
                         }
 
                         break;
