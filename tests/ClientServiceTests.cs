@@ -168,6 +168,14 @@ namespace Tests
             this.fixture = fixture;
         }
 
+        private static string ReadLog()
+        {
+            using (var log = new StreamReader(new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return log.ReadToEnd();
+            }
+        }
+
         [Fact]
         public void TrialCountsDownFromTheRegistryAndTellsTheDaysLeft()
         {
@@ -180,10 +188,9 @@ namespace Tests
             Assert.InRange(days, 19, 20);
             double remaining = double.Parse(ClientServiceFixture.RegistryValue("TimeRemaining"), CultureInfo.InvariantCulture);
             Assert.InRange(remaining / 86400, 19, 20.01);
-            using (var log = new StreamReader(new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                Assert.Contains("will expire in " + days + " days", log.ReadToEnd());
-            }
+            // The balloon is raised before the log listener has written the same message.
+            ClientServiceFixture.WaitFor(() => ReadLog().Contains("will expire in " + days + " days"), 10);
+            Assert.Contains("will expire in " + days + " days", ReadLog());
 
             Assert.Equal("N", ClientServiceFixture.RegistryValue("Registered"));
         }
