@@ -29,6 +29,26 @@ namespace Tests
 
         public ClientServiceFixture()
         {
+            ResetClient();
+
+            // The service reads its endpoints from its configuration, which Mono reads once per
+            // domain: the service runs in a domain of its own whose configuration names the
+            // stand-in's free port.
+            Server = new ManagementServer(0);
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+            string configFile = Path.Combine(baseDirectory, "ClientService.test.config");
+            File.WriteAllText(configFile, Regex.Replace(File.ReadAllText(Path.Combine(baseDirectory, "ClientService.config")), @"http://127\.0\.0\.1:\d+/(NordaVo\w+Service)", Server.BaseAddress + "$1"));
+            Server.Start();
+            domain = AppDomain.CreateDomain("ClientService", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = configFile });
+            Service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+            Service.Start();
+        }
+
+        /// <summary>
+        /// The client's registry values as an unregistered trial install ten days old has them, and no queued commands.
+        /// </summary>
+        internal static void ResetClient()
+        {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryPath))
             {
                 foreach (string name in key.GetValueNames())
@@ -55,18 +75,6 @@ namespace Tests
 
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IXVEVO\NordaVoServiceTests\Public").Close();
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandQueue.xml"));
-
-            // The service reads its endpoints from its configuration, which Mono reads once per
-            // domain: the service runs in a domain of its own whose configuration names the
-            // stand-in's free port.
-            Server = new ManagementServer(0);
-            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
-            string configFile = Path.Combine(baseDirectory, "ClientService.test.config");
-            File.WriteAllText(configFile, Regex.Replace(File.ReadAllText(Path.Combine(baseDirectory, "ClientService.config")), @"http://127\.0\.0\.1:\d+/(NordaVo\w+Service)", Server.BaseAddress + "$1"));
-            Server.Start();
-            domain = AppDomain.CreateDomain("ClientService", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = configFile });
-            Service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
-            Service.Start();
         }
 
         public ManagementServer Server { get; }

@@ -77,11 +77,11 @@ namespace Tests
             data.RalvidorLocation = StandIn.BaseAddress;
             data.ConnectorGuid = Guid.NewGuid();
             data.AuthorizationKey = Encoding.UTF8.GetBytes("test-authorization-key");
-            WebUIAddress = "http://127.0.0.1:" + FreePort() + "/";
+            WebUIAddress = "http://127.0.0.1:" + TestPorts.FreePort() + "/";
             ConfigFile.Instance.SetConfigItem("WebUIUrls", WebUIAddress);
-            ConfigFile.Instance.SetConfigItem("WebApiPort", FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("WebApiPort", TestPorts.FreePort().ToString());
             // No monitor service listens here.
-            ConfigFile.Instance.SetConfigItem("MonitorPort", FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("MonitorPort", TestPorts.FreePort().ToString());
             File.WriteAllText(DirectoryFinder.GetDynamicConfigDirectory("Local.txt"), string.Empty);
             File.WriteAllText(DirectoryFinder.GetDynamicTracingDirectory("IXVEVO.JAMC.Service.log"), "a line of the service log");
 
@@ -132,15 +132,6 @@ namespace Tests
         public string DataDirectory { get; }
 
         public string WebUIAddress { get; }
-
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         /// <summary>
         /// The results the connector posted for the work of that correlation id, waiting for the

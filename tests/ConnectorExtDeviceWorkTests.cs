@@ -39,25 +39,22 @@ namespace Tests
     /// ExtendedContainer), pointed at the cloud stand-in, and the printer stand-in (snmpd and LEDM on 127.0.0.1) as the
     /// printer; the work of each job is queued on the cloud stand-in and its result read back from it.
     /// </summary>
-    public sealed class DeviceWorkFixture : IDisposable
+    public abstract class ConnectorExtFixture : IDisposable
     {
-        public const string ReadCommunity = "fleet-ro";
-        public const string WriteCommunity = "fleet-rw";
-
-        private readonly DeviceWorkContainer container;
+        private readonly ExtendedContainer container;
         private readonly IContainerResolutionData started;
 
-        public DeviceWorkFixture()
+        protected ConnectorExtFixture(string name, string readCommunity, string writeCommunity)
         {
-            DataDirectory = Path.Combine(Path.GetTempPath(), "connector-ext-device-tests-" + Guid.NewGuid().ToString("N"));
+            DataDirectory = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDirectory);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDirectory);
-            IXVEVO.Ralvidor.Common.Diagnostic.InstrumentationFactory.CreateTracer(typeof(DeviceWorkFixture));
+            IXVEVO.Ralvidor.Common.Diagnostic.InstrumentationFactory.CreateTracer(GetType());
             var appender = new log4net.Appender.FileAppender { File = Path.Combine(DataDirectory, "test.log"), Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline%exception") };
             appender.ActivateOptions();
             log4net.Config.BasicConfigurator.Configure(log4net.LogManager.GetRepository("IXVEVO.Ralvidor.Common.Diagnostics"), appender);
 
-            Printer = new PrinterStandIn.PrinterStandIn { ReadCommunity = ReadCommunity, WriteCommunity = WriteCommunity };
+            Printer = new PrinterStandIn.PrinterStandIn { ReadCommunity = readCommunity, WriteCommunity = writeCommunity };
             Printer.SetResource(PrinterStandIn.Program.DeviceAnnouncementPath, PrinterStandIn.Program.DeviceAnnouncement);
             Printer.Start();
             Environment.SetEnvironmentVariable("SNMP_PORT", Printer.SnmpPort.ToString());
@@ -68,7 +65,7 @@ namespace Tests
 
             Cloud = new CloudStandInServer(0);
             Cloud.Start();
-            Give("PUT", "standin/settings", new JObject
+            Cloud.Give("PUT", "standin/settings", new JObject
             {
                 ["ConnectorId"] = "connector-18",
                 ["AskForWorkInterval"] = "1",
@@ -87,43 +84,16 @@ namespace Tests
             data.RalvidorLocation = Cloud.BaseAddress;
             data.ConnectorGuid = Guid.NewGuid();
             data.AuthorizationKey = Encoding.UTF8.GetBytes("test-authorization-key");
-            ConfigFile.Instance.SetConfigItem("WebUIUrls", "http://127.0.0.1:" + FreePort() + "/");
-            ConfigFile.Instance.SetConfigItem("WebApiPort", FreePort().ToString());
-            ConfigFile.Instance.SetConfigItem("MonitorPort", FreePort().ToString());
+            WebUIAddress = "http://127.0.0.1:" + TestPorts.FreePort() + "/";
+            ConfigFile.Instance.SetConfigItem("WebUIUrls", WebUIAddress);
+            ConfigFile.Instance.SetConfigItem("WebApiPort", TestPorts.FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("MonitorPort", TestPorts.FreePort().ToString());
             ConfigFile.Instance.SetConfigItem("EnableDefaultAutoDiscovery", "False");
 
-            Location = "Lab " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            Queue(ReadWork, "Device", new JObject
-            {
-                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
-                ["ConfigItems"] = new JArray(
-                    new JObject { ["Name"] = "DeviceName", ["Operation"] = "Get" },
-                    new JObject { ["Name"] = "SerialNumber", ["Operation"] = "Get" })
-            });
-            Queue(WriteWork, "Device", new JObject
-            {
-                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
-                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceLocation", ["Operation"] = "Set", ["Value"] = Location })
-            });
-            Queue(WrongCommunityWork, "Device", new JObject
-            {
-                ["DeviceIdentifier"] = Device("not-the-community", "not-the-community"),
-                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceName", ["Operation"] = "Get" })
-            });
-            Queue(MVWork, "MVGetDeviceDataRequest", new JObject
-            {
-                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
-                ["MVSnmpItems"] = new JArray(new JObject { ["Name"] = "contact", ["Oids"] = new JArray("1.3.6.1.2.1.1.4.0", "1.3.6.1.2.1.43.5.1.1.17.1") })
-            });
+            QueueWork();
 
-            Queue(SmartUXWork, "SmartUX", new JObject
-            {
-                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
-                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceContact", ["Operation"] = "Get" })
-            });
-
-            container = new DeviceWorkContainer();
-            started = new ContainerResolution().ResolveContainerModules(new[] { "connector-ext-device-tests" }, container);
+            container = new ExtendedContainer();
+            started = new ContainerResolution().ResolveContainerModules(new[] { name }, container);
             started.RunningTask.Wait(TimeSpan.FromSeconds(30));
         }
 
@@ -133,20 +103,13 @@ namespace Tests
 
         public string DataDirectory { get; }
 
-        private static readonly HttpClient Client = new HttpClient();
+        public string WebUIAddress { get; }
 
-        private void Give(string method, string path, JToken body)
+        /// <summary>
+        /// Queues, before the modules start, the work the fixture's tests read the results of.
+        /// </summary>
+        protected virtual void QueueWork()
         {
-            var request = new HttpRequestMessage(new HttpMethod(method), Cloud.BaseAddress + path)
-            {
-                Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json")
-            };
-            Client.SendAsync(request).Result.EnsureSuccessStatusCode();
-        }
-
-        private JToken Read(string path)
-        {
-            return JToken.Parse(Client.GetStringAsync(Cloud.BaseAddress + path).Result);
         }
 
         public T Resolve<T>()
@@ -154,26 +117,9 @@ namespace Tests
             return container.Resolve<T>();
         }
 
-        public static int FreePort()
+        public void Queue(string correlationId, string workType, JObject request)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        public const string ReadWork = "read-work";
-        public const string WriteWork = "write-work";
-        public const string WrongCommunityWork = "wrong-community-work";
-        public const string MVWork = "mv-work";
-        public const string SmartUXWork = "smartux-work";
-
-        public string Location { get; }
-
-        private void Queue(string correlationId, string workType, JObject request)
-        {
-            Give("POST", "standin/work", new JObject
+            Cloud.Give("POST", "standin/work", new JObject
             {
                 ["WorkType"] = workType,
                 ["CorrelationData"] = new JObject { ["CorrelationId"] = correlationId },
@@ -182,15 +128,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// The first result the connector posted for the work queued under that correlation id.
+        /// The first result the connector posted for the work queued under that correlation id that matches.
         /// </summary>
-        public JObject ResultFor(string correlationId)
+        public JObject ResultFor(string correlationId, Func<JObject, bool> match = null)
         {
             var deadline = DateTime.UtcNow.AddSeconds(120);
             while (DateTime.UtcNow < deadline)
             {
-                var result = Read("standin/results").Children<JObject>()
-                    .FirstOrDefault(r => (string)r["CorrelationData"]?["CorrelationId"] == correlationId);
+                var result = Cloud.Read("standin/results").Children<JObject>()
+                    .FirstOrDefault(r => (string)r["CorrelationData"]?["CorrelationId"] == correlationId && (match == null || match(r)));
                 if (result != null)
                 {
                     return result;
@@ -235,12 +181,56 @@ namespace Tests
             {
             }
         }
+    }
 
-        /// <summary>
-        /// The service's container.
-        /// </summary>
-        private sealed class DeviceWorkContainer : ExtendedContainer
+    public sealed class DeviceWorkFixture : ConnectorExtFixture
+    {
+        public const string ReadCommunity = "fleet-ro";
+        public const string WriteCommunity = "fleet-rw";
+        public const string ReadWork = "read-work";
+        public const string WriteWork = "write-work";
+        public const string WrongCommunityWork = "wrong-community-work";
+        public const string MVWork = "mv-work";
+        public const string SmartUXWork = "smartux-work";
+
+        public DeviceWorkFixture()
+            : base("connector-ext-device-tests", ReadCommunity, WriteCommunity)
         {
+        }
+
+        public string Location { get; private set; }
+
+        protected override void QueueWork()
+        {
+            Location = "Lab " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Queue(ReadWork, "Device", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["ConfigItems"] = new JArray(
+                    new JObject { ["Name"] = "DeviceName", ["Operation"] = "Get" },
+                    new JObject { ["Name"] = "SerialNumber", ["Operation"] = "Get" })
+            });
+            Queue(WriteWork, "Device", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceLocation", ["Operation"] = "Set", ["Value"] = Location })
+            });
+            Queue(WrongCommunityWork, "Device", new JObject
+            {
+                ["DeviceIdentifier"] = Device("not-the-community", "not-the-community"),
+                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceName", ["Operation"] = "Get" })
+            });
+            Queue(MVWork, "MVGetDeviceDataRequest", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["MVSnmpItems"] = new JArray(new JObject { ["Name"] = "contact", ["Oids"] = new JArray("1.3.6.1.2.1.1.4.0", "1.3.6.1.2.1.43.5.1.1.17.1") })
+            });
+
+            Queue(SmartUXWork, "SmartUX", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceContact", ["Operation"] = "Get" })
+            });
         }
     }
 

@@ -61,7 +61,7 @@ namespace Tests
 
             StandIn = new CloudStandInServer(0);
             StandIn.Start();
-            GiveStandIn("PUT", "standin/settings", new JObject
+            StandIn.Give("PUT", "standin/settings", new JObject
             {
                 ["ConnectorId"] = "connector-ext",
                 ["AskForWorkInterval"] = "1",
@@ -76,9 +76,9 @@ namespace Tests
             data.RalvidorLocation = StandIn.BaseAddress;
             data.ConnectorGuid = Guid.NewGuid();
             data.AuthorizationKey = Encoding.UTF8.GetBytes("test-authorization-key");
-            ConfigFile.Instance.SetConfigItem("WebUIUrls", "http://127.0.0.1:" + FreePort() + "/");
-            ConfigFile.Instance.SetConfigItem("WebApiPort", FreePort().ToString());
-            ConfigFile.Instance.SetConfigItem("MonitorPort", FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("WebUIUrls", "http://127.0.0.1:" + TestPorts.FreePort() + "/");
+            ConfigFile.Instance.SetConfigItem("WebApiPort", TestPorts.FreePort().ToString());
+            ConfigFile.Instance.SetConfigItem("MonitorPort", TestPorts.FreePort().ToString());
             ConfigFile.Instance.SetConfigItem("UdpPort", FreeUdpPort().ToString());
 
             DeviceListPath = Path.Combine(DataDirectory, "list", "devices.txt");
@@ -104,15 +104,6 @@ namespace Tests
 
         public T Resolve<T>() => container.Resolve<T>();
 
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         private static int FreeUdpPort()
         {
             using (var probe = new UdpClient(new IPEndPoint(IPAddress.Any, 0)))
@@ -121,33 +112,9 @@ namespace Tests
             }
         }
 
-        private void GiveStandIn(string method, string path, JToken body)
-        {
-            using (var client = new HttpClient())
-            {
-                var request = new HttpRequestMessage(new HttpMethod(method), StandIn.BaseAddress + path)
-                {
-                    Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json")
-                };
-                client.SendAsync(request).Result.EnsureSuccessStatusCode();
-            }
-        }
+        public JArray Requests() => (JArray)StandIn.Read("standin/requests");
 
-        public JArray Requests()
-        {
-            using (var client = new HttpClient())
-            {
-                return JArray.Parse(client.GetStringAsync(StandIn.BaseAddress + "standin/requests").Result);
-            }
-        }
-
-        public JArray Results()
-        {
-            using (var client = new HttpClient())
-            {
-                return JArray.Parse(client.GetStringAsync(StandIn.BaseAddress + "standin/results").Result);
-            }
-        }
+        public JArray Results() => (JArray)StandIn.Read("standin/results");
 
         public void Dispose()
         {

@@ -53,8 +53,8 @@ namespace Tests
             Directory.CreateDirectory(AgentDirectory);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SdaAgentUpgrade.msi"), Path.Combine(AgentDirectory, "HPSmartDeviceAgentUpgrade.msi"), true);
 
-            WebUIAddress = "http://127.0.0.1:" + FreePort() + "/";
-            int apiPort = FreePort();
+            WebUIAddress = "http://127.0.0.1:" + TestPorts.FreePort() + "/";
+            int apiPort = TestPorts.FreePort();
             WebApiAddress = "http://127.0.0.1:" + apiPort + "/";
             ConfigFile.Instance.SetConfigItem("WebUIUrls", WebUIAddress);
             ConfigFile.Instance.SetConfigItem("WebApiPort", apiPort.ToString());
@@ -83,15 +83,6 @@ namespace Tests
         public string WebApiAddress { get; }
 
         public ISdaHolderDs Announcements { get; }
-
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         /// <summary>
         /// An agent that announced a printer with these protocols and holds its work stream open.

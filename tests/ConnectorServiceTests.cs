@@ -31,11 +31,11 @@ namespace Tests
             using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) })
             {
                 standIn.Start();
-                var webUI = "http://127.0.0.1:" + FreePort() + "/";
+                var webUI = "http://127.0.0.1:" + TestPorts.FreePort() + "/";
                 ConfigFile.Instance.SetConfigItem("RalvidorLocation", standIn.BaseAddress);
                 ConfigFile.Instance.SetConfigItem("WebUIUrls", webUI);
-                ConfigFile.Instance.SetConfigItem("WebApiPort", FreePort().ToString());
-                ConfigFile.Instance.SetConfigItem("MonitorPort", FreePort().ToString());
+                ConfigFile.Instance.SetConfigItem("WebApiPort", TestPorts.FreePort().ToString());
+                ConfigFile.Instance.SetConfigItem("MonitorPort", TestPorts.FreePort().ToString());
                 File.WriteAllText(DirectoryFinder.GetDynamicConfigDirectory("Local.txt"), string.Empty);
 
                 var service = new CloudProxyService();
@@ -84,15 +84,6 @@ namespace Tests
         private static void Invoke(CloudProxyService service, string method, object[] args)
         {
             typeof(CloudProxyService).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }

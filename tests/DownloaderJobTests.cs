@@ -36,22 +36,7 @@ namespace Tests
 
         public DownloaderJobTests()
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryPath + @"\CLIENT"))
-            {
-                key.SetValue("NordaVoVersion", "1.0");
-                key.SetValue("Reinstall", "0");
-                key.SetValue("Registered", "N");
-                key.SetValue("BITSCredential", string.Empty);
-                key.SetValue("BITSDomain", string.Empty);
-                key.SetValue("Proxy", string.Empty);
-            }
-
-            Directory.CreateDirectory(Path.Combine(Base, "CONFIG"));
-            File.WriteAllText(
-                Path.Combine(Base, "CONFIG", "ServerConfig.xml"),
-                "<ServerConfig><UnRegistered>false</UnRegistered><IsAutoUpdateRequired>true</IsAutoUpdateRequired><Heartbeat Period=\"60000\"/>"
-                + "<MaximumDownloadCount>3</MaximumDownloadCount><IsChangeWindowOn>false</IsChangeWindowOn></ServerConfig>");
-            Directory.CreateDirectory(Path.Combine(Base, "DOWNLOADS"));
+            DownloaderTests.PrepareClient();
             File.Delete(Path.Combine(Base, "DOWNLOADS", "Pack.exe"));
             Directory.CreateDirectory(Served);
             WritePackage(Path.Combine(Served, "Pack.exe"));
@@ -65,20 +50,7 @@ namespace Tests
         {
             ServicePointManager.ServerCertificateValidationCallback = null;
             host.Dispose();
-            // The client's handlers may still be writing a value on their threads; Mono's registry
-            // then refuses to remove the key's folder until they are done.
-            for (int attempt = 1; ; attempt++)
-            {
-                try
-                {
-                    Registry.LocalMachine.DeleteSubKeyTree(RegistryPath, false);
-                    break;
-                }
-                catch (IOException) when (attempt < 20)
-                {
-                    Thread.Sleep(100);
-                }
-            }
+            TestRegistry.DeleteKey(RegistryPath);
         }
 
         [Fact]
@@ -129,8 +101,8 @@ namespace Tests
             Assert.NotNull(Downloader.DownloaderInstance);
             ConfigManager.ConfigurationManagerInstance.NordaVoVersionDetail.ClearVersionInfoList(true);
             string xml = "<NordavoVersions>"
-                + Version("1.0", "https://localhost/old.exe", string.Empty)
-                + Version("1.1", url, checksum)
+                + DownloaderTests.Version("1.0", "https://localhost/old.exe", string.Empty)
+                + DownloaderTests.Version("1.1", url, checksum)
                 + "</NordavoVersions>";
             Notifications.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.UpdateXmlDownloadPayload, StringValue = xml });
 
@@ -149,19 +121,12 @@ namespace Tests
             return ConfigManager.ConfigurationManagerInstance.NordaVoVersionDetail.VersionInfoList.Single();
         }
 
-        private static string Version(string number, string url, string checksum)
-        {
-            return "<NordavoVersion><VersionNumber>" + number + "</VersionNumber><VersionName>v" + number + "</VersionName><DownloadUrl>" + url
-                + "</DownloadUrl><ReleaseDate>2026-12-01</ReleaseDate><VersionSequenceNo>" + number.Replace(".", string.Empty)
-                + "</VersionSequenceNo><FileCheckSum>" + checksum + "</FileCheckSum><InstallTimeout>30</InstallTimeout></NordavoVersion>";
-        }
-
         /// <summary>
         /// The update package is a self-extracting program run as "Pack.exe -y -o&lt;folder&gt;". The
         /// Windows one can't run here, so the package served is a managed program that Mono runs and
         /// that unpacks Setup.exe into &lt;folder&gt;/Pack the same way.
         /// </summary>
-        private static void WritePackage(string path)
+        internal static void WritePackage(string path)
         {
             const string Source = "class Pack { static void Main(string[] args) {"
                 + " string folder = System.IO.Path.Combine(System.Array.Find(args, a => a.StartsWith(\"-o\")).Substring(2).Trim('\"'), \"Pack\");"

@@ -27,6 +27,15 @@ namespace Tests
 
         public DownloaderTests()
         {
+            PrepareClient();
+        }
+
+        /// <summary>
+        /// The client's registry values and server configuration, as an unregistered client with auto-update on and no
+        /// version announced yet has them.
+        /// </summary>
+        internal static void PrepareClient()
+        {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryPath + @"\CLIENT"))
             {
                 key.SetValue("NordaVoVersion", "1.0");
@@ -38,6 +47,7 @@ namespace Tests
             }
 
             Directory.CreateDirectory(Path.Combine(Base, "CONFIG"));
+            File.Delete(Path.Combine(Base, "CONFIG", "NordaVoVersionStatus.xml"));
             File.WriteAllText(
                 Path.Combine(Base, "CONFIG", "ServerConfig.xml"),
                 "<ServerConfig><UnRegistered>false</UnRegistered><IsAutoUpdateRequired>true</IsAutoUpdateRequired><Heartbeat Period=\"60000\"/>"
@@ -61,7 +71,7 @@ namespace Tests
             return ConfigManager.ConfigurationManagerInstance.NordaVoVersionDetail.VersionInfoList.Single();
         }
 
-        private static string Version(string number, string url, string checksum)
+        internal static string Version(string number, string url, string checksum)
         {
             return "<NordavoVersion><VersionNumber>" + number + "</VersionNumber><VersionName>v" + number + "</VersionName><DownloadUrl>" + url
                 + "</DownloadUrl><ReleaseDate>2026-12-01</ReleaseDate><VersionSequenceNo>" + number.Replace(".", string.Empty)

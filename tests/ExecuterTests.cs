@@ -50,20 +50,7 @@ namespace Tests
 
         public void Dispose()
         {
-            // The client's handlers may still be writing a value on their threads; Mono's registry
-            // then refuses to remove the key's folder until they are done.
-            for (int attempt = 1; ; attempt++)
-            {
-                try
-                {
-                    Registry.LocalMachine.DeleteSubKeyTree(RegistryPath, false);
-                    break;
-                }
-                catch (IOException) when (attempt < 20)
-                {
-                    Thread.Sleep(100);
-                }
-            }
+            TestRegistry.DeleteKey(RegistryPath);
         }
 
         [Fact]

@@ -107,7 +107,7 @@ ZWuVDXiH838dg9QRxEF/DIE=
                 // The settings file sits under LocalApplicationData, which Mono takes from XDG_DATA_HOME.
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
                 var settingsFolder = Directory.CreateDirectory(Path.Combine(dataFolder, "IXVEVO", "JamcMonitor")).FullName;
-                var port = FreePort();
+                var port = TestPorts.FreePort();
                 File.WriteAllText(Path.Combine(settingsFolder, "IXVEVO.Ralvidor.Connector.Monitor.Settings.xml"),
                     "<Settings><Setting><Name>Initializer</Name><Value>" + Convert.ToBase64String(Guid.NewGuid().ToByteArray()) + "</Value></Setting>" +
                     "<Setting><Name>MonitorPort</Name><Value>" + port + "</Value></Setting></Settings>");
@@ -272,15 +272,6 @@ ZWuVDXiH838dg9QRxEF/DIE=
             certificateGenerator.SetNotAfter(DateTime.UtcNow.AddDays(1));
             certificateGenerator.SetPublicKey(keys.Public);
             return Tuple.Create(certificateGenerator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private)), keys.Private);
-        }
-
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public class StartableMonitorService : MonitorService

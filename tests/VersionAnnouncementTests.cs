@@ -36,32 +36,12 @@ namespace Tests
 
         public VersionAnnouncementTests()
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryPath))
+            ClientServiceFixture.ResetClient();
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryPath, true))
             {
-                foreach (string name in key.GetValueNames())
-                {
-                    key.DeleteValue(name);
-                }
-
-                key.SetValue("Registered", "N");
-                key.SetValue("JAMRegistered", "N");
-                key.SetValue("InstallTypeSWOnly", "1");
-                key.SetValue("TrialPeriod", "30");
-                key.SetValue("TimeRemaining", "0");
-                key.SetValue("InstallDate", DateTime.Now.AddDays(-10).ToString("M/d/yyyy", CultureInfo.InvariantCulture));
-                foreach (string name in new[] { "RegistrationKey", "InstanceID", "CustomerID", "AuthorizationKey", "Proxy", "BITSCredential", "BITSDomain", "JAMVersion" })
-                {
-                    key.SetValue(name, string.Empty);
-                }
-
-                key.SetValue("NordaVoVersion", "1.0.0");
                 key.SetValue("Reinstall", "0");
-                key.SetValue("Installation_Status", "Not_Installed");
-                key.SetValue("Backup_Restore_Status", "Default");
             }
 
-            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IXVEVO\NordaVoServiceTests\Public").Close();
-            File.Delete(Path.Combine(Base, "COMMANDLIBRARY", "CommandQueue.xml"));
             File.Delete(Path.Combine(Base, "CONFIG", "NordaVoVersionStatus.xml"));
             if (Directory.Exists(Path.Combine(Base, "DOWNLOADS")))
             {
@@ -69,7 +49,7 @@ namespace Tests
             }
 
             Directory.CreateDirectory(Path.Combine(Base, "SERVED"));
-            WritePackage(Path.Combine(Base, "SERVED", "Pack.exe"));
+            DownloaderJobTests.WritePackage(Path.Combine(Base, "SERVED", "Pack.exe"));
             host = new DownloadHost(Path.Combine(Base, "SERVED"), 0);
             host.Start();
 
@@ -97,8 +77,8 @@ namespace Tests
         {
             string checksum = IXVEVO.NordaVo.ManagementConsole.Security.Common.GetChecksum(Path.Combine(Base, "SERVED", "Pack.exe"));
             server.GiveVersions("<NordavoVersions>"
-                + Version("1.0.0", "https://127.0.0.1:" + host.Port + "/old.exe", string.Empty)
-                + Version("1.1.0", "https://127.0.0.1:" + host.Port + "/Pack.exe", checksum)
+                + DownloaderTests.Version("1.0.0", "https://127.0.0.1:" + host.Port + "/old.exe", string.Empty)
+                + DownloaderTests.Version("1.1.0", "https://127.0.0.1:" + host.Port + "/Pack.exe", checksum)
                 + "</NordavoVersions>");
 
             service.PublishCommandUpdater();
@@ -123,26 +103,6 @@ namespace Tests
             Assert.Equal(File.ReadAllBytes(Path.Combine(Base, "SERVED", "Pack.exe")), File.ReadAllBytes(Path.Combine(Base, "DOWNLOADS", "Pack.exe")));
             Assert.True(state[1] == VersionExecutionStatus.Completed.ToString(), string.Join(" ", state));
             Assert.Equal("N", (string)Registry.LocalMachine.OpenSubKey(RegistryPath).GetValue("Registered"));
-        }
-
-        private static string Version(string number, string url, string checksum)
-        {
-            return "<NordavoVersion><VersionNumber>" + number + "</VersionNumber><VersionName>v" + number + "</VersionName><DownloadUrl>" + url
-                + "</DownloadUrl><ReleaseDate>2026-12-01</ReleaseDate><VersionSequenceNo>" + number.Replace(".", string.Empty)
-                + "</VersionSequenceNo><FileCheckSum>" + checksum + "</FileCheckSum><InstallTimeout>30</InstallTimeout></NordavoVersion>";
-        }
-
-        /// <summary>A managed self-extracting package ("Pack.exe -y -o&lt;folder&gt;" writes &lt;folder&gt;/Pack/Setup.exe).</summary>
-        private static void WritePackage(string path)
-        {
-            const string Source = "class Pack { static void Main(string[] args) {"
-                + " string folder = System.IO.Path.Combine(System.Array.Find(args, a => a.StartsWith(\"-o\")).Substring(2).Trim('\"'), \"Pack\");"
-                + " System.IO.Directory.CreateDirectory(folder); System.IO.File.WriteAllText(System.IO.Path.Combine(folder, \"Setup.exe\"), string.Empty); } }";
-            using (var compiler = new CSharpCodeProvider())
-            {
-                CompilerResults results = compiler.CompileAssemblyFromSource(new CompilerParameters { GenerateExecutable = true, OutputAssembly = path }, Source);
-                Assert.False(results.Errors.HasErrors, string.Join(Environment.NewLine, results.Output.Cast<string>()));
-            }
         }
     }
 
