@@ -11,29 +11,26 @@ namespace Tests
     using System.Net.Http.Headers;
     using System.Net.Sockets;
     using System.Text;
-    using IXVEVO.Ralvidor.Common.DependencyInjection;
     using IXVEVO.Ralvidor.Common.Utility;
     using IXVEVO.Ralvidor.CommunicationLibrary.Snmp;
     using IXVEVO.Ralvidor.Connector.Base;
-    using IXVEVO.Ralvidor.Connector.Base.DependencyInjection;
-    using IXVEVO.Ralvidor.Connector.Base.SDA;
+        using IXVEVO.Ralvidor.Connector.Base.SDA;
     using IXVEVO.Ralvidor.Connector.Base.SDA.Models;
     using IXVEVO.Ralvidor.Connector.Base.Web;
     using IXVEVO.Ralvidor.Connector.Base.Web.External;
-    using IXVEVO.Ralvidor.Connector.Ext.Persist;
+    using IXVEVO.Ralvidor.Connector.Ext.DependencyInjection;
+using IXVEVO.Ralvidor.Connector.Ext.Persist;
     using IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Models;
     using Microsoft.AspNet.SignalR.Hubs;
-    using Unity;
-    using Unity.Extension;
     using Xunit;
 
     /// <summary>
-    /// The connector's web UI app (internal routes) and external web API, started from 017's
-    /// container with 018's SDA stores, as the service starts them.
+    /// The connector's web UI app (internal routes) and external web API, started from
+    /// 018's container, as the service starts them.
     /// </summary>
     public sealed class SdaFixture : IDisposable
     {
-        private readonly SdaContainer container = new SdaContainer();
+        private readonly ExtendedContainer container = new ExtendedContainer();
         private readonly List<IConnectorModule> modules = new List<IConnectorModule>();
 
         public SdaFixture()
@@ -110,32 +107,6 @@ namespace Tests
             }
             catch (IOException)
             {
-            }
-        }
-
-        private class SdaContainer : MinimalContainer
-        {
-            public override void AddDefaultModules()
-            {
-                base.AddDefaultModules();
-                AddModule(new SdaStoresModule());
-            }
-        }
-
-        /// <summary>
-        /// 018's registrations of the stores the SDA routes use.
-        /// </summary>
-        private class SdaStoresModule : IContainerModule
-        {
-            public UnityContainerExtension Extension { get; } = new SdaStoresExtension();
-        }
-
-        private class SdaStoresExtension : UnityContainerExtension
-        {
-            protected override void Initialize()
-            {
-                Container.RegisterType<ISdaHolderDs, SdaHolderDs>()
-                    .RegisterType<IDeviceDS, DeviceDS>();
             }
         }
     }
@@ -327,6 +298,29 @@ namespace Tests
             Assert.Equal("text/plain; charset=utf-8", asked.ContentHeaders["ContentType"]);
             Assert.Equal("localhost:8080", asked.Host);
             Assert.Equal("/Jobs/JobList", asked.Path);
+        }
+
+        [Fact]
+        public void Announcement_HandsOutAnIdThatTheRelayRoutesAccept()
+        {
+            new CloudProxyData(ConfigFile.Instance, new LocalNetworkInfo()).AuthorizationKey = Encoding.UTF8.GetBytes("test-authorization-key");
+            ConfigFile.Instance.SetConfigItem("EnableDeviceAnnouncement", "True");
+            string deviceId;
+            using (var client = new HttpClient())
+            {
+                var announcement = "{\"HostName\":\"pc-1\",\"Manufacturer\":\"IXVEVO\",\"Model\":\"IXVEVO StandIn MFP M500\",\"SerialNumber\":\"SN-USB-1\",\"SupportedProtocols\":[\"ledm\"]}";
+                var response = client.PostAsync(fixture.WebApiAddress + "usb/deviceAnnouncement", new StringContent(announcement, Encoding.UTF8, "application/json")).Result;
+                Assert.Equal(HttpStatusCode.Created, response.StatusCode);
+                deviceId = (string)Newtonsoft.Json.Linq.JObject.Parse(response.Content.ReadAsStringAsync().Result)["deviceId"];
+            }
+
+            var agent = new AgentStandIn { Answer = request => new HttpWorkResponse { WorkItemId = request.WorkItemId, StatusCode = HttpStatusCode.OK, Content = Pack("<ProductConfigDyn/>") } };
+            agent.Hub = (IMainHub)HubConnections.Connect<MainHub>("connection-" + deviceId, agent, new NameValueCollection { { MainHub.SdaIdParameter, deviceId } });
+            using (var client = new HttpClient())
+            {
+                Assert.Equal("<ProductConfigDyn/>", client.GetStringAsync(fixture.WebUIAddress + "usb/" + deviceId + "/http?resourcePath=DevMgmt/ProductConfigDyn.xml").Result);
+                Assert.Equal(HttpStatusCode.BadRequest, client.GetAsync(fixture.WebUIAddress + "usb/" + deviceId + "0/http?resourcePath=DevMgmt/ProductConfigDyn.xml").Result.StatusCode);
+            }
         }
 
         [Fact]

@@ -15,11 +15,12 @@ namespace IXVEVO.Ralvidor.Connector.Base.SDA
         private readonly ConcurrentDictionary<string, TaskCompletionSource<WorkResponse>> taskWork = new ConcurrentDictionary<string, TaskCompletionSource<WorkResponse>>();
 
         /// <summary>
-        /// A new agent id, for an agent that announces itself without one.
+        /// A new agent id, for an agent that announces itself without one: 16 characters, the length the
+        /// relay routes accept.
         /// </summary>
         public static string GenerateSdaDeviceId()
         {
-            return Guid.NewGuid().ToString("N");
+            return Guid.NewGuid().ToString("N").Substring(0, 16);
         }
 
         public TaskCompletionSource<WorkResponse> CreateTaskWork(string workItemId)
