@@ -2,7 +2,6 @@ using System.Windows;
 using IXVEVO.NordaVo.ManagementConsole;
 using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
 using System.Windows.Threading;
-using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManager;
 
 namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
 {
@@ -10,7 +9,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
     /// The startup override is empty, so Application.OnStartup is never called and the Startup
     /// event is not raised from here.
     /// </summary>
-    public class App : Application
+    public partial class App : Application
     {
 	   protected override void OnStartup(StartupEventArgs e)
         {

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Data;
-using IXVEVO.NordaVo.MC.Client.Common;
 
 
 
@@ -98,7 +97,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.ClientSystemTray
                             // Takes the CommandName attribute of the first Results element; if it
                             // is missing, the outer catch shows the error message.
                             var commandName = xResult.Descendants("Results").First().Attribute("CommandName").Value;
-                            var results = DynamicXml.Parse(xResult.ToString());
+                            dynamic results = DynamicXml.Parse(xResult.ToString());
                             if (commandName != "DEVICECONNECT")
                             {
                                 if (results.Results != null)
