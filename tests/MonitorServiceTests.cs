@@ -188,6 +188,37 @@ ZWuVDXiH838dg9QRxEF/DIE=
             }
         }
 
+        [Fact]
+        public void ConnectorRestartIsScheduledForAGoodIdAnd400ForABadOne()
+        {
+            Assert.Equal(HttpStatusCode.BadRequest, Post("internalAPI/ConnectorRestart", new { Delay = 5 }).Item1);
+
+            // Under Mono the restart itself, a second later, throws NotImplementedException (ServiceController), which is logged.
+            var id = Guid.NewGuid().ToString();
+            var (status, body) = Post("internalAPI/ConnectorRestart", new { CorrelationId = id, Delay = 1 });
+
+            Assert.Equal(HttpStatusCode.OK, status);
+            Assert.Equal("RestartScheduled", (string)body["status"]);
+        }
+
+        [Fact]
+        public void ScheduledTaskRefusesAnInstallerThatIsNotTheConnectors()
+        {
+            var (status, body) = Post("internalAPI/ScheduledTask", new { CorrelationId = Guid.NewGuid().ToString(), Delay = 30, InstallerLocation = typeof(MonitorServiceTests).Assembly.Location, InstallerArguments = "" });
+
+            Assert.Equal(HttpStatusCode.BadRequest, status);
+            Assert.Contains("Installer is not a connector upgrade installer.", (string)body["message"]);
+        }
+
+        [Fact]
+        public void ScheduledTaskCleanAnswersWhatTheCleanerFound()
+        {
+            var (status, body) = Post("internalAPI/ScheduledTask/Clean", new { CorrelationId = Guid.NewGuid().ToString() });
+
+            Assert.Equal(HttpStatusCode.OK, status);
+            Assert.Contains("does not exist", (string)body["result"]);
+        }
+
         /// <summary>
         /// 018's ExtendedContainer lists its modules before the base module, and they resolve, while
         /// registering, types whose dependencies the base module registers.

@@ -17,6 +17,12 @@
 //   /standin/signal {"flag":N,"bits":[i,...]}) are answered at POST /ProxyAPI/Signal in TLV, the
 //   flags and bitmaps AES-GCM encrypted under that key, until the connector acknowledges the flag;
 //   with nothing new since the reply time the request names, the answer is No_Update.
+// - connector upgrade: the versions given (PUT /standin/upgradeversions, a list of {"Version":...})
+//   are handed out at GET /ProxyAPI/ConnectorUpgradeVersions as {"Results":[...]} (404 while none
+//   were given); POST /ProxyAPI/v2/Connectors/{id}/Operations/UpgradeConnector is accepted (202)
+//   for a given version, refused (400) for another; the installer files given (PUT
+//   /standin/installers/{name}, the file as the body) are handed out at GET
+//   /ProxyAPI/Installers/{name} (404 for a name not given).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +31,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -41,6 +48,8 @@ namespace CloudStandIn
         private readonly List<JObject> requests = new List<JObject>();
         private JToken settings;
         private JToken connectivity;
+        private JToken upgradeVersions;
+        private readonly Dictionary<string, byte[]> installers = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> signalKeys = new Dictionary<string, string>();
         private readonly SortedDictionary<int, byte[]> signals = new SortedDictionary<int, byte[]>();
         private long signalTime;
@@ -140,6 +149,24 @@ namespace CloudStandIn
                     return;
                 }
 
+                var installer = Regex.Match(path, "^/(standin|ProxyAPI)/Installers/(.+)$", RegexOptions.IgnoreCase);
+                if (installer.Success)
+                {
+                    AnswerInstaller(context.Response, method + " " + installer.Groups[1].Value.ToLowerInvariant(), installer.Groups[2].Value, raw);
+                    return;
+                }
+
+                if (method == "POST" && Regex.IsMatch(path, "^/ProxyAPI/v2/Connectors/[^/]+/Operations/UpgradeConnector$", RegexOptions.IgnoreCase))
+                {
+                    string version = (string)JObject.Parse(body)["Version"];
+                    lock (sync)
+                    {
+                        bool given = upgradeVersions != null && upgradeVersions.Any(v => (string)v["Version"] == version);
+                        Write(context.Response, given ? 202 : 400, given ? null : new JObject { ["Message"] = "Version " + version + " is not offered." });
+                    }
+                    return;
+                }
+
                 Answer(context, method, path, body);
             }
             catch (Exception e)
@@ -171,6 +198,19 @@ namespace CloudStandIn
                         settings = JToken.Parse(body);
                     }
                     Write(response, 204, null);
+                    return;
+                case "PUT /standin/upgradeversions":
+                    lock (sync)
+                    {
+                        upgradeVersions = JToken.Parse(body);
+                    }
+                    Write(response, 204, null);
+                    return;
+                case "GET /proxyapi/connectorupgradeversions":
+                    lock (sync)
+                    {
+                        Write(response, upgradeVersions == null ? 404 : 200, upgradeVersions == null ? null : new JObject { ["Results"] = upgradeVersions });
+                    }
                     return;
                 case "PUT /standin/connectivity":
                     lock (sync)
@@ -283,6 +323,26 @@ namespace CloudStandIn
                 default:
                     Write(response, 404, null);
                     return;
+            }
+        }
+
+        private void AnswerInstaller(HttpListenerResponse response, string call, string name, byte[] raw)
+        {
+            lock (sync)
+            {
+                if (call == "PUT standin")
+                {
+                    installers[name] = raw;
+                    Write(response, 204, null);
+                }
+                else if (call == "GET proxyapi" && installers.ContainsKey(name))
+                {
+                    WriteBytes(response, installers[name]);
+                }
+                else
+                {
+                    Write(response, 404, null);
+                }
             }
         }
 

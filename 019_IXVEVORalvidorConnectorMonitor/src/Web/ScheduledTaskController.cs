@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using System.Web.Http;
 using IXVEVO.Ralvidor.Common.Diagnostic;
@@ -24,6 +26,38 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
             this.ExpectedProductName = "IXVEVO JetAdvantage Management Connector";
 
             return;
+        }
+
+        /// <summary>
+        /// Schedules the installer once the request and the installer's signature are valid (else
+        /// 400); 500 when the task cannot be created.
+        /// </summary>
+        [Route("")]
+        public HttpResponseMessage Post(ScheduledUpgradeRequest requestData)
+        {
+            var validation = ValidateScheduledRequestData(requestData);
+            validation = validation.IsValid ? ValidateFileSignature(requestData.InstallerLocation) : validation;
+            if (!validation.IsValid)
+                return Request.CreateErrorResponse(HttpStatusCode.BadRequest, validation.Message);
+
+            if (!itsUpgradeScheduler.SchedulerUpgrade(requestData))
+                return Request.CreateErrorResponse(HttpStatusCode.InternalServerError, ReturnMessage("The upgrade task could not be created."));
+
+            return Request.CreateResponse(HttpStatusCode.OK, new CorrelatedStatusData { CorrelationId = requestData.CorrelationId, Status = "UpgradeScheduled" });
+        }
+
+        /// <summary>
+        /// Removes the upgrade task's entries from the task scheduler; the answer carries the
+        /// cleaner's result (none when it removed them).
+        /// </summary>
+        [Route("Clean")]
+        public HttpResponseMessage PostClean(CorrelatedData requestData)
+        {
+            var validation = ValidateRequestData(requestData);
+            if (!validation.IsValid)
+                return Request.CreateErrorResponse(HttpStatusCode.BadRequest, validation.Message);
+
+            return Request.CreateResponse(HttpStatusCode.OK, itsUpgradeScheduler.CleanScheduler());
         }
 
 
