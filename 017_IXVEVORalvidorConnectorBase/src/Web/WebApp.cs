@@ -18,6 +18,7 @@ using Microsoft.Owin.StaticFiles;
 using Microsoft.Owin.StaticFiles.Infrastructure;
 using Newtonsoft.Json.Serialization;
 using Owin;
+using Swashbuckle.Application;
 
 namespace IXVEVO.Ralvidor.Connector.Base.Web
 {
@@ -172,6 +173,9 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web
                 config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Never;
 
                 //////////////////////////////////////////////////////////////////////////
+                EnableSwagger(config);
+
+                //////////////////////////////////////////////////////////////////////////
                 // Use web API on our OWIN pipeline
                 appBuilder.UseWebApi(config);
             }
@@ -324,6 +328,33 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web
             // no unknown file types.
             result.Mappings.Add(".json", "application/json");
             return result;
+        }
+
+        /// <summary>
+        /// Attempt to enable swagger. This creates our /help page and exposes documentation about all our API surface.
+        /// </summary>
+        /// <param name="config"></param>
+        private static void EnableSwagger(HttpConfiguration config)
+        {
+            // A Swagger failure is only logged; the API and UI still start without the help page.
+            try
+            {
+                Tracer.DebugMsg("Attempting to enable Swagger");
+                config.EnableSwagger(c =>
+                {
+                    c.MapType<System.Threading.Tasks.Task<IXVEVO.Ralvidor.Common.Api.Proxy.EnumerableResults<IXVEVO.Ralvidor.Common.Api.Proxy.DeviceResponse>>>(() => new Swashbuckle.Swagger.Schema() { type = "string", format = "null" });
+                    c.SingleApiVersion("v1", "IXVEVO JetAdvantage Management Connector");
+                    // The XML documentation files are read from the application base directory.
+                    c.IncludeXmlComments(AppDomain.CurrentDomain.BaseDirectory + "IXVEVO.Ralvidor.Connector.Base.XML");
+                    c.IncludeXmlComments(AppDomain.CurrentDomain.BaseDirectory + "IXVEVO.Ralvidor.Connector.Ext.XML");
+
+                }).EnableSwaggerUi();
+                Tracer.DebugMsg("Enabled Swagger");
+            }
+            catch (Exception e)
+            {
+                Tracer.WarningMsg("Failed to enable Swagger.", e);
+            }
         }
 
         /// <summary>
