@@ -344,9 +344,10 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web
                 {
                     c.MapType<System.Threading.Tasks.Task<IXVEVO.Ralvidor.Common.Api.Proxy.EnumerableResults<IXVEVO.Ralvidor.Common.Api.Proxy.DeviceResponse>>>(() => new Swashbuckle.Swagger.Schema() { type = "string", format = "null" });
                     c.SingleApiVersion("v1", "IXVEVO JetAdvantage Management Connector");
-                    // The XML documentation files are read from the application base directory.
-                    c.IncludeXmlComments(AppDomain.CurrentDomain.BaseDirectory + "IXVEVO.Ralvidor.Connector.Base.XML");
-                    c.IncludeXmlComments(AppDomain.CurrentDomain.BaseDirectory + "IXVEVO.Ralvidor.Connector.Ext.XML");
+                    // The XML documentation files are read from the application base directory
+                    // (under mono-service it has no trailing separator).
+                    c.IncludeXmlComments(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IXVEVO.Ralvidor.Connector.Base.XML"));
+                    c.IncludeXmlComments(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IXVEVO.Ralvidor.Connector.Ext.XML"));
 
                 }).EnableSwaggerUi();
                 Tracer.DebugMsg("Enabled Swagger");
