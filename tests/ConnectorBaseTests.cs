@@ -300,6 +300,16 @@ namespace Tests
         }
 
         [Fact]
+        public void WebUI_serves_the_api_document_and_its_page()
+        {
+            var paths = Json(Get("swagger/docs/v1"))["paths"];
+            Assert.Equal("Returns the name of the service to show that it answers requests.", (string)paths["/ping"]["get"]["summary"]);
+            Assert.Equal("body", (string)paths["/api/settings"]["post"]["parameters"][0]["in"]);
+            Assert.Equal(HttpStatusCode.NotFound, Get("swagger/docs/v9").StatusCode);
+            Assert.Contains("<td>/api/settings</td>", Get("swagger/ui/index").Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
         public void ConnectorSettings_work_syncs_the_cloud_settings_and_posts_its_result()
         {
             var result = Assert.Single(fixture.ResultsFor(ConnectorFixture.SettingsWork));
