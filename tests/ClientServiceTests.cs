@@ -8,12 +8,15 @@ using System.Threading;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
+using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;
+using IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient;
 using IXVEVO.NordaVo.ManagementConsole.Client.LicenseManager;
 using IXVEVO.NordaVo.ManagementConsole.ClientService;
 using ManagementServerStandIn;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
 using Xunit;
+using TaskConfig = IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference.TaskConfig;
 using ClientCommunicationManager = IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManager.CommunicationManager;
 using NotificationManager = IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager.NotificationManager;
 
@@ -37,7 +40,8 @@ namespace Tests
             Server = new ManagementServer(0);
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
             string configFile = Path.Combine(baseDirectory, "ClientService.test.config");
-            File.WriteAllText(configFile, Regex.Replace(File.ReadAllText(Path.Combine(baseDirectory, "ClientService.config")), @"http://127\.0\.0\.1:\d+/(NordaVo\w+Service)", Server.BaseAddress + "$1"));
+            // Nothing listens on the duplex address: a connection the client is told to make is tried and fails.
+            File.WriteAllText(configFile, Regex.Replace(File.ReadAllText(Path.Combine(baseDirectory, "ClientService.config")), @"http://127\.0\.0\.1:\d+/(NordaVo\w+Service)", Server.BaseAddress + "$1").Replace("127.0.0.1:8089", "127.0.0.1:" + TestPorts.FreePort()));
             Server.Start();
             domain = AppDomain.CreateDomain("ClientService", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = configFile });
             Service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
@@ -133,6 +137,36 @@ namespace Tests
         public void PublishCommandUpdater()
         {
             NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.CommandUpdater, StringValue = string.Empty });
+        }
+
+        /// <summary>What the heartbeat timer publishes after CommandUpdater once the instance is registered.</summary>
+        public void PublishProvisioningAndSchedulerStart()
+        {
+            NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.ProvisioningUpdater, StringValue = string.Empty });
+            NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.StartScheduler, StringValue = "HeartbeatTimer" });
+        }
+
+        public void EditRegistry(string name, string value)
+        {
+            RegistryClass.RegClassInstance.EditFieldValue(name, value);
+        }
+
+        /// <summary>The day slots and duplex flags the ConfigurationManager holds.</summary>
+        public string ServerConfig()
+        {
+            var config = ConfigurationManager.ConfigurationManagerInstance.ServerConfig;
+            return string.Join(" ", config.Scheduler.DaySchedules.Select(d => d.DayId + "@" + d.Time)) + " duplex=" + (config.IsInternalDuplexEnabled || config.IsExternalDuplexEnabled);
+        }
+
+        /// <summary>The instance id in the query of the DuplexClient's hub connection, or null while it has none.</summary>
+        public string DuplexConnection()
+        {
+            return DuplexClientTests.Connection(DuplexClient.DuplexClientInstance)?.QueryString;
+        }
+
+        public void HandOverDuplexMessage(string message)
+        {
+            DuplexClientTests.HandOver(DuplexClient.DuplexClientInstance, message);
         }
 
         public void SendRegistrationKeyToServer(string key)
@@ -245,6 +279,73 @@ namespace Tests
 
             ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed), 10);
             Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed));
+        }
+
+        [Fact]
+        public void ServerTaskConfigurationReachesTheClientRestartsTheSchedulesAndTurnsTheDuplexChannel()
+        {
+            string serverConfigFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CONFIG", "ServerConfig.xml");
+            string shipped = File.ReadAllText(serverConfigFile);
+            string daily = string.Join(" ", Enumerable.Range(0, 7).Select(d => d + "@03:00"));
+            int restarts = Regex.Matches(ReadLog(), "End::TaskChecker:RestartScheduler").Count;
+            fixture.Service.EditRegistry("InstanceID", "instance-1");
+            fixture.Service.EditRegistry("Registered", "Y");
+            try
+            {
+                // A daily schedule with duplex on: it is held, saved, the schedules restart and the duplex channel connects.
+                fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = ServerConfigXml("Y") });
+                fixture.Service.PublishProvisioningAndSchedulerStart();
+                Assert.Equal(daily + " duplex=True", fixture.Service.ServerConfig());
+                Assert.Contains("<Day Id=\"6\" DayName=\"Saturday\" Time=\"03:00\" />", File.ReadAllText(serverConfigFile));
+                ClientServiceFixture.WaitFor(() => Regex.Matches(ReadLog(), "End::TaskChecker:RestartScheduler").Count > restarts && fixture.Service.DuplexConnection() != null, 10);
+                Assert.True(Regex.Matches(ReadLog(), "End::TaskChecker:RestartScheduler").Count > restarts);
+                Assert.Equal("instanceid=instance-1", fixture.Service.DuplexConnection());
+
+                // Duplex off: the channel is closed.
+                fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = ServerConfigXml("N") });
+                fixture.Service.PublishProvisioningAndSchedulerStart();
+                ClientServiceFixture.WaitFor(() => fixture.Service.DuplexConnection() == null, 10);
+                Assert.Null(fixture.Service.DuplexConnection());
+
+                // A document the client can't read is logged, and the configuration it holds stays.
+                fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = "<ServerConfig><Scheduler>" });
+                fixture.Service.PublishProvisioningAndSchedulerStart();
+                Assert.Equal(daily + " duplex=False", fixture.Service.ServerConfig());
+                ClientServiceFixture.WaitFor(() => ReadLog().Contains("Exception::Controller:GetTaskConfig()"), 10);
+                Assert.Contains("Exception::Controller:GetTaskConfig()", ReadLog());
+            }
+            finally
+            {
+                fixture.Service.EditRegistry("Registered", "N");
+                fixture.Service.EditRegistry("InstanceID", string.Empty);
+                File.WriteAllText(serverConfigFile, shipped);
+            }
+        }
+
+        [Fact]
+        public void CommandTheServerSendsOnTheDuplexChannelIsProcessedAndReported()
+        {
+            string guid = Guid.NewGuid().ToString();
+            fixture.Service.EditRegistry("InstanceID", "instance-1");
+            try
+            {
+                fixture.Service.HandOverDuplexMessage("<NordaVoCommandQueue><Commands><Command Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Name=\"UPDATEAUTHKEY\" Parameters=\"auth-key-9\" /></Commands></NordaVoCommandQueue>");
+
+                ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+                Assert.Equal("auth-key-9", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
+            }
+            finally
+            {
+                fixture.Service.EditRegistry("InstanceID", string.Empty);
+            }
+        }
+
+        private static string ServerConfigXml(string duplex)
+        {
+            return "<ServerConfig><UnRegistered>N</UnRegistered><IsAutoUpdateRequired>N</IsAutoUpdateRequired><MaximumDownloadCount>3</MaximumDownloadCount>"
+                + "<IsChangeWindowOn>N</IsChangeWindowOn><IsInternalDuplexEnabled>" + duplex + "</IsInternalDuplexEnabled><IsExternalDuplexEnabled>N</IsExternalDuplexEnabled>"
+                + "<Scheduler><Heartbeat Period=\"60000\" /><Days>" + string.Concat(Enumerable.Range(0, 7).Select(d => "<Day Id=\"" + d + "\" DayName=\"" + (DayOfWeek)d + "\" Time=\"03:00\" />")) + "</Days></Scheduler></ServerConfig>";
         }
 
         private bool HasStatus(string guid, UpdateCommandStatusPayload.PayLoadCommandStatus status)

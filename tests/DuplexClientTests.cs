@@ -42,26 +42,41 @@ namespace Tests
         public void ServerMessageOnTheHubIsPublishedAsHPMessage()
         {
             DuplexClient client = DuplexClient.DuplexClientInstance;
-            Assert.Null(typeof(DuplexClient).GetField("hubConnection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client));
-
-            typeof(DuplexClient).GetMethod("CreateConnection", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(client, null);
-            var connection = (HubConnection)typeof(DuplexClient).GetField("hubConnection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client);
-            Assert.Equal("instanceid=instance-1", connection.QueryString);
+            Assert.Null(Connection(client));
 
             string received = null;
             Action<StringValuePayload> handler = payload => received = payload.StringValue;
             Notifications.NotificationManagerInstance.Subscribe(handler, ThreadOption.PublisherThread, true, payload => payload.StringPayloadEnum == StringValuePayloadEnum.HPMessage);
             try
             {
-                // The hub's proxy (the one the client subscribed on) hands over the server's call.
-                var hub = (HubProxy)connection.CreateHubProxy("MgtSMCHub");
-                hub.InvokeEvent("SendMessage", new JToken[] { "<Command Name=\"HEARTBEAT\"/>" });
+                HandOver(client, "<Command Name=\"HEARTBEAT\"/>");
+                Assert.Equal("instanceid=instance-1", Connection(client).QueryString);
                 Assert.Equal("<Command Name=\"HEARTBEAT\"/>", received);
             }
             finally
             {
                 Notifications.NotificationManagerInstance.Unsubscribe(handler);
             }
+        }
+
+        /// <summary>The client's hub connection, or null while it has none.</summary>
+        internal static HubConnection Connection(DuplexClient client)
+        {
+            return (HubConnection)typeof(DuplexClient).GetField("hubConnection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client);
+        }
+
+        /// <summary>
+        /// A server call of SendMessage, handed over by the hub's proxy (the one the client subscribed on) of the
+        /// client's connection, which is made first the way it is made before connecting when the client has none.
+        /// </summary>
+        internal static void HandOver(DuplexClient client, string message)
+        {
+            if (Connection(client) == null)
+            {
+                typeof(DuplexClient).GetMethod("CreateConnection", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(client, null);
+            }
+
+            ((HubProxy)Connection(client).CreateHubProxy("MgtSMCHub")).InvokeEvent("SendMessage", new JToken[] { message });
         }
     }
 }

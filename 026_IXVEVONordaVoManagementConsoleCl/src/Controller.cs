@@ -2,6 +2,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
 {
     using IXVEVO.NordaVo.ManagementConsole.Client.Common;
     using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+    using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;
     using IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference;
     using IXVEVO.NordaVo.ManagementConsole.ExceptionAndLogging;
     using Microsoft.Practices.Prism.Events;
@@ -20,7 +21,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
     ///   (NordavoVersion elements) to the downloader as UpdateXmlDownloadPayload;
     /// - UpdateCommandStatusPayload and CommandResult: UpdateCommandStatus;
     /// - NotificationInfo: NotifyInfoOrError;
-    /// - UploadFile (a file path): UploadFile.
+    /// - UploadFile (a file path): UploadFile;
+    /// - ProvisioningUpdater (Heartbeat timer, proxy change): GetTaskConfig; its server configuration
+    ///   goes to the ConfigurationManager as SendServerConfig, and a change of the duplex flags to the
+    ///   DuplexClient as DuplexConnect or DuplexDisConnect;
+    /// - StartScheduler (Heartbeat timer): ReStartScheduler, for the TaskChecker;
+    /// - HPMessage (a server message on the duplex channel, command XML): the command queue, as
+    ///   NotifyCommandInQueueToUser.
     /// </summary>
     public class Controller
     {
@@ -44,6 +51,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 notificationManager.Subscribe<StringValuePayload>(this.UploadFile, ThreadOption.BackgroundThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.UploadFile);
                 notificationManager.Subscribe<UpdateCommandStatusPayload>(this.SendCommandStatus, ThreadOption.BackgroundThread, true, p => p != null);
                 notificationManager.Subscribe<NotificationInfo>(this.SendNotification, ThreadOption.BackgroundThread, true, p => p != null);
+
+                // On the publisher's thread, so the heartbeat's StartScheduler that follows restarts the schedules from the new configuration.
+                notificationManager.Subscribe<StringValuePayload>(this.GetTaskConfig, ThreadOption.PublisherThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.ProvisioningUpdater);
+                notificationManager.Subscribe<StringValuePayload>(p => Publish(StringValuePayloadEnum.ReStartScheduler, p.StringValue), ThreadOption.PublisherThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.StartScheduler);
+                notificationManager.Subscribe<StringValuePayload>(p => Publish(StringValuePayloadEnum.NotifyCommandInQueueToUser, p.StringValue), ThreadOption.BackgroundThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.HPMessage);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:Controller()");
             }
             catch (Exception ex)
@@ -102,6 +114,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
             get { return Environment.UserName; }
         }
 
+        private static void Publish(StringValuePayloadEnum what, string value)
+        {
+            NotificationManager.NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = what, StringValue = value });
+        }
+
         private static void Close(ICommunicationObject client)
         {
             if (client.State == CommunicationState.Faulted)
@@ -151,6 +168,39 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
             {
                 client?.Abort();
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Exception::Controller:SendHeartbeat():" + ex.Message);
+                NordaVoExceptionAndLogger.HandleException(ex, NordaVoExceptionPolicy.LogAndNotify);
+            }
+        }
+
+        /// <summary>
+        /// Asks the server for the task configuration and hands its ServerConfig document to the
+        /// ConfigurationManager, which reloads on a change (a document it can't read is logged there
+        /// and rethrown here, and the configuration it holds stays); then tells the DuplexClient to
+        /// connect or disconnect when the duplex flags changed.
+        /// </summary>
+        private void GetTaskConfig(StringValuePayload payload)
+        {
+            NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:GetTaskConfig()");
+            NordaVoClientServiceClient client = null;
+            try
+            {
+                client = new NordaVoClientServiceClient();
+                TaskConfig taskConfig = client.GetTaskConfig(Registry("RegistrationKey"), new ClientHostServer(), new JAMConfigNodeInfo[0], new DiscoveryConfigInfo());
+                Close(client);
+                ServerConfig serverConfig = ConfigurationManager.ConfigurationManagerInstance.ServerConfig;
+                bool duplex = serverConfig.IsInternalDuplexEnabled || serverConfig.IsExternalDuplexEnabled;
+                Publish(StringValuePayloadEnum.SendServerConfig, taskConfig?.ServerConfig ?? string.Empty);
+                if (duplex != (serverConfig.IsInternalDuplexEnabled || serverConfig.IsExternalDuplexEnabled))
+                {
+                    Publish(duplex ? StringValuePayloadEnum.DuplexDisConnect : StringValuePayloadEnum.DuplexConnect, string.Empty);
+                }
+
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:GetTaskConfig()");
+            }
+            catch (Exception ex)
+            {
+                client?.Abort();
+                NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Exception::Controller:GetTaskConfig():" + ex.Message);
                 NordaVoExceptionAndLogger.HandleException(ex, NordaVoExceptionPolicy.LogAndNotify);
             }
         }

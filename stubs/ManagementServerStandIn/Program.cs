@@ -1,8 +1,10 @@
 // Stands in for the management server of the console client: runs ManagementServer on 127.0.0.1
-// until end of input or Ctrl-C. Each line read is command XML handed out with the next heartbeat.
+// until end of input or Ctrl-C. Each line read is command XML handed out with the next heartbeat, or,
+// when it starts with <ServerConfig, the server configuration GetTaskConfig answers from then on.
 // Usage: mono ManagementServerStandIn.exe [port]  (default 8088, the port the client's config names)
 using System;
 using System.Threading;
+using IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference;
 
 namespace ManagementServerStandIn
 {
@@ -29,7 +31,11 @@ namespace ManagementServerStandIn
                     string line;
                     while ((line = Console.ReadLine()) != null)
                     {
-                        if (line.Trim().Length > 0)
+                        if (line.Trim().StartsWith("<ServerConfig", StringComparison.Ordinal))
+                        {
+                            server.GiveTaskConfig(new TaskConfig { ServerConfig = line.Trim() });
+                        }
+                        else if (line.Trim().Length > 0)
                         {
                             server.GiveCommands(line.Trim());
                         }

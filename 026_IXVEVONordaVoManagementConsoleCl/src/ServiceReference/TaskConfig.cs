@@ -2,8 +2,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference {
     
     
     /// <summary>
-    /// Data contract of the client service's calls. This client reads none of its members, so it declares none: whatever
-    /// the service sends is kept in ExtensionData and sent back unchanged.
+    /// Data contract of GetTaskConfig. This client reads only ServerConfig, the ServerConfig.xml document (schedules,
+    /// change window, heartbeat period, duplex flags) the ConfigurationManager reloads from; whatever else the service
+    /// sends is kept in ExtensionData.
     /// </summary>
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.SerializableAttribute()]
@@ -22,5 +23,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference {
                 this.extensionDataField = value;
             }
         }
+
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string ServerConfig { get; set; }
     }
 }
