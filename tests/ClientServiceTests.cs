@@ -218,6 +218,11 @@ namespace Tests
             }
         }
 
+        private static int Logged(string text)
+        {
+            return Regex.Matches(ReadLog(), Regex.Escape(text)).Count;
+        }
+
         [Fact]
         public void TrialCountsDownFromTheRegistryAndTellsTheDaysLeft()
         {
@@ -287,7 +292,7 @@ namespace Tests
             string serverConfigFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CONFIG", "ServerConfig.xml");
             string shipped = File.ReadAllText(serverConfigFile);
             string daily = string.Join(" ", Enumerable.Range(0, 7).Select(d => d + "@03:00"));
-            int restarts = Regex.Matches(ReadLog(), "End::TaskChecker:RestartScheduler").Count;
+            int restarts = Logged("End::TaskChecker:RestartScheduler"), connects = Logged("Begin::DuplexClient:StartDuplexThread()"), errors = Logged("Exception::Controller:GetTaskConfig()");
             fixture.Service.EditRegistry("InstanceID", "instance-1");
             fixture.Service.EditRegistry("Registered", "Y");
             try
@@ -297,8 +302,9 @@ namespace Tests
                 fixture.Service.PublishProvisioningAndSchedulerStart();
                 Assert.Equal(daily + " duplex=True", fixture.Service.ServerConfig());
                 Assert.Contains("<Day Id=\"6\" DayName=\"Saturday\" Time=\"03:00\" />", File.ReadAllText(serverConfigFile));
-                ClientServiceFixture.WaitFor(() => Regex.Matches(ReadLog(), "End::TaskChecker:RestartScheduler").Count > restarts && fixture.Service.DuplexConnection() != null, 10);
-                Assert.True(Regex.Matches(ReadLog(), "End::TaskChecker:RestartScheduler").Count > restarts);
+                ClientServiceFixture.WaitFor(() => Logged("End::TaskChecker:RestartScheduler") > restarts && Logged("Begin::DuplexClient:StartDuplexThread()") > connects, 10);
+                Assert.True(Logged("End::TaskChecker:RestartScheduler") > restarts);
+                Assert.True(Logged("Begin::DuplexClient:StartDuplexThread()") > connects);
                 Assert.Equal("instanceid=instance-1", fixture.Service.DuplexConnection());
 
                 // Duplex off: the channel is closed.
@@ -311,8 +317,8 @@ namespace Tests
                 fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = "<ServerConfig><Scheduler>" });
                 fixture.Service.PublishProvisioningAndSchedulerStart();
                 Assert.Equal(daily + " duplex=False", fixture.Service.ServerConfig());
-                ClientServiceFixture.WaitFor(() => ReadLog().Contains("Exception::Controller:GetTaskConfig()"), 10);
-                Assert.Contains("Exception::Controller:GetTaskConfig()", ReadLog());
+                ClientServiceFixture.WaitFor(() => Logged("Exception::Controller:GetTaskConfig()") > errors, 10);
+                Assert.True(Logged("Exception::Controller:GetTaskConfig()") > errors);
             }
             finally
             {

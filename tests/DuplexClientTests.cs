@@ -15,9 +15,9 @@ using Notifications = IXVEVO.NordaVo.ManagementConsole.Client.NotificationManage
 namespace Tests
 {
     /// <summary>
-    /// 028's duplex channel. It connects only for a registered instance (the licence check stays in
-    /// force, so no test registers one): the client's hub connection is made the way it is made
-    /// before connecting, and a server call arrives on its hub proxy as the connection hands it over.
+    /// 028's duplex channel. It connects only for a registered instance and has no server here: the
+    /// client's hub connection is made the way it is made before connecting, and a server call
+    /// arrives on its hub proxy as the connection hands it over.
     /// </summary>
     public class DuplexClientTests : IDisposable
     {
