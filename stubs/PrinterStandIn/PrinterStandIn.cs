@@ -8,6 +8,9 @@
 // Firmware update (JSON under /hp/device/cdm/common/firmwareUpdate/v1/): a directed update POST makes the printer
 // fetch the image from the downloadUrl it was given and wait for the install (pauseAfterDownload); a PATCH with
 // status installProcessing installs the pulled image and restarts the printer.
+// Web services (JSON under /hp/device/cdm/webServices/v1/): a POST of the registration enables them and registers the
+// printer, a DELETE disables them; the claim postcard describes that registration. Remote print diagnostic (JSON under
+// /hp/device/cdm/common/remotePrintDiagnostic/v1/): the inline scan bar's capabilities, and its state, which a PUT sets.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -207,6 +210,12 @@ namespace PrinterStandIn
                 return;
             }
 
+            if (path.StartsWith(WebServicesPath, StringComparison.OrdinalIgnoreCase) || path.StartsWith(RemotePrintDiagnosticPath, StringComparison.OrdinalIgnoreCase))
+            {
+                AnswerCloudAndPrintQuality(context, path);
+                return;
+            }
+
             XDocument resource;
             lock (resourceLock)
             {
@@ -341,6 +350,91 @@ namespace PrinterStandIn
                     Reply(context.Response, 404, "Not found", "text/plain");
                 }
             }
+        }
+
+        public const string WebServicesPath = "/hp/device/cdm/webServices/v1/";
+
+        public const string RemotePrintDiagnosticPath = "/hp/device/cdm/common/remotePrintDiagnostic/v1/";
+
+        /// <summary>
+        /// Who registered the printer with the web services (null while they are disabled), and when.
+        /// </summary>
+        public string RegistrationTriggeredBy { get; private set; }
+
+        private DateTime registeredAt;
+
+        private Dictionary<string, object> scanBar = new Dictionary<string, object> { ["version"] = "1.0.0", ["state"] = "idle" };
+
+        /// <summary>
+        /// Web services: status, registration (POST enables and registers, DELETE disables) and the claim postcard of
+        /// the registration. Remote print diagnostic: the scan bar's capabilities and its state (PUT sets it).
+        /// </summary>
+        private void AnswerCloudAndPrintQuality(HttpListenerContext context, string path)
+        {
+            var json = new JavaScriptSerializer();
+            string method = context.Request.HttpMethod;
+            Dictionary<string, object> sent = null;
+            if (method == "POST" || method == "PUT")
+            {
+                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                {
+                    sent = json.Deserialize<Dictionary<string, object>>(reader.ReadToEnd()) ?? new Dictionary<string, object>();
+                }
+            }
+
+            object answer = null;
+            lock (resourceLock)
+            {
+                string registrationState = RegistrationTriggeredBy == null ? "unregistered" : "registered";
+                switch (method + " " + path)
+                {
+                    case "GET " + WebServicesPath + "status":
+                        answer = new Dictionary<string, object> { ["status"] = RegistrationTriggeredBy == null ? "Disabled" : "Enabled", ["registrationState"] = registrationState };
+                        break;
+                    case "GET " + WebServicesPath + "registration":
+                        answer = new Dictionary<string, object> { ["version"] = "1.0.0", ["registration"] = new Dictionary<string, object> { ["registrationState"] = registrationState } };
+                        break;
+                    case "POST " + WebServicesPath + "registration":
+                        RegistrationTriggeredBy = sent.ContainsKey("registrationTriggeredBy") ? Convert.ToString(sent["registrationTriggeredBy"]) : "unknown";
+                        registeredAt = DateTime.UtcNow;
+                        answer = new Dictionary<string, object>();
+                        break;
+                    case "DELETE " + WebServicesPath + "registration":
+                        RegistrationTriggeredBy = null;
+                        answer = new Dictionary<string, object>();
+                        break;
+                    case "GET " + WebServicesPath + "postcard":
+                        answer = RegistrationTriggeredBy == null ? null : json.Serialize(new Dictionary<string, object>
+                        {
+                            ["serialNumber"] = SerialNumber, ["modelName"] = Model, ["registrationTriggeredBy"] = RegistrationTriggeredBy, ["registeredAt"] = registeredAt.ToString("o")
+                        });
+                        break;
+                    case "GET " + RemotePrintDiagnosticPath + "capabilities":
+                        answer = new Dictionary<string, object> { ["version"] = "1.0.0", ["inlineScanBarCapable"] = "true", ["processingTimeoutSeconds"] = "10" };
+                        break;
+                    case "GET " + RemotePrintDiagnosticPath + "status":
+                        answer = scanBar;
+                        break;
+                    case "PUT " + RemotePrintDiagnosticPath + "status":
+                        foreach (var field in sent)
+                        {
+                            scanBar[field.Key] = field.Value;
+                        }
+
+                        answer = scanBar;
+                        break;
+                }
+
+                answer = answer == null ? null : answer as string ?? json.Serialize(answer);
+            }
+
+            if (answer == null)
+            {
+                Reply(context.Response, 404, "Not found", "text/plain");
+                return;
+            }
+
+            Reply(context.Response, 200, (string)answer, "application/json");
         }
 
         /// <summary>

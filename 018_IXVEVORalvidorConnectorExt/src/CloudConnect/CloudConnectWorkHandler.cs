@@ -57,14 +57,14 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         protected override async Task HandleAsync(IDictionary<string, string> correlationData, CloudConnectRequest request, CancellationToken cancelToken)
         {
             // Use the device cache to resolve the request device id string into a DSDevice.
-            DSDevice device = await ResolveDevice(request, cancelToken);
+            DSDevice device = await ResolveDevice(correlationData, request, cancelToken);
             if (device == null)
             {
                 // Failure already reported.
                 return;
             }
 
-            HPWebServiceGetDetails connectedState = await GetCurrentConnectedState(request, device, cancelToken);
+            HPWebServiceGetDetails connectedState = await GetCurrentConnectedState(correlationData, request, device, cancelToken);
             if (connectedState == null)
             {
                 // Failure already reported.
@@ -75,7 +75,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             // status when the JSON has no "status" property.
             if (connectedState.Status != "Enabled")
             {
-                bool success = await EnableHPWebServices(request, device, cancelToken);
+                bool success = await EnableHPWebServices(correlationData, request, device, cancelToken);
                 if (!success)
                 {
                     // Failure already reported.
@@ -118,7 +118,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
                 }
                 // A failed poll has already posted a failure result, so the handler returns at
                 // once instead of posting a second result.
-                connectedState = await GetCurrentConnectedState(request, device, cancelToken);
+                connectedState = await GetCurrentConnectedState(correlationData, request, device, cancelToken);
                 if (connectedState == null)
                 {
                     // Failure already reported.
@@ -131,11 +131,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             // device counts as not registered.
             if (connectedState.RegistrationState != "registered")
             {
-                PostFailureWithResultAndReason(request, "HPWebServicesEnableTimeout", "Failed", "Device failed to enable IXVEVO Web Services within 1 minute.");
+                PostFailureWithResultAndReason(correlationData, request, "HPWebServicesEnableTimeout", "Failed", "Device failed to enable IXVEVO Web Services within 1 minute.");
                 return;
             }
 
-            string postcard = await GetPostcard(request, device, cancelToken);
+            string postcard = await GetPostcard(correlationData, request, device, cancelToken);
             if (postcard == null)
             {
                 // Failure already reported.
@@ -143,7 +143,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             }
 
             // Report success.
-            PostSuccess(postcard, request);
+            PostSuccess(correlationData, postcard, request);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// The <see cref="DSDevice" /> if found; or <c>null</c> if the controller request could not be resolved to a device
         /// and a failure work result was posted.
         /// </returns>
-        private async Task<DSDevice> ResolveDevice(CloudConnectRequest request, CancellationToken cancelToken)
+        private async Task<DSDevice> ResolveDevice(IDictionary<string, string> correlationData, CloudConnectRequest request, CancellationToken cancelToken)
         {
             _tracer.DebugMsg(GetRequestInfoForTrace(request) + ", msg=Attempting to retrieve device identity information.");
 
@@ -165,7 +165,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             // Check for resolution errors.
             if (deviceResult == null || deviceResult.DSDevice == null || deviceResult.IsFailedOrCanceledDeviceResponse())
             {
-                PostResolutionFailure(deviceResult, request);
+                PostResolutionFailure(correlationData, deviceResult, request);
                 return null;
             }
 
@@ -173,7 +173,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             // not network-connected is rejected.
             if (deviceResult.DSDevice.Addressing != null && !deviceResult.DSDevice.Addressing.IsNetworkConnectedDevice())
             {
-                PostFailureWithResultAndReason(request, "NonNetworkConnectedDevice", "Failed", "Device is not a network connected device. Connect device to the network, update addressing, and try again.");
+                PostFailureWithResultAndReason(correlationData, request, "NonNetworkConnectedDevice", "Failed", "Device is not a network connected device. Connect device to the network, update addressing, and try again.");
                 return null;
             }
 
@@ -188,7 +188,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// <param name="request">The controller request.</param>
         /// <param name="device">The device.</param>
         /// <param name="cancelToken">The cancellation token.</param>
-        private async Task<HPWebServiceGetDetails> GetCurrentConnectedState(CloudConnectRequest request, DSDevice device, CancellationToken cancelToken)
+        private async Task<HPWebServiceGetDetails> GetCurrentConnectedState(IDictionary<string, string> correlationData, CloudConnectRequest request, DSDevice device, CancellationToken cancelToken)
         {
             // Build a device request for the current HPWebServices state.
             DeviceRequest deviceRequest = BuildDeviceRequest(device, new ConfigItem { Name = "HPWebServices" });
@@ -198,7 +198,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             InternalDeviceResponse getEnableHPWebServicesResponse = await deviceManager.SubmitAsync(deviceRequest, OcvStatus.Undetermined, device, false, cancelToken);
             if (IsFailedResponse(getEnableHPWebServicesResponse))
             {
-                PostDeviceResponseFailure(getEnableHPWebServicesResponse, request, "UndeterminedHPWebServicesState", "Failed to determine the current IXVEVO Web Services state.");
+                PostDeviceResponseFailure(correlationData, getEnableHPWebServicesResponse, request, "UndeterminedHPWebServicesState", "Failed to determine the current IXVEVO Web Services state.");
                 _tracer.ErrorMsg("Failed to connected state");
                 return null;
             }
@@ -207,7 +207,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             string enabledState = getEnableHPWebServicesResponse?.Response?.ConfigItems?.Where(i => i.Name == "HPWebServices").FirstOrDefault()?.Value?.ToString();
             if (enabledState == null)
             {
-                PostDeviceResponseFailure(getEnableHPWebServicesResponse, request, "UnexpectedResponseState", "Unexpected response from device. Failed to determine the current IXVEVO Web Services state.");
+                PostDeviceResponseFailure(correlationData, getEnableHPWebServicesResponse, request, "UnexpectedResponseState", "Unexpected response from device. Failed to determine the current IXVEVO Web Services state.");
                 _tracer.ErrorMsg("Failed to get json value from HPWebServices");
                 return null;
             }
@@ -224,7 +224,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             }
             catch (System.Exception ex)
             {
-                PostDeviceResponseFailure(getEnableHPWebServicesResponse, request, "UndeterminedHPWebServicesState", "Failed to determine the current IXVEVO Web Services state.");
+                PostDeviceResponseFailure(correlationData, getEnableHPWebServicesResponse, request, "UndeterminedHPWebServicesState", "Failed to determine the current IXVEVO Web Services state.");
                 _tracer.ErrorMsg($"Failed to convert json to HPWebServiceGetDetails: {enabledState}", ex);
                 return null;
             }
@@ -239,7 +239,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// <returns>
         /// <c>true</c> if the operation succeeded; <c>false</c> if it failed and a failure work result was posted.
         /// </returns>
-        private async Task<bool> EnableHPWebServices(CloudConnectRequest request, DSDevice device, CancellationToken cancelToken)
+        private async Task<bool> EnableHPWebServices(IDictionary<string, string> correlationData, CloudConnectRequest request, DSDevice device, CancellationToken cancelToken)
         {
             // Build a device request to set the HPWebServices enabled.
             ConfigItem enableHPWebServicesConfigItem = new ConfigItem { Name = "HPWebServices", Value = "Enabled", Operation = DeviceItemOperation.Set };
@@ -264,7 +264,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
                     // therefore matters.
                     UpdateReason(enableHPWebServicesResponse, "HPWebServicesEnableError");
                 }
-                PostDeviceResponseFailure(enableHPWebServicesResponse, request, "HPWebServicesEnableError",
+                PostDeviceResponseFailure(correlationData, enableHPWebServicesResponse, request, "HPWebServicesEnableError",
                     "Failed to enable IXVEVO Web Services." + (isSetVerificationError ? " Verify the device has internet access." : string.Empty));
                 return false;
             }
@@ -280,7 +280,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// <param name="device">The device.</param>
         /// <param name="cancelToken">The cancellation token.</param>
         /// <returns>The device cloud identity value or <c>null</c> if a failure response was posted.</returns>
-        private async Task<string> GetPostcard(CloudConnectRequest request, DSDevice device, CancellationToken cancelToken)
+        private async Task<string> GetPostcard(IDictionary<string, string> correlationData, CloudConnectRequest request, DSDevice device, CancellationToken cancelToken)
         {
             // Build a device request for the postcard.
             DeviceRequest deviceRequest = BuildDeviceRequest(device, new ConfigItem { Name = "ClaimPostcard" });
@@ -291,7 +291,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             // Check response.
             if (IsFailedResponse(deviceResponse))
             {
-                PostDeviceResponseFailure(deviceResponse, request, "UnexpectedResponseState", "Failed to retrieve device cloud identity.");
+                PostDeviceResponseFailure(correlationData, deviceResponse, request, "UnexpectedResponseState", "Failed to retrieve device cloud identity.");
                 return null;
             }
 
@@ -301,7 +301,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             // with a non-empty value.
             if (string.IsNullOrEmpty(postcard))
             {
-                PostDeviceResponseFailure(deviceResponse, request, "DeviceReturnedEmptyPostcard", "Failed to retrieve device cloud identity.");
+                PostDeviceResponseFailure(correlationData, deviceResponse, request, "DeviceReturnedEmptyPostcard", "Failed to retrieve device cloud identity.");
                 return null;
             }
 
@@ -337,7 +337,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// </summary>
         /// <param name="result">The device resolution result.</param>
         /// <param name="request">The controller request.</param>
-        private void PostResolutionFailure(DSDeviceResponseResult result, CloudConnectRequest request)
+        private void PostResolutionFailure(IDictionary<string, string> correlationData, DSDeviceResponseResult result, CloudConnectRequest request)
         {
             string message = string.Empty;
             string stateReason = result?.DeviceResponse?.State?.Reason;
@@ -366,7 +366,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
 
             // Reason and result can still be null here if the device response carried none on the
             // failed or canceled path.
-            PostFailureWithResultAndReason(request, stateReason, stateResult, message);
+            PostFailureWithResultAndReason(correlationData, request, stateReason, stateResult, message);
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// <param name="request">The controller request.</param>
         /// <param name="nullReason">The state reason to post if the result does not have a result reason.</param>
         /// <param name="message">The message.</param>
-        private void PostDeviceResponseFailure(InternalDeviceResponse result, CloudConnectRequest request, string nullReason, string message)
+        private void PostDeviceResponseFailure(IDictionary<string, string> correlationData, InternalDeviceResponse result, CloudConnectRequest request, string nullReason, string message)
         {
             // Post the error with the result and reason from the device response when present.
             string stateReason = result?.Response?.State?.Reason ?? nullReason; // post the specified reason if none was in the response
@@ -390,7 +390,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
                 stateResult = "Failed";
             }
 
-            PostFailureWithResultAndReason(request, stateReason, stateResult, message);
+            PostFailureWithResultAndReason(correlationData, request, stateReason, stateResult, message);
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// <param name="stateReason">The state reason.</param>
         /// <param name="stateResult">The state result.</param>
         /// <param name="message">The message.</param>
-        private void PostFailureWithResultAndReason(CloudConnectRequest request, string stateReason, string stateResult, string message)
+        private void PostFailureWithResultAndReason(IDictionary<string, string> correlationData, CloudConnectRequest request, string stateReason, string stateResult, string message)
         {
             _tracer.ErrorMsg(
                 GetRequestInfoForTrace(request) + ", operation_result=" + stateResult
@@ -421,7 +421,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
 
             // Every path in HandleAsync posts exactly one result, either here or in PostSuccess,
             // and then stops.
-            PostResult(CreateWorkResult(failureResponse));
+            PostResult(CreateWorkResult(correlationData, failureResponse));
         }
 
         /// <summary>
@@ -429,7 +429,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// </summary>
         /// <param name="postcard">The postcard.</param>
         /// <param name="request">The controller request.</param>
-        private void PostSuccess(string postcard, CloudConnectRequest request)
+        private void PostSuccess(IDictionary<string, string> correlationData, string postcard, CloudConnectRequest request)
         {
             CloudConnectResponse successResponse = new CloudConnectResponse
             {
@@ -441,7 +441,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
                 Postcard = postcard
             };
 
-            WorkResult finalResponse = CreateWorkResult(successResponse);
+            WorkResult finalResponse = CreateWorkResult(correlationData, successResponse);
 
             PostResult(finalResponse);
         }
@@ -462,13 +462,13 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
         /// </summary>
         /// <param name="response">The response.</param>
         /// <returns>A <see cref="WorkResult"/>.</returns>
-        private static WorkResult CreateWorkResult(CloudConnectResponse response)
+        private static WorkResult CreateWorkResult(IDictionary<string, string> correlationData, CloudConnectResponse response)
         {
             // Success and failure share this envelope, so the service tells them apart only by
             // OperationResult and FailureDetails.
             return new WorkResult
             {
-                CorrelationData = new Dictionary<string, string> { { "JobType", "CloudConnect" } },
+                CorrelationData = new Dictionary<string, string>(correlationData) { ["JobType"] = "CloudConnect" },
                 Descriptor = "wr.cloud_connect",
                 DescriptorSpecified = true,
                 WorkType = "CloudConnect",

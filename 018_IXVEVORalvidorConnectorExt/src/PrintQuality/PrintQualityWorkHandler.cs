@@ -54,7 +54,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.PrintQuality
             Guard.ArgumentNotNull(cancelToken, "cancelToken");
             // Starts as "Success"; if the device lookup returns null, no device work runs and this
             // default is what gets posted.
-            var result = new PrintQualityWorkResponse() { Result = "Success" };
+            var result = new PrintQualityWorkResponse() { Result = "Success", ResultDetails = new StateDetailsDictionary() };
             // A placeholder instance so the finally block has a device to log even when the lookup
             // never runs.
             DSDevice device = new DSDevice();
