@@ -128,7 +128,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// The first result the connector posted for the work queued under that correlation id that matches.
+        /// The first result the connector posted for the work queued under that correlation id (any, for null) that matches.
         /// </summary>
         public JObject ResultFor(string correlationId, Func<JObject, bool> match = null)
         {
@@ -136,7 +136,7 @@ namespace Tests
             while (DateTime.UtcNow < deadline)
             {
                 var result = Cloud.Read("standin/results").Children<JObject>()
-                    .FirstOrDefault(r => (string)r["CorrelationData"]?["CorrelationId"] == correlationId && (match == null || match(r)));
+                    .FirstOrDefault(r => (correlationId == null || (string)r.SelectToken("CorrelationData.CorrelationId") == correlationId) && (match == null || match(r)));
                 if (result != null)
                 {
                     return result;
@@ -159,6 +159,32 @@ namespace Tests
                     ["SnmpV1V2ReadWrite"] = new JObject { ["Password"] = writeCommunity }
                 }
             };
+        }
+
+        /// <summary>
+        /// Puts the printer in the device cache as the cloud's device list does (ChangeDeviceList), under a cloud id.
+        /// </summary>
+        public void CacheThePrinter(long deviceId, bool addressingVerified = false)
+        {
+            Resolve<IDeviceCache>().UpdateDevice(new CacheDevice
+            {
+                DeviceIdentity = new DeviceIdentity { DeviceId = deviceId, ModelName = Printer.Model, SerialNumber = Printer.SerialNumber },
+                Addressing = new Addressing { IPAddress = "127.0.0.1", AddressingVerified = addressingVerified },
+                Manufacturer = "IXVEVO",
+                IsActiveDevice = true,
+                DeviceCredentials = new DeviceCredentials
+                {
+                    SnmpV1V2Read = new SnmpV1V2Read { Password = Printer.ReadCommunity },
+                    SnmpV1V2ReadWrite = new SnmpV1V2ReadWrite { Password = Printer.WriteCommunity }
+                }
+            });
+        }
+
+        public void Handle(WorkType workType, string correlationId, JObject request, Dictionary<string, string> correlationData = null)
+        {
+            correlationData = correlationData ?? new Dictionary<string, string>();
+            correlationData["CorrelationId"] = correlationId;
+            Resolve<IEnumerable<IWorkHandler>>().Single(h => h.WorkType == workType).HandleAsync(new Work(workType, correlationData, request), CancellationToken.None).Wait();
         }
 
         public void Dispose()
@@ -403,6 +429,42 @@ namespace Tests
             Assert.Equal(4, job.fileBlocks);
         }
 
+        [Fact]
+        public void PrintQualityWork_ReadiesTheScanBar_AndReportsTheUploadToItsHttpsPort()
+        {
+            fixture.CacheThePrinter(6002);
+
+            fixture.Handle(WorkType.InitiatePrintQualityWork, "printquality-work", new JObject
+            {
+                ["testRunMetadata"] = "run-1",
+                ["deviceId"] = 6002,
+                ["printData"] = new JObject { ["MimeType"] = "application/pdf", ["Base64Representation"] = "JVBERi0xLjQK" }
+            }, new Dictionary<string, string> { ["DeviceId"] = "6002" });
+            var result = fixture.ResultFor("printquality-work");
+            JObject scanBar;
+            using (var client = new WebClient())
+            {
+                scanBar = JObject.Parse(client.DownloadString($"http://127.0.0.1:{fixture.Printer.HttpPort}{PrinterStandIn.PrinterStandIn.RemotePrintDiagnosticPath}status"));
+            }
+
+            Assert.Equal("RemoteDiagnosticFailure", (string)result["Response"]["result"]);
+            Assert.Contains("status/clientId/" + (string)scanBar["clientInstanceId"], (string)result["Response"]["resultDetails"]["FailureDetails"][0]);
+            Assert.Equal("readyForPrintData", (string)scanBar["state"]);
+            Assert.Equal("push", (string)scanBar["dataSourceMethod"]);
+        }
+
+        [Fact]
+        public void RemoteEwsWork_HandsTheVerifiedDeviceToTheRemoteEwsModule()
+        {
+            fixture.CacheThePrinter(6003, addressingVerified: true);
+
+            fixture.Handle(WorkType.StartRemoteEwsSession, "rews-work", new JObject { ["DeviceId"] = 6003, ["RemoteEwsHost"] = fixture.Cloud.BaseAddress + "rews" });
+            var received = fixture.ResultFor(null, r => (string)r.SelectToken("Response.Title") == "OnEvent()" && (long?)r.SelectToken("Response.DeviceId") == 6003);
+
+            Assert.Equal("REWS1", (string)received["Response"]["ET"]);
+            Assert.Equal(fixture.Printer.SerialNumber, (string)received["Response"]["SerialNumber"]);
+        }
+
         /// <summary>
         /// Reads an object from the printer stand-in with Debian's snmpget.
         /// </summary>
@@ -433,6 +495,36 @@ namespace Tests
             });
 
             Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
+        }
+    }
+
+    /// <summary>
+    /// Work that reaches the printer with the credentials the connector holds for it: the printer keeps its default
+    /// communities (a request of HTTP items that fails SNMP read access with a first, default community is not tried
+    /// with the next ones).
+    /// </summary>
+    [Collection("connector-ext-firmware-restart")]
+    public class ConnectorExtCloudConnectTests
+    {
+        private readonly FirmwareRestartFixture fixture;
+
+        public ConnectorExtCloudConnectTests(FirmwareRestartFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void CloudConnectWork_EnablesTheWebServices_AndPostsThePrintersPostcard()
+        {
+            fixture.CacheThePrinter(6001);
+
+            fixture.Handle(WorkType.CloudConnect, "cloudconnect-work", new JObject { ["CustomerId"] = 7, ["DeviceId"] = 6001, ["OperationId"] = 31, ["RequestId"] = "cloudconnect-request" });
+            var result = fixture.ResultFor("cloudconnect-work");
+
+            Assert.Equal("CloudConnect", (string)result["CorrelationData"]["JobType"]);
+            Assert.True("Success" == (string)result["Response"]["OperationResult"], result.ToString());
+            Assert.Equal("JAM", fixture.Printer.RegistrationTriggeredBy);
+            Assert.Equal(fixture.Printer.SerialNumber, (string)JObject.Parse((string)result["Response"]["Postcard"])["serialNumber"]);
         }
     }
 }
