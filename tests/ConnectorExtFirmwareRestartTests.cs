@@ -106,7 +106,7 @@ namespace Tests
             JObject result;
             try
             {
-                fixture.Queue("kickpull-work", "FirmwareKickPull", new JObject
+                Handle(WorkType.FirmwareKickPull, "kickpull-work", new JObject
                 {
                     ["DeviceIdentifier"] = device,
                     ["FirmwareInfo"] = new JObject
@@ -126,6 +126,85 @@ namespace Tests
 
             Assert.True(new[] { "Success", "2" }.Contains((string)result["Response"]["Reason"]), result.ToString());
             Assert.Equal(image, fixture.Printer.InstalledImage);
+        }
+
+        /// <summary>
+        /// Puts the printer in the device cache as the cloud's device cache would (device id 4646), and returns its identifier.
+        /// </summary>
+        private JObject CacheThePrinter()
+        {
+            const long deviceId = 4646;
+            var device = FirmwareRestartFixture.Device(FirmwareRestartFixture.ReadCommunity, FirmwareRestartFixture.WriteCommunity);
+            device["DeviceIdentity"] = new JObject { ["DeviceId"] = deviceId, ["ModelName"] = fixture.Printer.Model, ["SerialNumber"] = fixture.Printer.SerialNumber };
+            var cached = device.ToObject<CacheDevice>();
+            cached.Manufacturer = "IXVEVO";
+            cached.IsActiveDevice = true;
+            fixture.Resolve<IDeviceCache>().UpdateDevice(cached);
+            return device;
+        }
+
+        /// <summary>
+        /// Runs work through its handler in the connector's container, as the work requestor hands it over.
+        /// </summary>
+        private void Handle(WorkType workType, string correlationId, JObject request)
+        {
+            fixture.Resolve<IEnumerable<IWorkHandler>>().Single(h => h.WorkType == workType)
+                .HandleAsync(new Work(workType, new Dictionary<string, string> { ["CorrelationId"] = correlationId }, request), CancellationToken.None).Wait();
+        }
+
+        [Fact]
+        public void FirmwarePush_ReadiesThePrinterAndItInstallsTheImageSentToItsRawPort()
+        {
+            var device = CacheThePrinter();
+            fixture.Printer.SetResource(PrinterStandIn.PrinterStandIn.FirmwareUpgradePath, PrinterStandIn.PrinterStandIn.FirmwareUpgrade.Replace(">Normal<", ">Recovery<"));
+            byte[] image = Encoding.ASCII.GetBytes("\u001b%-12345X@PJL COMMENT VERSION=2026.03.1 DATECODE=20260301\r\n@PJL UPGRADE SIZE=120000\r\n")
+                .Concat(Enumerable.Range(0, 120000).Select(i => (byte)(i % 249))).ToArray();
+            string file = Path.Combine(fixture.DataDirectory, "push-test.bdl");
+            File.WriteAllBytes(file, image);
+
+            Environment.SetEnvironmentVariable("RAW_PORT", fixture.Printer.RawPort.ToString());
+            try
+            {
+                Handle(WorkType.FirmwareUpgrade, "push-work", new JObject
+                {
+                    ["DeviceIdentifier"] = device,
+                    ["FirmwareInfo"] = new JObject { ["ImageFileName"] = "push-test.bdl", ["Version"] = "2026.03.1", ["Size"] = image.Length.ToString(), ["SourceUrl"] = new Uri(file).AbsoluteUri }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RAW_PORT", null);
+            }
+
+            var result = fixture.ResultFor("push-work");
+
+            Assert.True((int)UpgradeReason.InProgress == (int)result["Response"]["Reason"], result.ToString());
+            Assert.Equal(image, fixture.Printer.InstalledImage);
+            Assert.Equal("2026.03.1", fixture.Printer.FirmwareVersion);
+        }
+
+        [Fact]
+        public void RealTimeEvent_TheEventIsReadFromThePrinterAndPosted()
+        {
+            CacheThePrinter();
+            int sequenceNumber = fixture.Printer.AddEvent("Alerts", "paper jam in tray 2");
+
+            Handle(WorkType.RealTimeEventNotification, "event-work", new JObject
+            {
+                ["DeviceId"] = 4646,
+                ["Events"] = new JArray(new JObject { ["SequenceNumber"] = sequenceNumber, ["EventCategory"] = "Alerts" })
+            });
+            JObject result = null;
+            for (var deadline = DateTime.UtcNow.AddSeconds(60); result == null && DateTime.UtcNow < deadline; Thread.Sleep(500))
+            {
+                result = fixture.Cloud.Read("standin/results").Children<JObject>().FirstOrDefault(r => (string)r["WorkType"] == "RealTimeEventNotification" && (string)r["CorrelationData"]?["DeviceId"] == "4646");
+            }
+
+            Assert.NotNull(result);
+            Assert.Equal("Success", (string)result["Response"]["State"]["Result"]);
+            var details = JObject.Parse((string)Item(result, "RetrieveRealTimeEvent")["Value"]);
+            Assert.Equal("paper jam in tray 2", (string)details["details"]);
+            Assert.Equal(sequenceNumber, (int)details["sequenceNumber"]);
         }
 
         /// <summary>

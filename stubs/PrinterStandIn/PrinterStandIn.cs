@@ -8,6 +8,13 @@
 // Firmware update (JSON under /hp/device/cdm/common/firmwareUpdate/v1/): a directed update POST makes the printer
 // fetch the image from the downloadUrl it was given and wait for the install (pauseAfterDownload); a PATCH with
 // status installProcessing installs the pulled image and restarts the printer.
+// Firmware push: the LEDM resource /DevMgmt/FirmwareUpgrade.xml holds P9100Enabled, RfuEnabled and RebootMode; the raw
+// port (9100 on a printer, here the port given) takes a connection only while P9100Enabled is True, and the image of a
+// PJL firmware job (the SIZE bytes after its "@PJL UPGRADE SIZE=" line) sent over it while RfuEnabled is True is
+// installed: the printer takes the VERSION of the job's header as its firmware version, goes back to RebootMode Normal
+// and restarts.
+// Events: GET /cdm/eventing/v1/events/{category}/{sequenceNumber} answers the event of that category with that number
+// (JSON) from the events the printer was given (AddEvent), 404 when it has none.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -67,6 +74,31 @@ namespace PrinterStandIn
 
         public int HttpPort { get; private set; }
 
+        public int RawPort { get; private set; }
+
+        public const string FirmwareUpgradePath = "/DevMgmt/FirmwareUpgrade.xml";
+
+        public const string FirmwareUpgrade =
+            "<fu:FirmwareUpgrade xmlns:fu=\"urn:ixvevo:ledm:firmwareupgrade\"><fu:P9100Enabled>False</fu:P9100Enabled><fu:RfuEnabled>False</fu:RfuEnabled><fu:RebootMode>Normal</fu:RebootMode></fu:FirmwareUpgrade>";
+
+        public const string EventsPath = "/cdm/eventing/v1/events/";
+
+        private readonly List<Dictionary<string, object>> events = new List<Dictionary<string, object>>();
+        private TcpListener rawListener;
+
+        /// <summary>
+        /// Logs an event of the category; it gets the next sequence number of that category, which is returned.
+        /// </summary>
+        public int AddEvent(string category, string details)
+        {
+            lock (resourceLock)
+            {
+                int sequenceNumber = events.Count(e => (string)e["eventCategory"] == category) + 1;
+                events.Add(new Dictionary<string, object> { ["eventCategory"] = category, ["sequenceNumber"] = sequenceNumber, ["details"] = details });
+                return sequenceNumber;
+            }
+        }
+
         /// <summary>
         /// Adds (or replaces) an LEDM resource the HTTP side serves, e.g. "/Management/DeviceAnnouncement.xml".
         /// </summary>
@@ -81,13 +113,18 @@ namespace PrinterStandIn
         /// <summary>
         /// Starts snmpd and the HTTP side; a port of 0 takes a free one.
         /// </summary>
-        public void Start(int snmpPort = 0, int httpPort = 0)
+        public void Start(int snmpPort = 0, int httpPort = 0, int rawPort = 0)
         {
             SnmpPort = snmpPort != 0 ? snmpPort : FreePort(SocketType.Dgram, ProtocolType.Udp);
             HttpPort = httpPort != 0 ? httpPort : FreePort(SocketType.Stream, ProtocolType.Tcp);
             SetResource(DeviceResetPath, DeviceReset);
+            SetResource(FirmwareUpgradePath, FirmwareUpgrade);
             StartSnmpd();
             StartHttp();
+            rawListener = new TcpListener(IPAddress.Loopback, rawPort);
+            rawListener.Start();
+            RawPort = ((IPEndPoint)rawListener.LocalEndpoint).Port;
+            new Thread(ListenRaw) { IsBackground = true, Name = "PrinterStandIn raw port" }.Start();
         }
 
         public void Dispose()
@@ -99,6 +136,7 @@ namespace PrinterStandIn
                 listener = null;
             }
 
+            rawListener?.Stop();
             StopSnmpd();
             if (Directory.Exists(folder))
             {
@@ -204,6 +242,19 @@ namespace PrinterStandIn
             if (path.StartsWith(FirmwareUpdatePath, StringComparison.OrdinalIgnoreCase))
             {
                 AnswerFirmwareUpdate(context, path.Substring(FirmwareUpdatePath.Length));
+                return;
+            }
+
+            if (path.StartsWith(EventsPath, StringComparison.OrdinalIgnoreCase) && context.Request.HttpMethod == "GET")
+            {
+                string[] parts = path.Substring(EventsPath.Length).Split('/');
+                Dictionary<string, object> found;
+                lock (resourceLock)
+                {
+                    found = events.FirstOrDefault(e => parts.Length == 2 && (string)e["eventCategory"] == parts[0] && e["sequenceNumber"].ToString() == parts[1]);
+                }
+
+                Reply(context.Response, found == null ? 404 : 200, found == null ? "Not found" : new JavaScriptSerializer().Serialize(found), found == null ? "text/plain" : "application/json");
                 return;
             }
 
@@ -391,6 +442,69 @@ namespace PrinterStandIn
             {
                 InstalledImage = pulledImage;
                 operation["status"] = "installComplete";
+            }
+        }
+
+        /// <summary>
+        /// The raw port: while P9100Enabled is True it reads what each connection sends, and a PJL firmware image
+        /// (a header naming its VERSION) sent while RfuEnabled is True is installed; otherwise the connection is closed.
+        /// </summary>
+        private void ListenRaw()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try
+                {
+                    client = rawListener.AcceptTcpClient();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                using (client)
+                using (var received = new MemoryStream())
+                {
+                    if (FirmwareUpgradeValue("P9100Enabled") != "True")
+                    {
+                        continue;
+                    }
+
+                    try
+                    {
+                        client.GetStream().CopyTo(received);
+                    }
+                    catch (IOException)
+                    {
+                        continue;
+                    }
+
+                    byte[] job = received.ToArray();
+                    string header = Encoding.ASCII.GetString(job, 0, Math.Min(job.Length, 4096));
+                    var version = System.Text.RegularExpressions.Regex.Match(header, "@PJL[^\n]*VERSION\\s*=\\s*\"?([^\"\\s]+)");
+                    var upgrade = System.Text.RegularExpressions.Regex.Match(header, "@PJL UPGRADE SIZE=(\\d+)\r?\n");
+                    if (version.Success && upgrade.Success && FirmwareUpgradeValue("RfuEnabled") == "True")
+                    {
+                        lock (resourceLock)
+                        {
+                            InstalledImage = job.Skip(upgrade.Index + upgrade.Length).Take(int.Parse(upgrade.Groups[1].Value)).ToArray();
+                            FirmwareVersion = version.Groups[1].Value;
+                            resources[FirmwareUpgradePath].Root.Elements().Single(e => e.Name.LocalName == "RebootMode").Value = "Normal";
+                        }
+
+                        StopSnmpd();
+                        StartSnmpd();
+                    }
+                }
+            }
+        }
+
+        private string FirmwareUpgradeValue(string name)
+        {
+            lock (resourceLock)
+            {
+                return resources[FirmwareUpgradePath].Root.Elements().Single(e => e.Name.LocalName == name).Value;
             }
         }
 

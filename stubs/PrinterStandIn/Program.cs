@@ -1,5 +1,6 @@
 // Stands in for a network printer: runs PrinterStandIn (snmpd + LEDM over HTTP) on 127.0.0.1 until Enter or
-// Ctrl-C. Usage: mono PrinterStandIn.exe [snmpPort [httpPort]]  (0 or nothing: a free port)
+// Ctrl-C. Usage: mono PrinterStandIn.exe [snmpPort [httpPort [rawPort]]]  (0 or nothing: a free port). A line
+// "event CATEGORY DETAILS" on its input logs an event on the printer.
 using System;
 using System.Threading;
 
@@ -16,22 +17,33 @@ namespace PrinterStandIn
         {
             int snmpPort = 0;
             int httpPort = 0;
-            if ((args.Length > 0 && !int.TryParse(args[0], out snmpPort)) || (args.Length > 1 && !int.TryParse(args[1], out httpPort)))
+            int rawPort = 0;
+            if ((args.Length > 0 && !int.TryParse(args[0], out snmpPort)) || (args.Length > 1 && !int.TryParse(args[1], out httpPort)) || (args.Length > 2 && !int.TryParse(args[2], out rawPort)))
             {
-                Console.Error.WriteLine("usage: PrinterStandIn.exe [snmpPort [httpPort]]");
+                Console.Error.WriteLine("usage: PrinterStandIn.exe [snmpPort [httpPort [rawPort]]]");
                 return 2;
             }
 
             using (var printer = new PrinterStandIn())
             {
                 printer.SetResource(DeviceAnnouncementPath, DeviceAnnouncement);
-                printer.Start(snmpPort, httpPort);
+                printer.Start(snmpPort, httpPort, rawPort);
                 Console.WriteLine("Printer stand-in '" + printer.Model + "' on 127.0.0.1: SNMP udp " + printer.SnmpPort + " (communities "
                     + printer.ReadCommunity + "/" + printer.WriteCommunity + "), HTTP " + printer.HttpPort
-                    + " (SNMP_PORT=" + printer.SnmpPort + " HTTP_PORT=" + printer.HttpPort + ")");
+                    + ", raw " + printer.RawPort + " (SNMP_PORT=" + printer.SnmpPort + " HTTP_PORT=" + printer.HttpPort + " RAW_PORT=" + printer.RawPort + ")");
                 var stop = new ManualResetEventSlim();
                 Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-                new Thread(() => { Console.ReadLine(); stop.Set(); }) { IsBackground = true }.Start();
+                new Thread(() =>
+                {
+                    string line;
+                    while ((line = Console.ReadLine()) != null && line.StartsWith("event ", StringComparison.Ordinal) && line.Split(' ').Length > 2)
+                    {
+                        string[] parts = line.Split(new[] { ' ' }, 3);
+                        Console.WriteLine("event " + parts[1] + " " + printer.AddEvent(parts[1], parts[2]));
+                    }
+
+                    stop.Set();
+                }) { IsBackground = true }.Start();
                 stop.Wait();
             }
 

@@ -198,7 +198,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 this.deviceDS.RemoveDeviceMonitor(identifier);
                 this.deviceDS.SetupLostDevice(identifier);
                 await this.PostMonitorResultAsync(monitor, identifier, DeviceResultStatus.Failed,
-                    monitor.MonitorType == WorkType.FirmwareKickPull ? DeviceResultReason.UpgradeFirmwareDeviceMonitorFailure : DeviceResultReason.RebootModeDeviceMonitorFailure);
+                    monitor.MonitorType != WorkType.DiscoveryMonitor ? DeviceResultReason.UpgradeFirmwareDeviceMonitorFailure : DeviceResultReason.RebootModeDeviceMonitorFailure);
                 return;
             }
 
@@ -218,7 +218,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 
             Tracer.InfoMsg("Device {0} is back after the restart, SysUpTime={1}", null, identifier.DeviceIdentity?.DeviceId, upTime);
             this.deviceDS.RemoveDeviceMonitor(identifier);
-            if (monitor.MonitorType == WorkType.FirmwareKickPull)
+            if (monitor.MonitorType != WorkType.DiscoveryMonitor)
             {
                 await this.RestoreFirmwareSettingsAsync(identifier, token);
             }
@@ -286,7 +286,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             correlationData.TryGetValue("cid", out var cid);
             ConnectorContext.EventRouter.PublishEvent(new DeviceMonitorTriggeredEvent(cid) { Status = status.ToString() });
 
-            if (monitor.MonitorType == WorkType.FirmwareKickPull)
+            if (monitor.MonitorType != WorkType.DiscoveryMonitor)
             {
                 var message = ServerLogMessageResponseBuilder.CreateServerLogMessageResponse("FWU6", "Firmware Upgrade Device Monitor", reason.ToString(), status.ToString(), identifier);
                 await this.responder.PostResult(new WorkResult("wr.server_log_msg.default", correlationData, message));

@@ -8,6 +8,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
 {
     /// <summary>
     /// Opens raw TCP connections to the printer's print port (9100), over which a PJL firmware job is sent as it is.
+    /// The environment variable RAW_PORT, when set, replaces 9100 (as SNMP_PORT and HTTP_PORT do for 161 and 80).
     /// </summary>
     public class PrinterStreamFactory : IPrinterStreamFactory
     {
@@ -19,7 +20,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
         private readonly int port;
 
         public PrinterStreamFactory(string address, AddressType addressType, TimeSpan timeout)
-            : this(address, addressType, timeout, PrinterPort)
+            : this(address, addressType, timeout, int.TryParse(Environment.GetEnvironmentVariable("RAW_PORT"), out int moved) ? moved : PrinterPort)
         {
         }
 
