@@ -128,15 +128,16 @@ namespace Tests
         }
 
         /// <summary>
-        /// The first result the connector posted for the work queued under that correlation id that matches.
+        /// The first result the connector posted for the work queued under that correlation id that matches (work queued
+        /// after a poll waits for the next one, AskForWorkInterval: a minute).
         /// </summary>
         public JObject ResultFor(string correlationId, Func<JObject, bool> match = null)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(120);
+            var deadline = DateTime.UtcNow.AddSeconds(180);
             while (DateTime.UtcNow < deadline)
             {
                 var result = Cloud.Read("standin/results").Children<JObject>()
-                    .FirstOrDefault(r => (string)r["CorrelationData"]?["CorrelationId"] == correlationId && (match == null || match(r)));
+                    .FirstOrDefault(r => (string)(r["CorrelationData"] as JObject)?["CorrelationId"] == correlationId && (match == null || match(r)));
                 if (result != null)
                 {
                     return result;

@@ -73,7 +73,7 @@ namespace Tests
         {
             Thread.Sleep(3000);
             var device = FirmwareRestartFixture.Device(FirmwareRestartFixture.ReadCommunity, FirmwareRestartFixture.WriteCommunity);
-            device["DeviceIdentity"] = new JObject { ["DeviceId"] = 4343 };
+            device["DeviceIdentity"] = new JObject { ["DeviceId"] = 4343, ["ModelName"] = fixture.Printer.Model, ["SerialNumber"] = fixture.Printer.SerialNumber };
 
             var handler = fixture.Resolve<IEnumerable<IWorkHandler>>().Single(h => h.WorkType == WorkType.DiscoveryMonitor);
             handler.HandleAsync(new Work(WorkType.DiscoveryMonitor, new Dictionary<string, string> { ["CorrelationId"] = "restart-printer" }, new JObject
@@ -89,6 +89,30 @@ namespace Tests
             long uptimeBefore = long.Parse((string)result["CorrelationData"]["SysUpTime"]);
             Assert.True(uptimeBefore >= 300, "uptime before the restart: " + uptimeBefore);
             Assert.True(uptimeAfter < uptimeBefore, $"uptime {uptimeBefore} before, {uptimeAfter} after the restart");
+
+            // The reboot monitor sees the printer back and completes the restart.
+            var done = fixture.ResultFor("restart-printer", r => (string)r["Response"]["State"]["Result"] != "Accepted");
+            Assert.True("Success" == (string)done["Response"]["State"]["Result"], done.ToString());
+        }
+
+        [Fact]
+        public void Discovery_FindsThePrinterAndReportsItToTheCloud()
+        {
+            new IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp.Snmp(new IXVEVO.Imaging.Wjp.Communication.Throttle.IPThrottle()).DefaultPort = fixture.Printer.SnmpPort;
+
+            var handler = fixture.Resolve<IEnumerable<IWorkHandler>>().Single(h => h.WorkType == WorkType.Discovery);
+            handler.HandleAsync(new Work(WorkType.Discovery, new Dictionary<string, string> { ["CorrelationId"] = "discovery-work" }, new JObject
+            {
+                ["JobId"] = 31,
+                ["Ranges"] = new JArray(new JObject { ["StartIP"] = "127.0.0.1", ["EndIP"] = "127.0.0.1" }),
+                ["Credentials"] = new JArray(new JObject { ["SnmpV1V2Read"] = new JObject { ["Password"] = FirmwareRestartFixture.ReadCommunity } })
+            }), CancellationToken.None).Wait();
+            var found = fixture.ResultFor("discovery-work", r => r["Response"]["Devices"]?.HasValues == true);
+
+            var device = found["Response"]["Devices"].Single();
+            Assert.Equal(fixture.Printer.Model.ToUpperInvariant(), (string)device["ModelName"]);
+            Assert.Equal(fixture.Printer.SerialNumber, (string)device["SerialNumber"]);
+            Assert.Equal(fixture.Printer.MacAddress, (string)device["MacAddress"]);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stands in for a network printer of the StandIn MFP family that MelteRo's data describes (SupportedDevices.xml).
 // SNMP: Debian's snmpd on 127.0.0.1, configured here with the values MelteRo's pipelines read (sysDescr,
-// sysObjectID, model as hrDeviceDescr.1, serial number as prtGeneralSerialNumber.1, firmware version) and with
+// sysObjectID, model as hrDeviceDescr.1, serial number as prtGeneralSerialNumber.1, firmware version, the MAC address of
+// its network interface as ifPhysAddress.1, which discovery needs to take it for a network printer) and with
 // sysName/sysLocation/sysContact as writable objects ("override -rw"), so an SNMP set changes what a later get returns.
 // HTTP: the LEDM resources (XML documents) on plain HTTP; a GET returns a resource as it stands, a PUT or POST
 // changes the elements the sent document names. A set of ResetType "PowerCycleReset" on the device reset resource
@@ -46,6 +47,11 @@ namespace PrinterStandIn
         public string Location { get; set; } = "Lab 1";
 
         public string Contact { get; set; } = "admin@example.test";
+
+        /// <summary>
+        /// The MAC address of its network interface (ifPhysAddress.1), hex digits.
+        /// </summary>
+        public string MacAddress { get; set; } = "020000000500";
 
         public const string DeviceResetPath = "/DevMgmt/DeviceReset.xml";
 
@@ -140,6 +146,7 @@ namespace PrinterStandIn
                 "override -rw .1.3.6.1.2.1.1.4.0 octet_str " + Quote(Contact),
                 "override -rw .1.3.6.1.2.1.1.5.0 octet_str " + Quote(DeviceName),
                 "override -rw .1.3.6.1.2.1.1.6.0 octet_str " + Quote(Location),
+                "override .1.3.6.1.2.1.2.2.1.6.1 octet_str 0x" + MacAddress,
                 "override .1.3.6.1.2.1.25.3.2.1.3.1 octet_str " + Quote(Model),
                 "override .1.3.6.1.2.1.43.5.1.1.17.1 octet_str " + Quote(SerialNumber),
                 "override .1.3.6.1.4.1.8072.9999.9999.1.1.0 octet_str " + Quote(FirmwareVersion),

@@ -697,7 +697,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 
             // Addressing is verified only when an attempt succeeded and the picked response has a
             // completed, successful or partly successful state.
-            if (result.AddressingMethod != AddressingMethod.None && (bestResponse?.Response?.State?.ResultAsEnum() == DeviceResultStatus.Completed || bestResponse?.Response?.State?.ResultAsEnum() == DeviceResultStatus.Successful || bestResponse?.Response?.State?.ResultAsEnum() == DeviceResultStatus.PartialSuccess))
+            if (result.AddressingMethod != AddressingMethod.None && (bestResponse?.Response?.State?.ResultAsEnum() == DeviceResultStatus.Completed || bestResponse?.Response?.State?.ResultAsEnum() == DeviceResultStatus.Success || bestResponse?.Response?.State?.ResultAsEnum() == DeviceResultStatus.PartialSuccess))
             {
                 if (bestResponse.DeviceIdentifier?.Addressing == null)
                 {
@@ -871,7 +871,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             {
                 AddFailedConfigItemNameAndReason(deviceResponse);
                 Tracer.InfoMsg($"traceid={traceId}, method=IsSuccessful, message=The required items were not successful" + $", {identityString}" + $", device response result={deviceResponse.State?.Result}" + $", device response reason={deviceResponse.State?.Reason}" +
-                               $", successful configitems=[{string.Join(",", deviceResponse.ConfigItems?.Where(c => c.State?.ResultAsEnum() == DeviceResultStatus.Successful).Select(c => c.Name))}]" +
+                               $", successful configitems=[{string.Join(",", deviceResponse.ConfigItems?.Where(c => c.State?.ResultAsEnum() == DeviceResultStatus.Success).Select(c => c.Name))}]" +
                                $", failed configitems=[{string.Join(",", deviceResponse.ConfigItems?.Where(c => c.State?.ResultAsEnum() == DeviceResultStatus.Failed).Select(c => "[" + c.Name + ", " + c.State.Reason + "]"))}]");
                 return false;
             }
@@ -1019,7 +1019,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
 
         private static bool HasItem(Guid traceId, IEnumerable<ConfigItemResponse> items, string itemName)
         {
-            var success = items.FirstOrDefault(c => c.Name == itemName)?.State?.ResultAsEnum() == DeviceResultStatus.Successful;
+            var success = items.FirstOrDefault(c => c.Name == itemName)?.State?.ResultAsEnum() == DeviceResultStatus.Success;
             if (!success)
             {
                 Tracer.InfoMsg($"traceid={traceId} method=IsSuccessful message=Device response does not include required item={itemName}");
