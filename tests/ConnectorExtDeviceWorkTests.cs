@@ -128,11 +128,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// The first result the connector posted for the work queued under that correlation id (any, for null) that matches.
+        /// The first result the connector posted for the work queued under that correlation id (any, for null) that matches
+        /// (work queued after a poll waits for the next one, AskForWorkInterval: a minute).
         /// </summary>
         public JObject ResultFor(string correlationId, Func<JObject, bool> match = null)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(120);
+            var deadline = DateTime.UtcNow.AddSeconds(180);
             while (DateTime.UtcNow < deadline)
             {
                 var result = Cloud.Read("standin/results").Children<JObject>()
