@@ -49,6 +49,7 @@ namespace Tests
             DataDirectory = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDirectory);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDirectory);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", DataDirectory);
             IXVEVO.Ralvidor.Common.Diagnostic.InstrumentationFactory.CreateTracer(GetType());
             var appender = new log4net.Appender.FileAppender { File = Path.Combine(DataDirectory, "test.log"), Layout = new log4net.Layout.PatternLayout("%date %-5level %logger - %message%newline%exception") };
             appender.ActivateOptions();
@@ -59,6 +60,8 @@ namespace Tests
             Printer.Start();
             Environment.SetEnvironmentVariable("SNMP_PORT", Printer.SnmpPort.ToString());
             Environment.SetEnvironmentVariable("HTTP_PORT", Printer.HttpPort.ToString());
+            Environment.SetEnvironmentVariable("HTTPS_PORT", Printer.HttpsPort.ToString());
+            TrustThePrintersCertificate();
             var settings = (System.Configuration.ApplicationSettingsBase)typeof(IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite.CompositeSnmp).Assembly
                 .GetType("IXVEVO.Ralvidor.CommunicationLibrary.Settings").GetProperty("Default").GetValue(null);
             settings["SnmpPort"] = Printer.SnmpPort;
@@ -98,6 +101,20 @@ namespace Tests
         }
 
         public PrinterStandIn.PrinterStandIn Printer { get; }
+
+        /// <summary>
+        /// Trusts the printer's self-signed certificate for the user (XDG_CONFIG_HOME: the data directory) as the README
+        /// says, with cert-sync --user: the connector's device requests accept no other.
+        /// </summary>
+        private void TrustThePrintersCertificate()
+        {
+            string pem = Path.Combine(DataDirectory, "printer.pem");
+            File.WriteAllText(pem, Printer.CertificatePem());
+            using (var certSync = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("cert-sync", "--quiet --user " + pem) { UseShellExecute = false }))
+            {
+                certSync.WaitForExit();
+            }
+        }
 
         public CloudStandInServer Cloud { get; }
 
@@ -200,6 +217,7 @@ namespace Tests
             Printer.Dispose();
             Environment.SetEnvironmentVariable("SNMP_PORT", null);
             Environment.SetEnvironmentVariable("HTTP_PORT", null);
+            Environment.SetEnvironmentVariable("HTTPS_PORT", null);
             try
             {
                 Directory.Delete(DataDirectory, true);
@@ -431,7 +449,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PrintQualityWork_ReadiesTheScanBar_AndReportsTheUploadToItsHttpsPort()
+        public void PrintQualityWork_SendsThePrintDataOverHttps_AndPostsTheScanArchive()
         {
             fixture.CacheThePrinter(6002);
 
@@ -441,17 +459,15 @@ namespace Tests
                 ["deviceId"] = 6002,
                 ["printData"] = new JObject { ["MimeType"] = "application/pdf", ["Base64Representation"] = "JVBERi0xLjQK" }
             }, new Dictionary<string, string> { ["DeviceId"] = "6002" });
-            var result = fixture.ResultFor("printquality-work");
-            JObject scanBar;
-            using (var client = new WebClient())
-            {
-                scanBar = JObject.Parse(client.DownloadString($"http://127.0.0.1:{fixture.Printer.HttpPort}{PrinterStandIn.PrinterStandIn.RemotePrintDiagnosticPath}status"));
-            }
 
-            Assert.Equal("RemoteDiagnosticFailure", (string)result["Response"]["result"]);
-            Assert.Contains("status/clientId/" + (string)scanBar["clientInstanceId"], (string)result["Response"]["resultDetails"]["FailureDetails"][0]);
-            Assert.Equal("readyForPrintData", (string)scanBar["state"]);
-            Assert.Equal("push", (string)scanBar["dataSourceMethod"]);
+            var result = fixture.ResultFor("printquality-work");
+
+            Assert.True("Success" == (string)result["Response"]["result"], result.ToString());
+            byte[] archive = Convert.FromBase64String((string)result["Response"]["printData"]["Base64Representation"]);
+            Assert.Equal("run-1", (string)fixture.Printer.PrintData["testRunMetadata"]);
+            Assert.Equal("application/x-tar", (string)result["Response"]["printData"]["MimeType"]);
+            Assert.Equal("scan-1", Encoding.ASCII.GetString(archive, 0, 6));
+            Assert.Equal("%PDF-1.4\n", Encoding.ASCII.GetString(archive, 512, 9));
         }
 
         [Fact]

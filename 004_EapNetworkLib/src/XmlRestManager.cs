@@ -120,11 +120,13 @@ namespace EapNetworkLib
                         hostAddress = "[" + hostAddress + "]";
                     }
 
+                    // The device's HTTPS port 443 goes to the port in the HTTPS_PORT environment variable when it is set,
+                    // the way SNMP_PORT moves SNMP's 161.
                     return string.Format(
                         "{0}://{1}:{2}/{3}",
                         setting.Scheme,
                         hostAddress,
-                        setting.Port,
+                        setting.Port == 443 && int.TryParse(Environment.GetEnvironmentVariable("HTTPS_PORT"), out int httpsPort) ? httpsPort : setting.Port,
                         uri);
                 }
             }

@@ -74,7 +74,7 @@ namespace DownloadHostStandIn
             return "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Certificate.Export(X509ContentType.Cert), Base64FormattingOptions.InsertLineBreaks) + "\n-----END CERTIFICATE-----\n";
         }
 
-        private static X509Certificate2 CreateCertificate()
+        public static X509Certificate2 CreateCertificate()
         {
             var random = new SecureRandom();
             var keyGenerator = new RsaKeyPairGenerator();

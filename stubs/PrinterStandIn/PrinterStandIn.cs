@@ -11,7 +11,11 @@
 // status installProcessing installs the pulled image and restarts the printer.
 // Web services (JSON under /hp/device/cdm/webServices/v1/): a POST of the registration enables them and registers the
 // printer, a DELETE disables them; the claim postcard describes that registration. Remote print diagnostic (JSON under
-// /hp/device/cdm/common/remotePrintDiagnostic/v1/): the inline scan bar's capabilities, and its state, which a PUT sets.
+// /hp/device/cdm/common/remotePrintDiagnostic/v1/): the inline scan bar's capabilities, and its state, which a PUT sets;
+// once the bar is readyForPrintData, print data PUT to status/clientId/{clientInstanceId} is kept and the run ends
+// with lastResult success and a results link, which serves a tar archive holding the kept page (as scan-1).
+// HTTPS (443 on a printer, here the port given): TLS with a self-signed certificate the printer makes at start
+// (DownloadHostStandIn's; trust it with cert-sync --user), the requests inside it answered as on the HTTP side.
 // Firmware push: the LEDM resource /DevMgmt/FirmwareUpgrade.xml holds P9100Enabled, RfuEnabled and RebootMode; the raw
 // port (9100 on a printer, here the port given) takes a connection only while P9100Enabled is True, and the image of a
 // PJL firmware job (the SIZE bytes after its "@PJL UPGRADE SIZE=" line) sent over it while RfuEnabled is True is
@@ -25,9 +29,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using System.Xml.Linq;
 
@@ -85,6 +93,21 @@ namespace PrinterStandIn
 
         public int RawPort { get; private set; }
 
+        public int HttpsPort { get; private set; }
+
+        /// <summary>
+        /// The printer's own self-signed certificate for its HTTPS side.
+        /// </summary>
+        public X509Certificate2 Certificate { get; private set; }
+
+        /// <summary>
+        /// The certificate in PEM form, as cert-sync reads it.
+        /// </summary>
+        public string CertificatePem()
+        {
+            return "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Certificate.Export(X509ContentType.Cert), Base64FormattingOptions.InsertLineBreaks) + "\n-----END CERTIFICATE-----\n";
+        }
+
         public const string FirmwareUpgradePath = "/DevMgmt/FirmwareUpgrade.xml";
 
         public const string FirmwareUpgrade =
@@ -94,6 +117,7 @@ namespace PrinterStandIn
 
         private readonly List<Dictionary<string, object>> events = new List<Dictionary<string, object>>();
         private TcpListener rawListener;
+        private TcpListener httpsListener;
 
         /// <summary>
         /// Logs an event of the category; it gets the next sequence number of that category, which is returned.
@@ -122,7 +146,7 @@ namespace PrinterStandIn
         /// <summary>
         /// Starts snmpd and the HTTP side; a port of 0 takes a free one.
         /// </summary>
-        public void Start(int snmpPort = 0, int httpPort = 0, int rawPort = 0)
+        public void Start(int snmpPort = 0, int httpPort = 0, int rawPort = 0, int httpsPort = 0)
         {
             SnmpPort = snmpPort != 0 ? snmpPort : FreePort(SocketType.Dgram, ProtocolType.Udp);
             HttpPort = httpPort != 0 ? httpPort : FreePort(SocketType.Stream, ProtocolType.Tcp);
@@ -134,6 +158,51 @@ namespace PrinterStandIn
             rawListener.Start();
             RawPort = ((IPEndPoint)rawListener.LocalEndpoint).Port;
             new Thread(ListenRaw) { IsBackground = true, Name = "PrinterStandIn raw port" }.Start();
+            Certificate = Certificate ?? DownloadHostStandIn.DownloadHost.CreateCertificate();
+            httpsListener = new TcpListener(IPAddress.Loopback, httpsPort);
+            httpsListener.Start();
+            HttpsPort = ((IPEndPoint)httpsListener.LocalEndpoint).Port;
+            new Thread(ListenHttps) { IsBackground = true, Name = "PrinterStandIn HTTPS" }.Start();
+        }
+
+        private void ListenHttps()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try
+                {
+                    client = httpsListener.AcceptTcpClient();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                new Thread(() => RelayHttps(client)) { IsBackground = true }.Start();
+            }
+        }
+
+        /// <summary>
+        /// Takes the TLS of one connection and passes the requests inside it to the HTTP side, and its answers back.
+        /// </summary>
+        private void RelayHttps(TcpClient client)
+        {
+            using (client)
+            using (var ssl = new SslStream(client.GetStream()))
+            using (var plain = new TcpClient())
+            {
+                try
+                {
+                    ssl.AuthenticateAsServer(Certificate, false, SslProtocols.Tls12, false);
+                    plain.Connect(IPAddress.Loopback, HttpPort);
+                    Task.WaitAny(Task.Run(() => ssl.CopyTo(plain.GetStream())), Task.Run(() => plain.GetStream().CopyTo(ssl)));
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("PrinterStandIn HTTPS: " + e.Message);
+                }
+            }
         }
 
         public void Dispose()
@@ -146,6 +215,7 @@ namespace PrinterStandIn
             }
 
             rawListener?.Stop();
+            httpsListener?.Stop();
             StopSnmpd();
             if (Directory.Exists(folder))
             {
@@ -424,6 +494,11 @@ namespace PrinterStandIn
         private Dictionary<string, object> scanBar = new Dictionary<string, object> { ["version"] = "1.0.0", ["state"] = "idle" };
 
         /// <summary>
+        /// The print data last sent to the scan bar (null before any).
+        /// </summary>
+        public Dictionary<string, object> PrintData { get; private set; }
+
+        /// <summary>
         /// Web services: status, registration (POST enables and registers, DELETE disables) and the claim postcard of
         /// the registration. Remote print diagnostic: the scan bar's capabilities and its state (PUT sets it).
         /// </summary>
@@ -444,7 +519,8 @@ namespace PrinterStandIn
             lock (resourceLock)
             {
                 string registrationState = RegistrationTriggeredBy == null ? "unregistered" : "registered";
-                switch (method + " " + path)
+                string clientId = scanBar.ContainsKey("clientInstanceId") ? Convert.ToString(scanBar["clientInstanceId"]) : null;
+                switch (method + " " + (string.IsNullOrEmpty(clientId) ? path : path.Replace(clientId, "{clientId}")))
                 {
                     case "GET " + WebServicesPath + "status":
                         answer = new Dictionary<string, object> { ["status"] = RegistrationTriggeredBy == null ? "Disabled" : "Enabled", ["registrationState"] = registrationState };
@@ -481,6 +557,19 @@ namespace PrinterStandIn
 
                         answer = scanBar;
                         break;
+                    case "PUT " + RemotePrintDiagnosticPath + "status/clientId/{clientId}" when (string)scanBar["state"] == "readyForPrintData":
+                        PrintData = sent;
+                        scanBar["state"] = "idle";
+                        scanBar["lastResult"] = "success";
+                        scanBar["links"] = new[] { new Dictionary<string, object> { ["rel"] = "results", ["href"] = RemotePrintDiagnosticPath + "results/" + clientId } };
+                        answer = scanBar;
+                        break;
+                    case "GET " + RemotePrintDiagnosticPath + "status/clientId/{clientId}":
+                        answer = scanBar;
+                        break;
+                    case "GET " + RemotePrintDiagnosticPath + "results/{clientId}" when PrintData != null:
+                        ReplyArchive(context.Response, Convert.FromBase64String(Convert.ToString(PrintData["base64Representation"])));
+                        return;
                 }
 
                 answer = answer == null ? null : answer as string ?? json.Serialize(answer);
@@ -630,6 +719,26 @@ namespace PrinterStandIn
                 {
                     target.Value = child.Value;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Answers a tar archive (made by tar) that holds the page as scan-1.
+        /// </summary>
+        private void ReplyArchive(HttpListenerResponse response, byte[] page)
+        {
+            string scans = Path.Combine(folder, "scans");
+            Directory.CreateDirectory(scans);
+            File.WriteAllBytes(Path.Combine(scans, "scan-1"), page);
+            using (var tar = Process.Start(new ProcessStartInfo("tar", $"-cf - -C {scans} scan-1") { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (var archive = new MemoryStream())
+            {
+                tar.StandardOutput.BaseStream.CopyTo(archive);
+                tar.WaitForExit();
+                response.ContentType = "application/x-tar";
+                response.ContentLength64 = archive.Length;
+                response.OutputStream.Write(archive.ToArray(), 0, (int)archive.Length);
+                response.Close();
             }
         }
 
