@@ -144,7 +144,7 @@ namespace PrinterStandIn
         }
 
         /// <summary>
-        /// Starts snmpd and the HTTP side; a port of 0 takes a free one.
+        /// Starts snmpd, the HTTP side, the raw port and the HTTPS side; a port of 0 takes a free one.
         /// </summary>
         public void Start(int snmpPort = 0, int httpPort = 0, int rawPort = 0, int httpsPort = 0)
         {
