@@ -464,6 +464,26 @@ namespace Tests
 
             Assert.Equal("REWS1", (string)received["Response"]["ET"]);
             Assert.Equal(fixture.Printer.SerialNumber, (string)received["Response"]["SerialNumber"]);
+
+            // The session: a request for the printer's EWS (HTTPS; the stand-in's port in the query) pushed through the
+            // cloud's relay comes back answered. Mono skips the module's handler callback that accepts the printer's
+            // self-signed certificate, so the connector's own check must be off for it.
+            var proxyData = fixture.Resolve<ICloudProxyData>();
+            proxyData.ValidateCertificates = false;
+            var connected = fixture.ResultFor(null, r => (string)r.SelectToken("Response.Title") == "PerformRemoteEwsWork()");
+            Assert.Equal("Success", (string)connected["Response"]["Status"]);
+            fixture.Cloud.Give("POST", "standin/rews/6003", new JObject { ["CorrelationId"] = "ews-1", ["Query"] = ":" + fixture.Printer.HttpsPort + PrinterStandIn.Program.DeviceAnnouncementPath, ["Method"] = "GET", ["Headers"] = new JObject() });
+            JToken answer = null;
+            for (int i = 0; i < 60 && answer == null; i++, Thread.Sleep(500))
+            {
+                answer = fixture.Cloud.Read("standin/rews").FirstOrDefault();
+            }
+
+            var response = JObject.Parse((string)answer["Data"]);
+            Assert.Equal("ews-1", (string)response["CorrelationId"]);
+            Assert.Equal(200, (int)response["StatusCode"]);
+            Assert.Contains("DeviceAnnouncement", Encoding.UTF8.GetString(Convert.FromBase64String((string)response["Body"])));
+            proxyData.ValidateCertificates = true;
         }
 
         /// <summary>

@@ -23,6 +23,9 @@
 //   for a given version, refused (400) for another; the installer files given (PUT
 //   /standin/installers/{name}, the file as the body) are handed out at GET
 //   /ProxyAPI/Installers/{name} (404 for a name not given).
+// - remote EWS: a SignalR persistent-connection endpoint at /rews (RemoteEwsEndpoint): a message given at
+//   POST /standin/rews/{deviceId} goes to the connector connected for that device; what it sends back is kept at
+//   GET /standin/rews.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +56,7 @@ namespace CloudStandIn
         private readonly Dictionary<string, string> signalKeys = new Dictionary<string, string>();
         private readonly SortedDictionary<int, byte[]> signals = new SortedDictionary<int, byte[]>();
         private long signalTime;
+        private readonly RemoteEwsEndpoint remoteEws = new RemoteEwsEndpoint();
         private Task loop;
 
         public CloudStandInServer(int port)
@@ -74,6 +78,7 @@ namespace CloudStandIn
 
         public void Dispose()
         {
+            remoteEws.Dispose();
             try
             {
                 listener.Stop();
@@ -167,7 +172,10 @@ namespace CloudStandIn
                     return;
                 }
 
-                Answer(context, method, path, body);
+                if (!remoteEws.Answer(context, method, path, body))
+                {
+                    Answer(context, method, path, body);
+                }
             }
             catch (Exception e)
             {

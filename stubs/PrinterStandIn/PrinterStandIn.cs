@@ -85,6 +85,11 @@ namespace PrinterStandIn
 
         public int RawPort { get; private set; }
 
+        /// <summary>
+        /// The HTTPS port (443 on a printer): the HTTP side's resources over TLS (HttpsFront).
+        /// </summary>
+        public int HttpsPort => https.Port;
+
         public const string FirmwareUpgradePath = "/DevMgmt/FirmwareUpgrade.xml";
 
         public const string FirmwareUpgrade =
@@ -94,6 +99,7 @@ namespace PrinterStandIn
 
         private readonly List<Dictionary<string, object>> events = new List<Dictionary<string, object>>();
         private TcpListener rawListener;
+        private HttpsFront https;
 
         /// <summary>
         /// Logs an event of the category; it gets the next sequence number of that category, which is returned.
@@ -122,7 +128,7 @@ namespace PrinterStandIn
         /// <summary>
         /// Starts snmpd and the HTTP side; a port of 0 takes a free one.
         /// </summary>
-        public void Start(int snmpPort = 0, int httpPort = 0, int rawPort = 0)
+        public void Start(int snmpPort = 0, int httpPort = 0, int rawPort = 0, int httpsPort = 0)
         {
             SnmpPort = snmpPort != 0 ? snmpPort : FreePort(SocketType.Dgram, ProtocolType.Udp);
             HttpPort = httpPort != 0 ? httpPort : FreePort(SocketType.Stream, ProtocolType.Tcp);
@@ -134,6 +140,7 @@ namespace PrinterStandIn
             rawListener.Start();
             RawPort = ((IPEndPoint)rawListener.LocalEndpoint).Port;
             new Thread(ListenRaw) { IsBackground = true, Name = "PrinterStandIn raw port" }.Start();
+            https = new HttpsFront(httpsPort, HttpPort, folder);
         }
 
         public void Dispose()
@@ -146,6 +153,7 @@ namespace PrinterStandIn
             }
 
             rawListener?.Stop();
+            https?.Dispose();
             StopSnmpd();
             if (Directory.Exists(folder))
             {
