@@ -1,6 +1,6 @@
 // Stand-in for Swashbuckle.Core's SwaggerGenerator: builds the Swagger 2.0 document from Web API's ApiExplorer
 // (each route's path, method and parameters), with the summaries of the XML documentation files and the
-// schemas given for mapped types; other types are described from the JSON formatter's contracts.
+// schemas given for mapped types; other types are named by their primitive type, or "object".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +12,6 @@ using System.Web.Http.Controllers;
 using System.Web.Http.Description;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Serialization;
 using Swashbuckle.Application;
 
 namespace Swashbuckle.Swagger
@@ -21,21 +20,12 @@ namespace Swashbuckle.Swagger
     {
         private static readonly Dictionary<Type, string[]> Primitives = new Dictionary<Type, string[]>
         {
-            [typeof(byte)] = new[] { "integer", "int32" }, [typeof(short)] = new[] { "integer", "int32" },
-            [typeof(ushort)] = new[] { "integer", "int32" }, [typeof(int)] = new[] { "integer", "int32" },
-            [typeof(uint)] = new[] { "integer", "int32" }, [typeof(long)] = new[] { "integer", "int64" },
-            [typeof(ulong)] = new[] { "integer", "int64" }, [typeof(float)] = new[] { "number", "float" },
-            [typeof(double)] = new[] { "number", "double" }, [typeof(decimal)] = new[] { "number", "double" },
+            [typeof(int)] = new[] { "integer", "int32" }, [typeof(long)] = new[] { "integer", "int64" },
             [typeof(bool)] = new[] { "boolean", null }, [typeof(string)] = new[] { "string", null },
-            [typeof(char)] = new[] { "string", null }, [typeof(Guid)] = new[] { "string", "uuid" },
-            [typeof(DateTime)] = new[] { "string", "date-time" }, [typeof(DateTimeOffset)] = new[] { "string", "date-time" },
-            [typeof(TimeSpan)] = new[] { "string", null }, [typeof(Uri)] = new[] { "string", null },
-            [typeof(byte[])] = new[] { "string", "byte" }
+            [typeof(Guid)] = new[] { "string", "uuid" }, [typeof(DateTime)] = new[] { "string", "date-time" }
         };
 
         private readonly SwaggerDocsConfig config;
-        private readonly JObject definitions = new JObject();
-        private IContractResolver contracts;
 
         public SwaggerGenerator(SwaggerDocsConfig config)
         {
@@ -51,7 +41,6 @@ namespace Swashbuckle.Swagger
             }
 
             var httpConfig = request.GetConfiguration();
-            contracts = httpConfig.Formatters.JsonFormatter.SerializerSettings.ContractResolver;
             var members = config.XmlCommentsPaths.SelectMany(p => XDocument.Load(p).Descendants("member"))
                 .GroupBy(m => (string)m.Attribute("name")).ToDictionary(g => g.Key, g => g.First());
             var paths = new JObject();
@@ -73,8 +62,7 @@ namespace Swashbuckle.Swagger
                 ["host"] = request.RequestUri.Authority,
                 ["basePath"] = httpConfig.VirtualPathRoot,
                 ["schemes"] = new JArray(request.RequestUri.Scheme),
-                ["paths"] = paths,
-                ["definitions"] = definitions
+                ["paths"] = paths
             };
         }
 
@@ -122,18 +110,10 @@ namespace Swashbuckle.Swagger
 
             operation["parameters"] = parameters;
             var responseType = api.ResponseDescription.ResponseType ?? api.ResponseDescription.DeclaredType;
-            var responses = new JObject();
-            if (responseType == null || responseType == typeof(void))
+            var responses = new JObject { ["200"] = new JObject { ["description"] = "OK" } };
+            if (responseType != null && config.MappedTypes.ContainsKey(responseType))
             {
-                responses["204"] = new JObject { ["description"] = "No Content" };
-            }
-            else if (typeof(IHttpActionResult).IsAssignableFrom(responseType) || responseType == typeof(HttpResponseMessage))
-            {
-                responses["200"] = new JObject { ["description"] = "OK" };
-            }
-            else
-            {
-                responses["200"] = new JObject { ["description"] = "OK", ["schema"] = SchemaFor(responseType) };
+                responses["200"]["schema"] = SchemaFor(responseType);
             }
 
             operation["responses"] = responses;
@@ -149,50 +129,7 @@ namespace Swashbuckle.Swagger
             }
 
             type = Nullable.GetUnderlyingType(type) ?? type;
-            if (Primitives.TryGetValue(type, out var primitive))
-            {
-                return Schema(primitive[0], primitive[1]);
-            }
-
-            if (type.IsEnum)
-            {
-                var schema = Schema("integer", "int32");
-                schema["enum"] = new JArray(Enum.GetValues(type).Cast<object>().Select(Convert.ToInt64));
-                return schema;
-            }
-
-            var contract = contracts.ResolveContract(type);
-            if (contract is JsonDictionaryContract dictionary)
-            {
-                var schema = Schema("object", null);
-                schema["additionalProperties"] = SchemaFor(dictionary.DictionaryValueType ?? typeof(object));
-                return schema;
-            }
-
-            if (contract is JsonArrayContract array)
-            {
-                var schema = Schema("array", null);
-                schema["items"] = SchemaFor(array.CollectionItemType ?? typeof(object));
-                return schema;
-            }
-
-            if (!(contract is JsonObjectContract objectContract) || type == typeof(object))
-            {
-                return Schema("object", null);
-            }
-
-            var name = DefinitionName(type);
-            if (definitions[name] == null)
-            {
-                var properties = new JObject();
-                definitions[name] = new JObject { ["type"] = "object", ["properties"] = properties };
-                foreach (var property in objectContract.Properties.Where(x => !x.Ignored))
-                {
-                    properties[property.PropertyName] = SchemaFor(property.PropertyType);
-                }
-            }
-
-            return new JObject { ["$ref"] = "#/definitions/" + name };
+            return Primitives.TryGetValue(type, out var primitive) ? Schema(primitive[0], primitive[1]) : Schema("object", null);
         }
 
         private static JObject Schema(string type, string format)
@@ -209,13 +146,6 @@ namespace Swashbuckle.Swagger
             }
 
             return schema;
-        }
-
-        private static string DefinitionName(Type type)
-        {
-            return type.IsGenericType
-                ? type.Name.Split('`')[0] + "[" + string.Join(",", type.GetGenericArguments().Select(DefinitionName)) + "]"
-                : type.Name;
         }
 
         /// <summary>The member name the compiler writes into the XML documentation file for that method.</summary>
