@@ -7,7 +7,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
     /// </summary>
     public class CacheDevice
     {
-        public DeviceIdentity DeviceIdentity { get; set; }
+        public DeviceIdentity DeviceIdentity { get; set; } = new DeviceIdentity();
         public Addressing Addressing { get; set; }
         public DeviceCredentials DeviceCredentials { get; set; }
         public string MacAddress { get; set; }

@@ -471,6 +471,16 @@ namespace Tests
         }
 
         [Fact]
+        public void PrintQualityWork_WithoutADeviceId_PostsDeviceNotFound()
+        {
+            fixture.Handle(WorkType.InitiatePrintQualityWork, "printquality-no-device", new JObject { ["testRunMetadata"] = "run-2" });
+
+            var result = fixture.ResultFor("printquality-no-device");
+
+            Assert.True("DeviceNotFound" == (string)result["Response"]["result"], result.ToString());
+        }
+
+        [Fact]
         public void RemoteEwsWork_HandsTheVerifiedDeviceToTheRemoteEwsModule()
         {
             fixture.CacheThePrinter(6003, addressingVerified: true);
