@@ -1,8 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.Controller;
+using ManagementServerStandIn;
 using Xunit;
+using NotificationManager = IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager.NotificationManager;
 
 namespace Tests
 {
@@ -95,6 +100,34 @@ namespace Tests
             Assert.Contains("Invalid arguments for Command Status", result.Item2);
         }
 
+        [Fact]
+        public void WithTheServiceNotFoundTheStatusAndTheUploadHaveReachedTheServerWhenPublishReturns()
+        {
+            using (var server = new ManagementServer(0))
+            {
+                server.Start();
+                // The command line's domain, with its own configuration pointed at the stand-in.
+                string config = Path.Combine(folder, "cli.config");
+                File.WriteAllText(config, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IXVEVO.NordaVo.MC.ClientServiceInterface.exe.config")).Replace("http://127.0.0.1:8088/", server.BaseAddress));
+                AppDomain domain = AppDomain.CreateDomain("CommandLine", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+                try
+                {
+                    var fallback = (CommandLineFallback)domain.CreateInstanceAndUnwrap(typeof(CommandLineFallback).Assembly.FullName, typeof(CommandLineFallback).FullName);
+                    fallback.Publish(StringValuePayloadEnum.CommandResult, string.Empty, "<Results CommandId=\"g-1\" />");
+                    Assert.Equal("<Results CommandId=\"g-1\" />", server.CommandStatuses.Single()[1]);
+
+                    string log = Path.Combine(folder, "install.log");
+                    File.WriteAllText(log, "12345");
+                    fallback.Publish(StringValuePayloadEnum.UploadFile, log, null);
+                    Assert.Equal("install.log:5", server.Uploads.Single());
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
         private void WriteLibrary(string checksum)
         {
             File.WriteAllText(Path.Combine(folder, "COMMANDLIBRARY", "CommandLibrary.xml"),
@@ -117,6 +150,18 @@ namespace Tests
                 process.WaitForExit();
                 return Tuple.Create(process.ExitCode, output);
             }
+        }
+    }
+
+    /// <summary>
+    /// What the command line does when the client service's pipe is not found: it makes the Controller and publishes.
+    /// </summary>
+    public sealed class CommandLineFallback : MarshalByRefObject
+    {
+        public void Publish(StringValuePayloadEnum what, string value, string resultXml)
+        {
+            Controller controller = Controller.ControllerInstance;
+            NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = what, StringValue = value, CommandResultXmlString = resultXml });
         }
     }
 }

@@ -47,8 +47,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::Controller:Controller()");
                 var notificationManager = NotificationManager.NotificationManager.NotificationManagerInstance;
                 notificationManager.Subscribe<StringValuePayload>(this.SendHeartbeat, ThreadOption.BackgroundThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.CommandUpdater);
-                notificationManager.Subscribe<StringValuePayload>(this.SendCommandResult, ThreadOption.BackgroundThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.CommandResult);
-                notificationManager.Subscribe<StringValuePayload>(this.UploadFile, ThreadOption.BackgroundThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.UploadFile);
+                // Only the command line publishes CommandResult, and UploadFile when the client service is not found: on its thread, so both
+                // are sent before its Main returns. The service's pipe call NotifyUploadfile (OperationContext set) leaves its upload to a
+                // background thread, as the service's single instance takes no other pipe call until that call returns.
+                notificationManager.Subscribe<StringValuePayload>(this.SendCommandResult, ThreadOption.PublisherThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.CommandResult);
+                notificationManager.Subscribe<StringValuePayload>(this.UploadFile, ThreadOption.BackgroundThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.UploadFile && OperationContext.Current != null);
+                notificationManager.Subscribe<StringValuePayload>(this.UploadFile, ThreadOption.PublisherThread, true, p => p != null && p.StringPayloadEnum == StringValuePayloadEnum.UploadFile && OperationContext.Current == null);
                 notificationManager.Subscribe<UpdateCommandStatusPayload>(this.SendCommandStatus, ThreadOption.BackgroundThread, true, p => p != null);
                 notificationManager.Subscribe<NotificationInfo>(this.SendNotification, ThreadOption.BackgroundThread, true, p => p != null);
 
