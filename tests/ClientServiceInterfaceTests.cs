@@ -16,7 +16,7 @@ namespace Tests
     /// </summary>
     public class ClientServiceInterfaceTests : IDisposable
     {
-        private const string BuiltFolder = "/work/main/033_IXVEVONordaVoManagementConsoleCl/bin/Debug/net48";
+        private static readonly string BuiltFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../033_IXVEVONordaVoManagementConsoleCl/bin/Debug/net48"));
 
         private readonly string folder;
 
