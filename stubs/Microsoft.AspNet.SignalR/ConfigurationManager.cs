@@ -1,4 +1,5 @@
-// Stand-in for SignalR's connection settings; the in-process host has no transport that reads them.
+// Stand-in for SignalR's connection settings: negotiate reports the time-outs, and a network connection that
+// stops polling is disconnected after DisconnectTimeout. No web sockets and no keep-alives are served.
 using System;
 
 namespace Microsoft.AspNet.SignalR

@@ -1,5 +1,5 @@
 // Stand-in for SignalR's Hub: the caller's context, the connected clients and the groups, set by
-// the in-process host (HubConnections) when a client connects.
+// the host (HubConnections) for each hub call and connection event.
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR.Hubs;
 

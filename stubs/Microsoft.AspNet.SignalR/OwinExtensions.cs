@@ -1,5 +1,7 @@
-// Stand-in for SignalR's MapSignalR: the in-process hub host has no network transport, so nothing
-// is added to the web app; clients connect through HubConnections.
+// Stand-in for SignalR's MapSignalR: the hubs are served at /signalr on the web app (negotiate and the long
+// polling transport, see HubDispatcher); other paths pass on to the next middleware.
+using System;
+using Microsoft.AspNet.SignalR.Hubs;
 
 namespace Owin
 {
@@ -7,7 +9,7 @@ namespace Owin
     {
         public static IAppBuilder MapSignalR(this IAppBuilder builder)
         {
-            return builder;
+            return builder.Use((context, next) => context.Request.Path.StartsWith("/signalr/", StringComparison.OrdinalIgnoreCase) ? HubDispatcher.ProcessRequest(context) : next());
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for SignalR's connection manager: a hub context sees every client connected through
-// HubConnections.
+// Stand-in for SignalR's connection manager: a hub's context sees every client connected through
+// HubConnections, in process or over the network.
 namespace Microsoft.AspNet.SignalR.Infrastructure
 {
     using Microsoft.AspNet.SignalR.Hubs;
@@ -8,7 +8,7 @@ namespace Microsoft.AspNet.SignalR.Infrastructure
     {
         public IHubContext GetHubContext<T>() where T : IHub
         {
-            return new HubContext(new HubConnectionContext(null));
+            return new HubContext(new HubConnectionContext(typeof(T).Name, null));
         }
     }
 }

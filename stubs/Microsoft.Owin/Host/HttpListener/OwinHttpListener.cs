@@ -1,7 +1,8 @@
 // Stand-in for Katana's OwinHttpListener: a System.Net.HttpListener server that hands each request
 // to the app's middleware and writes the buffered response back. maxAccepts accept loops run at
-// once, at most maxRequests requests are processed at once, and a request that finds more than the
-// queue limit already waiting is answered 503.
+// once and hand each request on without waiting for it (a held request, such as a SignalR long poll,
+// keeps no loop), at most maxRequests requests are processed at once, and a request that finds more
+// than the queue limit already waiting is answered 503.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -64,7 +65,7 @@ namespace Microsoft.Owin.Host.HttpListener
                 {
                     return;
                 }
-                await Process(context).ConfigureAwait(false);
+                _ = Process(context);
             }
         }
 
