@@ -21,6 +21,7 @@ namespace Tests
     using IXVEVO.Ralvidor.Connector.Ext.DependencyInjection;
 using IXVEVO.Ralvidor.Connector.Ext.Persist;
     using IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Models;
+    using Microsoft.AspNet.SignalR.Client;
     using Microsoft.AspNet.SignalR.Hubs;
     using Xunit;
 
@@ -301,7 +302,7 @@ using IXVEVO.Ralvidor.Connector.Ext.Persist;
         }
 
         [Fact]
-        public void Announcement_HandsOutAnIdThatTheRelayRoutesAccept()
+        public void Announcement_HandsOutAnIdWithWhichAnAgentConnectsOverHttpAndAnswersTheRelayRoutes()
         {
             new CloudProxyData(ConfigFile.Instance, new LocalNetworkInfo()).AuthorizationKey = Encoding.UTF8.GetBytes("test-authorization-key");
             ConfigFile.Instance.SetConfigItem("EnableDeviceAnnouncement", "True");
@@ -314,12 +315,19 @@ using IXVEVO.Ralvidor.Connector.Ext.Persist;
                 deviceId = (string)Newtonsoft.Json.Linq.JObject.Parse(response.Content.ReadAsStringAsync().Result)["deviceId"];
             }
 
-            var agent = new AgentStandIn { Answer = request => new HttpWorkResponse { WorkItemId = request.WorkItemId, StatusCode = HttpStatusCode.OK, Content = Pack("<ProductConfigDyn/>") } };
-            agent.Hub = (IMainHub)HubConnections.Connect<MainHub>("connection-" + deviceId, agent, new NameValueCollection { { MainHub.SdaIdParameter, deviceId } });
+            // The agent as the agents connect: the SignalR 2 client on the external API, named by its id.
+            string url = fixture.WebUIAddress + "usb/" + deviceId + "/http?resourcePath=DevMgmt/ProductConfigDyn.xml";
+            using (var agent = new HubConnection(fixture.WebApiAddress, "sdaId=" + deviceId))
             using (var client = new HttpClient())
             {
-                Assert.Equal("<ProductConfigDyn/>", client.GetStringAsync(fixture.WebUIAddress + "usb/" + deviceId + "/http?resourcePath=DevMgmt/ProductConfigDyn.xml").Result);
+                var hub = agent.CreateHubProxy("MainHub");
+                hub.On<HttpWorkRequest>("http", request => hub.Invoke("HttpMessageResult", new HttpWorkResponse { WorkItemId = request.WorkItemId, StatusCode = HttpStatusCode.OK, Content = Pack("<ProductConfigDyn>" + request.Path + "</ProductConfigDyn>") }));
+                agent.Start().Wait();
+
+                Assert.Equal("<ProductConfigDyn>/DevMgmt/ProductConfigDyn.xml</ProductConfigDyn>", client.GetStringAsync(url).Result);
                 Assert.Equal(HttpStatusCode.BadRequest, client.GetAsync(fixture.WebUIAddress + "usb/" + deviceId + "0/http?resourcePath=DevMgmt/ProductConfigDyn.xml").Result.StatusCode);
+                agent.Stop();
+                Assert.Equal(HttpStatusCode.Gone, client.GetAsync(url).Result.StatusCode);
             }
         }
 
