@@ -9,7 +9,6 @@ using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;
-using IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient;
 using IXVEVO.NordaVo.ManagementConsole.Client.LicenseManager;
 using IXVEVO.NordaVo.ManagementConsole.ClientService;
 using ManagementServerStandIn;
@@ -40,8 +39,8 @@ namespace Tests
             Server = new ManagementServer(0);
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
             string configFile = Path.Combine(baseDirectory, "ClientService.test.config");
-            // Nothing listens on the duplex address: a connection the client is told to make is tried and fails.
-            File.WriteAllText(configFile, Regex.Replace(File.ReadAllText(Path.Combine(baseDirectory, "ClientService.config")), @"http://127\.0\.0\.1:\d+/(NordaVo\w+Service)", Server.BaseAddress + "$1").Replace("127.0.0.1:8089", "127.0.0.1:" + TestPorts.FreePort()));
+            Server.StartDuplex(0);
+            File.WriteAllText(configFile, Regex.Replace(File.ReadAllText(Path.Combine(baseDirectory, "ClientService.config")), @"http://127\.0\.0\.1:\d+/(NordaVo\w+Service)", Server.BaseAddress + "$1").Replace("http://127.0.0.1:8089/", Server.DuplexAddress));
             Server.Start();
             domain = AppDomain.CreateDomain("ClientService", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = configFile });
             Service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
@@ -156,17 +155,6 @@ namespace Tests
         {
             var config = ConfigurationManager.ConfigurationManagerInstance.ServerConfig;
             return string.Join(" ", config.Scheduler.DaySchedules.Select(d => d.DayId + "@" + d.Time)) + " duplex=" + (config.IsInternalDuplexEnabled || config.IsExternalDuplexEnabled);
-        }
-
-        /// <summary>The instance id in the query of the DuplexClient's hub connection, or null while it has none.</summary>
-        public string DuplexConnection()
-        {
-            return DuplexClientTests.Connection(DuplexClient.DuplexClientInstance)?.QueryString;
-        }
-
-        public void HandOverDuplexMessage(string message)
-        {
-            DuplexClientTests.HandOver(DuplexClient.DuplexClientInstance, message);
         }
 
         public void SendRegistrationKeyToServer(string key)
@@ -287,31 +275,34 @@ namespace Tests
         }
 
         [Fact]
-        public void ServerTaskConfigurationReachesTheClientRestartsTheSchedulesAndTurnsTheDuplexChannel()
+        public void ServerTaskConfigurationReachesTheClientRestartsTheSchedulesAndTurnsTheDuplexChannelThatCarriesCommands()
         {
             string serverConfigFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CONFIG", "ServerConfig.xml");
             string shipped = File.ReadAllText(serverConfigFile);
-            string daily = string.Join(" ", Enumerable.Range(0, 7).Select(d => d + "@03:00"));
-            int restarts = Logged("End::TaskChecker:RestartScheduler"), connects = Logged("Begin::DuplexClient:StartDuplexThread()"), errors = Logged("Exception::Controller:GetTaskConfig()");
+            string daily = string.Join(" ", Enumerable.Range(0, 7).Select(d => d + "@03:00")), guid = Guid.NewGuid().ToString();
+            int restarts = Logged("End::TaskChecker:RestartScheduler"), errors = Logged("Exception::Controller:GetTaskConfig()");
             fixture.Service.EditRegistry("InstanceID", "instance-1");
             fixture.Service.EditRegistry("Registered", "Y");
             try
             {
-                // A daily schedule with duplex on: it is held, saved, the schedules restart and the duplex channel connects.
+                // A daily schedule with duplex on: it is held, saved, the schedules restart and the duplex channel connects to
+                // the server's hub, where a command the server pushes is processed and its status reported.
                 fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = ServerConfigXml("Y") });
                 fixture.Service.PublishProvisioningAndSchedulerStart();
                 Assert.Equal(daily + " duplex=True", fixture.Service.ServerConfig());
                 Assert.Contains("<Day Id=\"6\" DayName=\"Saturday\" Time=\"03:00\" />", File.ReadAllText(serverConfigFile));
-                ClientServiceFixture.WaitFor(() => Logged("End::TaskChecker:RestartScheduler") > restarts && Logged("Begin::DuplexClient:StartDuplexThread()") > connects, 10);
+                ClientServiceFixture.WaitFor(() => Logged("End::TaskChecker:RestartScheduler") > restarts && fixture.Server.DuplexConnections.ContainsKey("instance-1"), 10);
                 Assert.True(Logged("End::TaskChecker:RestartScheduler") > restarts);
-                Assert.True(Logged("Begin::DuplexClient:StartDuplexThread()") > connects);
-                Assert.Equal("instanceid=instance-1", fixture.Service.DuplexConnection());
+                Assert.True(fixture.Server.SendMessage("instance-1", "<NordaVoCommandQueue><Commands><Command Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Name=\"UPDATEAUTHKEY\" Parameters=\"auth-key-9\" /></Commands></NordaVoCommandQueue>"));
+                ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+                Assert.Equal("auth-key-9", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
 
                 // Duplex off: the channel is closed.
                 fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = ServerConfigXml("N") });
                 fixture.Service.PublishProvisioningAndSchedulerStart();
-                ClientServiceFixture.WaitFor(() => fixture.Service.DuplexConnection() == null, 10);
-                Assert.Null(fixture.Service.DuplexConnection());
+                ClientServiceFixture.WaitFor(() => fixture.Server.DuplexConnections.IsEmpty, 10);
+                Assert.True(fixture.Server.DuplexConnections.IsEmpty);
 
                 // A document the client can't read is logged, and the configuration it holds stays.
                 fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = "<ServerConfig><Scheduler>" });
@@ -325,25 +316,6 @@ namespace Tests
                 fixture.Service.EditRegistry("Registered", "N");
                 fixture.Service.EditRegistry("InstanceID", string.Empty);
                 File.WriteAllText(serverConfigFile, shipped);
-            }
-        }
-
-        [Fact]
-        public void CommandTheServerSendsOnTheDuplexChannelIsProcessedAndReported()
-        {
-            string guid = Guid.NewGuid().ToString();
-            fixture.Service.EditRegistry("InstanceID", "instance-1");
-            try
-            {
-                fixture.Service.HandOverDuplexMessage("<NordaVoCommandQueue><Commands><Command Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Name=\"UPDATEAUTHKEY\" Parameters=\"auth-key-9\" /></Commands></NordaVoCommandQueue>");
-
-                ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
-                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
-                Assert.Equal("auth-key-9", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
-            }
-            finally
-            {
-                fixture.Service.EditRegistry("InstanceID", string.Empty);
             }
         }
 

@@ -8,16 +8,24 @@
 // - command statuses, info/error notices and uploaded files are kept;
 // - registration (RegisterClient, RegisterClientInstance, JAMRegisterClient) is recorded and
 //   refused: the stand-in grants no registration;
-// - the task configuration is the one given (GiveTaskConfig), or an empty one.
+// - the task configuration is the one given (GiveTaskConfig), or an empty one;
+// - its duplex host (StartDuplex) serves the hub MgtSMCHub at /signalr: the client connected with an
+//   instance id is kept, and so is what it sends (FromClient); SendMessage(instanceId, text) pushes
+//   SendMessage(text) to it.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml.Linq;
 using IXVEVO.NordaVo.ManagementConsole.Client.Controller.ServiceReference;
+using Microsoft.AspNet.SignalR;
+using Microsoft.Owin.Hosting;
+using Owin;
 
 namespace ManagementServerStandIn
 {
@@ -31,6 +39,7 @@ namespace ManagementServerStandIn
         private readonly object sync = new object();
         private readonly Queue<string> commands = new Queue<string>();
         private ServiceHost host;
+        private IDisposable duplexHost;
         private TaskConfig taskConfig = new TaskConfig();
         private string versions = string.Empty;
 
@@ -43,6 +52,8 @@ namespace ManagementServerStandIn
             Notifications = new List<string>();
             Registrations = new List<string>();
             Uploads = new List<string>();
+            DuplexConnections = new ConcurrentDictionary<string, string>();
+            DuplexMessages = new List<string[]>();
         }
 
         public event Action<string> Received;
@@ -65,6 +76,15 @@ namespace ManagementServerStandIn
         /// <summary>Each upload: file name and the length received.</summary>
         public List<string> Uploads { get; private set; }
 
+        /// <summary>The base address of the duplex host (the client's DuplexUrl; SignalR serves /signalr below it).</summary>
+        public string DuplexAddress { get; private set; }
+
+        /// <summary>The duplex connections open now: instance id, connection id.</summary>
+        public ConcurrentDictionary<string, string> DuplexConnections { get; private set; }
+
+        /// <summary>Each FromClient call: instance id, message.</summary>
+        public List<string[]> DuplexMessages { get; private set; }
+
         public void Start()
         {
             host = new ServiceHost(this);
@@ -73,8 +93,33 @@ namespace ManagementServerStandIn
             host.Open();
         }
 
+        /// <summary>Serves the hub MgtSMCHub on the port given (0: a free one), one duplex host per process.</summary>
+        public void StartDuplex(int port)
+        {
+            MgtSMCHub.Server = this;
+            DuplexAddress = "http://127.0.0.1:" + (port == 0 ? FreePort() : port) + "/";
+            var options = new StartOptions();
+            options.Urls.Add(DuplexAddress);
+            duplexHost = WebApp.Start(options, app => app.MapSignalR());
+        }
+
+        /// <summary>Pushes SendMessage(text) to the client connected with the instance id; false when none is.</summary>
+        public bool SendMessage(string instanceId, string text)
+        {
+            string connectionId;
+            if (!DuplexConnections.TryGetValue(instanceId, out connectionId))
+            {
+                return false;
+            }
+
+            GlobalHost.ConnectionManager.GetHubContext<MgtSMCHub>().Clients.Client(connectionId).SendMessage(text);
+            Tell("SendMessage to " + instanceId);
+            return true;
+        }
+
         public void Dispose()
         {
+            duplexHost?.Dispose();
             if (host != null)
             {
                 try
@@ -208,6 +253,31 @@ namespace ManagementServerStandIn
 
             Tell("UploadFile " + request.FileName);
             return new UploadFileResponse();
+        }
+
+        internal void DuplexConnected(string instanceId, string connectionId)
+        {
+            DuplexConnections[instanceId ?? string.Empty] = connectionId;
+            Tell("Duplex connection from " + instanceId);
+        }
+
+        internal void DuplexDisconnected(string connectionId)
+        {
+            string instanceId = DuplexConnections.FirstOrDefault(c => c.Value == connectionId).Key;
+            if (instanceId != null && DuplexConnections.TryRemove(instanceId, out connectionId))
+            {
+                Tell("Duplex connection of " + instanceId + " closed");
+            }
+        }
+
+        internal void FromClient(string instanceId, string message)
+        {
+            lock (sync)
+            {
+                DuplexMessages.Add(new[] { instanceId, message });
+            }
+
+            Tell("FromClient " + instanceId + ": " + message);
         }
 
         private RegistrationStatus Refuse(string registrationKey)
