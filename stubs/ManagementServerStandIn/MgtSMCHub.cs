@@ -22,6 +22,12 @@ namespace ManagementServerStandIn
             return base.OnConnected();
         }
 
+        public override Task OnReconnected()
+        {
+            Server.DuplexConnected(Context.QueryString["instanceid"], Context.ConnectionId);
+            return base.OnReconnected();
+        }
+
         public override Task OnDisconnected(bool stopCalled)
         {
             Server.DuplexDisconnected(Context.ConnectionId);
