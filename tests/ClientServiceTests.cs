@@ -280,8 +280,7 @@ namespace Tests
             string serverConfigFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CONFIG", "ServerConfig.xml");
             string shipped = File.ReadAllText(serverConfigFile);
             string daily = string.Join(" ", Enumerable.Range(0, 7).Select(d => d + "@03:00")), guid = Guid.NewGuid().ToString();
-            // A restart counts by its Begin or End line: the log stand-in may lose a line two threads append at once.
-            int restarts = Logged("::TaskChecker:RestartScheduler("), errors = Logged("Exception::Controller:GetTaskConfig()");
+            int restarts = Logged("End::TaskChecker:RestartScheduler"), errors = Logged("Exception::Controller:GetTaskConfig()");
             fixture.Service.EditRegistry("InstanceID", "instance-1");
             fixture.Service.EditRegistry("Registered", "Y");
             try
@@ -292,8 +291,8 @@ namespace Tests
                 fixture.Service.PublishProvisioningAndSchedulerStart();
                 Assert.Equal(daily + " duplex=True", fixture.Service.ServerConfig());
                 Assert.Contains("<Day Id=\"6\" DayName=\"Saturday\" Time=\"03:00\" />", File.ReadAllText(serverConfigFile));
-                ClientServiceFixture.WaitFor(() => Logged("::TaskChecker:RestartScheduler(") > restarts && fixture.Server.DuplexConnections.ContainsKey("instance-1"), 10);
-                Assert.True(Logged("::TaskChecker:RestartScheduler(") > restarts);
+                ClientServiceFixture.WaitFor(() => Logged("End::TaskChecker:RestartScheduler") > restarts && fixture.Server.DuplexConnections.ContainsKey("instance-1"), 10);
+                Assert.True(Logged("End::TaskChecker:RestartScheduler") > restarts);
                 Assert.True(fixture.Server.SendMessage("instance-1", "<NordaVoCommandQueue><Commands><Command Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Name=\"UPDATEAUTHKEY\" Parameters=\"auth-key-9\" /></Commands></NordaVoCommandQueue>"));
                 ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
                 Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));

@@ -1,6 +1,6 @@
 // Stand-in for Enterprise Library's Logging.TraceListeners.FlatFileTraceListener: appends each
 // entry, formatted and between the header and footer lines, to a file (relative to the
-// application's folder).
+// application's folder). Writes are serialized in the process, so entries of threads logging at once all land.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -10,6 +10,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.TraceListeners
 {
     public class FlatFileTraceListener : TraceListener
     {
+        private static readonly object FileLock = new object();
         private readonly string fileName;
         private readonly string header;
         private readonly string footer;
@@ -27,15 +28,18 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.TraceListeners
         public override void TraceData(TraceEventCache eventCache, string source, TraceEventType eventType, int id, object data)
         {
             var entry = data as LogEntry;
-            if (!string.IsNullOrEmpty(header))
+            lock (FileLock)
             {
-                WriteLine(header);
-            }
+                if (!string.IsNullOrEmpty(header))
+                {
+                    WriteLine(header);
+                }
 
-            WriteLine(entry != null && Formatter != null ? Formatter.Format(entry) : (entry != null ? entry.Message : data?.ToString()));
-            if (!string.IsNullOrEmpty(footer))
-            {
-                WriteLine(footer);
+                WriteLine(entry != null && Formatter != null ? Formatter.Format(entry) : (entry != null ? entry.Message : data?.ToString()));
+                if (!string.IsNullOrEmpty(footer))
+                {
+                    WriteLine(footer);
+                }
             }
         }
 
@@ -47,7 +51,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.TraceListeners
                 Directory.CreateDirectory(folder);
             }
 
-            File.AppendAllText(fileName, message);
+            lock (FileLock)
+            {
+                File.AppendAllText(fileName, message);
+            }
         }
 
         public override void WriteLine(string message)
