@@ -347,6 +347,93 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void HeartbeatCommandSendsAHeartbeatAtOnceAndTheCommandBehindItRuns()
+        {
+            string heartbeat = Guid.NewGuid().ToString(), next = Guid.NewGuid().ToString();
+            fixture.Server.GiveCommands(CommandXml(heartbeat, "HEARTBEAT", string.Empty));
+            fixture.Server.GiveCommands(CommandXml(next, "UPDATEAUTHKEY", "auth-key-8"));
+            int heartbeats = fixture.Server.Heartbeats.Count;
+
+            fixture.Service.PublishCommandUpdater();
+
+            // The HEARTBEAT command's own heartbeat brings the command behind it.
+            ClientServiceFixture.WaitFor(() => HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 60);
+            Assert.True(HasStatus(heartbeat, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            Assert.True(HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            Assert.True(fixture.Server.Heartbeats.Count >= heartbeats + 2);
+        }
+
+        [Fact]
+        public void CommandThatReportsNothingIsEndedAtItsTimeOutAndTheQueueGoesOn()
+        {
+            string library = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandLibrary.xml");
+            string shipped = File.ReadAllText(library);
+            string jam = Guid.NewGuid().ToString(), next = Guid.NewGuid().ToString();
+            try
+            {
+                File.WriteAllText(library, Regex.Replace(shipped, "(UPDATEJAMCONFIG\"[^>]*CommandProcessingTimeOutInSeconds=\")\\d+", "${1}1"));
+                fixture.Server.GiveCommands(CommandXml(jam, "UPDATEJAMCONFIG", "jam-config"));
+                fixture.Service.PublishCommandUpdater();
+                ClientServiceFixture.WaitFor(() => HasStatus(jam, UpdateCommandStatusPayload.PayLoadCommandStatus.CommandAccepted), 20);
+                Thread.Sleep(3000);
+
+                fixture.Server.GiveCommands(CommandXml(next, "UPDATEAUTHKEY", "auth-key-6"));
+                fixture.Service.PublishCommandUpdater();
+
+                ClientServiceFixture.WaitFor(() => HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+                Assert.True(HasStatus(jam, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessTimedOut));
+                Assert.True(HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            }
+            finally
+            {
+                File.WriteAllText(library, shipped);
+            }
+        }
+
+        [Fact]
+        public void CommandThatWaitedForTheUserWhenTheServiceStoppedIsRepickedAtTheNextStart()
+        {
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory, guid = Guid.NewGuid().ToString();
+            string config = Path.Combine(baseDirectory, "ClientService.test.config"), waiting = Path.Combine(baseDirectory, "ClientService.waiting.config");
+            string queue = Path.Combine(baseDirectory, "COMMANDLIBRARY", "CommandQueue.xml");
+            File.Delete(queue);
+            File.WriteAllText(waiting, File.ReadAllText(config).Replace("\"PopupWaiTimeInSeconds\" value=\"1\"", "\"PopupWaiTimeInSeconds\" value=\"60\""));
+            AppDomain first = AppDomain.CreateDomain("Stopped", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = waiting }), second = null;
+            try
+            {
+                // The first start waits a minute for the users' answer; it is stopped meanwhile.
+                var service = (ServiceDomain)first.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+                service.Start();
+                fixture.Server.GiveCommands(CommandXml(guid, "UPDATEAUTHKEY", "auth-key-5"));
+                service.PublishCommandUpdater();
+                ClientServiceFixture.WaitFor(() => Regex.IsMatch(File.ReadAllText(queue), "Guid=\"" + guid + "\"[^>]*Status=\"1\""), 20);
+                AppDomain.Unload(first);
+                first = null;
+                Assert.Matches("Guid=\"" + guid + "\"[^>]*Status=\"1\"", File.ReadAllText(queue));
+
+                second = AppDomain.CreateDomain("Restarted", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = config });
+                ((ServiceDomain)second.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName)).Start();
+
+                ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.Repicked));
+                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+                Assert.Equal("auth-key-5", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
+            }
+            finally
+            {
+                foreach (AppDomain domain in new[] { first, second }.Where(d => d != null))
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
+        private static string CommandXml(string guid, string name, string parameters)
+        {
+            return "<NordaVoCommandQueue><Commands><Command Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Name=\"" + name + "\" Parameters=\"" + parameters + "\" /></Commands></NordaVoCommandQueue>";
+        }
+
         private static string ServerConfigXml(string duplex)
         {
             return "<ServerConfig><UnRegistered>N</UnRegistered><IsAutoUpdateRequired>N</IsAutoUpdateRequired><MaximumDownloadCount>3</MaximumDownloadCount>"

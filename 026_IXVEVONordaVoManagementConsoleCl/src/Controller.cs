@@ -26,6 +26,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
     ///   goes to the ConfigurationManager as SendServerConfig, and a change of the duplex flags to the
     ///   DuplexClient as DuplexConnect or DuplexDisConnect;
     /// - StartScheduler (Heartbeat timer): ReStartScheduler, for the TaskChecker;
+    /// - a server command's HeartBeat (= CommandUpdater) or UserLoggedIn (= ProvisioningUpdater, then
+    ///   ReStartScheduler): the same work, and the command's status for its Guid;
     /// - HPMessage (a server message on the duplex channel, command XML): the command queue, as
     ///   NotifyCommandInQueueToUser.
     /// </summary>
@@ -119,6 +121,18 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
             NotificationManager.NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = what, StringValue = value });
         }
 
+        /// <summary>
+        /// The status of the server command a payload came from (its Guid; none for the timer's):
+        /// completed, or failed with the reason.
+        /// </summary>
+        private static void ReportStatus(StringValuePayload payload, Exception error)
+        {
+            if (!string.IsNullOrEmpty(payload.CommandInterpreterGuid))
+            {
+                NotificationManager.NotificationManager.NotificationManagerInstance.Publish(new UpdateCommandStatusPayload { Guid = payload.CommandInterpreterGuid, CommandStatus = error == null ? UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted : UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessFailed, Message = error == null ? "Process Completed" : error.Message });
+            }
+        }
+
         private static void Close(ICommunicationObject client)
         {
             if (client.State == CommunicationState.Faulted)
@@ -162,11 +176,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     }
                 }
 
+                ReportStatus(payload, null);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:SendHeartbeat()");
             }
             catch (Exception ex)
             {
                 client?.Abort();
+                ReportStatus(payload, ex);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Exception::Controller:SendHeartbeat():" + ex.Message);
                 NordaVoExceptionAndLogger.HandleException(ex, NordaVoExceptionPolicy.LogAndNotify);
             }
@@ -195,11 +211,18 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
                     Publish(duplex ? StringValuePayloadEnum.DuplexDisConnect : StringValuePayloadEnum.DuplexConnect, string.Empty);
                 }
 
+                if (!string.IsNullOrEmpty(payload.CommandInterpreterGuid))
+                {
+                    Publish(StringValuePayloadEnum.ReStartScheduler, "TASKCHECK");
+                }
+
+                ReportStatus(payload, null);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::Controller:GetTaskConfig()");
             }
             catch (Exception ex)
             {
                 client?.Abort();
+                ReportStatus(payload, ex);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Exception::Controller:GetTaskConfig():" + ex.Message);
                 NordaVoExceptionAndLogger.HandleException(ex, NordaVoExceptionPolicy.LogAndNotify);
             }

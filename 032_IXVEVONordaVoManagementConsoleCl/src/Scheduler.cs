@@ -18,6 +18,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
         /// the finished construction.
         /// </summary>
         private static volatile Scheduler instance;
+        // Held here: its ReStartScheduler subscription is weak, and a TASKCHECK or heartbeat tick restarts it.
+        private TaskChecker taskChecker;
         private EverydayScheduler everydayscheduler;
         private WeeklyScheduler weeklyscheduler;
 
@@ -31,7 +33,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, $"Begin::Scheduler::Scheduler()");
                 // Construction order: TaskChecker, Heartbeat, then the everyday and weekly
                 // schedulers.
-                TaskChecker taskChecker = new TaskChecker();
+                taskChecker = new TaskChecker();
                 
                 // Heartbeat starts its timer in its constructor, so a very short interval could
                 // tick before the later schedulers subscribe.

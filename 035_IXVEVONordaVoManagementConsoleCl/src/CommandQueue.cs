@@ -51,6 +51,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 NotificationManager.NotificationManagerInstance.Subscribe<StringValuePayload>(this.AddCommands, ThreadOption.PublisherThread, true, i => i != null && i.StringPayloadEnum == StringValuePayloadEnum.NotifyCommandInQueueToUser);
                 NotificationManager.NotificationManagerInstance.Subscribe<UpdateCommandStatusPayload>(this.UpdateStatus, ThreadOption.PublisherThread, true, i => i != null);
                 CommandInterpreter interpreter = CommandInterpreter.CommandInterpreterInstance;
+                // Its constructor re-picks the aborted command for the interpreter.
+                InterpreterUtility utility = InterpreterUtility.InterpreterUtilityInstance;
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::CommandQueue:CommandQueue()");
             }
             catch (Exception ex)
@@ -182,11 +184,24 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
 
         /// <summary>
         /// Sends the oldest queued command to the interpreter for the user's action, unless a
-        /// command is still waiting for the user or running.
+        /// command is still waiting for the user or running; a running one past its library
+        /// time-out is ended as timed out first.
         /// </summary>
         private void SendNextCommand()
         {
             XElement next;
+            lock (queueSync)
+            {
+                next = XmlDocCommandQueue.Descendants("Command").FirstOrDefault(c => (string)c.Attribute("Status") == ((int)CommandStatus.InProcess).ToString()
+                    && InterpreterUtility.InterpreterUtilityInstance.IsCommandProcessingTimedOut((string)c.Attribute("Name"), (DateTime)c.Attribute("ProcessStartUTCTime")));
+            }
+
+            if (next != null)
+            {
+                NotificationManager.NotificationManagerInstance.Publish(new UpdateCommandStatusPayload { Guid = (string)next.Attribute("Guid"), CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessTimedOut, Message = "Command processing timed out." });
+                return;
+            }
+
             lock (queueSync)
             {
                 var commands = XmlDocCommandQueue.Descendants("Command").ToList();

@@ -232,8 +232,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         break;
                     case "UPDATEJAMCONFIG":
                         {
-                            // An empty parameter publishes nothing and sends no status, so the
-                            // server receives no reply for this command.
+                            // An empty parameter publishes nothing and sends no status; the
+                            // command queue ends it at its time-out.
                             if (!string.IsNullOrEmpty(cmdParameterValue.Trim()))
                             {
                                 StringValuePayload stringPayload = new StringValuePayload();

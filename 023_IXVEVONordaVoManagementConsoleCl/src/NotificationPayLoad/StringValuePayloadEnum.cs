@@ -70,7 +70,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
         DuplexConnect,
         DuplexDisConnect,
         HPMessage,
-        HeartBeat,
         InitializeEverydayScheduler,
         InitializeHeartbeat,
         InstallationAlreadyInProgress,
@@ -90,7 +89,6 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
         RebootSystem,
         RebootSystemPostInstall,
         RefreshContractMenu,
-        Repicked,
         STARTJAMSETTINGWIZARD,
         STARTJAVAAPP,
         SendCommandForUserAction,
@@ -101,13 +99,19 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad
         UpdatePackPath,
         UpdateXmlDownloadPayload,
         UploadFile,
-        UserLoggedIn,
-        VersionInfoObject,
         WaitingTimeofInstallation,
         // Heartbeat listens under this name for what ConfigManager publishes as InitializeHeartbeat.
         StartHeartbeat = InitializeHeartbeat,
         // WeeklyScheduler (once the monthly scheduler) starts under this name on what Heartbeat
         // publishes as StartMonthlyScheduler when the month changes.
-        WeeklyScheduler = StartMonthlyScheduler
+        WeeklyScheduler = StartMonthlyScheduler,
+        // A server HEARTBEAT command (NotificationCommands) sends the heartbeat as the timer's CommandUpdater does.
+        HeartBeat = CommandUpdater,
+        // A server TASKCHECK command (NotificationCommands) asks for the task configuration as the timer's ProvisioningUpdater does.
+        UserLoggedIn = ProvisioningUpdater,
+        // InterpreterUtility re-picks an aborted command under this name; the CommandInterpreter takes it as SendCommandForUserAction.
+        Repicked = SendCommandForUserAction,
+        // Executer listens under this name for what Downloader publishes as InstallationAlreadyInProgress.
+        VersionInfoObject = InstallationAlreadyInProgress
     }
 }
