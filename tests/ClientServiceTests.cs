@@ -394,39 +394,33 @@ namespace Tests
         [Fact]
         public void CommandThatWaitedForTheUserWhenTheServiceStoppedIsRepickedAtTheNextStart()
         {
-            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory, guid = Guid.NewGuid().ToString();
-            string config = Path.Combine(baseDirectory, "ClientService.test.config"), waiting = Path.Combine(baseDirectory, "ClientService.waiting.config");
-            string queue = Path.Combine(baseDirectory, "COMMANDLIBRARY", "CommandQueue.xml");
+            string guid = Guid.NewGuid().ToString(), queue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandQueue.xml");
             File.Delete(queue);
-            File.WriteAllText(waiting, File.ReadAllText(config).Replace("\"PopupWaiTimeInSeconds\" value=\"1\"", "\"PopupWaiTimeInSeconds\" value=\"60\""));
-            AppDomain first = AppDomain.CreateDomain("Stopped", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = waiting }), second = null;
-            try
-            {
-                // The first start waits a minute for the users' answer; it is stopped meanwhile.
-                var service = (ServiceDomain)first.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
-                service.Start();
-                fixture.Server.GiveCommands(CommandXml(guid, "UPDATEAUTHKEY", "auth-key-5"));
-                service.PublishCommandUpdater();
-                ClientServiceFixture.WaitFor(() => Regex.IsMatch(File.ReadAllText(queue), "Guid=\"" + guid + "\"[^>]*Status=\"1\""), 20);
-                AppDomain.Unload(first);
-                first = null;
-                Assert.Matches("Guid=\"" + guid + "\"[^>]*Status=\"1\"", File.ReadAllText(queue));
+            // The first start waits a day for the users' answer and is left so, with the queue as a stop leaves it
+            // (unloading its domain may crash Mono's test host).
+            ServiceDomain stopped = StartAgain(86400);
+            fixture.Server.GiveCommands(CommandXml(guid, "UPDATEAUTHKEY", "auth-key-5"));
+            stopped.PublishCommandUpdater();
+            ClientServiceFixture.WaitFor(() => Regex.IsMatch(File.ReadAllText(queue), "Guid=\"" + guid + "\"[^>]*Status=\"1\""), 20);
+            Assert.Matches("Guid=\"" + guid + "\"[^>]*Status=\"1\"", File.ReadAllText(queue));
 
-                second = AppDomain.CreateDomain("Restarted", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = config });
-                ((ServiceDomain)second.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName)).Start();
+            StartAgain(1);
 
-                ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
-                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.Repicked));
-                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
-                Assert.Equal("auth-key-5", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
-            }
-            finally
-            {
-                foreach (AppDomain domain in new[] { first, second }.Where(d => d != null))
-                {
-                    AppDomain.Unload(domain);
-                }
-            }
+            ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+            Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.Repicked));
+            Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            Assert.Equal("auth-key-5", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
+        }
+
+        /// <summary>The client service started once more, in a domain of its own, waiting the given seconds for the users' answer.</summary>
+        private static ServiceDomain StartAgain(int waitSeconds)
+        {
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory, config = Path.Combine(baseDirectory, "ClientService.wait" + waitSeconds + ".config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(baseDirectory, "ClientService.test.config")).Replace("\"PopupWaiTimeInSeconds\" value=\"1\"", "\"PopupWaiTimeInSeconds\" value=\"" + waitSeconds + "\""));
+            AppDomain domain = AppDomain.CreateDomain("ClientService" + waitSeconds, null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = config });
+            var service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+            service.Start();
+            return service;
         }
 
         private static string CommandXml(string guid, string name, string parameters)
