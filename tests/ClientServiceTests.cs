@@ -319,6 +319,87 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void HeartbeatCommandSendsAHeartbeatAtOnceAndTheCommandBehindItRuns()
+        {
+            string heartbeat = Guid.NewGuid().ToString(), next = Guid.NewGuid().ToString();
+            fixture.Server.GiveCommands(CommandXml(heartbeat, "HEARTBEAT", string.Empty));
+            fixture.Server.GiveCommands(CommandXml(next, "UPDATEAUTHKEY", "auth-key-8"));
+            int heartbeats = fixture.Server.Heartbeats.Count;
+
+            fixture.Service.PublishCommandUpdater();
+
+            // The HEARTBEAT command's own heartbeat brings the command behind it.
+            ClientServiceFixture.WaitFor(() => HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 60);
+            Assert.True(HasStatus(heartbeat, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            Assert.True(HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            Assert.True(fixture.Server.Heartbeats.Count >= heartbeats + 2);
+        }
+
+        [Fact]
+        public void CommandThatReportsNothingIsEndedAtItsTimeOutAndTheQueueGoesOn()
+        {
+            string library = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandLibrary.xml");
+            string shipped = File.ReadAllText(library);
+            string jam = Guid.NewGuid().ToString(), next = Guid.NewGuid().ToString();
+            try
+            {
+                File.WriteAllText(library, Regex.Replace(shipped, "(UPDATEJAMCONFIG\"[^>]*CommandProcessingTimeOutInSeconds=\")\\d+", "${1}1"));
+                fixture.Server.GiveCommands(CommandXml(jam, "UPDATEJAMCONFIG", "jam-config"));
+                fixture.Service.PublishCommandUpdater();
+                ClientServiceFixture.WaitFor(() => HasStatus(jam, UpdateCommandStatusPayload.PayLoadCommandStatus.CommandAccepted), 20);
+                Thread.Sleep(3000);
+
+                fixture.Server.GiveCommands(CommandXml(next, "UPDATEAUTHKEY", "auth-key-6"));
+                fixture.Service.PublishCommandUpdater();
+
+                ClientServiceFixture.WaitFor(() => HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+                Assert.True(HasStatus(jam, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessTimedOut));
+                Assert.True(HasStatus(next, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            }
+            finally
+            {
+                File.WriteAllText(library, shipped);
+            }
+        }
+
+        [Fact]
+        public void CommandThatWaitedForTheUserWhenTheServiceStoppedIsRepickedAtTheNextStart()
+        {
+            string guid = Guid.NewGuid().ToString(), queue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandQueue.xml");
+            File.Delete(queue);
+            // The first start waits a day for the users' answer and is left so, with the queue as a stop leaves it
+            // (unloading its domain may crash Mono's test host).
+            ServiceDomain stopped = StartAgain(86400);
+            fixture.Server.GiveCommands(CommandXml(guid, "UPDATEAUTHKEY", "auth-key-5"));
+            stopped.PublishCommandUpdater();
+            ClientServiceFixture.WaitFor(() => Regex.IsMatch(File.ReadAllText(queue), "Guid=\"" + guid + "\"[^>]*Status=\"1\""), 20);
+            Assert.Matches("Guid=\"" + guid + "\"[^>]*Status=\"1\"", File.ReadAllText(queue));
+
+            StartAgain(1);
+
+            ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted), 40);
+            Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.Repicked));
+            Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
+            Assert.Equal("auth-key-5", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
+        }
+
+        /// <summary>The client service started once more, in a domain of its own, waiting the given seconds for the users' answer.</summary>
+        private static ServiceDomain StartAgain(int waitSeconds)
+        {
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory, config = Path.Combine(baseDirectory, "ClientService.wait" + waitSeconds + ".config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(baseDirectory, "ClientService.test.config")).Replace("\"PopupWaiTimeInSeconds\" value=\"1\"", "\"PopupWaiTimeInSeconds\" value=\"" + waitSeconds + "\""));
+            AppDomain domain = AppDomain.CreateDomain("ClientService" + waitSeconds, null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = config });
+            var service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+            service.Start();
+            return service;
+        }
+
+        private static string CommandXml(string guid, string name, string parameters)
+        {
+            return "<NordaVoCommandQueue><Commands><Command Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Name=\"" + name + "\" Parameters=\"" + parameters + "\" /></Commands></NordaVoCommandQueue>";
+        }
+
         private static string ServerConfigXml(string duplex)
         {
             return "<ServerConfig><UnRegistered>N</UnRegistered><IsAutoUpdateRequired>N</IsAutoUpdateRequired><MaximumDownloadCount>3</MaximumDownloadCount>"
