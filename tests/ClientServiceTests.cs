@@ -88,9 +88,19 @@ namespace Tests
 
         public static string RegistryValue(string name)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryPath))
+            // Mono keeps a key's values in a file that a write in another domain truncates and writes again: a read at that
+            // moment finds the key empty (it never is here, ResetClient seeds it), and reads again.
+            for (int attempt = 0; ; attempt++)
             {
-                return (string)key.GetValue(name);
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryPath))
+                {
+                    if (key.ValueCount > 0 || attempt == 50)
+                    {
+                        return (string)key.GetValue(name);
+                    }
+                }
+
+                Thread.Sleep(20);
             }
         }
 
@@ -388,7 +398,9 @@ namespace Tests
         private static ServiceDomain StartAgain(int waitSeconds)
         {
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory, config = Path.Combine(baseDirectory, "ClientService.wait" + waitSeconds + ".config");
-            File.WriteAllText(config, File.ReadAllText(Path.Combine(baseDirectory, "ClientService.test.config")).Replace("\"PopupWaiTimeInSeconds\" value=\"1\"", "\"PopupWaiTimeInSeconds\" value=\"" + waitSeconds + "\""));
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(baseDirectory, "ClientService.test.config")).Replace("\"PopupWaiTimeInSeconds\" value=\"1\"", "\"PopupWaiTimeInSeconds\" value=\"" + waitSeconds + "\"")
+                // The trial's clock of this start stays still: it would rewrite the key every second beside the fixture's service.
+                .Replace("\"LicenseManagerClockInterval\" value=\"1000\"", "\"LicenseManagerClockInterval\" value=\"86400000\""));
             AppDomain domain = AppDomain.CreateDomain("ClientService" + waitSeconds, null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = config });
             var service = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
             service.Start();

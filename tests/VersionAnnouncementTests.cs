@@ -102,7 +102,7 @@ namespace Tests
             Assert.Equal(new[] { "/Pack.exe" }, host.Requests);
             Assert.Equal(File.ReadAllBytes(Path.Combine(Base, "SERVED", "Pack.exe")), File.ReadAllBytes(Path.Combine(Base, "DOWNLOADS", "Pack.exe")));
             Assert.True(state[1] == VersionExecutionStatus.Completed.ToString(), string.Join(" ", state));
-            Assert.Equal("N", (string)Registry.LocalMachine.OpenSubKey(RegistryPath).GetValue("Registered"));
+            Assert.Equal("N", ClientServiceFixture.RegistryValue("Registered"));
         }
     }
 
