@@ -324,6 +324,7 @@ namespace MPSBilling
                 }
                 catch (DeviceQueryException)
                 {
+                    multiple = false;
                 }
             } while (multiple);
 
@@ -435,6 +436,7 @@ namespace MPSBilling
                 }
                 catch (DeviceQueryException)
                 {
+                    multiple = false;
                 }
             } while (multiple);
 
@@ -623,6 +625,7 @@ namespace MPSBilling
                 }
                 catch (DeviceQueryException)
                 {
+                    multiple = false;
                 }
             } while (multiple);
             return returnValue;
