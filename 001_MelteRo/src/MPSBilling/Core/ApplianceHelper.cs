@@ -52,6 +52,12 @@ namespace MPSBilling.Core
 			}
 
 			XmlElement root = doc.DocumentElement;
+			if (null == root)
+			{
+				root = doc.CreateElement(ApplianceDefs.kUSAGE_COLLECTION);
+				doc.AppendChild(root);
+				rootNode = root;
+			}
 			XmlElement resultElementForUsageCollection = AddApplianceNodes(root, appSerialNum, doc);
 
 			// add CustomerPin element
