@@ -16,9 +16,9 @@ namespace MPSBilling
             get
             {
                 XmlDocument objXDoc = Document;
-                XmlNode node = objXDoc.FirstChild;
-                // The root is created lazily, only when the document has no children at all. Any
-                // existing first child is returned as is, even if it is a declaration.
+                XmlNode node = objXDoc.DocumentElement;
+                // The root is created lazily, only when the document has no document element. An
+                // existing document element is returned as is, skipping any declaration before it.
                 if (node == null)
                 {
                     XmlDeclaration decl = objXDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
