@@ -262,7 +262,7 @@ namespace MPSBilling.Protocols
                 Port = 443,
                 Scheme = Uri.UriSchemeHttps,
                 GetOperation = XmlRestOperationType.Read,
-                DeviceCredentials = new NetLibDeviceCredentials(),
+                DeviceCredentials = Credentials ?? new NetLibDeviceCredentials(),
                 Verify = false
             };
 
