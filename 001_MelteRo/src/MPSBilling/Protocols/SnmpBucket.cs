@@ -45,8 +45,8 @@ namespace MPSBilling.Protocols
 
 
         /// <summary>
-        /// Writes the usage section under a new result element and attaches it to assetElement only
-        /// if every step succeeds. Errors are recorded in the result element, and the SNMP session
+        /// Writes the usage section under a new result element and attaches it to assetElement
+        /// unless the asset elements could not be built. Errors are recorded in the result element, and the SNMP session
         /// is closed in every case.
         /// </summary>
         private void getSNMP_Usage(UsageDeviceAccess deviceAccess, XmlDocument results, XmlElement assetElement, IDevice device)
@@ -76,13 +76,14 @@ namespace MPSBilling.Protocols
 
                     // Appended only after every section was generated. If any step throws, this
                     // line is skipped and the error element is written into resultElement, which
-                    // then is not attached to the asset here.
+                    // the catch blocks then attach to the asset.
                     assetElement.AppendChild(resultElement);
                 }
                 catch (UsageCollectionException e)
                 {
                     EapMPSBillingLog.Error("UsageCollector - getSNMP_Usage Unexpected error:  " + e.Message);
                     this._applianceHelper.AddAssetErrorElement(resultElement, e.Code, e.Verbage, results);
+                    assetElement.AppendChild(resultElement);
                 }
                 catch (Exception e)
                 {
@@ -91,6 +92,7 @@ namespace MPSBilling.Protocols
                     // The verbage holds the exception text plus its stack trace, so the report can
                     // show where the failure happened.
                     this._applianceHelper.AddAssetErrorElement(resultElement, errorCodeStr, "Exception: " + e + " STACK-TRACE: " + e.StackTrace, results);
+                    assetElement.AppendChild(resultElement);
                 }
             }
             finally
