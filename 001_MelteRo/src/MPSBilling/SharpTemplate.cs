@@ -47,7 +47,7 @@ namespace MPSBilling
 		protected static readonly int KCounterTypeDocument = 4;
 		
 		// HRDeviceDescr index
-		private static readonly Dictionary<string, int> HrDeviceMap = new Dictionary<string, int>();
+		private readonly Dictionary<string, int> HrDeviceMap = new Dictionary<string, int>();
 		
 		// constructor 
 		protected SharpTemplate(EapNetworkLib.NetLibDeviceCredentials credentials,
