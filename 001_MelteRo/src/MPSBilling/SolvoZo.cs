@@ -328,6 +328,8 @@ namespace MPSBilling
 
             for (Int32 row = 0; row < oidArray.Length; row++)
             {
+                simplexCount = null;
+                duplexCountValue = 0;
                 TrackedInfo pageCounts = CreatePageCounts(
                                 ApplianceDefs.kATTR_PRINT,
                                 ApplianceDefs.kATTR_ALL,
@@ -655,7 +657,7 @@ namespace MPSBilling
             try
             {
                 strTemp = QueryFloatObject(oidToQuery, false, debugInfo);
-                if (countType.Equals(ApplianceDefs.kDUPLEXCOUNT_ELEMENT) && ImpressionBasedDuplexCountsAreEnabled())
+                if (countType.Equals(ApplianceDefs.kDUPLEXUNIT_ELEMENT) && ImpressionBasedDuplexCountsAreEnabled())
                 {
                     strTemp = ((Single.Parse(strTemp, CultureInfo.InvariantCulture)) * 2).ToString(CultureInfo.InvariantCulture);
                 }
@@ -2285,10 +2287,11 @@ namespace MPSBilling
 
                             if (alertGroup.Equals(SnmpDefs.kALERT_TONER_GROUP_11))
                             {
-                                // LastIndexOf with start index 10 searches backward from position
-                                // 10, so only the first eleven characters of the description are
-                                // examined for the colour letter.
-                                if (-1 != alertDescription.LastIndexOf("C", 10))
+                                // LastIndexOf searches backward from position 10, or from the
+                                // last character of a shorter description, so only the first
+                                // eleven characters are examined for the colour letter.
+                                Int32 colorSearchStart = Math.Min(10, alertDescription.Length - 1);
+                                if (-1 != alertDescription.LastIndexOf("C", colorSearchStart))
                                 {
                                   if (alertCode.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                   {
@@ -2299,7 +2302,7 @@ namespace MPSBilling
                                     color_cyan_out = true;
                                   }
                                 }
-                                if (-1 != alertDescription.LastIndexOf("Y", 10))
+                                if (-1 != alertDescription.LastIndexOf("Y", colorSearchStart))
                                 {
                                   if (alertCode.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                   {
@@ -2310,7 +2313,7 @@ namespace MPSBilling
                                     color_yellow_out = true;
                                   }
                                 }
-                                if (-1 != alertDescription.LastIndexOf("M", 10))
+                                if (-1 != alertDescription.LastIndexOf("M", colorSearchStart))
                                 {
                                   if (alertCode.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                   {
@@ -2321,7 +2324,7 @@ namespace MPSBilling
                                     color_magenta_out = true;
                                   }
                                 }
-                                if (-1 != alertDescription.LastIndexOf("K", 10))
+                                if (-1 != alertDescription.LastIndexOf("K", colorSearchStart))
                                 {
                                   if (alertCode.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                   {
@@ -2716,19 +2719,20 @@ namespace MPSBilling
                                 // than one colour low.
                                 if (alertDescription.Substring(0).StartsWith("T"))
                                 {
-                                    if (-1 != alertDescription.LastIndexOf("C", 10))
+                                    Int32 colorSearchStart = Math.Min(10, alertDescription.Length - 1);
+                                    if (-1 != alertDescription.LastIndexOf("C", colorSearchStart))
                                     {
                                         color_cyan_low = true;
                                     }
-                                    if (-1 != alertDescription.LastIndexOf("Y", 10))
+                                    if (-1 != alertDescription.LastIndexOf("Y", colorSearchStart))
                                     {
                                         color_yellow_low = true;
                                     }
-                                    if (-1 != alertDescription.LastIndexOf("M", 10))
+                                    if (-1 != alertDescription.LastIndexOf("M", colorSearchStart))
                                     {
                                         color_magenta_low = true;
                                     }
-                                    if (-1 != alertDescription.LastIndexOf("K", 10))
+                                    if (-1 != alertDescription.LastIndexOf("K", colorSearchStart))
                                     {
                                         color_black_low = true;
                                     }
