@@ -313,7 +313,7 @@ namespace McoCommonLib.MCObjectModel
             // than null when the definition has no children.
             var complexList = new List<Mco>() as IList;// object to return
 
-            if (mcDefinition.Mcos != null && mcDefinition.Mcos.McoDefinition != null)
+            if (mcDefinition.Mcos != null)
             {
                 if (mcDefinition.Mcos.McoDefinition != null && mcDefinition.Mcos.McoDefinition.Any())
                 {
