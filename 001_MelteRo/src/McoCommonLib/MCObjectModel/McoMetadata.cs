@@ -54,7 +54,7 @@ namespace McoCommonLib.MCObjectModel
             {
                 {
                     "ValueType",
-                    valueType
+                    Enum.Parse(typeof (ValueType), valueType.ToString())
                 }
             };
         }
