@@ -103,7 +103,7 @@ namespace McoTranslation.CustomProcessors.A4EquivalentImpressionsCounts
                                 totalColorPage = ReturnValueForItemNotSupported.ReturnValueForItemNotSupported.CheckedItemSupportedValue(submco);
                                 break;
                             case "ImpressionsMonochromeImpressions":
-                                isTotalImpressionSupported = double.TryParse(submco.Value.ToString(), out totalMonoPage);
+                                isTotalImpressionSupported = double.TryParse(submco.Value?.ToString(), out totalMonoPage);
                                 break;
                         }
                     }
