@@ -96,9 +96,9 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissions
 
             if (mcoItem.ParametersDictionary.Count != 0)
             {
-                // Throws if ParametersDictionary has entries but no ReplacementBehavior key, since
-                // the default pair has a null Value.
-                replacementBehavior = mcoItem.ParametersDictionary.FirstOrDefault(x => x.Key.Equals("ReplacementBehavior")).Value.ToString();
+                // Stays null if ParametersDictionary has entries but no ReplacementBehavior key,
+                // since the default pair has a null Value.
+                replacementBehavior = mcoItem.ParametersDictionary.FirstOrDefault(x => x.Key.Equals("ReplacementBehavior")).Value?.ToString();
                 if (replacementBehavior != null && replacementBehavior.Equals(appendNewIgnoreExisting))
                 {
                     // Returning false here lets the response processor report append-only requests
