@@ -73,7 +73,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsCdm
                 {
                     // Only the ReplacementBehavior parameter is read; any other parameters are
                     // ignored.
-                    replacementBehavior = mco?.ParametersDictionary.FirstOrDefault(x => x.Key.Equals("ReplacementBehavior")).Value.ToString();
+                    replacementBehavior = mco?.ParametersDictionary.FirstOrDefault(x => x.Key.Equals("ReplacementBehavior")).Value?.ToString();
                 }
                 // With AppendNewIgnoreExisting the processor returns false before any role is
                 // created, deleted or mapped, and the request mcos are left as they were.
@@ -153,13 +153,13 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsCdm
                                 getAllRoles = JToken.Parse(GetCdmUrlRequestProcessor.GetValuesFromDevice(getCdmUrlRBACRoles, this.McoRequest));
                             }
 
-                            // This lookup compares the device's raw localizedName, while the
-                            // existence check above compares mapped names. A requested "Guest"
-                            // matches the device's "Device Guest" in that check, so no role is
-                            // created, and this lookup, which finds no raw "Guest", leaves roleId
-                            // null.
-                            roleId = getAllRoles.SelectTokens("roles[*]")
+                            // The device's raw localizedName is looked up first; failing that, the
+                            // mapped name, like the existence check above, so a requested "Guest"
+                            // finds the device's "Device Guest" role.
+                            roleId = (getAllRoles.SelectTokens("roles[*]")
                                 .FirstOrDefault(role => string.Equals(role.SelectToken("localizedName")?.ToString(), rbacSubMco.Value?.ToString()))
+                                ?? getAllRoles.SelectTokens("roles[*]")
+                                .FirstOrDefault(role => string.Equals(RoleMapping(role.SelectToken("localizedName")), rbacSubMco.Value?.ToString())))
                                 ?.SelectToken("roleId")?.ToString();
 
                             // Each DeviceRoleName entry becomes a RoleName holding the device
