@@ -37,7 +37,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsCdm
             if (operationType.Equals(RequestOperationType.Get))
             {
                 Mco rbacConfigMco = mcoResponse.McoResponses.Keys.FirstOrDefault(subMco => subMco.Name.Equals("RBACConfig"));
-                if (rbacConfigMco.Value != null)
+                if (rbacConfigMco != null && rbacConfigMco.Value != null)
                 {
                     foreach (List<Mco> mcoList in rbacConfigMco.Value as Collection<List<Mco>>)
                     {
