@@ -220,9 +220,9 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsIWS
             if (subMcosLists != null)
             {
 
-                // On firmware below 4.0, a built-in role name found on the device replaces every
-                // built-in DeviceRoleName in the request with that name; each later match
-                // overwrites the earlier one.
+                // On firmware below 4.0, a built-in role name found on the device ("Guest",
+                // "User") is set only on the DeviceRoleName entries in the request that hold the
+                // name a Get reports for it ("Device Guest", "Device User").
                 if (compareTo < valueIn)
                 {
 
@@ -239,7 +239,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsIWS
                                         if (subMco.Name.Equals(deviceRoleName))
                                         {
                                             string val = subMco.Value.ToString();
-                                            if (builtInRoles.Contains(val))
+                                            if (val.Equals("Device " + item1))
                                             {
                                                 subMco.Value = item1;
                                             }
