@@ -82,7 +82,10 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsIWS
                         // is then removed so only mcoName is reported.
                         if (tempMco != null)
                         {
-                            responseMco.Value = tempMco.Value;
+                            if (responseMco != null)
+                            {
+                                responseMco.Value = tempMco.Value;
+                            }
                             mcoResponse.RemoveMcoResponse(tempMco);
                         }
 
