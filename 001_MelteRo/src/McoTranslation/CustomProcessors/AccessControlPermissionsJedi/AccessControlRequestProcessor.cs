@@ -106,14 +106,14 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsJedi
                     // splits the built-in roles out of the request mco.
                     SetTicketPermissions(accessControlRolesForCustom, mcoName);
                     var ticketTemplateList = McoRequest.mcos.FirstOrDefault(x => x.Name.Equals(accessControlPermissionsForBuiltInRoles));
-                    if (ticketTemplateList != null)
+                    if (ticketTemplateList != null && replacementBehavior != null)
                     {
                         // The ReplacementBehavior from the input mco is copied to the built-in
                         // roles mco, so both parts are set with the same behavior.
                         ticketTemplateList.AddParameter("ReplacementBehavior", replacementBehavior);
                     }
                     // The user and group mappings are reset only for the ReplaceAll behavior.
-                    if (replacementBehavior.Equals("ReplaceAll"))
+                    if ("ReplaceAll".Equals(replacementBehavior))
                     {
                         // All four mapping helpers share this one collection, which holds a single
                         // empty group list. Each mapping is therefore set to an empty entry.
