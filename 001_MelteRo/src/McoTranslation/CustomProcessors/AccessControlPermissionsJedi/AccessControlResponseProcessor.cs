@@ -260,7 +260,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsJedi
                 }
                 // The value type is switched because the value becomes a list of permission and
                 // selector pairs instead of a flat list of permissions.
-                mco.Metadata.Capabilities["ValueType"] = McoCommonLib.CapabilityValueType.McoCollectionSet;
+                mco.Metadata.Capabilities["ValueType"] = McoCommonLib.MCObjectModel.ValueType.McoCollectionSet;
                 // A Permissions entry with a null value is still replaced, with an empty
                 // collection of pairs.
                 mco.Value = permissionAndSelectorList;
@@ -298,10 +298,10 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsJedi
         private List<string> ExtractPermission()
         {
             // Every entry whose name contains "Permissions" is flattened into plain permission
-            // name strings, and duplicates are kept.
+            // name strings, and duplicates are removed.
             return subMcosListsForReadOnlyRoles.SelectMany(subMco => subMco, (subMco, mcoItem) => new { subMco, mcoItem })
                      .Where(a => a.mcoItem.Name.Contains(permissions))
-                     .SelectMany(a => (a.mcoItem.Value as System.Collections.IEnumerable).Cast<Mco>(), (a, item) => item.Value.ToString()).ToList<string>();
+                     .SelectMany(a => (a.mcoItem.Value as System.Collections.IEnumerable).Cast<Mco>(), (a, item) => item.Value.ToString()).Distinct().ToList<string>();
         }
 
         /// <summary>
