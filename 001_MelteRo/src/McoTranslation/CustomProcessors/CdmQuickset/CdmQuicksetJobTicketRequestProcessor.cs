@@ -98,8 +98,13 @@ namespace McoTranslation.CustomProcessors.CdmQuickset
                 }
 
                 // On Set a new ticket is created on the device for every call; if creation fails
-                // the id is null and the URL ends in "/".
+                // the request is reported as not processed.
                 string ticketId = GetTicketId(ticket, updateUrl, this.mcoRequest);
+                if (string.IsNullOrEmpty(ticketId))
+                {
+                    Log.Debug("Ticket creation failed in CdmQuicksetJobTicketRequestProcessor");
+                    return false;
+                }
                 var updateHref = updateUrl + "/" + ticketId;
                 mcoValue.AddParameter("updateUrlDynamic", updateHref);
 
@@ -126,10 +131,10 @@ namespace McoTranslation.CustomProcessors.CdmQuickset
                                 if (value.Name.Equals("ContactDetails"))
                                 {
                                     var value1 = value.Value as Collection<List<Mco>>;
-                                    // This replaces the list rather than appending to it, so
+                                    // The contact details are appended to the list, so
                                     // ToRecipientsEditable entries added before the EmailToList
-                                    // entry are lost, and a null result makes the later Add throw.
-                                    ListForEmailToList = value1.FirstOrDefault();
+                                    // entry are kept.
+                                    ListForEmailToList.AddRange(value1.FirstOrDefault() ?? new List<Mco>());
                                 }
                             });
                         }
