@@ -60,7 +60,7 @@ namespace McoTranslation.CustomProcessors.Ciphers
 
                             // Each element of the value list is split on commas into separate
                             // cipher codes.
-                            listCipher = val.ToString().Split(',');
+                            listCipher = (listCipher ?? new string[0]).Concat(val.ToString().Split(',')).ToArray();
                         });
                     }
                     if (mco.Name.Equals("AvailableCiphers"))
