@@ -233,11 +233,11 @@ namespace McoTranslation.CustomProcessors.Ciphers
                                         case "Tls11":
                                             switch (result)
                                             {
-                                                // Only 4 is listed among values below 8. Values 2
-                                                // and 6 fall to the default and are rejected,
-                                                // because their top version sits below Tls11 or
-                                                // equals it only when combined with Tls10.
+                                                // Only 4 and 6 are listed among values below 8.
+                                                // Value 2 falls to the default and is rejected,
+                                                // because its top version sits below Tls11.
                                                 case "4":
+                                                case "6":
                                                     minInputTlsMco.Value = "4";
                                                     break;
                                                 case "8":
@@ -395,6 +395,7 @@ namespace McoTranslation.CustomProcessors.Ciphers
                                                     maxInputTlsMco.Value = "8";
                                                     break;
                                                 case "2":
+                                                case "6":
                                                 case "10":
                                                 case "14":
                                                 case "18":
