@@ -99,7 +99,10 @@ namespace McoTranslation.CustomProcessors.CountDetails
                 Mco sscms =
                     mcoResponse.McoResponses.Keys.FirstOrDefault(
                         r => r.Name == McoName.ScannerSubunitCountsByMediaSize);
-                ValidateMCOAssignValue(McoName.ScannerSubunitCountsByMediaSize, ref subMcos, sscms);
+                if (sscms != null)
+                {
+                    ValidateMCOAssignValue(McoName.ScannerSubunitCountsByMediaSize, ref subMcos, sscms);
+                }
 
                 // Remove ScannerSubunitCountsByMediaSize from the front-end. responses
                 this.mcoResponse.RemoveMcoResponse(sscms);
