@@ -191,9 +191,13 @@ namespace McoTranslation.CustomProcessors.CountTotals
                 }
                 else
                 {
-                    // An existing list is handed back through ref, so later calls take the else
-                    // branch and update that list in place.
+                    // An existing list takes this counter and is handed back through ref, so
+                    // later calls take the else branch and update that list in place.
                     subMcos = countTotals.Value as List<Mco>;
+                    if (subMcos != null)
+                    {
+                        ValidateMCOAssignValue(McoName, ref subMcos, subMcoValue);
+                    }
                 }
 
                 // CountTotals is marked successful on both paths.
