@@ -215,8 +215,8 @@ namespace McoTranslation.CustomProcessors.CountTotals
         {
             // This branch runs when the CountTotals list is null. A null parent value is replaced
             // by a new one-item list for this counter. Otherwise the ref argument is rebound to
-            // the parent's existing list, which the caller's countTotals then shares for later
-            // counters.
+            // the parent's existing list. Either way the caller's countTotals then shares the
+            // parent's list for later counters.
             if (subMcos == null && subMcoValue != null)
             {
                 var mcoValue = new List<Mco>()
@@ -230,6 +230,7 @@ namespace McoTranslation.CustomProcessors.CountTotals
                 if (parentMco != null && parentMco.Value == null)
                 {
                     parentMco.Value = mcoValue;
+                    subMcos = mcoValue;
                 }
                 else if (parentMco != null)
                 {
