@@ -148,7 +148,7 @@ namespace McoTranslation.CustomProcessors
                                             // The kept entry receives the merged value; the later
                                             // copy is then dropped from the original collection,
                                             // not from the filtered list being walked.
-                                            ResolveDuplicateMco(simpleSubMcos[mcoItr], duplicateMco);
+                                            ResolveDuplicateMco(duplicateMco, simpleSubMcos[mcoItr]);
                                             mcoCollection.Remove(simpleSubMcos[mcoItr]);
                                         }
                                         else
