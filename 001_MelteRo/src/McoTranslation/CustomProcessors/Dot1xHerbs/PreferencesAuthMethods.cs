@@ -41,7 +41,7 @@ namespace McoTranslation.CustomProcessors.Dot1xHerbs
                     foreach (Mco mco in mcosList)
                     {
                         // Only the exact string "True" counts as enabled.
-                        if (mco.Value.ToString() == "True")
+                        if (mco.Value != null && mco.Value.ToString() == "True")
                         {
                             authmethodsenabledlist.Add(mco.Name.ToString());
                         }
