@@ -84,10 +84,9 @@ namespace McoTranslation.CustomProcessors.EditCdmQuickSet
                                 if (value.Name.Equals("ContactDetails"))
                                 {
                                     Collection<List<Mco>> corpValueEmailList = value.Value as Collection<List<Mco>>;
-                                    // Only the first row of ContactDetails is kept, and it
-                                    // replaces any ToRecipientsEditable entry added to the list
-                                    // before it.
-                                    ListForEmailToList = corpValueEmailList.FirstOrDefault();
+                                    // Only the first row of ContactDetails is kept, and it is
+                                    // added alongside any ToRecipientsEditable entry.
+                                    ListForEmailToList.AddRange(corpValueEmailList.FirstOrDefault() ?? new List<Mco>());
                                 }
                             });
                         }
@@ -119,6 +118,7 @@ namespace McoTranslation.CustomProcessors.EditCdmQuickSet
                 dependency.AddParameter("updateUrlDynamic", getHref);
 
                 // The dependency goes out with the attribute set minus UseHttpPostAlways.
+                mcoAttributes = dependency.McoAttributes.ToList();
                 mcoAttributes.Remove(McoAttribute.UseHttpPostAlways);
                 dependency.McoAttributes = mcoAttributes;
 
