@@ -81,10 +81,12 @@ namespace McoTranslation.CustomProcessors.Firewall
                         foreach (var noderow in nodes)
                         {
                             List<Mco> mcoList = new List<Mco>();
-                            foreach (var mcoRow in baseMcoValue)
+                            foreach (var baseRow in baseMcoValue)
                             {
-                                // Each row whose name matches a child element takes that element's
-                                // text when the element exists.
+                                // Each template fills copies of the model's rows. A row whose name
+                                // matches a child element takes that element's text when the element
+                                // exists.
+                                Mco mcoRow = new Mco(baseRow) { Metadata = baseRow.Metadata };
                                 if(mcoRow.Name.Equals("ID"))
                                 {
                                     XElement id = noderow.Element(ns + "ID");
@@ -113,7 +115,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                                 {
                                     XElement localStart = noderow.Element(ns + "LocalAddressStart");
                                     // Unlike the ID, Name and type fields, empty address start and
-                                    // end values are not copied, so the row keeps its current
+                                    // end values are not copied, so the row keeps the model's
                                     // value.
                                     if (localStart != null && localStart.Value != string.Empty)
                                     {
@@ -179,7 +181,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                         ResultReason = dummyMcoData.Value.ResultReason,
                         ResultDetails = dummyMcoData.Value.ResultDetails
                     });
-                    mcoResponse.McoResponses.ToList().Remove(dummyMcoData);
+                    mcoResponse.RemoveMcoResponse(dummyMcoData.Key);
                     return true;
                 }
 
