@@ -27,8 +27,8 @@ namespace McoTranslation.CustomProcessors.Firewall
         {
             Log.Debug("Enter the method PortType");
 
-            // This value is declared outside the rule loop, so a PortList with no PortLists
-            // children reuses the string built for the previous rule.
+            // This value is declared outside the rule loop and is reset for each PortList, so a
+            // PortList with no PortLists children gets an empty string.
             string finalValue = "";
             List<Mco> removePortMco = new List<Mco>();
             Mco newPortListsMco = null;
@@ -57,6 +57,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                                         if (portDetails.Name.Equals("PortList"))
                                         {
                                             List<string> finalPortList = new List<string>();
+                                            finalValue = "";
                                             List<Mco> portListMcoSet = new List<Mco>();
                                             var portLists = new Collection<Mco>();
                                             try
@@ -241,7 +242,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                                         if (portDetails.Name.Equals("PortList"))
                                         {
                                             Log.Debug("ValueType changed to McoCollection because before McoSet in requestProcessor");
-                                            portDetails.Metadata.Capabilities["ValueType"] = CapabilityValueType.McoCollection;
+                                            portDetails.Metadata.Capabilities["ValueType"] = McoCommonLib.MCObjectModel.ValueType.McoCollection;
                                             var portListsMcos = portDetails.Value as List<Mco>;
                                             List<Mco> newList = new List<Mco>();
                                             foreach (var portList in portListsMcos)
