@@ -58,7 +58,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                 mcoRequest.mcos = new Collection<Mco>(mcoList);
                 var mcoValue = firewallCustomRules.Value as Collection<List<Mco>>;
 
-                foreach (var mcoSet in mcoValue)
+                foreach (var mcoSet in mcoValue ?? Enumerable.Empty<List<Mco>>())
                 {
                     foreach (var mco in mcoSet)
                     {
@@ -107,7 +107,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                 }
 
                 // The payload is built only when the rule set has a value.
-                if (firewallCustomRules.Value != null)
+                if (mcoValue != null)
                 {
                     ProcessFirewallCustomRules(firewallCustomRules, mcoValue, mcoList, mcoRequest);
                 }
@@ -156,27 +156,27 @@ namespace McoTranslation.CustomProcessors.Firewall
                     {
                         case "ID":
                             var cXElement = customRuleXElement.Element(fwLedmNs + "ID");
-                            cXElement.Value = mco.Value == null ? null : mco.Value.ToString();
+                            cXElement.Value = mco.Value == null ? string.Empty : mco.Value.ToString();
                             break;
                         case "Status":
                             var sXElement = customRuleXElement.Element(fwLedmNs + "Status");
-                            sXElement.Value = mco.Value == null ? null : mco.Value.ToString();
+                            sXElement.Value = mco.Value == null ? string.Empty : mco.Value.ToString();
                             break;
                         case "AddressTemplate":
                             var adtXElement = customRuleXElement.Element(fwLedmNs + "AddressTemplate");
-                            adtXElement.Value = mco.Value == null ? null : mco.Value.ToString();
+                            adtXElement.Value = mco.Value == null ? string.Empty : mco.Value.ToString();
                             break;
                         case "ServiceTemplate":
                             var sTXElement = customRuleXElement.Element(fwLedmNs + "ServiceTemplate");
-                            sTXElement.Value = mco.Value == null ? null : mco.Value.ToString();
+                            sTXElement.Value = mco.Value == null ? string.Empty : mco.Value.ToString();
                             break;
                         case "Precedence":
                             var pXElement = customRuleXElement.Element(fwLedmNs + "Precedence");
-                            pXElement.Value = mco.Value == null ? null : mco.Value.ToString();
+                            pXElement.Value = mco.Value == null ? string.Empty : mco.Value.ToString();
                             break;
                         case "Action":
                             var aXElement = customRuleXElement.Element(fwLedmNs + "Action");
-                            aXElement.Value = mco.Value == null ? null : mco.Value.ToString();
+                            aXElement.Value = mco.Value == null ? string.Empty : mco.Value.ToString();
                             break;
                     }
                 }
