@@ -122,7 +122,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                                                             //For CDM devices KnownServiceIdentifier is supported from Capability xml. 
                                                             //Based on the value of NetworkService added name or knownServiceIdentifier in configuration xml.
                                                             //For Non-CDM set the knownService name in configuration xml
-                                                            if (firewall.ParametersDictionary.Count != 0 && firewall.ParametersDictionary.FirstOrDefault(x => x.Key.Equals("SupportsKnownServiceIdentifier")).Value.ToString().Equals("true"))
+                                                            if (firewall.ParametersDictionary.Count != 0 && firewall.ParametersDictionary.FirstOrDefault(x => x.Key.Equals("SupportsKnownServiceIdentifier")).Value?.ToString() == "true")
                                                             {
                                                                 //For CDM, supports serviceIdentifier mco
                                                                 ruleMco = ProcessKnownServiceMcoForCdm(NetworkServiceValue, capabilityResponse);
