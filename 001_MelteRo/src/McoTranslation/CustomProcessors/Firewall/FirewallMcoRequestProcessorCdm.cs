@@ -80,8 +80,8 @@ namespace McoTranslation.CustomProcessors.Firewall
                     // and the removals below would then throw.
                     List<Mco> mcoSetValues = setFirewallRequest.Value as List<Mco>;
                     // A missing capability flag is treated the same as "false". The comparison is
-                    // on the token's string form, so "False" or 0 would not match.
-                    if (advancedFWSettingSupported == null || advancedFWSettingSupported.ToString().Equals("false"))
+                    // on the token's string form, ignoring case, so 0 would not match.
+                    if (advancedFWSettingSupported == null || advancedFWSettingSupported.ToString().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         Log.Debug("Removing 'advancedSettings' as isAdvancedSettingsSupported is false");
                         this.RemoveFromMco(mcoSetValues, FirewallMcoRequestProcessorCdm.AdvancedSettings);
@@ -90,7 +90,7 @@ namespace McoTranslation.CustomProcessors.Firewall
 
                     // KnownService trimming and PortList replacement below happen only inside this
                     // branch, so they run only when custom rule scope is unsupported.
-                    if (customRuleScope == null || customRuleScope.ToString().Equals("false"))
+                    if (customRuleScope == null || customRuleScope.ToString().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         Log.Debug($"iscustomRuleScopeSupported value is {customRuleScope?.ToString()}");
                         // Each list is iterated through a ToList copy, so RemoveFromMco can change
