@@ -97,7 +97,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                             // attribute is queued for removal.
                             if (attributeName.Name.Equals("LocalAddressType"))
                             {
-                                if (attributeName.Value.Equals("ipv4_address") || attributeName.Value.Equals("ipv6_address"))
+                                if ("ipv4_address".Equals(attributeName.Value) || "ipv6_address".Equals(attributeName.Value))
                                 {
                                     foreach (var attributeValues in valuesToSetData)
                                     {
@@ -113,7 +113,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                             {
                                 // For the "all" types neither bound applies, so both Start and End
                                 // are queued for removal.
-                                if (attributeName.Value.Equals("ipv4_address_all") || attributeName.Value.Equals("ipv6_address_all"))
+                                if ("ipv4_address_all".Equals(attributeName.Value) || "ipv6_address_all".Equals(attributeName.Value))
                                 {
                                     foreach (var attributeValues in valuesToSetData)
                                     {
@@ -129,7 +129,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                             {
                                 // The same rule for remote addresses: a single address keeps only
                                 // RemoteAddressStart.
-                                if (attributeName.Value.Equals("ipv4_address") || attributeName.Value.Equals("ipv6_address"))
+                                if ("ipv4_address".Equals(attributeName.Value) || "ipv6_address".Equals(attributeName.Value))
                                 {
                                     foreach (var attributeValues in valuesToSetData)
                                     {
@@ -143,7 +143,7 @@ namespace McoTranslation.CustomProcessors.Firewall
 
                             if (attributeName.Name.Equals("RemoteAddressType"))
                             {
-                                if (attributeName.Value.Equals("ipv4_address_all") || attributeName.Value.Equals("ipv6_address_all"))
+                                if ("ipv4_address_all".Equals(attributeName.Value) || "ipv6_address_all".Equals(attributeName.Value))
                                 {
                                     foreach (var attributeValues in valuesToSetData)
                                     {
@@ -211,31 +211,31 @@ namespace McoTranslation.CustomProcessors.Firewall
                                 switch (assignValues.Name)
                                 {
                                     case "ID":
-                                        pvsAttributes.Element(xDynNameSpace2 + "ID").Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + "ID").Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "Name":
-                                        pvsAttributes.Element(xDynNameSpace2 + "Name").Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + "Name").Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "LocalAddressType":
-                                        pvsAttributes.Element(xDynNameSpace2 + "LocalAddressType").Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + "LocalAddressType").Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case LocalAddressStart:
-                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.LocalAddressStart).Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.LocalAddressStart).Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case LocalAddressEnd:
-                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.LocalAddressEnd).Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.LocalAddressEnd).Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "RemoteAddressType":
-                                        pvsAttributes.Element(xDynNameSpace2 + "RemoteAddressType").Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + "RemoteAddressType").Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case RemoteAddressStart:
-                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.RemoteAddressStart).Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.RemoteAddressStart).Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case RemoteAddressEnd:
-                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.RemoteAddressEnd).Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + FirewallMcoRequestProcessorLedm.RemoteAddressEnd).Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "Type":
-                                        pvsAttributes.Element(xDynNameSpace2 + "Type").Value = assignValues.Value?.ToString();
+                                        pvsAttributes.Element(xDynNameSpace2 + "Type").Value = assignValues.Value?.ToString() ?? string.Empty;
                                         break;
                                 }
                             }
