@@ -190,7 +190,8 @@ namespace McoTranslation.CustomProcessors.Firewall
             // The service name and the PortDetails template are passed as parameters on the
             // FirewallConfiguration key. That key is looked up by fixed name, not by mcoName.
             var firewallConfiguration = mcoResponse.McoResponses.FirstOrDefault(a => a.Key.Name.Equals("FirewallConfiguration"));
-            firewallConfiguration.Key.ParametersDictionary.TryGetValue("knownServiceName", out object KnownServiceName);
+            object KnownServiceName = null;
+            firewallConfiguration.Key?.ParametersDictionary.TryGetValue("knownServiceName", out KnownServiceName);
             Log.Debug("Get the NetworkService name value from the parameter knownServiceName");
             // With no FirewallConfiguration entry, Value is null and the rules are left untouched.
             if (firewallConfiguration.Value != null)
