@@ -57,8 +57,11 @@ namespace McoTranslation.CustomProcessors.Firewall
                         foreach (XElement rule in rules)
                         {
                             List<Mco> tempMCOList = new List<Mco>();
-                            foreach (var mcotemp in actualMco)
+                            foreach (var modelMco in actualMco)
                             {
+                                // Each rule fills its own copy, so the rules and the family model
+                                // do not share one set of field values.
+                                var mcotemp = new Mco(modelMco) { Metadata = modelMco.Metadata };
                                 if (mcotemp.Name.Equals("ID"))
                                 {
                                     var ruleId = rule.Element(xNamespace + "ID");
@@ -123,7 +126,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                         ResultDetails = customRuleDummy.Value.ResultDetails
                     });
 
-                    mcoResponse.McoResponses.ToList().Remove(customRuleDummy);
+                    mcoResponse.RemoveMcoResponse(customRuleDummy.Key);
                     return true;
                 }
                 if (firewallMcoResponse.Value != null)
@@ -137,7 +140,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                     {
                         firewallMcoResponse.Value.ResultCode = McoResultCode.Failed;
                         firewallMcoResponse.Value.ResultReason = McoResultReason.InvalidInput;
-                        firewallMcoResponse.Value.ResultDetails.Add("ResultReason", "max length is 10, Cannot add more than 10 CustomRules.");
+                        firewallMcoResponse.Value.ResultDetails?.Add("ResultReason", "max length is 10, Cannot add more than 10 CustomRules.");
                         PipelineLog.Debug($"DAT mcoresponse RequestOperation {MelteRo.RequestOperationType.Set} mcoName= {mcoName} mcoResultCode= {firewallMcoResponse.Value.ResultCode} mcoResultReason = {firewallMcoResponse.Value.ResultReason}");
                     }
                     // This check runs after the rule-limit check, so both can apply, and a
