@@ -118,10 +118,10 @@ namespace McoTranslation.CustomProcessors.Firewall
                                 switch (firewallconfig.Name)
                                 {
                                     case "ID":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "ID").Value = firewallconfig.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "ID").Value = firewallconfig.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "Name":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "Name").Value = firewallconfig.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "Name").Value = firewallconfig.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "ServiceIdList":
                                         Collection<Mco> ConnectedService = firewallconfig.Value as Collection<Mco>;
@@ -138,7 +138,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                                         break;
 
                                     case "Type":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "Type").Value = firewallconfig.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "Type").Value = firewallconfig.Value?.ToString() ?? string.Empty;
                                         break;
 
                                 }
@@ -165,7 +165,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                         mcoReq.Add(mcofwdummy);
                         mcoRequest.mcos = new Collection<Mco>(mcoReq);
 
-                        // Moves the dummy to just after the original position of
+                        // Moves the dummy to just after the position of
                         // "FirewallServices". Example: [A, FirewallServices,
                         // FirewallServiceTemplate, B] becomes [A, FirewallServices, B, dummy]
                         // after the swap, and then [A, FirewallServices, dummy, B].
@@ -177,6 +177,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                             if (mcofwService != null && index >= 0 && mcoReq.Count > 2)
                             {
                                 mcoReq.RemoveAt(conindex);
+                                index = mcoReq.IndexOf(mcofwService);
                                 // If index + 1 runs past the end, the dummy is appended.
                                 int insert = index + 1 < mcoReq.Count ? index + 1 : mcoReq.Count;
                                 mcoReq.Insert(insert, mcofwdummy);
