@@ -59,10 +59,12 @@ namespace McoTranslation.CustomProcessors.Firewall
                         foreach (var serviceTemplate in sTemplates.Descendants(ns + "ServiceTemplate").Take(serviceTemplateCount))
                         {
                             var serviceTemplateObj = new List<Mco>();
-                            // Each template fills the child Mcos of the model entry. An element
-                            // missing from a template leaves that child's current value unchanged.
-                            foreach (Mco eachMco in fwServiceTemplateObj)
+                            // Each template fills copies of the model entry's child Mcos. An
+                            // element missing from a template leaves that child with the model's
+                            // value.
+                            foreach (Mco modelMco in fwServiceTemplateObj)
                             {
+                                Mco eachMco = new Mco(modelMco) { Metadata = modelMco.Metadata };
                                 if (eachMco.Name.Equals("ID"))
                                 {
                                     var id = serviceTemplate.Element(ns + "ID");
