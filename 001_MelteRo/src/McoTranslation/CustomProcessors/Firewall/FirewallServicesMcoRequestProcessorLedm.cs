@@ -81,7 +81,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                                 {
                                     mcofwService.AddParameter("servicesID", idcount);
                                 }
-                                mco.Value.ToString();
+                                mco.Value?.ToString();
 
                             }
                             // Port cleanup. With "all_ports" both the start and end fields of that
@@ -154,8 +154,8 @@ namespace McoTranslation.CustomProcessors.Firewall
                         XNamespace ns = "http://www.hp.com/schemas/imaging/con/ledm/fwdyn/2011/01/05", xsi = "http://www.w3.org/2001/XMLSchema-instance", ledmWsNameSpaces = "http://www.hp.com/schemas/imaging/con/firewall/2011/01/05";
                         // One fw:Service element is built per rule. All eleven children are
                         // created empty first, so the output always has every field in this fixed
-                        // order. Fields the rule omits stay empty, and unknown field names are
-                        // ignored.
+                        // order. Fields the rule omits or leaves null stay empty, and unknown
+                        // field names are ignored.
                         foreach (List<Mco> CustomRules in customRules)
                         {
                             #region services
@@ -177,37 +177,37 @@ namespace McoTranslation.CustomProcessors.Firewall
                                 switch (rulemco.Name)
                                 {
                                     case "ID":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "ID").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "ID").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "Name":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "Name").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "Name").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "TransportType":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "TransportType").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "TransportType").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "Type":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "Type").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "Type").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "LocalPortType":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "LocalPortType").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "LocalPortType").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "LocalPortStart":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "LocalPortStart").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "LocalPortStart").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "LocalPortEnd":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "LocalPortEnd").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "LocalPortEnd").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "RemotePortType":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "RemotePortType").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "RemotePortType").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "RemotePortStart":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "RemotePortStart").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "RemotePortStart").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "RemotePortEnd":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "RemotePortEnd").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "RemotePortEnd").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                     case "ConfiguredBy":
-                                        FirewallConfig.Element(ledmWsNameSpaces + "ConfiguredBy").Value = rulemco.Value?.ToString();
+                                        FirewallConfig.Element(ledmWsNameSpaces + "ConfiguredBy").Value = rulemco.Value?.ToString() ?? string.Empty;
                                         break;
                                 }
 
