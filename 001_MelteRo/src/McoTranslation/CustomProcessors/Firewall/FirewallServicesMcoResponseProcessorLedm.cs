@@ -72,9 +72,12 @@ namespace McoTranslation.CustomProcessors.Firewall
                             {
                                 // Only template fields appear in a rule list, and XML children
                                 // with no matching template name are dropped. A missing element
-                                // leaves that field's previous value in place.
-                                foreach (Mco mCustomRules in mcofwService)
+                                // leaves that field with the template's value.
+                                foreach (Mco modelMco in mcofwService)
                                 {
+                                    // Each rule fills its own copy, so the rules and the family
+                                    // model do not share one set of field values.
+                                    Mco mCustomRules = new Mco(modelMco) { Metadata = modelMco.Metadata };
                                     if (mCustomRules.Name.Equals("ID"))
                                     {
                                         XElement Id = cusRules.Element(ledmWsNameSpaces + "ID");
@@ -188,7 +191,7 @@ namespace McoTranslation.CustomProcessors.Firewall
                     // Add this services Mco to response
                     mcoResponse.AddMcoResponse(mco, new McoResponseResult { ResultCode = mcoRes.Value.ResultCode, ResultReason = mcoRes.Value.ResultReason, ResultDetails = mcoRes.Value.ResultDetails });
 
-                    mcoResponse.McoResponses.ToList().Remove(mcoRes);
+                    mcoResponse.RemoveMcoResponse(mcoRes.Key);
                     return true;
                 }
                 else if (dummyMcoResponse.Value != null)
