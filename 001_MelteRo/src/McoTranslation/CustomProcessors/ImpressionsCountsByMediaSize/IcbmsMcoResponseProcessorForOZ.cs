@@ -122,10 +122,11 @@ namespace McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize
                         {
                             foreach (List<Mco> l in ccl)
                             {
-                                // Only the computed results are reset; the raw counters and
-                                // mediaSize keep the previous entry's values when an entry lacks
-                                // those names.
+                                // The computed results and raw counters are reset; mediaSize
+                                // keeps the previous entry's value when an entry lacks that name.
                                 ResetValues();
+                                counterSimpColor = 0; counterSimpMono = 0; counterDuplexMono = 0;
+                                counterDuplexColor = 0; counterDuplexExtraMono = 0; counterDuplexExtraColor = 0;
                                 foreach (Mco mco in l)
                                 {
                                     switch (mco.Name)
