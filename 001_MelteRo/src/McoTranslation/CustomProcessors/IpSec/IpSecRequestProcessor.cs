@@ -223,9 +223,9 @@ namespace McoTranslation.CustomProcessors.IpSec
                             // appended to each default rule before it is sent as an update.
                             Mco policyRuleID = FrameMco("PolicyRuleID", "11", McoType.Simple, CapabilityValueType.String, "ipsec:PolicyRuleID");
                             Collection<List<Mco>> valuePutwithpolicyRuleID = new Collection<List<Mco>>();
-                            List<Mco> putValue = new List<Mco>();
                             valuePut.ToList().ForEach(mcoList =>
                             {
+                                List<Mco> putValue = new List<Mco>();
                                 mcoList.ForEach(mco =>
                                 {
                                     putValue.Add(mco);
@@ -827,6 +827,8 @@ namespace McoTranslation.CustomProcessors.IpSec
                                 }
                                 else
                                 {
+                                    portStartVal = string.Empty;
+                                    portEndVal = string.Empty;
                                     foreach (var value2 in value1.Value as List<Mco>)
                                     {
                                         // Any child not named PortStart is taken as the end port.
