@@ -463,9 +463,10 @@ namespace McoTranslation.CustomProcessors.IpSec
                 ipAddressEnd = ip.InnerXml;
             }
 
-            xmlNode = doc != null ? doc.GetElementsByTagName("dd:IPAddress") : null;
-            // If a single dd:IPAddress is present, the value becomes the pair IPAddress and
-            // RangeType. Otherwise it becomes RangeType plus a nested IPAddressRange set.
+            xmlNode = doc != null ? doc.GetElementsByTagName(nodeForEndAddr.StartsWith("dd:") ? "dd:IPAddress" : "IPAddress") : null;
+            // If a single IPAddress (dd:IPAddress in the Set reply) is present, the value becomes
+            // the pair IPAddress and RangeType. Otherwise it becomes RangeType plus a nested
+            // IPAddressRange set.
             if (xmlNode.Count != 0)
             {
                 foreach (var add in xmlNode)
@@ -484,7 +485,7 @@ namespace McoTranslation.CustomProcessors.IpSec
                 x.Type = McoType.Complex;
                 // A range holds a nested set, so the member must become complex with an McoSet
                 // value type.
-                x.Metadata.Capabilities["ValueType"] = CapabilityValueType.McoSet;
+                x.Metadata.Capabilities["ValueType"] = McoCommonLib.MCObjectModel.ValueType.McoSet;
 
                 // The child order is start then end.
                 Mco IPAddressRange = FrameMco("IPAddressRange", "", McoType.Complex, CapabilityValueType.McoSet, "dd:IPAddressRange");
@@ -595,7 +596,7 @@ namespace McoTranslation.CustomProcessors.IpSec
                 port_NumberStart = ip.PreviousSibling.InnerXml;
                 port_NumberEnd = ip.InnerXml;
             }
-            xmlNode = doc != null ? doc.GetElementsByTagName("dd:Port") : null;
+            xmlNode = doc != null ? doc.GetElementsByTagName(nodeForPortEnd.StartsWith("dd:") ? "dd:Port" : "Port") : null;
             if (xmlNode.Count != 0)
             {
                 foreach (var add in xmlNode)
@@ -605,7 +606,7 @@ namespace McoTranslation.CustomProcessors.IpSec
             }
             //added to set the value type MCOSET for ServiceSendPortRange and ServiceRecvPortRange(Complex value Types)
             x.Type = McoType.Complex;
-            x.Metadata.Capabilities["ValueType"] = CapabilityValueType.McoSet;
+            x.Metadata.Capabilities["ValueType"] = McoCommonLib.MCObjectModel.ValueType.McoSet;
 
             Mco rangetype = FrameMco("RangeType", rangeTypeValue, McoType.Simple, CapabilityValueType.Enumeration, "ipsec:" + mcoDefinitionName);
             // Port, PortStart and PortEnd are typed as Integer even though they are built from the
