@@ -534,9 +534,7 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                                 else if (config.Name.Equals(encryptionMethodMco))
                                 {
                                     // The encryptionMethod and authenticationMethod fields are
-                                    // reassigned on each match. A later AuthenticationMethod
-                                    // anchors on the most recent EncryptionMethod, even one
-                                    // belonging to an earlier template.
+                                    // reassigned on each match.
                                     encryptionMethod = doc.CreateElement("dd", encryptionMethodMco, "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                                     encryptionMethod.InnerText = config.Value.ToString();
                                     protocolInfo.InsertAfter(encryptionMethod, protocolType);
@@ -545,7 +543,9 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                                 {
                                     authenticationMethod = doc.CreateElement("dd", authenticationMethodMco, "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                                     authenticationMethod.InnerText = config.Value.ToString();
-                                    protocolInfo.InsertAfter(authenticationMethod, encryptionMethod);
+                                    // Appended, so it follows every encryption entry of this
+                                    // ProtocolInfo.
+                                    protocolInfo.AppendChild(authenticationMethod);
                                 }
                             }
                             );
@@ -580,7 +580,8 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                                 {
                                     // DHGroup is anchored after ReplayDetection and reassigns the
                                     // shared pesDHGroup field. Phase1NegotiationMode then anchors
-                                    // on that same node.
+                                    // on that same node when it is a child of this IKEv1Config,
+                                    // and otherwise goes after its last child.
                                     pesDHGroup = doc.CreateElement("dd", pesDHGroupMco, "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                                     pesDHGroup.InnerText = config.Value.ToString();
                                     iKEv1Config.InsertAfter(pesDHGroup, replayDetection);
@@ -588,7 +589,7 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                                 else if (config.Name.Equals(phase1NegotiationModeMco))
                                 {
                                     phase1NegotiationMode.InnerText = config.Value.ToString();
-                                    iKEv1Config.InsertAfter(phase1NegotiationMode, pesDHGroup);
+                                    iKEv1Config.InsertAfter(phase1NegotiationMode, pesDHGroup == null || pesDHGroup.ParentNode == iKEv1Config ? pesDHGroup : iKEv1Config.LastChild);
                                 }
                                 else if (config.Name.Equals(encryptionMethodMco))
                                 {
@@ -600,7 +601,7 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                                 {
                                     authenticationMethod = doc.CreateElement("dd", authenticationMethodMco, "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                                     authenticationMethod.InnerText = config.Value.ToString();
-                                    iKEv1Config.InsertAfter(authenticationMethod, encryptionMethod);
+                                    iKEv1Config.InsertAfter(authenticationMethod, encryptionMethod != null && encryptionMethod.ParentNode == iKEv1Config ? encryptionMethod : phase1NegotiationMode);
                                 }
                                 else if (config.Name.Equals(phase1AuthenticationMco))
                                 {
@@ -854,14 +855,15 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
 
                         if (item.ProtocolInfo.AuthenticationMethod != null)
                         {
+                            XmlNode authAnchor = protocolInfo.LastChild;
                             item.ProtocolInfo.AuthenticationMethod.ToList().ForEach(method =>
                             {
                                 authenticationMethod = doc.CreateElement("dd", authenticationMethodMco, "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                                 authenticationMethod.InnerText = method;
-                                // Authentication methods anchor on the last EncryptionMethod
-                                // created, which is the node nearest ProtocolType. That places
-                                // them between the encryption entries.
-                                protocolInfo.InsertAfter(authenticationMethod, encryptionMethod);
+                                // Authentication methods anchor on the last child of this
+                                // ProtocolInfo as it stood before them, which places them after
+                                // every encryption entry.
+                                protocolInfo.InsertAfter(authenticationMethod, authAnchor);
                             });
                         }
                     }
@@ -916,8 +918,8 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                         if (item.IKEv1Config.DHGroup != null)
                         {
                             // When no DHGroup list is present, the field keeps its value from an
-                            // earlier template or PFS step. Phase1NegotiationMode then anchors on
-                            // that node, which may not be a child of this IKEv1Config.
+                            // earlier template or PFS step. Such a node is not a child of this
+                            // IKEv1Config, so Phase1NegotiationMode then goes after its last child.
                             item.IKEv1Config.DHGroup.ToList().ForEach(group =>
                             {
                                 pesDHGroup = doc.CreateElement("dd", pesDHGroupMco, "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
@@ -927,9 +929,9 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                         }
 
                         phase1NegotiationMode.InnerText = item.IKEv1Config.Phase1NegotiationMode;
-                        // A null anchor puts the element first in IKEv1Config, and an anchor that
-                        // belongs to another parent throws.
-                        iKEv1Config.InsertAfter(phase1NegotiationMode, pesDHGroup);
+                        // A null anchor puts the element first in IKEv1Config. A DHGroup outside
+                        // this IKEv1Config is not used as the anchor.
+                        iKEv1Config.InsertAfter(phase1NegotiationMode, pesDHGroup == null || pesDHGroup.ParentNode == iKEv1Config ? pesDHGroup : iKEv1Config.LastChild);
 
                         if (item.IKEv1Config.EncryptionMethod != null)
                         {
@@ -947,7 +949,7 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                             {
                                 authenticationMethod = doc.CreateElement("dd", authenticationMethodMco, "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                                 authenticationMethod.InnerText = method;
-                                iKEv1Config.InsertAfter(authenticationMethod, encryptionMethod);
+                                iKEv1Config.InsertAfter(authenticationMethod, encryptionMethod != null && encryptionMethod.ParentNode == iKEv1Config ? encryptionMethod : phase1NegotiationMode);
                             });
                         }
 
@@ -962,10 +964,9 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                                 preSharedKey.InnerText = item.IKEv1Config.Phase1Authentication.PreSharedKey;
                                 phase1Authentication.InsertAfter(preSharedKey, authenticationType);
 
-                                // PreSharedKeyType is read without a null check. When it is
-                                // absent, the version gate leads to a NullReferenceException and
-                                // the request fails.
-                                if (compareTo >= valueIn)
+                                // When PreSharedKeyType is absent, no Description element is
+                                // written.
+                                if (compareTo >= valueIn && item.IKEv1Config.Phase1Authentication.PreSharedKeyType != null)
                                 {
                                     string keyEncodingType = string.Empty;
                                     string authenticationMethodVal = string.Empty;
@@ -1707,7 +1708,7 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
                     ruleStatusVal = rules.RuleStatus;
                     rulePrecedenceMcoVal = rules.RulePrecedence;
                     serviceTemplateNameVal = rules.ServiceTemplateName;
-                    addressTemplateNameVal = rules.AddressTemplateName;
+                    addressTemplateNameVal = rules.AddressTemplateName ?? string.Empty;
                     if (addressTemplateNameVal.Equals("All IP Addresses(All IPv4)"))
                     {
                         addressTemplateNameVal = "all_0";
