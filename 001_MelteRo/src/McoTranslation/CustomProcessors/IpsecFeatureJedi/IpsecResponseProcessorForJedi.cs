@@ -450,7 +450,7 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
             var PFSFlagsMco = FrameMco("PFSFlags", PFSFlagsVal, McoType.Simple,
                 CapabilityValueType.Enumeration, "");
             ipSecPFSCollection.Add(PFSFlagsMco);
-            foreach (var innerNode in node.SelectNodes(".//ipsec:IKEv1Config/ipsec:PFS/dd:DHGroup", ns))
+            foreach (var innerNode in node.SelectNodes(".//ipsec:IKEv2Config/ipsec:PFS/dd:DHGroup", ns))
             {
                 string DHGroupVal1 = ((XmlNode)innerNode).InnerXml;
                 var DHGroupMco1 = FrameMco("DHGroup", DHGroupVal1, McoType.Simple,
