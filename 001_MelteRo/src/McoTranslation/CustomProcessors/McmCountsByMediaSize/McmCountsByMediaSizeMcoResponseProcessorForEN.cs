@@ -141,15 +141,15 @@ namespace McoTranslation.CustomProcessors.McmCountsByMediaSize
                         }
 
                         var subMcoNames = subMcoList.Select(x => x.Name).ToList();
-                        if (subMcoNames.Contains("AccentColorImpressions"))
+                        if (!subMcoNames.Contains("AccentColorImpressions"))
                         {
-                            // Appends a second AccentColorImpressions entry rather than
-                            // overwriting the existing one, holding the sum of the four accent
+                            // Appends an AccentColorImpressions entry when the row lacks one,
+                            // holding the sum of the four accent
                             // tiers for this row.
                             subMcoList.Add(new Mco("AccentColorImpressions", accentColorOffice + accentColorPro + accentColorPres + accentColorMax, McoType.Simple));
                         }
 
-                        if (subMcoNames.Contains("FullColorImpressions"))
+                        if (!subMcoNames.Contains("FullColorImpressions"))
                         {
                             subMcoList.Add(new Mco("FullColorImpressions", fullColorOffice + fullColorPro + fullColorPres + fullColorMax, McoType.Simple));
                         }
