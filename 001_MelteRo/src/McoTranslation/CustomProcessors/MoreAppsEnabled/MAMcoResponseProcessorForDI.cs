@@ -81,7 +81,7 @@ namespace McoTranslation.CustomProcessors.MoreAppsEnabled
                 {
                     // Enabled only when both hold: "registered" and "enabled". Any other pair,
                     // e.g. "registering" with "enabled", reports disabled.
-                    if (mcoRegistrationState.Value.ToString().Equals("registered") && mcoCloudConfigurationSipService.Value.ToString().Equals("enabled"))
+                    if (mcoRegistrationState != null && mcoCloudConfigurationSipService != null && mcoRegistrationState.Value.ToString().Equals("registered") && mcoCloudConfigurationSipService.Value.ToString().Equals("enabled"))
                     {
                         mcoMoreAppsEnabled.Value = "enabled";
                     }
