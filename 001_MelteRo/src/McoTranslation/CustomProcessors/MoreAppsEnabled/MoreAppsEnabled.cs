@@ -148,7 +148,7 @@ namespace McoTranslation.CustomProcessors.MoreAppsEnabled
                     {
                         // no Failures, check for Reg state
                         KeyValuePair<Mco, McoResponseResult> regState = mcoResponse.McoResponses.FirstOrDefault(a => a.Key.Name.Equals("RegistrationState"));
-                        if (regState.Value.ResultCode != McoResultCode.Success)
+                        if (regState.Value != null && regState.Value.ResultCode != McoResultCode.Success)
                         {
                             // A SetVerifyFailed whose read-back value is "registering" or
                             // "registered" still counts as success, provided
