@@ -61,10 +61,13 @@ namespace McoTranslation.CustomProcessors.RetainSettings
                 }
 
             }
-            // The result is always Success/None, even when the value was not a row collection and
-            // nothing was added.
-            mco.Value = value;
-            mcoResponse.UpdateMcoResponse(mco, new McoResponseResult() { ResultCode = McoResultCode.Success, ResultReason = McoResultReason.None });
+            // A row collection is reported as Success/None. Any other value, such as an
+            // unsupported-item marker, keeps its value and the device's result.
+            if (value != null)
+            {
+                mco.Value = value;
+                mcoResponse.UpdateMcoResponse(mco, new McoResponseResult() { ResultCode = McoResultCode.Success, ResultReason = McoResultReason.None });
+            }
             return true;
         }
     }
