@@ -83,8 +83,8 @@ namespace McoTranslation.CustomProcessors.ScanToCopy
                 {"ScanPlexMode","//*[local-name()='AttachmentSettings']/*[local-name()='CopySides']"}
             };
             // One token map is shared by every setting, and Dictionary.Add throws on a duplicate
-            // key. Any setting whose raw text is a key is mapped. For example, NumberOfCopies "3"
-            // becomes "4", while "12" passes through unchanged.
+            // key. Any setting other than NumberOfCopies whose raw text is a key is mapped. For
+            // example, NumberOfCopies "3" stays "3", as does "12".
             Dictionary<string, string> colorMap = new Dictionary<string, string>();
             colorMap.Add("original", "Original");
             colorMap.Add("fitToPage", "Fit To Page");
@@ -129,7 +129,7 @@ namespace McoTranslation.CustomProcessors.ScanToCopy
                     {
                         foreach (KeyValuePair<string, string> map in colorMap)
                         {
-                            if (colorMap.ContainsKey(node.Value))
+                            if (!entry.Key.Equals("NoOfCopies") && colorMap.ContainsKey(node.Value))
                             {
 
                                 if (node.Value.Equals(map.Key))
