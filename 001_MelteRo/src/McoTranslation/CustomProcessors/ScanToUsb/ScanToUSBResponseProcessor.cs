@@ -31,7 +31,7 @@ namespace McoTranslation.CustomProcessors.ScanToUsb
                 Mco scanToUSBResourceURIMco = mcoResponse.McoResponses.Keys.FirstOrDefault(mco => mco.Name == "ScanToUsbResourceURI");
                 // A null URI value marks ScanToUSB as a success with no value present, instead of
                 // parsing anything.
-                if (scanToUSBResourceURIMco.Value != null)
+                if (scanToUSBResourceURIMco != null && scanToUSBResourceURIMco.Value != null)
                 {
                     var Collection = scanToUSBMco.Value as System.Collections.ObjectModel.Collection<List<Mco>>;
                     var resourceurivalue = scanToUSBResourceURIMco.Value.ToString();
@@ -57,7 +57,10 @@ namespace McoTranslation.CustomProcessors.ScanToUsb
                 }
                 // The URI Mco is removed in both branches, because it only carries data for this
                 // translation.
-                mcoResponse.RemoveMcoResponse(scanToUSBResourceURIMco);
+                if (scanToUSBResourceURIMco != null)
+                {
+                    mcoResponse.RemoveMcoResponse(scanToUSBResourceURIMco);
+                }
             }
             return true;
         }
