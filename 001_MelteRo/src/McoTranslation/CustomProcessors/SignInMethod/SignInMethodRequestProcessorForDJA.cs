@@ -46,6 +46,8 @@ namespace McoTranslation.CustomProcessors.SignInMethod
         private Collection<List<Mco>> mcoListForWindowsGroup = new Collection<List<Mco>>();
         private Collection<List<Mco>> mcoListForWindowsSingle = new Collection<List<Mco>>();
         private List<Object> idList = new List<Object>();
+        private List<Mco> ldapGroupMappings = new List<Mco>();
+        private List<Mco> ldapSingleUserMappings = new List<Mco>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SignInMethodRequestProcessorForDJA" /> class.
@@ -253,7 +255,8 @@ namespace McoTranslation.CustomProcessors.SignInMethod
             // User queue nothing.
             if (signInMethod.Equals("LDAP") && type.Equals("Group"))
             {
-                List<Mco> lstMco = new List<Mco>();
+                // The filled copies of every LDAP group mapping in the request add up in one list.
+                List<Mco> lstMco = ldapGroupMappings;
                 Collection<Mco> collMco = new Collection<Mco>();
                 List<Mco> lstMcos = new List<Mco>();
 
@@ -291,14 +294,19 @@ namespace McoTranslation.CustomProcessors.SignInMethod
                         });
                 }
 
-                // This replaces the shared template's Value with the filled copy before it is
-                // added to the request.
-                ldapUserMappingsForGroup.Value = lstMco;
-                mcoRequest.AddMco(ldapUserMappingsForGroup);
+                // A new item with the template's name, type, metadata and attributes holds the
+                // filled copies and replaces the one queued for an earlier mapping; the shared
+                // template stays unchanged.
+                mcoRequest.AddMco(
+                    new Mco(ldapUserMappingsForGroup.Name, lstMco, ldapUserMappingsForGroup.Type)
+                    {
+                        Metadata = ldapUserMappingsForGroup.Metadata,
+                        McoAttributes = ldapUserMappingsForGroup.McoAttributes
+                    });
             }
             else if (signInMethod.Equals("LDAP") && type.Equals("User"))
             {
-                List<Mco> lstMco = new List<Mco>();
+                List<Mco> lstMco = ldapSingleUserMappings;
                 Collection<Mco> collMco = new Collection<Mco>();
                 List<Mco> lstMcos = new List<Mco>();
 
@@ -334,8 +342,12 @@ namespace McoTranslation.CustomProcessors.SignInMethod
                         });
                 }
 
-                ldapUserMappingsForSingleUser.Value = lstMco;
-                mcoRequest.AddMco(ldapUserMappingsForSingleUser);
+                mcoRequest.AddMco(
+                    new Mco(ldapUserMappingsForSingleUser.Name, lstMco, ldapUserMappingsForSingleUser.Type)
+                    {
+                        Metadata = ldapUserMappingsForSingleUser.Metadata,
+                        McoAttributes = ldapUserMappingsForSingleUser.McoAttributes
+                    });
             }
             else if (signInMethod.Equals("Windows") && type.Equals("Group"))
             {
