@@ -103,8 +103,10 @@ namespace McoTranslation.CustomProcessors.SignInMethod
                     return false;
                 }
             }
-            // Runs even when mcoResponse is null, in which case the collection is empty and the
-            // following AddMcoResponse would dereference null.
+            // Without a device response there is nothing to add the combined collection to.
+            if (mcoResponse == null)
+                return false;
+
             var mcoAssignRolesToUsers = FrameMco("AssignRolesToUser", roleDetailsList, McoType.Complex,
                 CapabilityValueType.McoCollectionSet, "");
 
