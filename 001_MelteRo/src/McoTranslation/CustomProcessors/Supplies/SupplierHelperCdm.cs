@@ -63,7 +63,7 @@ namespace McoTranslation.CustomProcessors.Supplies
 
             var suppliesOutput = tempSuppliesMCoId != "NoTicket:NoIdentifier" ?
                                  ((JObject)json).SelectTokens(tempSuppliesMCoId).FirstOrDefault() :
-                                 ((JObject)json).SelectTokens(tempSuppliesMCoId.Substring(0, tempSuppliesMCoId.LastIndexOf('.'))).FirstOrDefault();
+                                 ((JObject)json).SelectTokens(tempSuppliesMCoId.LastIndexOf('.') >= 0 ? tempSuppliesMCoId.Substring(0, tempSuppliesMCoId.LastIndexOf('.')) : "$").FirstOrDefault();
             
             // The result is either a Collection<Mco>, a List<Mco>, null for an unhandled value
             // type, or false after a JSON error.
