@@ -825,8 +825,8 @@ namespace McoTranslation.CustomProcessors.Supplies
             if (deviceUsage.Value != null)
             {
                 var consumableConfigTicket = GetConsumableConfigTicketFromUsageCollection(deviceUsage.Value.ToString(), ref nsMgr, "/ns:UsageCollection/ns:Asset/ns:Result/ns:LEDMUsage/ns:ConsumableConfig", "/ccdyn:ConsumableConfigDyn");
-                consumableConfigTicket.XPathSelectElements("/ccdyn:ConsumableConfigDyn/ccdyn:ProductConsumableInfo/ccdyn:SupportedConsumables/ccdyn:SupportedConsumable", nsMgr);
-                var consumableSubUnit = consumableConfigTicket.XPathSelectElements("/ccdyn:ConsumableConfigDyn/ccdyn:ConsumableInfo", nsMgr);
+                consumableConfigTicket?.XPathSelectElements("/ccdyn:ConsumableConfigDyn/ccdyn:ProductConsumableInfo/ccdyn:SupportedConsumables/ccdyn:SupportedConsumable", nsMgr);
+                var consumableSubUnit = consumableConfigTicket?.XPathSelectElements("/ccdyn:ConsumableConfigDyn/ccdyn:ConsumableInfo", nsMgr);
 
                 // Maintenance info is parsed before consumables, so its supplies appear first in
                 // the response.
@@ -840,8 +840,8 @@ namespace McoTranslation.CustomProcessors.Supplies
                     }
                 }
 
-                // Returns null when ProductUsage is missing, which makes this call throw.
-                var supplyElementValueList = GetConsumableConfigTicketFromUsageCollection(deviceUsage.Value.ToString(), ref nsMgr, "/ns:UsageCollection/ns:Asset/ns:Result/ns:LEDMUsage/ns:ProductUsage", "/pudyn:ProductUsageDyn").XPathSelectElements("/pudyn:ProductUsageDyn/pudyn:ConsumableSubunit/pudyn:Consumable", nsMgr);
+                // Returns null when ProductUsage is missing, which leaves the product list null.
+                var supplyElementValueList = GetConsumableConfigTicketFromUsageCollection(deviceUsage.Value.ToString(), ref nsMgr, "/ns:UsageCollection/ns:Asset/ns:Result/ns:LEDMUsage/ns:ProductUsage", "/pudyn:ProductUsageDyn")?.XPathSelectElements("/pudyn:ProductUsageDyn/pudyn:ConsumableSubunit/pudyn:Consumable", nsMgr);
 
                 if (consumableSubUnit != null && consumableSubUnit.Count() > 0)
                 {
