@@ -87,7 +87,7 @@ namespace McoTranslation.CustomProcessors.TotalPrintModeImpressionsCounts
                             {
                                 switch (Impressions.Name)
                                 {
-                                    case "BlankSlides":
+                                    case "BlankSides":
                                         // The unboxing cast needs a boxed double. Any other boxed
                                         // type throws InvalidCastException.
                                         impressionsBlankSides += (double)Impressions.Value;
