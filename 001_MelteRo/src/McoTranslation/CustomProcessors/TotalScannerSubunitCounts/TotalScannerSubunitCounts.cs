@@ -65,7 +65,8 @@ namespace McoTranslation.CustomProcessors.TotalScannerSubunitCounts
             double totalImages = 0, duplexSheets = 0, a4Total = 0;
             double A4Equivalant = 0;
 
-            var subMcos = mcoResponse.McoResponses.Keys.FirstOrDefault(r => r.Name == mcoName)?.Value as List<Mco>;
+            var requestedMco = mcoResponse.McoResponses.Keys.FirstOrDefault(r => r.Name == mcoName);
+            var subMcos = requestedMco?.Value as List<Mco>;
             var SummingMco = mcoResponse.McoResponses.Keys.FirstOrDefault(r => r.Name == "ScannerCountsHelper");
 
             // Check for Request MCO is parsed
@@ -101,7 +102,7 @@ namespace McoTranslation.CustomProcessors.TotalScannerSubunitCounts
                             }
                         }
                         //accumulate all activity values
-                        A4Equivalant += (simplexCount * simplexUnits) + (duplexCount * simplexUnits * 2);
+                        A4Equivalant += (simplexCount * simplexUnits) + (duplexCount * duplexUnits * 2);
                         duplexSheets += duplexCount;
                         // Each duplex sheet counts as two images. For example, 3 simplex and 2
                         // duplex give 7 images and 2 duplex sheets.
@@ -113,6 +114,11 @@ namespace McoTranslation.CustomProcessors.TotalScannerSubunitCounts
                     ValidateMcoAssignValue("DuplexSheets", ref subMcos, duplexSheets);
                     ValidateMcoAssignValue("TotalImages", ref subMcos, totalImages);
                     ValidateMcoAssignValue("A4EquivalentImagesTotalImages", ref subMcos, A4Equivalant);
+                }
+
+                if (requestedMco != null && subMcos != null)
+                {
+                    requestedMco.Value = subMcos;
                 }
             }
            
