@@ -107,9 +107,9 @@ namespace McoTranslation.CustomProcessors.TotalSheetCounts
         }
 
         /// <summary>
-        /// Sums one group's leaf counters. The sums are never reset between rows, so each write
-        /// carries the running total so far, and the last write holds the grand total. For example,
-        /// rows of 10 and 5 simplex sheets write 10 and then 15.
+        /// Sums one group's leaf counters. The sums restart for each entry but not between its
+        /// rows, so each write carries the entry's running total so far, and the last write holds
+        /// its total. For example, rows of 10 and 5 simplex sheets write 10 and then 15.
         /// </summary>
         private void ProcessMco(Mco currentMco, ref List<Mco> subMcos)
         {
@@ -125,6 +125,7 @@ namespace McoTranslation.CustomProcessors.TotalSheetCounts
 
                     foreach (Mco mainMco in primarymco)
                     {
+                        miSimplex = 0; miDuplex = 0; miTotal = 0;
                         // An unexpected value shape makes this cast null, and the loop then
                         // throws, which Process logs and returns as false.
                         foreach (var subMco in mainMco.Value as Collection<List<Mco>>)
@@ -159,8 +160,8 @@ namespace McoTranslation.CustomProcessors.TotalSheetCounts
                                         break;
                                 }
                             }
-                            // Only the "Sheets" entry publishes totals, but counters from other
-                            // entries still add into the same running sums.
+                            // Only the "Sheets" entry publishes totals, and the running sums
+                            // restart for each entry.
                             if (mainMco.Name.Equals("Sheets"))
                             {
                                 switch (currentMco.Name)
@@ -220,8 +221,8 @@ namespace McoTranslation.CustomProcessors.TotalSheetCounts
     }
 
     /// <summary>
-    /// Sums TotalSheets across all by-type rows into MediaTypeSheets, then removes the helper group
-    /// from the response.
+    /// Sums TotalSheets across the by-type rows of the Sheets entry into MediaTypeSheets, then
+    /// removes the helper group from the response.
     /// </summary>
     public class TscMcoResponseProcessorForDI : McoResponseProcessor
     {
@@ -263,6 +264,7 @@ namespace McoTranslation.CustomProcessors.TotalSheetCounts
 
             foreach (var subMco in primarymco)
             {
+                countSum = 0;
                 foreach (var mainMco in subMco?.Value as Collection<List<Mco>>)
                 {
                     foreach (var leafMco in mainMco)
