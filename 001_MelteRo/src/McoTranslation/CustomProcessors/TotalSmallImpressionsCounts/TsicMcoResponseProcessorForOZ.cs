@@ -65,8 +65,8 @@ namespace McoTranslation.CustomProcessors.TotalSmallImpressionsCounts
                     subMcos = icbMs.Value as List<Mco>;
                 }
 
-                // Each of the three counters is set to 0.0 on every run, overwriting any value the
-                // device returned. Missing ones are appended with double metadata.
+                // Each of the three counters keeps any value the device returned and is set to 0.0
+                // only when it has none. Missing ones are appended with double metadata.
                 ValidateandAssignMCOValue("ImpressionsColorImpressions", ref subMcos, 0.0);
                 ValidateandAssignMCOValue("ImpressionsMonochromeImpressions", ref subMcos, 0.0);
                 ValidateandAssignMCOValue("ImpressionsTotalImpressions", ref subMcos, 0.0);
@@ -98,7 +98,10 @@ namespace McoTranslation.CustomProcessors.TotalSmallImpressionsCounts
             if (subMcos != null && subMcos.SingleOrDefault(r => r.Name.Equals(McoName)) != default(Mco))
             {
                 Mco subMco = subMcos.SingleOrDefault(r => r.Name.Equals(McoName));
-                subMco.Value = counterValue;
+                if (subMco.Value == null)
+                {
+                    subMco.Value = counterValue;
+                }
                 if (subMco.Metadata == null)
                 {
                     subMco.Metadata = ReturnMetadata.GetMetaDataForDouble(subMco);
