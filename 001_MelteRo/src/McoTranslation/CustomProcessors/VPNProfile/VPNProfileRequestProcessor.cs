@@ -65,6 +65,7 @@ namespace McoTranslation.CustomProcessors.VPNProfile
                             {
                                 if (hpDetails.Type == McoType.Complex)
                                 {
+                                    profileConfig = new List<Mco>();
                                     foreach (var profileCon in hpDetails.Value as List<Mco>)
                                     {
                                         profileConfig.Add(profileCon);
