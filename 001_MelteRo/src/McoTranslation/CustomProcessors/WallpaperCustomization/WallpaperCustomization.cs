@@ -37,7 +37,7 @@ namespace McoTranslation.CustomProcessors.WallpaperCustomization
                     // null value.
                     String homeScreenWallpaper = mcoValues.FirstOrDefault(a => a.Name.Equals("HomeScreenWallpaper"))?.Value.ToString();
                     mcoValues.Remove(mcoValues.FirstOrDefault(a => a.Name.Equals("HomeScreenWallpaper")));
-                    mcoRequest.mcos.FirstOrDefault().Value = mcoValues;
+                    mcoRequest.mcos.FirstOrDefault(a => a.Name.Equals("WallpaperCustomization")).Value = mcoValues;
                     // The standalone MCO takes its definition from the EnterpriseMfp catalog entry
                     // and then gets the value pulled out of the composite.
                     Mco homeScreenWallpaperMco = McoHelper.GetMcos(MCFamily.EnterpriseMfp).FirstOrDefault(m => m.Name.Equals("HomeScreenWallpaper"));
@@ -79,7 +79,7 @@ namespace McoTranslation.CustomProcessors.WallpaperCustomization
                     var wallpaperCustom = wallpaperCustom_Mco.Value as List<Mco>;
                     wallpaperCustom.Insert(0, homeScreenWallpaper_Mco);
                     this.mcoResponse.RemoveMcoResponse("HomeScreenWallpaper");
-                    this.mcoResponse.McoResponses.Keys.FirstOrDefault().Value = wallpaperCustom;
+                    wallpaperCustom_Mco.Value = wallpaperCustom;
                 }
                 var response= mcoResponse.McoResponses.FirstOrDefault(kvp => kvp.Key.Name.Equals(mcoName));
                 // The NameValueCollection indexer gives null for a missing key, and ?. covers a
