@@ -136,8 +136,8 @@ namespace McoTranslation.RequestHandler
                 else
                 {
                     // With no inventory answer, validation continues with the family as the caller
-                    // sent it. This log line dereferences MCInfo, so a null MCInfo throws here.
-                    Log.Warn("McoValidationRequestHandler.GetResponse received a null mcSupportedDeviceResponse for model=" + mcoValidationRequest.ModelName + ", MC family=" + mcoValidationRequest.MCFamily.ToString() + ", MC level=" + mcoValidationRequest.MCInfo.Level.ToString() + ", MC type=" + mcoValidationRequest.MCInfo.Type.ToString() + ", MC version=" + (mcoValidationRequest.MCInfo.Version == null ? null : mcoValidationRequest.MCInfo.Version.ToString()) + ", mcos=[" + String.Join(",", (from mco in mcoValidationRequest.Mcos select mco.Name)) + "]");
+                    // sent it. MCInfo fields are logged only when MCInfo is present.
+                    Log.Warn("McoValidationRequestHandler.GetResponse received a null mcSupportedDeviceResponse for model=" + mcoValidationRequest.ModelName + ", MC family=" + mcoValidationRequest.MCFamily.ToString() + ", MC level=" + (mcoValidationRequest.MCInfo == null ? null : mcoValidationRequest.MCInfo.Level.ToString()) + ", MC type=" + (mcoValidationRequest.MCInfo == null ? null : mcoValidationRequest.MCInfo.Type.ToString()) + ", MC version=" + (mcoValidationRequest.MCInfo == null || mcoValidationRequest.MCInfo.Version == null ? null : mcoValidationRequest.MCInfo.Version.ToString()) + ", mcos=[" + String.Join(",", (from mco in mcoValidationRequest.Mcos select mco.Name)) + "]");
                 }
             }
 
@@ -298,15 +298,19 @@ namespace McoTranslation.RequestHandler
 
                     catch (Exception ex)
                     {
-                        // The failure is only logged. No response entry is added, so the overall
-                        // result treats this mco as if it were absent.
-                        Log.Error("McoValidationRequestHandler.GetResponse caught a general exception message=" + ex.Message + " for model=" + mcoValidationRequest.ModelName + ", MC family=" + mcoValidationRequest.MCFamily.ToString() + ", MC level=" + mcoValidationRequest.MCInfo.Level.ToString() + ", MC type=" + mcoValidationRequest.MCInfo.Type.ToString() + ", MC version=" + (mcoValidationRequest.MCInfo.Version == null ? null : mcoValidationRequest.MCInfo.Version.ToString()) + ", mco=" + mco.Name + " exception type = " + (ex.GetType() == null ? null : ex.GetType().ToString()));
+                        // The failure is recorded as a Failed entry for this mco and then logged.
+                        response.AddMcoResponse(mco, new McoResponseResult
+                        {
+                            ResultCode = McoResultCode.Failed,
+                            ResultReason = McoResultReason.None
+                        });
+                        Log.Error("McoValidationRequestHandler.GetResponse caught a general exception message=" + ex.Message + " for model=" + mcoValidationRequest.ModelName + ", MC family=" + mcoValidationRequest.MCFamily.ToString() + ", MC level=" + (mcoValidationRequest.MCInfo == null ? null : mcoValidationRequest.MCInfo.Level.ToString()) + ", MC type=" + (mcoValidationRequest.MCInfo == null ? null : mcoValidationRequest.MCInfo.Type.ToString()) + ", MC version=" + (mcoValidationRequest.MCInfo == null || mcoValidationRequest.MCInfo.Version == null ? null : mcoValidationRequest.MCInfo.Version.ToString()) + ", mco=" + mco.Name + " exception type = " + (ex.GetType() == null ? null : ex.GetType().ToString()));
                     }
                 }
 
                 // Not-found, not-supported and transform-not-supported results do not fail the
-                // overall response; only Failed codes do. An mco whose processing threw has no
-                // entry at all, so it does not fail the response either. An empty request also
+                // overall response; only Failed codes do. An mco whose processing threw is
+                // recorded as Failed, so it fails the response. An empty request also
                 // yields Success, because All is true on an empty set.
                 if (response.McoResponses.All(
                     r => McoResultCode.Success == r.Value.ResultCode
@@ -327,7 +331,7 @@ namespace McoTranslation.RequestHandler
             {
                 response.responseResultCode = ResponseResultCode.Failed;
                 response.responseResultReason = ResponseResultReason.InternalError;
-                Log.Error("McoValidationRequestHandler.GetResponse caught a general exception message=" + ex.Message + " for model=" + mcoValidationRequest.ModelName + ", MC family=" + mcoValidationRequest.MCFamily.ToString() + ", MC level=" + mcoValidationRequest.MCInfo.Level.ToString() + ", MC type=" + mcoValidationRequest.MCInfo.Type.ToString() + ", MC version=" + (mcoValidationRequest.MCInfo.Version == null ? null : mcoValidationRequest.MCInfo.Version.ToString()) + ", mcos=[" + String.Join(",", (from mco in mcoValidationRequest.Mcos select mco.Name)) + "]");
+                Log.Error("McoValidationRequestHandler.GetResponse caught a general exception message=" + ex.Message + " for model=" + mcoValidationRequest.ModelName + ", MC family=" + mcoValidationRequest.MCFamily.ToString() + ", MC level=" + (mcoValidationRequest.MCInfo == null ? null : mcoValidationRequest.MCInfo.Level.ToString()) + ", MC type=" + (mcoValidationRequest.MCInfo == null ? null : mcoValidationRequest.MCInfo.Type.ToString()) + ", MC version=" + (mcoValidationRequest.MCInfo == null || mcoValidationRequest.MCInfo.Version == null ? null : mcoValidationRequest.MCInfo.Version.ToString()) + ", mcos=[" + String.Join(",", (from mco in mcoValidationRequest.Mcos select mco.Name)) + "]");
             }
 
             return response;
@@ -358,10 +362,12 @@ namespace McoTranslation.RequestHandler
                         {
                             if (item.Type == McoType.Complex)
                             {
-                                // The result of the nested evaluation is discarded. Only the
-                                // direct ValidateMcoConstraints call on each item can stop the
-                                // walk.
-                                EvaluateMcoConstraints(item, parentMcoName);
+                                // A failure found by the nested evaluation stops the walk.
+                                McoResponseResult nestedResult = EvaluateMcoConstraints(item, parentMcoName);
+                                if (null != nestedResult)
+                                {
+                                    return nestedResult;
+                                }
                             }
 
                             McoResponseResult constraintValidationResponse = ValidateMcoConstraints(item, parentMcoName);
@@ -395,7 +401,11 @@ namespace McoTranslation.RequestHandler
                         {
                             if (item.Type == McoType.Complex)
                             {
-                                EvaluateMcoConstraints(item, parentMcoName);
+                                McoResponseResult nestedResult = EvaluateMcoConstraints(item, parentMcoName);
+                                if (null != nestedResult)
+                                {
+                                    return nestedResult;
+                                }
                             }
 
                             McoResponseResult constraintValidationResponse = ValidateMcoConstraints(item, parentMcoName);
@@ -429,7 +439,11 @@ namespace McoTranslation.RequestHandler
                         {
                             if (item.Type == McoType.Complex)
                             {
-                                EvaluateMcoConstraints(item, parentMcoName);
+                                McoResponseResult nestedResult = EvaluateMcoConstraints(item, parentMcoName);
+                                if (null != nestedResult)
+                                {
+                                    return nestedResult;
+                                }
                             }
                             
                             McoResponseResult constraintValidationResponse = ValidateMcoConstraints(item, parentMcoName);
@@ -543,9 +557,8 @@ namespace McoTranslation.RequestHandler
 
         private Mco GetSubMcoFromComplexMco(string subMcoName, Mco complexMco)
         {
-            // A Complex member that is not found stops the search at its first nested Complex
-            // member. The result of that search is returned even when it is null, so later
-            // siblings are never examined.
+            // A Complex member is searched recursively. When it does not hold the wanted
+            // name, the search continues with later siblings.
             McoCommonLib.MCObjectModel.ValueType mcoType = (McoCommonLib.MCObjectModel.ValueType) complexMco.Metadata.Capabilities["ValueType"];
             switch (mcoType)
             {
@@ -564,7 +577,11 @@ namespace McoTranslation.RequestHandler
 
                                 if (mcoInstance.Type == McoType.Complex)
                                 {
-                                    return GetSubMcoFromComplexMco(subMcoName, mcoInstance);
+                                    Mco foundMco = GetSubMcoFromComplexMco(subMcoName, mcoInstance);
+                                    if (null != foundMco)
+                                    {
+                                        return foundMco;
+                                    }
                                 }
                             }
                         }
@@ -599,7 +616,11 @@ namespace McoTranslation.RequestHandler
 
                             if (mco.Type == McoType.Complex)
                             {
-                                return GetSubMcoFromComplexMco(subMcoName, mco);
+                                Mco foundMco = GetSubMcoFromComplexMco(subMcoName, mco);
+                                if (null != foundMco)
+                                {
+                                    return foundMco;
+                                }
                             }
                         }
                     }
@@ -633,7 +654,11 @@ namespace McoTranslation.RequestHandler
 
                             if (mcoEntry.Type == McoType.Complex)
                             {
-                                return GetSubMcoFromComplexMco(subMcoName, mcoEntry);
+                                Mco foundMco = GetSubMcoFromComplexMco(subMcoName, mcoEntry);
+                                if (null != foundMco)
+                                {
+                                    return foundMco;
+                                }
                             }
                         }
                     }
@@ -826,8 +851,8 @@ namespace McoTranslation.RequestHandler
                     {
 
                         // SingleOrDefault throws if a set holds two items with the same name. The
-                        // per-mco catch in ValidateMcos then logs it, and that mco gets no
-                        // response entry.
+                        // per-mco catch in ValidateMcos then logs it and reports that mco as
+                        // failed.
                         Mco mcoItem = currentMcoSingleSet.SingleOrDefault(i=> i.Name==supportedMcoItem.Name);
                         if(null!=mcoItem)
                         {
