@@ -27,9 +27,8 @@ namespace McoTranslation.Validator
             {
                 if(mco != null)
                 {
-                // The value is parsed with the invariant culture, but the limits below are parsed
-                // with the current culture. A limit such as "1.5" can therefore read differently
-                // on machines with other regional settings.
+                // The value and the limits below are parsed with the invariant culture. A limit
+                // such as "1.5" therefore reads the same on machines with other regional settings.
                 var valueToCheck = double.Parse(mco.Value.ToString(), CultureInfo.InvariantCulture);
 
                     // Each bound is checked against the originally requested number. When both are
@@ -38,7 +37,7 @@ namespace McoTranslation.Validator
                     if (mco.Metadata.Capabilities.ContainsKey("MinValue"))
                     {
                         var minValue = mco.Metadata.Capabilities["MinValue"].ToString();
-                        var expectedMinValue = double.Parse(minValue);
+                        var expectedMinValue = double.Parse(minValue, CultureInfo.InvariantCulture);
                         if (valueToCheck < expectedMinValue)
                         {
                             if (mco.PermitSnap)
@@ -61,7 +60,7 @@ namespace McoTranslation.Validator
                     if(mco.Metadata.Capabilities.ContainsKey("MaxValue"))
                     {
                         var maxValue = mco.Metadata.Capabilities["MaxValue"].ToString();
-                        var expectedMaxValue = double.Parse(maxValue);
+                        var expectedMaxValue = double.Parse(maxValue, CultureInfo.InvariantCulture);
                         if (valueToCheck > expectedMaxValue)
                         {
                             if (mco.PermitSnap)
