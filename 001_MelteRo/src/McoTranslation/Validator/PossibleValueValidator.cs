@@ -36,14 +36,18 @@ namespace McoTranslation.Validator
                     var mcoValues = mco.Value as List<object>;
                     if (mcoValues != null)
                     {
-                        // Only the result for the last list element is kept, because each
-                        // iteration overwrites mcoResponseResult.
-                        foreach (object mcoValue in mcoValues)
+                        // Validation stops at the first list element that fails, and that
+                        // failure is kept as the result.
+                        foreach (object mcoValue in mcoValues.ToList())
                         {
                             mcoResponseResult = CreateResponseResult(mco, mcoValue, possibleValues);
+                            if (mcoResponseResult.ResultCode == McoResultCode.Failed)
+                            {
+                                break;
+                            }
                         }
                     }
-                    else
+                    else if (mco.Value != null)
                     {
                         MCObjectModel.PossibleValueExtension.GetSnapValue(possibleValues, mco.Value.ToString());
                         string value = mco.Value.ToString();                        
@@ -53,7 +57,7 @@ namespace McoTranslation.Validator
             }
             if (mcoResponseResult.ResultCode == McoResultCode.Failed)
             {
-                mcoResponseResult.ResultDetails.Add("ValueNotSupported for the value", mco?.Value?.ToString());
+                mcoResponseResult.ResultDetails.Add("ValueNotSupported for the value", $"{mco?.Value?.ToString()}");
                 Log.InfoFormat("Validation of mco failed in PossibleValueValidator, ValueNotSupported " + mco?.Value?.ToString()); 
             }
             return mcoResponseResult;
@@ -105,8 +109,16 @@ namespace McoTranslation.Validator
             {
                 if (snapEnforced && !string.IsNullOrEmpty(snapValue))
                 {
-                    mco.Value = snapValue;
-                    mcoResponseResult.ResultDetails.Add("SnapDetails", string.Format("SnapAttemptedFor={0},Requestedvalue={1},Snappedvalue={2}", mco.Name, i.ToString(), mco.Value));
+                    var listValue = mco.Value as List<object>;
+                    if (listValue != null && listValue.IndexOf(i) >= 0)
+                    {
+                        listValue[listValue.IndexOf(i)] = snapValue;
+                    }
+                    else
+                    {
+                        mco.Value = snapValue;
+                    }
+                    mcoResponseResult.ResultDetails.Add("SnapDetails", string.Format("SnapAttemptedFor={0},Requestedvalue={1},Snappedvalue={2}", mco.Name, i.ToString(), snapValue));
                     Log.DebugFormat("the value is snapped RequestedValue={0} , SnappedValue={1}" + i.ToString() + " snapValue: " + snapValue);
                     mcoResponseResult.ResultCode = McoResultCode.Success;
                     mcoResponseResult.ResultReason = McoResultReason.None;
@@ -120,8 +132,16 @@ namespace McoTranslation.Validator
             // snap default it fails.
             if (!MCObjectModel.PossibleValueExtension.ContainsMcoValue(possibleValues, i.ToString()) && snapEnforced && !string.IsNullOrEmpty(snapDefaultValue)) 
             {
-                mco.Value = snapDefaultValue;
-                mcoResponseResult.ResultDetails.Add("SnapDetails", string.Format("SnapAttemptedFor={0},Requestedvalue={1},Snappedvalue={2}", mco.Name, i.ToString(), mco.Value));
+                var listValue = mco.Value as List<object>;
+                if (listValue != null && listValue.IndexOf(i) >= 0)
+                {
+                    listValue[listValue.IndexOf(i)] = snapDefaultValue;
+                }
+                else
+                {
+                    mco.Value = snapDefaultValue;
+                }
+                mcoResponseResult.ResultDetails.Add("SnapDetails", string.Format("SnapAttemptedFor={0},Requestedvalue={1},Snappedvalue={2}", mco.Name, i.ToString(), snapDefaultValue));
                 Log.DebugFormat("the value is snapped RequestedValue={0} , SnappedValue={1}" + i.ToString() + " snapValue: " + snapValue);
                 mcoResponseResult.ResultCode = McoResultCode.Success;
                 mcoResponseResult.ResultReason = McoResultReason.None;
