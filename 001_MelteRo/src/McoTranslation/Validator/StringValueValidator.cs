@@ -31,11 +31,15 @@ namespace McoTranslation.Validator
                         var values = mco.Value as List<string>;
                         if (values != null)
                         {
-                            // The outcome of the last element wins. An earlier element that fails
-                            // but is followed by one that passes still yields Success.
+                            // Every element must pass. The first element that fails stops the loop
+                            // and yields Failed.
                             foreach (string value in values)
                             {
                                 result = ValidateValue(value, mco.Metadata, ref mcoResponseResult);
+                                if (!result)
+                                {
+                                    break;
+                                }
                             }
                         }
                         else {
