@@ -684,12 +684,19 @@ namespace MelteRo.Binding
                     // The rewrite must run before the query below and be undone right after,
                     // whatever the result, so the shared catalogue is left unchanged.
                     string UpdateDeviceID = UpdateDeviceIdBasedOnExactMatch(bindingHint, model, boundItem.Name);
-                    DatBindResult results = BindHintToIdentity(boundItem, requestOperation, bindingHint.XPathSelectElements(xPathBindModel, BindingItemNsMgr), model, bindingHint);
-                    //Revert deviceID to original state
-                    if(UpdateDeviceID!=string.Empty)
+                    DatBindResult results;
+                    try
                     {
-                        RevertDeviceIdBasedOnExactMatch(bindingHint, UpdateDeviceID, boundItem.Name);             
-                    }                    
+                        results = BindHintToIdentity(boundItem, requestOperation, bindingHint.XPathSelectElements(xPathBindModel, BindingItemNsMgr), model, bindingHint);
+                    }
+                    finally
+                    {
+                        //Revert deviceID to original state
+                        if(UpdateDeviceID!=string.Empty)
+                        {
+                            RevertDeviceIdBasedOnExactMatch(bindingHint, UpdateDeviceID, boundItem.Name);
+                        }
+                    }
                     // BindHintToIdentity never returns null, so this test always passes.
                     if (results != null)
                     {
