@@ -536,9 +536,9 @@ namespace MelteRo.Binding
         {
             if (!devIdentity.DeviceReference.DeviceClassSpec.SupportsAttribute("Network"))
             {
-                // The card model serves as both model and raw model; netIdentity.ModelRaw is
+                // The card model serves as both model and raw model; netIdentity.Model is
                 // passed as the raw model.
-                OzDevice mcDevice2k8embwave1 = new OzDevice(DeviceType.Network, netIdentity.Model, netIdentity.ModelRaw);
+                OzDevice mcDevice2k8embwave1 = new OzDevice(DeviceType.Network, netIdentity.Model, netIdentity.Model);
                 netIdentity.DeviceReference = mcDevice2k8embwave1;
                 info.AddInstanceIdentity(DeviceType.Network, netIdentity);
             }
