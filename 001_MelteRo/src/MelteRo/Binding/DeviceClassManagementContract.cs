@@ -2,6 +2,7 @@ using System;
 using EapNetworkLib;
 using System.Xml.XPath;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using EapXmlRepository;
 
 namespace MelteRo.Binding
@@ -42,11 +43,10 @@ namespace MelteRo.Binding
                 return null;
             }
 
-            string level = Regex.Match(rawManagementContractId, "(?<=MCLevel:).*?(?=\\|)").Value;
+            string level = Regex.Match(rawManagementContractId, "(?<=MCLevel:)[^|]*").Value;
             string method = Regex.Match(rawManagementContractId, "(?<=MCType:).*?(?=\\|)").Value;
-            // The version runs to the end of the string, so in this format MCVersion must come
-            // last.
-            string mcVersion = Regex.Match(rawManagementContractId, "(?<=MCVersion:).*").Value;
+            // The version and the level run to the next '|' or to the end of the string.
+            string mcVersion = Regex.Match(rawManagementContractId, "(?<=MCVersion:)[^|]*").Value;
             string rawMC = rawManagementContractId;
             bool bFoundMatch = false; 
 
@@ -104,7 +104,7 @@ namespace MelteRo.Binding
                     //Normalize the Management Contract Id into only one format.
                     //The device Ids are in the MCT:17530;MCL:17530;MCV:1.1 format.
                     //The WPP Ids are in   MCType:Polling|MCVersion:1.0|MCLevel:Full format.
-                    mcId = McidRaw?.Replace("MCT", "MCType").Replace("MCL", "MCLevel").Replace("MCV", "MCVersion").Replace(";", "|");
+                    mcId = McidRaw?.Replace("MCT:", "MCType:").Replace("MCL:", "MCLevel:").Replace("MCV:", "MCVersion:").Replace(";", "|");
                     if (mcId.EndsWith("|"))
                     {
                         mcId = mcId.TrimEnd(new char[] { '|' });
@@ -135,11 +135,11 @@ namespace MelteRo.Binding
         public decimal Version { get; set; }
 
         /// <summary>
-        /// An unparsable version becomes 0, and parsing uses the current culture.
+        /// An unparsable version becomes 0, and parsing uses the invariant culture.
         /// </summary>
         private static decimal GetVersion(string mcVersion)
         {
-            if (!decimal.TryParse(mcVersion, out decimal ret))
+            if (!decimal.TryParse(mcVersion, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal ret))
             {
                 ret = 0M;
             }
