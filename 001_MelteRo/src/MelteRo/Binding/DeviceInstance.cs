@@ -398,8 +398,8 @@ namespace MelteRo.Binding
                     }
                 }
 
-                // This also throws when more than one printer, sender or scanner identity exists.
-                var p2 = DeviceIdentities.SingleOrDefault(p => p.InstanceType == DeviceType.Printer || p.InstanceType == DeviceType.DigitalSender || p.InstanceType == DeviceType.Scanner);
+                // The first printer, sender or scanner identity in insertion order supplies the address.
+                var p2 = DeviceIdentities.FirstOrDefault(p => p.InstanceType == DeviceType.Printer || p.InstanceType == DeviceType.DigitalSender || p.InstanceType == DeviceType.Scanner);
                 {
                     if (p2 == null)
                     {
