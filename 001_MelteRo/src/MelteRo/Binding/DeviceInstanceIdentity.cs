@@ -18,8 +18,8 @@ namespace MelteRo.Binding
         /// <returns>true if the device reference supports the spec.</returns>
         public bool Supports(DeviceClassSpecification spec)
         {
-            // Throws when no reference was resolved, because devRef is null then.
-            return devRef.Supports(spec); 
+            // Returns false when no reference was resolved, because devRef is null then.
+            return null != devRef && devRef.Supports(spec); 
         }
 
         public bool SupportsAttribute(string att)
