@@ -93,6 +93,8 @@ namespace MelteRo.Binding
             ProductName = ozDevice.ProductName;
             GetRequestDelay = ozDevice.GetRequestDelay;
             UseHttpKeepAlives = ozDevice.UseHttpKeepAlives;
+            fwVersionsWhitelist = new List<string>(ozDevice.fwVersionsWhitelist);
+            fwVersionsBlacklist = new List<string>(ozDevice.fwVersionsBlacklist);
         }
 
         /// <summary>
@@ -259,11 +261,11 @@ namespace MelteRo.Binding
                     // blacklist. The flag carries over to later FwVersions elements that have no
                     // Match attribute.
                     whiteList = fwElem.Value.Equals(IncludeValueAttribute);  // "include" value is whitelist, everything else is blacklist
+                    // MoveToAttribute moved the navigator onto the attribute; it must be back on the
+                    // element before child FwVersion nodes can be selected. If the move failed, the
+                    // navigator is still on the element.
+                    fwElem.MoveToParent();  // move back to FwVersions element.
                 }
-                // MoveToAttribute moved the navigator onto the attribute; it must be back on the
-                // element before child FwVersion nodes can be selected. If the move failed, the
-                // navigator is still on the element and MoveToParent moves it up one level.
-                fwElem.MoveToParent();  // move back to FwVersions element.
                 // get each version element in this fwVersions element.
                 var fwVersionsIterator = fwElem.Select(pathBuild.QualifiedXPath(false, FwVersionElement), devDoc.NsMgr);
                 while (fwVersionsIterator.MoveNext())
