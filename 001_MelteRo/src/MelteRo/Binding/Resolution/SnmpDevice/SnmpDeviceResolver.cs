@@ -28,9 +28,9 @@ namespace MelteRo.Binding.Resolution.SnmpDevice
         protected override bool TryResolveDiscreteEmbeddedNetworkModel(ref DeviceInstanceIdentity networkInstanceIdentity, DeviceAccess access, RequestOptions options)
         {
             bool isNetworkEmbedded;
-            // The embedded check only needs to parse as a boolean; its value is never checked, so
-            // "false" still leads to the model query.
-            if (bool.TryParse((string)PipelineBuilder.BuildInternalPipeline("GetIsNetworkEmbedded", access, options, null, null).Execute(), out isNetworkEmbedded))
+            // The embedded check must parse as a boolean and be true before the model is
+            // queried.
+            if (bool.TryParse((string)PipelineBuilder.BuildInternalPipeline("GetIsNetworkEmbedded", access, options, null, null).Execute(), out isNetworkEmbedded) && isNetworkEmbedded)
             {
                 var modelName = (string)PipelineBuilder.BuildInternalPipeline("GetEmbeddedNetworkModel", access, options, null, null).Execute();
                 if (!string.IsNullOrWhiteSpace(modelName))
