@@ -376,6 +376,10 @@ namespace MelteRo
                         // starts at 20, endIndex is 24, and the length is 4, so "1234" becomes
                         // "*****".
                         var startOfPasswordIndex = startIndex + pjlAtPassword.Length;
+                        if (endIndex < startOfPasswordIndex)
+                        {
+                            endIndex = text.Length;
+                        }
                         var lengthOfPassword = endIndex - startOfPasswordIndex;
                         // Replace masks every occurrence of the password text anywhere in the
                         // string, not just the one between the markers.
