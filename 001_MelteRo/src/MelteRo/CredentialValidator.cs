@@ -71,7 +71,7 @@ namespace MelteRo
                 var snmpVersionsResponse = string.Empty;
                 if (snmpV3Response.AuthenticationResponse.Equals(CredentialAuthenticationResponse.Success))
                 {
-                    snmpVersionsResponse = CheckSnmpVersionAccess(deviceAccess, timmy)?.ToString();
+                    snmpVersionsResponse = CheckSnmpVersionAccess(deviceAccess, timmy)?.ToString() ?? string.Empty;
                 }
 
                 // When the device reports v1/v2 as not accessible, the read community is marked
