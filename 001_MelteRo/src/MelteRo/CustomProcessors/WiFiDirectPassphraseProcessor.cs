@@ -56,9 +56,9 @@ namespace MelteRo.CustomProcessors
                     return false;
                 }
 
-                // The key is handled as raw bytes through Encoding.Default. The ciphertext is
+                // The key is handled as raw bytes through a single-byte encoding. The ciphertext is
                 // turned back into a string with the same encoding.
-                byte[] wifiDirectPublicKeyBytes = Encoding.Default.GetBytes(wifiDirectPublicKey);
+                byte[] wifiDirectPublicKeyBytes = RawByteEncoding().GetBytes(wifiDirectPublicKey);
 
                 byte[] publicKeyModulus = new byte[128];
                 byte[] publicKeyModulus40 = new byte[256];
@@ -102,7 +102,7 @@ namespace MelteRo.CustomProcessors
                     return false;
                 }
 
-                string encryptedPassphraseString = Encoding.Default.GetString(encryptedPassphrase);
+                string encryptedPassphraseString = RawByteEncoding().GetString(encryptedPassphrase);
 
                 this.ConfigItemRequest.ConfigItem.Value = encryptedPassphraseString;
 
@@ -110,6 +110,15 @@ namespace MelteRo.CustomProcessors
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// A single-byte encoding for raw bytes carried in strings: the default encoding
+        /// where it is single-byte, otherwise ISO-8859-1, which maps each byte to one character.
+        /// </summary>
+        private static Encoding RawByteEncoding()
+        {
+            return Encoding.Default.IsSingleByte ? Encoding.Default : Encoding.GetEncoding(28591);
         }
 
         /// <summary>
