@@ -462,23 +462,23 @@ namespace MelteRo
                 hash = (hash * 691) + EnablePublicFallback.GetHashCode();
                 hash = (hash * 691) + HasSnmpV3Credentials.GetHashCode();
                 hash = (hash * 691) + RequireValidTLSCertificate.GetHashCode();
-                hash = (hash * 691) + AdminPassword.GetHashCode();
-                hash = (hash * 691) + AdminUserName.GetHashCode();
-                hash = (hash * 691) + WebServicesPassword.GetHashCode();
-                hash = (hash * 691) + WebServicesUserName.GetHashCode();
-                hash = (hash * 691) + BootLoaderPassword.GetHashCode();
-                hash = (hash * 691) + CryptoDiskPassword.GetHashCode();
-                hash = (hash * 691) + FileSystemPassword.GetHashCode();
-                hash = (hash * 691) + PjlPassword.GetHashCode();
-                hash = (hash * 691) + RemoteConfigPassword.GetHashCode();
-                hash = (hash * 691) + SnmpGetCommunityName.GetHashCode();
-                hash = (hash * 691) + SnmpSetCommunityName.GetHashCode();
-                hash = (hash * 691) + SnmpV3AuthenticationPassword.GetHashCode();
+                hash = (hash * 691) + (AdminPassword?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (AdminUserName?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (WebServicesPassword?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (WebServicesUserName?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (BootLoaderPassword?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (CryptoDiskPassword?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (FileSystemPassword?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (PjlPassword?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (RemoteConfigPassword?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (SnmpGetCommunityName?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (SnmpSetCommunityName?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (SnmpV3AuthenticationPassword?.GetHashCode() ?? 0);
                 hash = (hash * 691) + SnmpV3AuthenticationProtocol.GetHashCode();
-                hash = (hash * 691) + SnmpV3ContextName.GetHashCode();
-                hash = (hash * 691) + SnmpV3PrivacyPassword.GetHashCode();
+                hash = (hash * 691) + (SnmpV3ContextName?.GetHashCode() ?? 0);
+                hash = (hash * 691) + (SnmpV3PrivacyPassword?.GetHashCode() ?? 0);
                 hash = (hash * 691) + SnmpV3PrivacyProtocol.GetHashCode();
-                hash = (hash * 691) + SnmpV3Username.GetHashCode();
+                hash = (hash * 691) + (SnmpV3Username?.GetHashCode() ?? 0);
             }
 
             return hash;
@@ -497,12 +497,12 @@ namespace MelteRo
         }
 
         /// <summary>
-        /// Culture-invariant, case-sensitive match. A null first value returns false even when the
-        /// second is also null, and a non-null first value never matches a null second value.
+        /// Culture-invariant, case-sensitive match. Two null values match, a null first value never
+        /// matches a non-null second value, and a non-null first value never matches a null second value.
         /// </summary>
         private static bool CompareStringCredential(string thisCredential, string otherCredential)
         {
-            bool credentialsAreEqual = false;
+            bool credentialsAreEqual = otherCredential == null;
             if (thisCredential != null)
             {
                 credentialsAreEqual = thisCredential.Equals(otherCredential, StringComparison.InvariantCulture);
