@@ -106,15 +106,18 @@ namespace MelteRo
 			deviceRequest.DeviceResponse.Result = DeviceResultCode.Canceled;
 			deviceRequest.DeviceResponse.Reason = DeviceResultReason.None;
 			deviceRequest.DeviceResponse.Status = DeviceRequestStatus.Complete;
-			foreach (ConfigItem configItem in clientRequest.ConfigItems)
+			if (clientRequest.ConfigItems != null)
 			{
-				if (!deviceRequest.DeviceResponse.ConfigItemResponses.ContainsKey(configItem.ConfigItemId))
+				foreach (ConfigItem configItem in clientRequest.ConfigItems)
 				{
-					deviceRequest.DeviceResponse.ConfigItemResponses.Add(configItem.ConfigItemId, ConfigItemResponse.CreateCanceledConfigItemResponse(configItem));
-				}
-				else
-				{
-					deviceRequest.DeviceResponse.ConfigItemResponses[configItem.ConfigItemId] = ConfigItemResponse.CreateCanceledConfigItemResponse(configItem);
+					if (!deviceRequest.DeviceResponse.ConfigItemResponses.ContainsKey(configItem.ConfigItemId))
+					{
+						deviceRequest.DeviceResponse.ConfigItemResponses.Add(configItem.ConfigItemId, ConfigItemResponse.CreateCanceledConfigItemResponse(configItem));
+					}
+					else
+					{
+						deviceRequest.DeviceResponse.ConfigItemResponses[configItem.ConfigItemId] = ConfigItemResponse.CreateCanceledConfigItemResponse(configItem);
+					}
 				}
 			}
 		}
