@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using MelteRo.Pipes;
 
 namespace MelteRo
@@ -107,6 +108,8 @@ namespace MelteRo
 		private readonly Dictionary<Guid, DeviceRequest> deviceRequests = new Dictionary<Guid, DeviceRequest>();
 		private readonly object delayedDevicesLock = new object();
 		private readonly Queue<DelayedDevice> delayedDevices = new Queue<DelayedDevice>();
+		private readonly object completedClientRequestsLock = new object();
+		private readonly ConditionalWeakTable<ClientRequest, object> completedClientRequests = new ConditionalWeakTable<ClientRequest, object>();
 		private readonly object stateChangeLock = new object();
 		#endregion Locks, Collections and Events
 
@@ -186,15 +189,18 @@ namespace MelteRo
 
 				// Each device starts at once while a thread is free; otherwise it waits in the
 				// FIFO queue. When a device completes, the next queued entry is started.
-				foreach (DeviceAccess deviceAccess in clientRequest.Devices)
+				lock (delayedDevicesLock)
 				{
-					if (ThreadManager.Instance.IsThreadAvailable)
+					foreach (DeviceAccess deviceAccess in clientRequest.Devices)
 					{
-						SubmitDeviceRequest(clientRequest, deviceAccess);
-					}
-					else
-					{
-						AddDelayedDevice(deviceAccess, clientRequest);
+						if (ThreadManager.Instance.IsThreadAvailable)
+						{
+							SubmitDeviceRequest(clientRequest, deviceAccess);
+						}
+						else
+						{
+							AddDelayedDevice(deviceAccess, clientRequest);
+						}
 					}
 				}
 
@@ -253,18 +259,21 @@ namespace MelteRo
 		}
 
 		/// <summary>
-		/// Enumerates clientRequests without clientRequestsLock, so a concurrent add or remove can
-		/// make the enumeration throw.
+		/// Enumerates clientRequests under clientRequestsLock, so concurrent adds and removes wait
+		/// until the enumeration ends.
 		/// </summary>
 		public void CancelTask(Guid Id)
 		{
-			foreach (KeyValuePair<Guid, ClientRequest> items in clientRequests)
+			lock (clientRequestsLock)
 			{
-				if(items.Value.McoDevicesRequestInstance != null)
+				foreach (KeyValuePair<Guid, ClientRequest> items in clientRequests)
 				{
-					if (items.Value.McoDevicesRequestInstance.Id.Equals(Id))
+					if(items.Value.McoDevicesRequestInstance != null)
 					{
-						this.CancelRequest(items.Key);
+						if (items.Value.McoDevicesRequestInstance.Id.Equals(Id))
+						{
+							this.CancelRequest(items.Key);
+						}
 					}
 				}
 			}
@@ -318,7 +327,12 @@ namespace MelteRo
 		public bool IsRequestReady(Guid requestId)
 		{
 			ClientRequest clientRequest;
-			if (clientRequests.TryGetValue(requestId, out clientRequest))
+			bool found;
+			lock (clientRequestsLock)
+			{
+				found = clientRequests.TryGetValue(requestId, out clientRequest);
+			}
+			if (found)
 			{
 				return IsClientRequestComplete(clientRequest);
 			}
@@ -327,16 +341,15 @@ namespace MelteRo
 
 		/// <summary>
 		/// Polls every millisecondsPeriod (default 250 ms) until the request reports complete. If
-		/// the request is removed by another caller while waiting, IsRequestReady keeps returning
-		/// false and the loop never ends.
+		/// the request is removed by another caller while waiting, the loop ends as well.
 		/// </summary>
 		public void WaitForRequestToFinish(ClientRequest clientRequest, int millisecondsPeriod = 250)
 		{
-			if (clientRequests.ContainsKey(clientRequest.RequestId))
+			if (IsClientRequestRegistered(clientRequest.RequestId))
 			{
 				for (bool allDevicesComplete = false;
 					allDevicesComplete == false;
-					allDevicesComplete = Instance.IsRequestReady(clientRequest.RequestId)
+					allDevicesComplete = Instance.IsRequestReady(clientRequest.RequestId) || !IsClientRequestRegistered(clientRequest.RequestId)
 					)
 				{
 					ThreadManager.Sleep(millisecondsPeriod, "phase=client request execution, step=waiting for request to finish");
@@ -391,7 +404,7 @@ namespace MelteRo
 			{
 				deviceRequest.ClientRequest.McoDevicesRequestInstance.OnSingleDeviceRequestCompleted(deviceRequest.DeviceResponse);
 				ProcessNextDelayedDevice();
-				if (IsClientRequestComplete(deviceRequest.ClientRequest))
+				if (IsClientRequestComplete(deviceRequest.ClientRequest) && MarkClientRequestCompleted(deviceRequest.ClientRequest))
 				{
 					log.DebugFormat("ClientRequest complete.  RequestId={0}", deviceRequest.ClientRequest.RequestId);
 					deviceRequest.ClientRequest.McoDevicesRequestInstance.DevicesRequestHandler.OnClientRequestCompleted(deviceRequest.ClientRequest.RequestId, deviceRequest.ClientRequest.ClientResponse);
@@ -415,8 +428,8 @@ namespace MelteRo
 				ProcessNextDelayedDevice();
 		
 				// Devices of the same request that finish concurrently can each see the request
-				// complete, so ClientRequestCompleted may be raised more than once.
-				if (IsClientRequestComplete(deviceRequest.ClientRequest))
+				// complete; only the first to mark it raises ClientRequestCompleted.
+				if (IsClientRequestComplete(deviceRequest.ClientRequest) && MarkClientRequestCompleted(deviceRequest.ClientRequest))
 				{
 					log.DebugFormat("ClientRequest complete.  RequestId={0}", deviceRequest.ClientRequest.RequestId);
 					ClientRequestCompletedEventArgs args = new ClientRequestCompletedEventArgs(deviceRequest.ClientRequest.RequestId);
@@ -475,6 +488,28 @@ namespace MelteRo
 			return complete;
 		}
 
+		private bool IsClientRequestRegistered(Guid requestId)
+		{
+			lock (clientRequestsLock)
+			{
+				return clientRequests.ContainsKey(requestId);
+			}
+		}
+
+		private bool MarkClientRequestCompleted(ClientRequest clientRequest)
+		{
+			lock (completedClientRequestsLock)
+			{
+				object marker;
+				if (completedClientRequests.TryGetValue(clientRequest, out marker))
+				{
+					return false;
+				}
+				completedClientRequests.Add(clientRequest, new object());
+				return true;
+			}
+		}
+
 		private void AddClientRequest(ClientRequest clientRequest)
 		{
 			log.Verbose("EapDeviceManager.AddClientRequest acquiring clientRequestsLock for " + clientRequest.RequestId);
@@ -484,6 +519,10 @@ namespace MelteRo
 				// Dictionary.Add throws on a duplicate RequestId, so a request cannot be submitted
 				// twice while it is still registered.
 				clientRequests.Add(clientRequest.RequestId, clientRequest);
+				lock (completedClientRequestsLock)
+				{
+					completedClientRequests.Remove(clientRequest);
+				}
 			}
 
 			log.Verbose("EapDeviceManager.AddClientRequest releasing clientRequestsLock for " + clientRequest.RequestId);
