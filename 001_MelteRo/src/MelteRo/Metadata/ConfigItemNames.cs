@@ -41,7 +41,7 @@ namespace MelteRo.Metadata
         public const string AccessSaveToDeviceMemory = "AccessSaveToDeviceMemory";
         public const string AccessSaveToUsbStorage = "AccessSaveToUsbStorage";
         public const string AccessSimplexCopy = "AccessSimplexCopy";
-        public const string AccessSupplyStatus = "AccessCreateStoredJob";
+        public const string AccessSupplyStatus = "AccessSupplyStatus";
         public const string AccessTrayStatus = "AccessTrayStatus";
         public const string AdministrationLock = "AdministrationLock";
         public const string AdministrationTimeout = "AdministrationTimeout";
