@@ -411,7 +411,8 @@ namespace MelteRo.Pipes
                     XAttribute xIgnoreExceptions = xmlStep.Attribute(IgnoreExceptionsAttribute);
                     if (xIgnoreExceptions != null)
                     {
-                        step.IgnoreExceptions = Convert.ToBoolean(xIgnoreExceptions.Value);
+                        string ignoreValue = xIgnoreExceptions.Value.Trim();
+                        step.IgnoreExceptions = ignoreValue == "1" || (ignoreValue != "0" && Convert.ToBoolean(ignoreValue));
                     }
 
                     // Applied after the step's own Label attribute, so an inherited label
