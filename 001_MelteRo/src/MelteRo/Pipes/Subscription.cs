@@ -56,9 +56,8 @@ namespace MelteRo.Pipes
 
         public void Touch()
         {
-            // Records the date only, with midnight as the time, so all contacts on the same local
-            // day give the same value.
-            this.lastHeardFromDate = DateTime.Today;
+            // Records the current local date and time of the contact.
+            this.lastHeardFromDate = DateTime.Now;
         }
     }
 }
