@@ -137,8 +137,8 @@ namespace MelteRo.Pipes
 
         /// <summary>
         /// A duplicate label makes labelsDictionary.Add throw after the step is already in
-        /// stepsList, so the step stays but the label is dropped and the order number is not
-        /// advanced. The next step then takes the same order number and fails as well.
+        /// stepsList, so the step stays but the label is dropped; the order number is still
+        /// advanced so later steps keep their own order numbers.
         /// </summary>
         internal void AddStep(PipelineStep step)
         {
@@ -160,6 +160,7 @@ namespace MelteRo.Pipes
             catch (ArgumentException ae)
             {
                 Log.Error("Duplicate Label specified: " + step.LabelName + " : exceptionType= " + ae.GetType().Name + ", exceptionMessage= " + ae.Message);
+                this.parsingNextStepOrderNumber++;
             }
         }
 
