@@ -15,13 +15,13 @@ namespace MelteRo.ProtocolPinger
             }
 
             // A new client is made and disposed on every ping, with a 10 second limit, and the
-            // call blocks on Result.
+            // call blocks on the result.
             using (HttpClient httpClient = new HttpClient())
             {
                 httpClient.Timeout = TimeSpan.FromSeconds(10);
                 try
                 {
-                    HttpResponseMessage response = httpClient.GetAsync($"http://{address}").Result;
+                    HttpResponseMessage response = httpClient.GetAsync($"http://{address}").GetAwaiter().GetResult();
                     // Any status code means the host answered, except the gateway and proxy codes,
                     // which may come from a proxy in between.
                     return null != response ? AddressRespondedAtAll(response.StatusCode) : false;
