@@ -179,7 +179,14 @@ namespace MelteRo.Steps
                     return false;
                 }
                 else
+                {
                     Log.Debug("Exception while retriving value from device: exception=" + ex.Message);
+                    Pipeline.Result = McoTranslation.Message.McoResultCode.Failed;
+                    Pipeline.ResultReason = McoTranslation.Message.McoResultReason.Unknown;
+                    stepResult = string.Empty;
+                    AddResultDetails(ex.Message);
+                    return false;
+                }
             }
             XmlDocument xmld;
             xmld = EapXmlRepository.EapXDocument.CreateXmlDocument(result);
