@@ -9,21 +9,20 @@ namespace MelteRo.Steps.MpsBilling.Printers
 		private readonly XmlDocument _doc;
 
 		/// <summary>
-		/// Returns the first child of the document, which after the setup below is the XML
-		/// declaration rather than an element.
+		/// Returns the document element, skipping any declaration before it. A document without
+		/// an element returns its first child, which after the setup below is the XML declaration.
 		/// </summary>
 		public virtual XmlNode RootNode
 		{
 			get
 			{
 				XmlDocument document = Document;
-				XmlNode firstChild = document.FirstChild;
+				XmlNode firstChild = document.DocumentElement ?? document.FirstChild;
 				if (firstChild == null)
 				{
 					// DocumentElement is null here, so InsertBefore puts the declaration first.
 					document.InsertBefore(document.CreateXmlDeclaration("1.0", "UTF-8", null), document.DocumentElement);
-					firstChild = document.CreateElement("");
-					document.AppendChild(firstChild);
+					firstChild = document.FirstChild;
 				}
 				return firstChild;
 			}
