@@ -76,8 +76,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     {
                         // Level and print head status sit in separate try blocks so that a missing
                         // level does not stop the print head status from being read.
-                        queryInkLevel(templateInkInfoBlack, SnmpDefs.kOID_BLACK_TONER_LEVEL,
-                            "kOID_BLACK_TONER_LEVEL");
+                        queryInkLevel(templateInkInfoBlack, SnmpDefs.kOID_BLACK_INK_LEVEL,
+                            "kOID_BLACK_INK_LEVEL");
                     }
                     catch (Core.EapMpsBillingNoDataAddedException)
                     {
@@ -105,8 +105,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
                     try
                     {
-                        queryInkLevel(templateInkInfoCyan, SnmpDefs.kOID_CYAN_TONER_LEVEL,
-                            "kOID_CYAN_TONER_LEVEL");
+                        queryInkLevel(templateInkInfoCyan, SnmpDefs.kOID_CYAN_INK_LEVEL,
+                            "kOID_CYAN_INK_LEVEL");
                     }
                     catch (Core.EapMpsBillingNoDataAddedException)
                     {
@@ -134,8 +134,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
                     try
                     {
-                        queryInkLevel(templateInkInfoMagenta, SnmpDefs.kOID_MAGENTA_TONER_LEVEL,
-                            "kOID_MAGENTA_TONER_LEVEL");
+                        queryInkLevel(templateInkInfoMagenta, SnmpDefs.kOID_MAGENTA_INK_LEVEL,
+                            "kOID_MAGENTA_INK_LEVEL");
                     }
                     catch (Core.EapMpsBillingNoDataAddedException)
                     {
@@ -163,8 +163,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
                     try
                     {
-                        queryInkLevel(templateInkInfoYellow, SnmpDefs.kOID_YELLOW_TONER_LEVEL,
-                            "kOID_YELLOW_TONER_LEVEL");
+                        queryInkLevel(templateInkInfoYellow, SnmpDefs.kOID_YELLOW_INK_LEVEL,
+                            "kOID_YELLOW_INK_LEVEL");
                     }
                     catch (Core.EapMpsBillingNoDataAddedException)
                     {
