@@ -170,7 +170,11 @@ namespace MelteRo.Steps.MpsBilling.Printers
                             }
 
                             // convert collection of color bits into a string
-                            string colorAsString = (string)_colorHash[agentInt];
+                            string colorAsString = createColorString(agentInt);
+                            if (colorAsString == null)
+                            {
+                                continue;
+                            }
 
                             // find or create the elements for this color
                             TrackedInfo colorElements;
@@ -210,6 +214,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
                         string printHeadStatus = null; // result of print head status query
                         int agentInt = queryRegister(SnmpDefs.kOID_PREFIX_AGENTx + agent.ToString() + SnmpDefs.kOID_POSTFIX_AGENTx_COLORS, "kOID_PREFIX_AGENTx" + agent.ToString() + "kOID_POSTFIX_AGENTx_COLORS");
                         string colorAsString = createColorString(agentInt);
+                        if (colorAsString == null)
+                        {
+                            continue;
+                        }
 
                         try
                         {
@@ -253,11 +261,11 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     if ((cartridgeRegisterValue & bitValue) != bitValue)
                     {
                         // Uses the agent colour saved by the first loop; an agent that was skipped
-                        // or failed there still holds 0, which has no entry in the colour table,
-                        // so its key here is null.
-                        string colorAsString = (string)_colorHash[aAgentColors[mask]];
+                        // or failed there still holds 0, which has no colour name, so it is
+                        // skipped here.
+                        string colorAsString = createColorString(aAgentColors[mask]);
 
-                        if ((stateLowTonerWarning & bitValue) == bitValue)
+                        if ((stateLowTonerWarning & bitValue) == bitValue && colorAsString != null)
                         {
                             // toner level below threshold
                             TrackedInfo colorElements = null;
@@ -282,9 +290,9 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     int bitValue = 1<<mask;
                     if ((cartridgeRegisterValue & bitValue) != bitValue)
                     {
-                        string colorAsString = (string)_colorHash[aAgentColors[mask]];
+                        string colorAsString = createColorString(aAgentColors[mask]);
 
-                        if ((stateCartridgeOut & bitValue) == bitValue)
+                        if ((stateCartridgeOut & bitValue) == bitValue && colorAsString != null)
                         {
                             // cartridge is out
                             TrackedInfo colorElements = null;
