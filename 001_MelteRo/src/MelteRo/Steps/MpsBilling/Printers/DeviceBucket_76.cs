@@ -188,7 +188,11 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     toex.Message));
               }
 
-              string altColor = (string)_colorHash[tmpColor];
+              string altColor = createColorString(tmpColor);
+              if (altColor == null)
+              {
+                continue;
+              }
               
               TrackedInfo tempTI;
               if (tics.ContainsKey(altColor))
@@ -233,9 +237,9 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
           if ((nonProLabel & k) != k)
           {
-            string color = (string)_colorHash[colorsInt[j]];
+            string color = createColorString(colorsInt[j]);
 
-            if ((noProActual & k) == k)
+            if (color != null && (noProActual & k) == k)
             {
               TrackedInfo tempTI = null;
 
@@ -264,9 +268,9 @@ namespace MelteRo.Steps.MpsBilling.Printers
           int k = 1 << j;
           if ((nonProLabel & k) != k)
           {
-            string color = (string)_colorHash[colorsInt[j]];
+            string color = createColorString(colorsInt[j]);
 
-            if ((notPresentBlock & k) == k)
+            if (color != null && (notPresentBlock & k) == k)
             {
               TrackedInfo tempTI = null;
 
