@@ -175,7 +175,11 @@ namespace MelteRo.Steps.MpsBilling.Printers
                                 // Some SNMPv1 agents may return a universal NOSUCH_INSTANCE value rather than a specific agent error value.
                             }
 
-                            var theColorString = (string)_colorHash[theColor];
+                            var theColorString = createColorString(theColor);
+                            if (theColorString == null)
+                            {
+                                continue;
+                            }
                             TrackedInfo trackedPrinter = null;
                             // Entries are keyed by colour name, so a cartridge, a printhead and
                             // the alert loops for the same colour all add to one TrackedInfo.
@@ -222,6 +226,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
                             "kOID_PREFIX_AGENTx" + colorLevel + "kOID_POSTFIX_AGENTx_COLORS");
 
                         var colorString = createColorString(colorCode);
+                        if (colorString == null)
+                        {
+                            continue;
+                        }
                         try
                         {
                             testStatus = QueryIntegerObject(
@@ -274,8 +282,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     // colorsSupported holds the colour code that the cartridge itself reported.
                     if ((bucketLevelAlerts & colorBit) != colorBit)
                     {
-                        var colorString = (string)_colorHash[colorsSupported[colorBitNo]];
-                        if ((maxLowColorDetected & colorBit) == colorBit)
+                        var colorString = createColorString(colorsSupported[colorBitNo]);
+                        if (colorString != null && (maxLowColorDetected & colorBit) == colorBit)
                         {
                             TrackedInfo trackedPrinter = null;
                             if (colorTableTonerInfos.ContainsKey(colorString))
@@ -299,8 +307,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     int colorBit = 1 << colorBitNo;
                     if ((bucketLevelAlerts & colorBit) != colorBit)
                     {
-                        var colorString = (string)_colorHash[colorsSupported[colorBitNo]];
-                        if ((bucketMissingAlerts & colorBit) == colorBit)
+                        var colorString = createColorString(colorsSupported[colorBitNo]);
+                        if (colorString != null && (bucketMissingAlerts & colorBit) == colorBit)
                         {
                             TrackedInfo trackedPrinter = null;
                             if (colorTableTonerInfos.ContainsKey(colorString))
