@@ -30,7 +30,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         protected override string DeviceFirmwareVersionOid { get; } = kOidSharpDeviceFirmwareVersion;
 
         // a mapping of String device name to the index this is used to provide a quicker lookup for the counter retrieval
-        private static readonly Dictionary<string, int> HrDeviceMap = new Dictionary<string, int>();
+        private readonly Dictionary<string, int> HrDeviceMap = new Dictionary<string, int>();
         
         // static constants
         private const string KDeviceDescrFax = "FACSIMILE EXPANSION KIT";
