@@ -361,14 +361,16 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// <param name="oidArray">Complex combo, Mono, and Color MIB variable OIDS with units to query</param>
         protected internal virtual void queryPaperSizeComboPageCounts(Pile pageCountsPile, string[][] oidArray)
         {
-            // These two are declared outside the loop, so a paper size whose duplex OID is
-            // unsupported keeps the previous size's duplex text and value. This carry-over changes
-            // both the > 0 test and the duplex element written.
+            // These two are declared outside the loop and reset for each paper size, so a paper
+            // size whose duplex OID is unsupported does not keep the previous size's duplex text
+            // and value.
             string dulpexItemCount = null;
             int duplexValueForItemCount = 0;
 
             for (int comboLoop = 0; comboLoop < oidArray.Length; comboLoop++)
             {
+                dulpexItemCount = null;
+                duplexValueForItemCount = 0;
                 var countsElement = CreatePageCounts(ApplianceDefs.kATTR_PRINT, ApplianceDefs.kATTR_ALL,
                                                      oidArray[comboLoop][KPaperAttr]);
                 try
@@ -660,7 +662,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
             try
             {
                 var paperSizeUnit = QueryFloatObject(oidToQuery, false, debugInfo);
-                if (countType.Equals(ApplianceDefs.kDUPLEXCOUNT_ELEMENT))
+                if (countType.Equals(ApplianceDefs.kDUPLEXUNIT_ELEMENT))
                 {
                     if (ImpressionBasedDuplexCountsAreEnabled())
                     {
@@ -2046,7 +2048,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
                                 // The colour letter is looked for at or before index 10 of the
                                 // description, scanning backwards. A description can set more than
                                 // one colour flag.
-                                if (nextDescription.LastIndexOf("C", 10, StringComparison.Ordinal) != -1)
+                                var colorSearchStart = Math.Min(10, nextDescription.Length - 1);
+                                if (nextDescription.LastIndexOf("C", colorSearchStart, StringComparison.Ordinal) != -1)
                                 {
                                     if (nextColor.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                     {
@@ -2058,7 +2061,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                                     }
                                 }
 
-                                if (nextDescription.LastIndexOf("Y", 10, StringComparison.Ordinal) != -1)
+                                if (nextDescription.LastIndexOf("Y", colorSearchStart, StringComparison.Ordinal) != -1)
                                 {
                                     if (nextColor.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                     {
@@ -2070,7 +2073,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                                     }
                                 }
 
-                                if (nextDescription.LastIndexOf("M", 10, StringComparison.Ordinal) != -1)
+                                if (nextDescription.LastIndexOf("M", colorSearchStart, StringComparison.Ordinal) != -1)
                                 {
                                     if (nextColor.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                     {
@@ -2082,7 +2085,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                                     }
                                 }
 
-                                if (nextDescription.LastIndexOf("K", 10, StringComparison.Ordinal) != -1)
+                                if (nextDescription.LastIndexOf("K", colorSearchStart, StringComparison.Ordinal) != -1)
                                 {
                                     if (nextColor.Equals(SnmpDefs.kALERT_TONER_LOW_12))
                                     {
@@ -2364,19 +2367,20 @@ namespace MelteRo.Steps.MpsBilling.Printers
                                 // letter within its first 11 characters.
                                 if (uCaseAlertDescription.Substring(0).StartsWith("T")) // contains the word "Toner"
                                 {
-                                    if (uCaseAlertDescription.LastIndexOf("C", 10, StringComparison.Ordinal) != -1)
+                                    var colorSearchStart = Math.Min(10, uCaseAlertDescription.Length - 1);
+                                    if (uCaseAlertDescription.LastIndexOf("C", colorSearchStart, StringComparison.Ordinal) != -1)
                                     {
                                         tonerCyanLow = true;
                                     }
-                                    if (uCaseAlertDescription.LastIndexOf("Y", 10, StringComparison.Ordinal) != -1)
+                                    if (uCaseAlertDescription.LastIndexOf("Y", colorSearchStart, StringComparison.Ordinal) != -1)
                                     {
                                         tonerYellowLow = true;
                                     }
-                                    if (uCaseAlertDescription.LastIndexOf("M", 10, StringComparison.Ordinal) != -1)
+                                    if (uCaseAlertDescription.LastIndexOf("M", colorSearchStart, StringComparison.Ordinal) != -1)
                                     {
                                         tonerMagentaLow = true;
                                     }
-                                    if (uCaseAlertDescription.LastIndexOf("K", 10, StringComparison.Ordinal) != -1)
+                                    if (uCaseAlertDescription.LastIndexOf("K", colorSearchStart, StringComparison.Ordinal) != -1)
                                     {
                                         tonerBlackLow = true;
                                     }
