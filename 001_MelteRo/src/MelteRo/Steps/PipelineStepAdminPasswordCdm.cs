@@ -198,7 +198,7 @@ namespace MelteRo.Steps
                 if (errorMessage.Contains("BadRequest"))
                 {
                     Log.Error("Passed current admin password is wrong");
-                    this.AddResultDetails(String.Format("Bad Request for value:{0}", this.Pipeline.ConfigItemRequest.Value));
+                    this.AddResultDetails("Bad Request for the admin password value");
                     this.Pipeline.Result = McoTranslation.Message.McoResultCode.Failed;
                     this.Pipeline.ResultReason = McoTranslation.Message.McoResultReason.InvalidInput;
                     stepResult = string.Empty;
