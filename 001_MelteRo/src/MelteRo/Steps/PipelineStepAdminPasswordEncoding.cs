@@ -162,7 +162,7 @@ namespace MelteRo.Steps
                 try
                 {
                     PipelineStep.Log.Info("Generating Jwt password");
-                    JwtValue = this.GenerateJwt(patToSetValue, key, kid, iss, aud);
+                    JwtValue = this.GenerateJwt(patToSetValue, key, kid, aud, iss);
                 }
 
                 catch (Exception ex)
