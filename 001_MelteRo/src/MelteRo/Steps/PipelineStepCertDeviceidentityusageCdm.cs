@@ -46,7 +46,7 @@ namespace MelteRo.Steps
                 #endregion
                 // The previous result is a comma-separated thumbprint list; the selector must
                 // appear in it, compared ignoring case.
-                string[] thumbPrintList = Pipeline.LastResult?.ToString().Split(',').ToList().ToArray();                
+                string[] thumbPrintList = Pipeline.LastResult?.ToString().Split(',').ToList().ToArray() ?? new string[0];                
 
                 foreach (string thumbPrint in thumbPrintList)
                 {                                        
@@ -73,8 +73,8 @@ namespace MelteRo.Steps
                    new JsonSelectionParams { JsonPath = hrefId }, null, string.Empty);
                 // The selected value is parsed as a JSON string array; for example ["a","b"]
                 // becomes "a|b".
-                var ValueSplit = JsonConvert.DeserializeObject<List<string>>(deviceIdentityUsageCertResponse);
-                cerDeviceIdUsageCDMResponse = string.Join("|", ValueSplit);
+                var ValueSplit = JsonConvert.DeserializeObject<List<string>>(deviceIdentityUsageCertResponse ?? string.Empty);
+                cerDeviceIdUsageCDMResponse = string.Join("|", ValueSplit ?? new List<string>());
             }
             catch (JsonReaderException e)
             {
