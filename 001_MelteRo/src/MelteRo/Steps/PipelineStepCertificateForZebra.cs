@@ -317,6 +317,7 @@ namespace MelteRo.Steps
             }
             finally
             {
+                File.Delete(tempFileName);
                 if (connect != null)
                 {
                     connect.Close();
