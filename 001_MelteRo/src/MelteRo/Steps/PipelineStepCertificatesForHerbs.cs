@@ -228,7 +228,7 @@ namespace MelteRo.Steps
                 httpContent.Headers.Remove("Content-Type");
                 httpContent.Headers.Add("Content-Type", "multipart/form-data; boundary=" + boundary);
                 //Fetching device model from the jam to add to the CGI ticket in payload
-                if (string.IsNullOrEmpty(_deviceModel.ToString()))
+                if (string.IsNullOrEmpty(_deviceModel?.ToString()))
                 {
                     stepResult = string.Empty;
                     payloadData = string.Format("Device Model is empty");
@@ -361,7 +361,7 @@ namespace MelteRo.Steps
             //Check currently installed certificate and delete other certificates if certificate removed.
              DeleteUnusedIDCerts(PipelineStepCertificatesForHerbs.deleteCertificateUrl, out deviceIdCertAliasName, anyOtherCertCallInt);
 
-            if (string.IsNullOrEmpty(_deviceModel.ToString()))
+            if (string.IsNullOrEmpty(_deviceModel?.ToString()))
             {
                 stepResult = string.Empty;
                 errorMessage = string.Format("Device Model is empty");
