@@ -15,7 +15,7 @@ namespace MelteRo.Steps
             string valueToSet = ValueToSet?.ToString();
             if (Pipeline.ConfigItemRequest.ConfigItemId.Equals("StoredJobTimeout"))
             {
-                if (!string.IsNullOrEmpty(microControllerVersion) && microControllerVersion.CompareTo("3.0") >= 0 && microControllerVersion.CompareTo("4.1") <= 0)
+                if (!string.IsNullOrEmpty(microControllerVersion) && CompareVersion(microControllerVersion, "3.0") >= 0 && CompareVersion(microControllerVersion, "4.1") <= 0)
                 {
                     bool isValueSupported = IsValueSupported(valueToSet, out stepResult);
                     if (!isValueSupported) {
@@ -24,18 +24,27 @@ namespace MelteRo.Steps
             }
             else if (Pipeline.ConfigItemRequest.ConfigItemId.Equals("StandardStoredJobTimeout"))
             {
-                if (microControllerVersion != null && microControllerVersion.CompareTo("3.0") >= 0 && microControllerVersion.CompareTo("4.1") < 0)
+                if (microControllerVersion != null && CompareVersion(microControllerVersion, "3.0") >= 0 && CompareVersion(microControllerVersion, "4.1") < 0)
                 {
                     bool isValueSupported = IsValueSupported(valueToSet, out stepResult);
                     if (!isValueSupported) { return false; }
                 }
             }
-            if (microControllerVersion != null && microControllerVersion.CompareTo("2.6") < 0) {
+            if (microControllerVersion != null && CompareVersion(microControllerVersion, "2.6") < 0) {
                 bool isValueSupported = IsValueSupported(valueToSet, out stepResult);
                 if (!isValueSupported) { return false; }
             }
             stepResult = valueToSet;
                 return true;
+        }
+
+        private static int CompareVersion(string version, string other)
+        {
+            if (Version.TryParse(version, out Version parsed) && Version.TryParse(other, out Version parsedOther))
+            {
+                return parsed.CompareTo(parsedOther);
+            }
+            return version.CompareTo(other);
         }
 
         private bool IsValueSupported(string value,out object stepResult)
