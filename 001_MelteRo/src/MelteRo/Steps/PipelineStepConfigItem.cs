@@ -43,8 +43,7 @@ namespace MelteRo.Steps
                 PipelineStepPipeline nested = new PipelineStepPipeline(bindResult.XFormId, deviceAccess, requestOptions, returnResultToParent);
 
                 nested.Initialize(Pipeline);
-                nested.ExecuteStep(out stepResult);
-                return true;
+                return nested.ExecuteStep(out stepResult);
             }
             else
             {
