@@ -21,14 +21,22 @@ namespace MelteRo.Steps
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine("-----BEGIN CERTIFICATE-----");
                 // A round trip through the decoder re-wraps the text at 76 characters; invalid
-                // Base64 throws FormatException and null throws ArgumentNullException, and neither
-                // is caught here.
+                // Base64 throws FormatException and null throws ArgumentNullException, and both
+                // yield a null result.
                 sb.AppendLine(Convert.ToBase64String(Convert.FromBase64String(input), Base64FormattingOptions.InsertLineBreaks));
                 sb.AppendLine("-----END CERTIFICATE-----");
 
                 stepResult = sb.ToString();
             }
             catch (ArgumentOutOfRangeException)
+            {
+                stepResult = null;
+            }
+            catch (FormatException)
+            {
+                stepResult = null;
+            }
+            catch (ArgumentNullException)
             {
                 stepResult = null;
             }
