@@ -78,9 +78,8 @@ namespace MelteRo.Steps
                 location = location.Replace("http://{device_name}:8080", this.Pipeline.Access.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? "https://[" + deviceAddress + "]" : "https://" + deviceAddress);
 
                 var ch_requestMessage = EapHttpRequestMessage.Create(HttpMethod.Get, location, new NetLibDeviceCredentials(this.Pipeline.Access.Credentials.NetworkLibraryCredentials));
-                // The job page is fetched only once, so the loop below re-reads this same response
-                // content each time and never sees a newer state.
-                response = webClient.DownloadString(ch_requestMessage);
+                // The job page is fetched again on each pass of the loop below, so a newer state
+                // is seen.
 
                 int counter = 0;
                 // At most 10 passes with 1 s waits, so it gives up after about 10 s; the check is
@@ -89,6 +88,7 @@ namespace MelteRo.Steps
                 {
                     PipelineStep.Log.Debug(string.Format("Delaying {0} millis before attempting to retrieve status from location page.", 1000));
                     ThreadManager.Sleep(1000, "phase=item execution, step=waiting between operations in CreateBackup");
+                    response = webClient.DownloadString(ch_requestMessage);
                     operationStatus = this.GetOperationStatus(response.Content);
                     counter++;
                 } while (counter < 10 && operationStatus != "Completed");
@@ -180,7 +180,7 @@ namespace MelteRo.Steps
             XmlDocument soapXMLDoc = new XmlDocument();
             try
             {
-                XmlElement bkuprestElement = soapXMLDoc.CreateElement("bkuprest", "BackupRestoreJob", "http://www.w3.org/2003/05/soap-envelope");
+                XmlElement bkuprestElement = soapXMLDoc.CreateElement("bkuprest", "BackupRestoreJob", "http://www.hp.com/schemas/imaging/con/ledm/backuprestore/2009/05/22");
                 bkuprestElement.SetAttribute("xmlns:bkuprest", "http://www.hp.com/schemas/imaging/con/ledm/backuprestore/2009/05/22");
                 bkuprestElement.SetAttribute("xmlns:dd", "http://www.hp.com/schemas/imaging/con/dictionaries/1.0/");
                 soapXMLDoc.AppendChild(bkuprestElement);
