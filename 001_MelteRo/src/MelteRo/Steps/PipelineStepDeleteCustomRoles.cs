@@ -70,7 +70,10 @@ namespace MelteRo.Steps
                     AddResultDetails(ex.InnerException != null ? ex.InnerException.Message : ex.Message);
                     return false;
                 }
-                Log.Debug("Exception while retriving customroles from device: exception=" + ex.Message);
+                Log.Error("Exception while retriving customroles from device: exception=" + ex.Message);
+                stepResult = string.Empty;
+                AddResultDetails(ex.InnerException != null ? ex.InnerException.Message : ex.Message);
+                return false;
             }
             xmldoc = EapXmlRepository.EapXDocument.CreateXmlDocument(response.Content);
 
