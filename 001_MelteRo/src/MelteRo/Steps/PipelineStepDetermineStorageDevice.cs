@@ -14,11 +14,13 @@ namespace MelteRo.Steps
     {
         protected override bool Execute(out object stepResult)
         {
+            bool portOverrideAdded = false;
             try
             {
                 // Device calls in this step go through port 7627. Add throws if the key already
                 // exists, and that exception is only logged.
                 this.Pipeline.Parameters.Add("portOverride", 7627);
+                portOverrideAdded = true;
                 // Only the "Enterprise" operand is checked; every other operand passes without
                 // querying the device.
                 if (this.Operand.Equals("Enterprise"))
@@ -43,9 +45,8 @@ namespace MelteRo.Steps
                         throw new EapItemNotSupportedException();
                     }
                 }
-                // Not reached when an exception is thrown, so the port override then stays in the
-                // parameters for later steps.
-                this.Pipeline.Parameters.Remove("portOverride");
+                // The port override added here is removed in the finally block, so it does not
+                // stay in the parameters for later steps.
             }
             catch (EapItemNotSupportedException)
             {
@@ -55,6 +56,13 @@ namespace MelteRo.Steps
             catch (Exception ex)
             {
                 PipelineStep.Log.Debug((string.Format("Exception occured in pipeline step DetermineStorageDevice: exception ={0}", ex)));
+            }
+            finally
+            {
+                if (portOverrideAdded)
+                {
+                    this.Pipeline.Parameters.Remove("portOverride");
+                }
             }
 
             stepResult = this.Pipeline.LastResult;
