@@ -2304,6 +2304,7 @@ namespace MelteRo.Steps
                 deviceStatus = resultInfo?.SelectToken("state");
                 updatedResetDataMode = resultInfo?.SelectToken("resetDataMode");
                 downloadUrl = resultInfo?.SelectToken("serviceUrl");
+                pauseAfterDownload = resultInfo?.SelectToken("pauseAfterDownload");
             
 
               //parse result and map them to JSON names. Send back an object
@@ -2322,8 +2323,8 @@ namespace MelteRo.Steps
                 };
 
 
-                // pauseAfterDownload is not read from the response above, so PauseAfterDownload is
-                // always an empty string in this result.
+                // PauseAfterDownload is an empty string when the response does not carry
+                // pauseAfterDownload.
                 serializedData = JsonConvert.SerializeObject(DeviceFirmwareUpgradeResult);            
                 stepResult = serializedData;
                 returnValue = true;
@@ -2519,7 +2520,7 @@ namespace MelteRo.Steps
                // The version sent with the request is read from the current update resource at the
                // same url before the PATCH. This adds a second device read.
                var versionResponse = XmlRest.GetRawData(Pipeline, deviceUrl).Content;
-               JObject DeviceVersion = JObject.Parse(versionResponse.ToString());
+               JObject DeviceVersion = !versionResponse.Equals("null") ? JObject.Parse(versionResponse.ToString()) : null;
                var urlVersion = DeviceVersion?.SelectToken("version");
                // A mode that was never supplied also becomes "none", so ResetDataMode is never
                // omitted from the body.
@@ -2698,8 +2699,8 @@ namespace MelteRo.Steps
         ///         "downloadStartTime": "2015-03-01T14:03:25-08:00",
         ///         "downloadCompleteTime": "2015-03-01T14:03:27-08:00",
         ///         "downloadProgressPercent": "100",
-        ///         "updatedFirmwareVersion": "2.0.0",
-        ///         "status": "readyToBeInstalled",
+        ///         "updateVersion": "2.0.0",
+        ///         "state": "readyToBeInstalled",
         ///         "failureReason": null
         ///    }
         /// </remarks>
@@ -2794,10 +2795,10 @@ namespace MelteRo.Steps
                   updatedDownloadStartTime = resultInfo?.SelectToken("downloadStartTime");
                   updatedDownloadCompleteTime = resultInfo?.SelectToken("downloadCompleteTime");
                   updatedDownloadProgressPercent = resultInfo?.SelectToken("downloadProgressPercent");
-                  updatedUpdatedFirmwareVersion = resultInfo?.SelectToken("updatedFirmwareVersion");
-                  // On this branch the status is read from the "status" key, while the history
-                  // branch reads "state".
-                  updatedDeviceStatus = resultInfo?.SelectToken("status");
+                  updatedUpdatedFirmwareVersion = resultInfo?.SelectToken("updateVersion");
+                  // On this branch, as on the history branch, the status is read from the "state"
+                  // key.
+                  updatedDeviceStatus = resultInfo?.SelectToken("state");
                   failureReason = resultInfo?.SelectToken("failureReason");
                 }
                 else
@@ -2859,7 +2860,7 @@ namespace MelteRo.Steps
 
                 var DeviceFirmwareUpgradeResult = new DeviceFirmwareUpgradeGet()
                 {
-                    OperationId = Convert.ToString(opId),
+                    OperationId = Convert.ToString(operationId),
                     UpdateFirmwareVersion = Convert.ToString(updatedUpdatedFirmwareVersion),
                     DownloadStartTime = Convert.ToString(updatedDownloadStartTime),
                     DownloadCompleteTime = Convert.ToString(updatedDownloadCompleteTime),
