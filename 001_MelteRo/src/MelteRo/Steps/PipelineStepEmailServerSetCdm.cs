@@ -282,7 +282,7 @@ namespace MelteRo.Steps
                         validateServerCertificate=True
                     }
                 };
-                    value = JsonConvert.SerializeObject(new { Servers = smtpServers });
+                    value = JsonConvert.SerializeObject(new { servers = smtpServers });
 
                     JObject jsonString = JObject.Parse(value.ToString());
                     // jsonPath must address a token in this freshly built payload, or SelectToken
@@ -346,6 +346,12 @@ namespace MelteRo.Steps
                         Pipeline.Result = McoResultCode.Failed;
                         Pipeline.ResultReason = McoResultReason.InvalidInput;
                     }
+                    else
+                    {
+                        AddResultDetails(e.Message);
+                        Pipeline.Result = McoResultCode.Failed;
+                        Pipeline.ResultReason = McoResultReason.Unknown;
+                    }
                     if (!string.IsNullOrEmpty(e.Content))
                         Log.Info(e.Content);
                 }
@@ -360,6 +366,8 @@ namespace MelteRo.Steps
                     Pipeline.ResultReason = McoResultReason.Unknown;
                 }
 
+                stepResult = string.Empty;
+                return false;
             }
 
             catch (NullReferenceException nrex)
