@@ -112,9 +112,14 @@ namespace MelteRo.Steps
                         jsonRequest = json?.ToString();
                     }
                 }
+                else
+                {
+                    ReturnInvalidInput("state");
+                    return false;
+                }
                 Log.Debug("The payload going for set operation for PipelineStepEmbeddedVPNConnectionStatus is prepared");
-                // Any other state value, including null, leaves jsonRequest empty, and that empty
-                // body is still sent here.
+                // Any other state value, including null, is reported as invalid input above, so
+                // only a prepared body is sent here.
                 var response = XmlRest.SetRawData(Pipeline, chssURL, jsonRequest);
                 string str_response = response.Content;
 
