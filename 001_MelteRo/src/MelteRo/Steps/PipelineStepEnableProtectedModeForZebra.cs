@@ -68,9 +68,8 @@ namespace MelteRo.Steps
                         return false;
                     }
                 }
-                // object.Equals is case-sensitive, so a differently cased operationType passes
-                // validation above but matches neither branch, leaving jsonObject null.
-                if (!string.IsNullOrEmpty(operationType?.ToString()) && operationType.Equals("configureone"))
+                // operationType is matched case-insensitively, in line with the validation above.
+                if (!string.IsNullOrEmpty(operationType?.ToString()) && string.Equals(operationType.ToString(), "configureone", StringComparison.OrdinalIgnoreCase))
                 {
                     jsonObject = new ProtectedModeRequest<ConfigureProtectPayload>(new ConfigureProtectPayload
                     {
@@ -88,7 +87,7 @@ namespace MelteRo.Steps
                     });
 
                 }
-                else if (!string.IsNullOrEmpty(operationType?.ToString()) && operationType.Equals("setup"))
+                else if (!string.IsNullOrEmpty(operationType?.ToString()) && string.Equals(operationType.ToString(), "setup", StringComparison.OrdinalIgnoreCase))
                 {
                     jsonObject = new ProtectedModeRequest<SetupProtectPayload>(new SetupProtectPayload
                     {
@@ -111,9 +110,13 @@ namespace MelteRo.Steps
                 // putting "{}{" in front yields "{}" followed by the request object.
                 replaceString = "{}" + "{" + replaceString.Substring(2);
 
-                // The return value is not checked, so this step reports success even when the
-                // device rejects the password.
-                SetJsonToDevice(ipAddress, printerPort, replaceString);
+                // A false return fails this step, for example when the device rejects the password.
+                if (!SetJsonToDevice(ipAddress, printerPort, replaceString))
+                {
+                    Pipeline.Result = McoResultCode.Failed;
+                    stepResult = string.Empty;
+                    return false;
+                }
 
                 stepResult = Pipeline.LastResult; ;
                 return true;
