@@ -69,8 +69,8 @@ namespace MelteRo.Steps
                 PipelineStep.Log.Error("The details of the error occured for PipelineStepFirewallDelete : exception type=" +
                             exception.GetType().Name + ", exception message=" + exception.Message);
                 AddResultDetails(exceptionMessage);
-                // Only a BadRequest stops the step; any other network error falls through and the
-                // step still reports success.
+                // A BadRequest marks the result as invalid input; any other network error also
+                // fails the step.
                 if (exceptionMessage.Contains("BadRequest"))
                 {
                     AddResultDetails(string.Format("Bad Request for {0}, id not present on device or deleted already",
@@ -80,6 +80,8 @@ namespace MelteRo.Steps
                     stepResult = Pipeline.LastResult;
                     return false;
                 }
+                stepResult = Pipeline.LastResult;
+                return false;
             }
             catch (Exception exception)
             {
