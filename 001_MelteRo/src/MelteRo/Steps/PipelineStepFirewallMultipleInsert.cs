@@ -98,6 +98,8 @@ namespace MelteRo.Steps
                     Pipeline.Result = McoResultCode.Failed;
                     Pipeline.ResultReason = McoResultReason.HttpAuthorizationFailed;
                 }
+                stepResult = Pipeline.LastResult;
+                return false;
             }       
             catch (Exception exception)
             {
