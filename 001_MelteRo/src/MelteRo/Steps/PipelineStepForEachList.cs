@@ -48,7 +48,7 @@ namespace MelteRo.Steps
 
             // ElementAt throws on an empty list or when ListIterator is past the end, so the loop
             // needs at least one item.
-            string objValue = (string)objList.ElementAt(Pipeline.ListIterator);
+            string objValue = Convert.ToString(objList.ElementAt(Pipeline.ListIterator));
             // Store the current list item in the for-each item parameter.
             Pipeline.Parameters.Remove(listFEIV);
             Pipeline.Parameters.Add(listFEIV, objValue);
