@@ -65,9 +65,18 @@ namespace MelteRo.Steps
                 case "Network":
 
                     NetworkFqmPath = Pipeline.DeviceResponse.ModelId.NetworkModel;
-                    // Unlike the Device case, the result is not null-checked, so an unknown
-                    // network model throws NullReferenceException.
+                    // As in the Device case, an unknown network model leaves identifiedOzDevice null
+                    // and ends the step with an error.
                     DeviceManager.Instance.GetDeviceReference(NetworkFqmPath, out identifiedOzDevice);
+
+                    if (identifiedOzDevice == null)
+                    {
+                        string message = string.Format("Unable to retrieve the device instance");
+                        stepResult = "UNABLE_TO_RETRIEVE_DEVICE_INSTANCE";
+                        Log.Error(message);
+                        AddResultDetails(message);
+                        return false;
+                    }
 
                     if (identifiedOzDevice.FwVersionsWhitelist.Count > 0 && Pipeline.DeviceResponse.ModelId.NetworkFirmwareVersion ==
                         identifiedOzDevice.FwVersionsWhitelist[0])
