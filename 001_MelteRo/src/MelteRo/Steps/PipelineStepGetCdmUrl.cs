@@ -178,12 +178,20 @@ namespace MelteRo.Steps
                 else
                 {
                     // With several versions, the node whose "version" field is highest wins.
-                    // Version.Parse throws FormatException on a value such as "2", which needs at
-                    // least two parts, and the JsonException handler below does not catch it.
+                    // A single-part value such as "2" is read as a major version; a node with a
+                    // missing or unreadable version is skipped.
                     var max = new Version(0, 0, 0, 0);
                     foreach (var node in nodes)
                     {
-                        var version = Version.Parse((node.SelectToken("version")).ToString());
+                        var versionText = node.SelectToken("version")?.ToString();
+                        Version version;
+                        int major;
+                        if (!Version.TryParse(versionText, out version))
+                        {
+                            if (!int.TryParse(versionText, out major) || major < 0)
+                                continue;
+                            version = new Version(major, 0);
+                        }
                         if (max.CompareTo(version) < 0)
                         {
                             max = version;
