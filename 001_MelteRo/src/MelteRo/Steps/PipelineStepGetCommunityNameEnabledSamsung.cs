@@ -187,7 +187,7 @@ namespace MelteRo.Steps
                     Pipeline.ResultReason = McoResultReason.Unknown;
                     AddResultDetails($"PipelineStep {Pipeline.ExecuteNextOrderNumber} : {(ex.InnerException != null ? ex.InnerException.Message : ex.Message)}");
                 }
-                stepResult = Pipeline.LastResult.ToString();
+                stepResult = Pipeline.LastResult?.ToString() ?? string.Empty;
                 return false;
             }
 
