@@ -36,10 +36,15 @@ namespace MelteRo.Steps
             try
             {
                 JToken token = JObject.Parse(this.Pipeline.LastResult.ToString());
-                // If either key is absent, SelectToken returns null and the ToString call below
-                // throws NullReferenceException, which the JsonException handler does not catch.
+                // If either key is absent, SelectToken returns null and the reply is reported as
+                // invalid json through the JsonException handler.
                 object FeatureEnabled = token.SelectToken("featureEnabled");
                 object AutoUnlockTiming = token.SelectToken("autoUnlockTiming");
+                if (FeatureEnabled == null || AutoUnlockTiming == null)
+                {
+                    throw new JsonException("A required key is missing from the device json");
+                }
+
                 FeatureEnabled = MapValue(FeatureEnabled.ToString());
                 AutoUnlockTiming = MapValue(AutoUnlockTiming.ToString());
                 ConsumableAccessGet jsonObject = new ConsumableAccessGet { FeatureEnabled = Convert.ToString(FeatureEnabled), AutoUnlockTiming = Convert.ToString(AutoUnlockTiming) };
