@@ -30,7 +30,12 @@ namespace MelteRo.Steps
             {
                 var globalVariableKey = Operand.Replace("$", string.Empty);
                 Pipeline.GlobalVariables.TryGetValue(globalVariableKey, out rawGlobalVariable);
-                // A missing indirect global leaves rawGlobalVariable null, and this throws.
+                // A missing indirect global leaves rawGlobalVariable null, and an empty string is returned.
+                if (rawGlobalVariable == null)
+                {
+                    stepResult = string.Empty;
+                    return true;
+                }
                 // Operand is replaced for later use.
                 Operand = rawGlobalVariable.ToString();
             }
