@@ -142,10 +142,9 @@ namespace MelteRo.Steps
                 stepResult = string.Empty;
                 var doc = new XmlDocument();
 
-                // Input without a separator is treated as having nothing to match; the step
-                // succeeds with an empty result and does not try to parse it, so a lone
-                // certificate document is never examined.
-                if (!resultDetails.Contains("|"))
+                // Empty input is treated as having nothing to match; the step
+                // succeeds with an empty result and does not try to parse it.
+                if (string.IsNullOrWhiteSpace(resultDetails))
                 {
                     Pipeline.Result = McoTranslation.Message.McoResultCode.Success;
                     Pipeline.ResultReason = McoTranslation.Message.McoResultReason.None;
