@@ -38,7 +38,7 @@ namespace MelteRo.Steps
                     object val;
                     string key = Operand.Replace("$",string.Empty);
                     Pipeline.Parameters.TryGetValue(key, out val);
-                    Operand = val.ToString();
+                    Operand = Convert.ToString(val);
                 }
 
                 string listN = (string)listName;
