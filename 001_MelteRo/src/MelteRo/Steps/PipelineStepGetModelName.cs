@@ -144,16 +144,15 @@ namespace MelteRo.Steps
             if (!string.IsNullOrEmpty(snmp.Value?.ToString()) && !IsNotSupportedResult(snmp.Value.ModelName))
             {
                 // A standard value naming Canon or Zebra is replaced by the vendor value; if that
-                // vendor read gave no name, canon or zebra is the default pair and Value is null
-                // here.
+                // vendor read gave no name, the standard value is kept.
                 if (snmp.Value.ModelName.Contains("Canon"))
                 {
-                    stepResult = canon.Value.ModelName;
+                    stepResult = canon.Value?.ModelName ?? snmp.Value.ModelName;
                     return true;
                 }
                 else if (snmp.Value.ModelName.Contains("Zebra"))
                 {
-                    stepResult = zebra.Value.ModelName;
+                    stepResult = zebra.Value?.ModelName ?? snmp.Value.ModelName;
                     return true; 
                 }
                 else
