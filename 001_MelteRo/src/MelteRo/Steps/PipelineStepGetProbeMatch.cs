@@ -152,7 +152,7 @@ namespace MelteRo.Steps
                     // The UUID node text may hold more than a bare UUID; only the first 8-4-4-4-12
                     // hex group is kept, so "urn:uuid:" plus a UUID compares equal to the bare
                     // UUID. Text with no such group is compared as it is.
-                    Match _ledmPrefixUUIDMatch = Regex.Match(uuid, "([A-F0-9a-f]{8}-[A-F0-9a-f]{4}-[A-F0-9a-f]{4}-[A-F0-9a-f]{4}-[A-F0-9a-f]{12})");
+                    Match _ledmPrefixUUIDMatch = Regex.Match(uuid ?? string.Empty, "([A-F0-9a-f]{8}-[A-F0-9a-f]{4}-[A-F0-9a-f]{4}-[A-F0-9a-f]{4}-[A-F0-9a-f]{12})");
                     if (_ledmPrefixUUIDMatch.Success)
                     {
                         uuid = _ledmPrefixUUIDMatch.Value;
