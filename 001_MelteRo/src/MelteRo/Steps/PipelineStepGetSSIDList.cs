@@ -60,8 +60,8 @@ namespace MelteRo.Steps
                 try
                 {
                     // A first digit of 0 marks an unnamed network and it keeps the placeholder
-                    // text; a non-digit first character throws and the item is skipped.
-                    if (Convert.ToInt32(arrayItem[0].ToString()) != 0)
+                    // text; any other first character is decoded as hex.
+                    if (arrayItem[0] != '0')
                     {
                         // Two hex digits per byte, so "414243" gives 3 bytes, "ABC"; an odd
                         // trailing digit is ignored.
