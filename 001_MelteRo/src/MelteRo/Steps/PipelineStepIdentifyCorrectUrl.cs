@@ -49,6 +49,10 @@ namespace MelteRo.Steps
                     // permissions[?(@.permissionId=='p1')].parentPermission.
                     string jsonpath = "permissions[?(@.permissionId=='" + permissionObject + "')].parentPermission";
                     permissionIDUrl = JsonRest.GetJsonRestValue(this.Pipeline, url?.ToString(), new Pipes.JsonSelectionParams { JsonPath = jsonpath }, null, (string)string.Empty);
+                    if (string.IsNullOrEmpty(permissionIDUrl))
+                    {
+                        throw new InvalidOperationException("No parent permission found for permissionID " + permissionObject);
+                    }
 
                     resultForPhoenix = url.ToString() + "/" + permissionIDUrl;
                 }
