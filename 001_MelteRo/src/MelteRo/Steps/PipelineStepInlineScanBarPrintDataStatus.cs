@@ -107,9 +107,9 @@ namespace MelteRo.Steps
                 // endpoint; moving the upload before this reset would send it to the SOAP port.
                 string operation_ControlPanelMessages = GetControlPanelMessage(Pipeline, "PrePDLSubmit");
                 Pipeline.ConfigItemResponse.ResultDetails.Add("OperationControlPanelMessages", operation_ControlPanelMessages);
-                // contentTypeHeader is not restored here and stays set to the SOAP value for the
-                // upload.
+                // contentTypeHeader is set to JSON here for the upload.
                 Pipeline.Parameters["port"] = "443";
+                Pipeline.Parameters["contentTypeHeader"] = "application/json";
 
                 var _ = XmlRest.SetRawData(Pipeline, url, scanBarDiagnosticJson?.ToString()).Content;
             }
