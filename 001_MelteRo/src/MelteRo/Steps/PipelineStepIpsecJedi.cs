@@ -291,8 +291,8 @@ namespace MelteRo.Steps
                 if (!string.IsNullOrEmpty(xmlResponse.ToString()))
                 {
                     // Only the fragment inside ixa:SetDataResult is parsed; if the marker is
-                    // missing, the IndexOutOfRangeException is caught below and an empty string is
-                    // returned, which the caller treats as success.
+                    // missing, the IndexOutOfRangeException is logged below and passed on to the
+                    // caller, which treats it as a failure.
                     var response = EapXDocument.CreateXmlDocument(xmlResponse.ToString().Split(new[] { "<ixa:SetDataResult>" }, StringSplitOptions.None)[1].Split(new[] { "</ixa:SetDataResult" }, StringSplitOptions.None)[0]);
                     foreach (XmlNode node in response)
                     {
@@ -303,8 +303,8 @@ namespace MelteRo.Steps
                     }
 
                     // The Results text of the first group is what the caller scans for "Failed";
-                    // if the node is absent, the null dereference is caught and an empty string
-                    // comes back.
+                    // if the node is absent, the null dereference is logged and passed on to the
+                    // caller.
                     errorDetails = response.SelectSingleNode("//xdm:SetIntent/ixasc:GroupCapabilities/ixasc:Group/ixasi:Results", nsmgrForResponse).InnerText;
                 }
                 Log.DebugFormat("Completed HandlingIpsecExceptionForSet");
@@ -316,6 +316,7 @@ namespace MelteRo.Steps
             catch (Exception ex)
             {
                 Log.Debug("Exception:" + ex.Message);
+                throw;
             }
             return errorDetails;
         }
@@ -545,9 +546,11 @@ namespace MelteRo.Steps
                             {
                                 Log.Error("Exception related to close connection");
                                 this.EndSession(sessionId, url);
+                                return deviceResponse;
                             }
                         }
                     }
+                    throw;
                 }
             }
             return deviceResponse;
