@@ -44,9 +44,9 @@ namespace MelteRo.Steps
             {
                 object variableValue;
                 Pipeline.Parameters.TryGetValue(variableName, out variableValue);
-                // A "$" parameter that is absent leaves variableValue null, and ToString then
-                // throws NullReferenceException.
-                timeSpanUnitsString = variableValue.ToString();
+                // A "$" parameter that is absent leaves variableValue null, which is then
+                // reported as an invalid operand.
+                timeSpanUnitsString = variableValue != null ? variableValue.ToString() : string.Empty;
             }
             else
             {
