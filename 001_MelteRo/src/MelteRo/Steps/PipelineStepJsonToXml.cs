@@ -10,8 +10,8 @@ namespace MelteRo.Steps
         protected override bool Execute(out object stepResult)
         {
             stepResult = Pipeline.LastResult;
-            // ToString throws when LastResult is null, before the validation below can run.
-            string input = Pipeline.LastResult.ToString(); // required input could be null
+            // A null LastResult gives a null input here and is reported by the validation below.
+            string input = Pipeline.LastResult?.ToString(); // required input could be null
 
             string failureResult;
             if (!ValidateInput(typeof(string), out failureResult))
