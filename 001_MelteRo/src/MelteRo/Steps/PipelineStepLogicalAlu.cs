@@ -535,6 +535,14 @@ namespace MelteRo.Steps
             object operandValueObject;
 
             Pipeline.Parameters.TryGetValue(paramName, out operandValueObject);
+            if (operandValueObject == null)
+            {
+               stepResult = "ERROR_NULL_PARAMETER:" + paramName;
+               Pipeline.ConfigItemResponse.Result = McoTranslation.Message.McoResultCode.Failed;
+               Pipeline.ConfigItemResponse.ResultReason = McoTranslation.Message.McoResultReason.InvalidInput;
+               AddResultDetails("Invalid Input in PipelineStep");
+               return false;
+            }
             containedValue = operandValueObject.ToString();
          }
          else
@@ -837,6 +845,15 @@ namespace MelteRo.Steps
             object operandValueObject;
 
             Pipeline.Parameters.TryGetValue(paramName, out operandValueObject);
+            if (operandValueObject == null)
+            {
+               Pipeline.Parameters.Remove("portOverride");
+               stepResult = "ERROR_NULL_PARAMETER:" + paramName;
+               Pipeline.ConfigItemResponse.Result = McoTranslation.Message.McoResultCode.Failed;
+               Pipeline.ConfigItemResponse.ResultReason = McoTranslation.Message.McoResultReason.InvalidInput;
+               AddResultDetails("Invalid Input in PipelineStep");
+               return false;
+            }
             containedValue = operandValueObject.ToString();
 
             // This specific parameter value ends the step with a success result and a reason code,
