@@ -48,9 +48,9 @@ namespace MelteRo.Steps
     internal class PipelineStepLostMessageNotification : PipelineStep
     {
         /// <summary>
-        /// This static field is shared by every instance and keeps the last built JSON. If a later
-        /// build fails or the device type is neither DI nor EN, JsonStructure returns this stale
-        /// value instead of an empty string.
+        /// This static field is shared by every instance. JsonStructure builds into a local of the
+        /// same name, so a failed build, or a device type that is neither DI nor EN, returns an
+        /// empty string and never the JSON of an earlier or concurrent call.
         /// </summary>
         public static string Jsonformat = string.Empty;
         private INetworkManagerXmlRest xmlRest;
@@ -69,6 +69,7 @@ namespace MelteRo.Steps
         /// </summary>
         public string JsonStructure(object lostMessagingEnabled, object lostMessaging,object ageThreshold, string deviceType)
         {
+            string Jsonformat = string.Empty;
             try
             {
                 string msgEnabledFlag = (string)lostMessagingEnabled;
@@ -116,8 +117,7 @@ namespace MelteRo.Steps
                           ",exceptiontype=" + ex.GetType() + ", exceptionmessage=" + ex.Message
                           + ", details=Failed to serialize LostMessageNotification to JSON.");
             }
-            // When an exception is caught, the value returned is whatever the static field already
-            // held.
+            // When an exception is caught, the value returned is an empty string.
             return Jsonformat;
         }
 
