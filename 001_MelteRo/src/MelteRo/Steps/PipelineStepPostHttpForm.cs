@@ -124,7 +124,7 @@ namespace MelteRo.Steps
             if (userNameZebra != null)
             {
                 // Form parameter zero is the user name for PRP Zebra printers
-                formBody = $"0={userNameZebra}&{formBody}";
+                formBody = $"0={Uri.EscapeDataString(Convert.ToString(userNameZebra))}&{formBody}";
             }
 
             // This replaces the whole body, including any user-name prefix added above, with only
@@ -132,7 +132,7 @@ namespace MelteRo.Steps
             if (adminNameZebra != null)
             {
                 // Form parameter zero and one is the IPP admin name & password
-                formBody = $"0={adminNameZebra}&1={adminPassword}";
+                formBody = $"0={Uri.EscapeDataString(Convert.ToString(adminNameZebra))}&1={Uri.EscapeDataString(Convert.ToString(adminPassword))}";
             }
 
             try
