@@ -115,9 +115,13 @@ namespace MelteRo.Steps
             try
             {
                 var result = string.Empty;
-                // A null or empty last result yields null, so sad.networkInterfaces throws
-                // NullReferenceException, which is not caught here.
-                var sad = JsonConvert.DeserializeObject<Rootobject>(lastResult);
+                // A null or empty last result, or one without network interfaces, is handled
+                // like any other unreadable response.
+                var sad = string.IsNullOrEmpty(lastResult) ? null : JsonConvert.DeserializeObject<Rootobject>(lastResult);
+                if (sad?.networkInterfaces == null)
+                {
+                    throw new JsonSerializationException("Device response contains no network interfaces.");
+                }
                 var network = sad.networkInterfaces.ToList();
 
                 network.ForEach(item =>
@@ -132,6 +136,8 @@ namespace MelteRo.Steps
                 // A missing "InputValue" makes this throw. The same body is sent to every
                 // candidate link.
                 var SnmpRWAccessTypeResult = SnmpV1V2RWAccessStructure(resultvalue2.ToString());
+                var priorResult = Pipeline.Result;
+                var priorReason = Pipeline.ResultReason;
                 foreach (string Url in UrlItems)
                 {
                     // The first link that accepts the write ends the attempts. Later links are
@@ -139,10 +145,15 @@ namespace MelteRo.Steps
                     if (!status)
                     {
                         status = GetCommunityNameSetMethod(Url, SnmpRWAccessTypeResult);
+                        if (status)
+                        {
+                            Pipeline.Result = priorResult;
+                            Pipeline.ResultReason = priorReason;
+                        }
                     }
                 }
             }
-            catch (JsonSerializationException jex)
+            catch (JsonException jex)
             {
                 Pipeline.Result = Message.McoResultCode.Failed;
                 Pipeline.ResultReason = Message.McoResultReason.DeviceError;
