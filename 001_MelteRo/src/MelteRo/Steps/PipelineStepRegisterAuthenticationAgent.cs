@@ -130,14 +130,26 @@ namespace MelteRo.Steps
                 }
 
                 // A null domain removes the "Domain" key. A domain that fails the pattern logs an
-                // error, but the key is kept and the step continues.
+                // error and the step fails.
                 if (!CheckDomain(domain))
                 {
+                    if (domain != null)
+                    {
+                        stepResult = Pipeline.LastResult;
+                        return false;
+                    }
+
                     RemoveValueFromDictionary(keyNames, "Domain", keyValue);
                 }
 
                 if (!CheckDomain(webAppDomain))
                 {
+                    if (webAppDomain != null)
+                    {
+                        stepResult = Pipeline.LastResult;
+                        return false;
+                    }
+
                     RemoveValueFromDictionary(keyNames, "WebAppDomain", keyValue);
                 }
 
@@ -222,9 +234,8 @@ namespace MelteRo.Steps
             }
             else if (!validTypes)
             {
-                // A format error is recorded in the response, yet the method still returns true,
-                // so the caller keeps the key.
-                ReturnError(value.ToString() + "is not in proper format", McoTranslation.Message.McoResultReason.InvalidInput);
+                // A format error is recorded in the response and the method returns false.
+                return ReturnError(value.ToString() + "is not in proper format", McoTranslation.Message.McoResultReason.InvalidInput);
             }
 
             return true;
