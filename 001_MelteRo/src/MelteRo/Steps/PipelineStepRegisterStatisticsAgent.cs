@@ -128,10 +128,15 @@ namespace MelteRo.Steps
                     return ReturnError("StatConnectionTimeout and StatResponseTimeout should be within the range 1-300", McoResultReason.InvalidInput);
                 }
 
-                // CheckDomain returns false only when Domain is null, so the Domain key is dropped
-                // only when no domain was given.
+                // CheckDomain returns false when Domain is null or badly formatted; the Domain key
+                // is dropped only when no domain was given.
                 if (!CheckDomain(domain))
                 {
+                    if (domain != null)
+                    {
+                        stepResult = Pipeline.LastResult;
+                        return false;
+                    }
                     RemoveValueFromDictionary(allDictionaryKeys, "Domain", dictionaryNameToRemove);
                 }
                 // Credentials are dropped only as a pair; with just one of the two set, both keys
@@ -187,7 +192,7 @@ namespace MelteRo.Steps
 
         /// <summary>
         /// The regex has no anchors, so any value with a single letter anywhere in it matches. When
-        /// the match fails, an error is recorded but true is still returned, and the step goes on.
+        /// the match fails, an error is recorded and false is returned.
         /// </summary>
         private bool CheckDomain(object value)
         {
@@ -198,7 +203,7 @@ namespace MelteRo.Steps
             }
 
             if (!isCorrectDomainNameFormat)
-                ReturnError(value?.ToString() + "is not in proper format", McoResultReason.InvalidInput);
+                return ReturnError(value?.ToString() + "is not in proper format", McoResultReason.InvalidInput);
 
             return true;
         }
