@@ -70,10 +70,10 @@ namespace MelteRo.Steps
                 stepResult = state;
                 return true;
             }
-            catch (JsonSerializationException exc)
+            catch (JsonException exc)
             {
-                // Only serialization errors are caught here; malformed JSON raises
-                // JsonReaderException, which passes through this handler.
+                // Serialization errors and malformed JSON (JsonReaderException) are both
+                // caught here.
                 Pipeline.Result = McoResultCode.Failed;
                 Pipeline.ResultReason = McoResultReason.DeviceError;
                 var logMsg = string.Format("Error in Json Serialization for PipelineStepRemoteWSDiscovery: {0}", exc.InnerException != null ? exc.InnerException.Message : exc.Message);
