@@ -44,10 +44,11 @@ namespace MelteRo.Steps
                 Pipeline.Parameters.TryGetValue("McoItems", out mcoItemValue);
                 Pipeline.Parameters.TryGetValue("listForEachItemValue", out listForEachItemValue);
 
-                object ticketValue;
+                object ticketValue = null;
                 // The value of "listForEachItemValue" is itself a parameter key; the value under
                 // that key is the ticket name.
-                Pipeline.Parameters.TryGetValue((string)listForEachItemValue, out ticketValue);
+                if (listForEachItemValue != null)
+                    Pipeline.Parameters.TryGetValue((string)listForEachItemValue, out ticketValue);
 
                 string joList = "{}";
                 if (mcoItemValue == null || listForEachItemValue == null || ticketValue == null)
@@ -184,7 +185,14 @@ namespace MelteRo.Steps
 
                 if (mcoAttributeList.Contains(McoAttribute.ExtractJsonTokens))
                 {
-                    mcoElement = (JToken)ReturnSingleStringValue(mcoJPath);
+                    try
+                    {
+                        mcoElement = (JToken)ReturnSingleStringValue(mcoJPath);
+                    }
+                    catch (EapItemNotSupportedException)
+                    {
+                        mcoElement = null;
+                    }
                 }
 
                 else
@@ -254,9 +262,8 @@ namespace MelteRo.Steps
             var values = jTokens;
             
             // SelectTokens returns an empty sequence rather than null when nothing matches, so
-            // this branch runs only if the parse produced no result; no match gives an empty
-            // string.
-            if (values == null)
+            // an empty result is also treated as not found.
+            if (values == null || !values.Any())
             {                
                 Log.WarnFormat("Element with jpath {0} not found in document", jsonPath);
                 throw new EapItemNotSupportedException();
@@ -307,7 +314,7 @@ namespace MelteRo.Steps
                                         Metadata = m.Metadata,
                                         Value =
                                             m.Type == McoType.Simple
-                                                ? (m.Metadata.Identifier.Id == "NoTicket:NoIdentifier" ? ((JValue)jToken.SelectToken("$")).Value : ((JValue)jToken.SelectToken(m.Metadata.Identifier.Id)).Value)
+                                                ? (m.Metadata.Identifier.Id == "NoTicket:NoIdentifier" ? ((JValue)jToken.SelectToken("$"))?.Value : ((JValue)jToken.SelectToken(m.Metadata.Identifier.Id))?.Value)
                                                 : RetrieveComplexMcoValuesFromJson(jToken,
                                                     m, (ValueType)m.Metadata.Capabilities["ValueType"])
                                     });
