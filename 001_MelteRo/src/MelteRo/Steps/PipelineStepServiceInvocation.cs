@@ -38,7 +38,7 @@ namespace MelteRo.Steps
                 {
                     serviceInvocationNotification.ServiceMessages = ServiceMessagingForOz(Messaging);
                 }
-                // On any failure above, the method returns an empty string instead of throwing.
+                // On a serialization failure the method returns an empty string; other failures are rethrown.
                 jsonFormat = JsonConvert.SerializeObject(serviceInvocationNotification);
             }
             catch (JsonSerializationException jsonSerializationException)
@@ -50,6 +50,7 @@ namespace MelteRo.Steps
             {
                 var message = ex.InnerException != null ? ex.InnerException.Message : ex.Message;
                 Log.Debug("Error while creating Json structure for ServiceInvocationNotification :exception =" + message);
+                throw;
             }
             return jsonFormat;
         }
