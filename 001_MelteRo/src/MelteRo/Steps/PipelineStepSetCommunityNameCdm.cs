@@ -104,12 +104,19 @@ namespace MelteRo.Steps
                 // Building the body requires "InputValue". If it is missing, this throws
                 // NullReferenceException.
                 var SnmpRWAccessTypeResult = SnmpV1V2RWAccessStructure(resultvalue2.ToString());
+                var priorResult = Pipeline.Result;
+                var priorReason = Pipeline.ResultReason;
                 // Tries each snmpv1v2Config link until one write is accepted.
                 foreach (string Url in UrlItems)
                 {
                     if (!status)
                     {
                         status = SetCommunityNameSetMethod(Url, SnmpRWAccessTypeResult);
+                        if (status)
+                        {
+                            Pipeline.Result = priorResult;
+                            Pipeline.ResultReason = priorReason;
+                        }
                     }
                 }
             }
