@@ -39,7 +39,14 @@ namespace MelteRo.Steps
             {
                 object val;
                 string key = Operand.Replace("$", string.Empty);
-                Pipeline.GlobalVariables.TryGetValue(key, out val);
+                if (!Pipeline.GlobalVariables.TryGetValue(key, out val) || val == null)
+                {
+                    stepResult = "ERROR_UNSET_GLOBAL_VARIABLE";
+                    string err = string.Format("Global variable '{0}' named by the operand is not set.  Input Validation failed.", key);
+                    Log.Error(err);
+                    AddResultDetails(err);
+                    return false;
+                }
                 Operand = val.ToString();
             }
 
