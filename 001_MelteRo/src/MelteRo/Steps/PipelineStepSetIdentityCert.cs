@@ -165,11 +165,10 @@ namespace MelteRo.Steps
             //Verification for the Set Identitycert            
             bool verifyResult = false;
 
-            // The device value is upper-cased before a case-sensitive Contains, so
-            // ExpectedThumbprint must be supplied in upper case to match.
+            // The device value is compared with ExpectedThumbprint ignoring case.
             string JSONString = JsonRest.GetJsonRestValue(Pipeline, url, new JsonSelectionParams { JsonPath = thumbprintJPath }, null, string.Empty).ToString().ToUpper(); ;
-            // Substring match: an expected value that is part of a longer thumbprint also passes.
-            if (JSONString.Contains(ExpectedThumbprint))
+            // Whole-value match: an empty expected value or only part of the thumbprint does not pass.
+            if (!string.IsNullOrEmpty(ExpectedThumbprint) && string.Equals(JSONString, ExpectedThumbprint, StringComparison.OrdinalIgnoreCase))
             {
                 Pipeline.Result = McoResultCode.Success;
                 Pipeline.ResultReason = McoResultReason.None;
