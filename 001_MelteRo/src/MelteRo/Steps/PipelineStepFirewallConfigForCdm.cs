@@ -95,7 +95,7 @@ namespace MelteRo.Steps
                     // Advanced settings are dropped unless the capability explicitly says
                     // something other than "false"; an absent flag counts as unsupported.
                     if (isAdvancedFirewallSettingsSupported == null ||
-                        isAdvancedFirewallSettingsSupported.ToString().Equals("false"))
+                        isAdvancedFirewallSettingsSupported.ToString().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         advancedSettings?.Parent?.Remove();
                     }
@@ -173,7 +173,7 @@ namespace MelteRo.Steps
                         // As with advanced settings, an absent customRuleScopeSupported flag
                         // removes ruleScope from every rule.
                         if (isCustomRuleScopeSupported == null ||
-                            isCustomRuleScopeSupported.ToString().Equals("false"))
+                            isCustomRuleScopeSupported.ToString().Equals("false", StringComparison.OrdinalIgnoreCase))
                         {
                             ruleScope?.Parent?.Remove();
                         }
