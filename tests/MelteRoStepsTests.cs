@@ -186,6 +186,22 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void FirewallConfigForCdm_DropsWhatTheCapabilitiesReportAsFalse()
+        {
+            const string configuration = "{\"version\":\"1.0.0\",\"advancedSettings\":{\"ipv4Enabled\":true}," +
+                "\"firewallRules\":[{\"ruleScope\":\"all\",\"ruleConfiguration\":{\"action\":\"allow\"}}]}";
+            Pipeline pipeline = PipelineWith("FirewallConfigForCdm", "SetOperation", new ConfigItem("FirewallConfiguration"), configuration,
+                new Dictionary<string, object> { { "FirewallCapability", "{\"advancedFirewallSettingsSupported\":false,\"customRuleScopeSupported\":false}" } });
+
+            var sent = Newtonsoft.Json.Linq.JObject.Parse((string)pipeline.Execute());
+
+            Assert.Null(sent["version"]);
+            Assert.Null(sent["advancedSettings"]);
+            Assert.Null(sent["firewallRules"][0]["ruleScope"]);
+            Assert.Equal("allow", (string)sent["firewallRules"][0]["ruleConfiguration"]["action"]);
+        }
+
+        [Fact]
         public void EventSubscription_RaisesTheDeviceIndicationForEachEventTillUnsubscribed()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

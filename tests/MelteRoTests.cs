@@ -5,7 +5,9 @@ using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using EapNetworkLib;
+using McoCommonLib;
 using McoCommonLib.MCObjectModel;
+using McoTranslation.CustomProcessors.CountTotals;
 using McoTranslation.Message;
 using MelteRo;
 using Xunit;
@@ -98,6 +100,36 @@ namespace Tests
             Assert.Equal(string.Empty, ticket.Root.Element(m + "Bottom").Value);
             Assert.Equal(new[] { "A4", "Letter" }, ticket.Root.Elements(m + "Tray").Select(e => e.Value));
             Assert.Equal("https://127.0.0.1:443/margins", ticket.Root.Element(m + "To").Value);
+        }
+
+        private static McoDeviceResponse CountTotalsResponse()
+        {
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(new Mco("CountTotals", null, McoType.Complex), new McoResponseResult());
+            foreach (var counter in new[] { new Mco("TotalAutoSensePrintModeImpressionsCounts", "12"), new Mco("TotalImpressionsCounts", "30") })
+            {
+                counter.Metadata = new McoMetadata(CapabilityValueType.Double);
+                response.AddMcoResponse(counter, new McoResponseResult(McoResultCode.Success, McoResultReason.None));
+            }
+            return response;
+        }
+
+        [Fact]
+        public void CountTotals_GathersEveryCounterWhenTheEntryComesEmpty()
+        {
+            McoDeviceResponse fleetAware = CountTotalsResponse();
+            Assert.True(new CountTotalsMcoResponseProcessorForFleetAware(fleetAware, RequestOperationType.Get).Process("CountTotals"));
+            McoDeviceResponse oz = CountTotalsResponse();
+            Assert.True(new CountTotalsMcoResponseProcessorForOZ(oz, RequestOperationType.Get).Process("CountTotals"));
+
+            foreach (McoDeviceResponse response in new[] { fleetAware, oz })
+            {
+                var totals = (List<Mco>)response.McoResponses.Keys.Single(m => m.Name == "CountTotals").Value;
+                Assert.Equal(new[] { "TotalAutoSensePrintModeImpressionsCounts", "TotalImpressionsCounts" }, totals.Select(m => m.Name));
+                Assert.Equal(12.0, totals[0].Value);
+                Assert.Equal(30.0, Convert.ToDouble(totals[1].Value));
+                Assert.Equal(new[] { "CountTotals" }, response.McoResponses.Keys.Select(m => m.Name));
+            }
         }
 
         [Fact]
