@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -8,6 +9,8 @@ using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.CountTotals;
+using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
+using McoTranslation.CustomProcessors.ScanToCopy;
 using McoTranslation.Message;
 using MelteRo;
 using Xunit;
@@ -16,7 +19,8 @@ namespace Tests
 {
     /// <summary>
     /// MelteRo (001) with its XML repository (040): the MCO device request job, typed configuration item values
-    /// read through BindingItems.xml, and package tickets built from PackageDocumentDescriptions.xml.
+    /// read through BindingItems.xml, package tickets built from PackageDocumentDescriptions.xml, and response
+    /// processors that reshape a device's answers.
     /// One class, so the singletons that load the XML data once see the data written here first.
     /// </summary>
     public class MelteRoTests
@@ -140,6 +144,38 @@ namespace Tests
             Assert.Equal(ResponseResultCode.Failed, response.ResponseResultCode);
             Assert.Equal(ResponseResultReason.UnknownMCFamilyAndEmptyOrNullDeviceModelName, response.ResponseResultReason);
             Assert.Empty(response.Mcos);
+        }
+
+        [Fact]
+        public void ImpressionsByMediaSizeResponse_CountsEachSizeFromItsOwnCounters()
+        {
+            var response = new McoDeviceResponse();
+            var sizes = new Collection<List<Mco>>
+            {
+                new List<Mco> { new Mco("MediaSizeName", "A4"), new Mco("SimplexMono", "100"), new Mco("DuplexMono", "40") },
+                new List<Mco> { new Mco("MediaSizeName", "Letter"), new Mco("SimplexMono", "10") },
+            };
+            var impressions = new Mco("ImpressionsCountsByMediaSize", null, McoType.Complex);
+            response.AddMcoResponse(impressions, new McoResponseResult());
+            response.AddMcoResponse(new Mco("ImpressionsCountsHelper", new List<Mco> { new Mco("Counters", sizes, McoType.Complex) }, McoType.Complex), new McoResponseResult());
+            response.AddMcoResponse(new Mco("ImpressionBasedDuplexCountSupported", "True"), new McoResponseResult());
+
+            Assert.True(new IcbmsMcoResponseProcessorForOZ(response, RequestOperationType.Get).Process("ImpressionsCountsByMediaSize"));
+
+            var rows = (Collection<List<Mco>>)((List<Mco>)impressions.Value).Single(mco => mco.Name == "Impressions").Value;
+            Assert.Equal(new[] { 140.0, 10.0 }, rows.Select(row => (double)row.Single(mco => mco.Name == "MonochromeImpressions").Value));
+        }
+
+        [Fact]
+        public void ScanToCopyResponse_ReportsTheCopyCountAsSet()
+        {
+            var processor = new ScanToCopyResponseProcessor(new McoDeviceResponse(), RequestOperationType.Get);
+
+            Dictionary<string, string> preset = processor.xmlParse(
+                "<Preset><ScanSettings><NumberOfCopies>3</NumberOfCopies></ScanSettings><CopySettings><LighterDarker>3</LighterDarker></CopySettings></Preset>");
+
+            Assert.Equal("3", preset["NoOfCopies"]);
+            Assert.Equal("4", preset["Darkness"]);
         }
     }
 }
