@@ -95,6 +95,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Validation_FailsAListWhoseEarlierValueIsNotAllowed()
+        {
+            var request = new McoValidationRequest { ModelName = Model, ValidationFor = ValidationType.Set };
+            request.AddMcos(new[]
+            {
+                new Mco("DeviceAnnouncementEnable", new List<object> { "Sometimes", "Enabled" }),
+                new Mco("DeviceAnnouncementConfigServer", new List<string> { new string('a', 300), "config.example.test" }),
+            });
+
+            var response = (McoValidationResponse)request.GetResponse();
+
+            Assert.Equal(McoResultCode.Failed, Result(response, "DeviceAnnouncementEnable").ResultCode);
+            Assert.Equal(McoResultCode.Failed, Result(response, "DeviceAnnouncementConfigServer").ResultCode);
+        }
+
+        [Fact]
         public void SupportedModels_ListTheFamilysModels()
         {
             var family = (MCSupportedDeviceResponse)new MCSupportedDeviceRequest(MCFamily.EnterpriseMfp).GetResponse();

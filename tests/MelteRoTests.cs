@@ -11,6 +11,8 @@ using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.CountTotals;
 using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
 using McoTranslation.CustomProcessors.ScanToCopy;
+using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
+using McoTranslation.CustomProcessors.TotalPrintModeImpressionsCounts;
 using McoTranslation.Message;
 using MelteRo;
 using Xunit;
@@ -21,6 +23,8 @@ namespace Tests
     /// MelteRo (001) with its XML repository (040): the MCO device request job, typed configuration item values
     /// read through BindingItems.xml, package tickets built from PackageDocumentDescriptions.xml, and response
     /// processors that reshape a device's answers.
+    /// read through BindingItems.xml, package tickets built from PackageDocumentDescriptions.xml, and the
+    /// print-mode impressions response processor.
     /// One class, so the singletons that load the XML data once see the data written here first.
     /// </summary>
     public class MelteRoTests
@@ -134,6 +138,37 @@ namespace Tests
                 Assert.Equal(30.0, Convert.ToDouble(totals[1].Value));
                 Assert.Equal(new[] { "CountTotals" }, response.McoResponses.Keys.Select(m => m.Name));
             }
+        }
+
+        [Fact]
+        public void ImpressionsByPrintMode_SumsEachCounterOfTheImpressionsEntry()
+        {
+            Func<string, double, Mco> counter = (name, value) =>
+            {
+                var mco = new Mco(name, value);
+                ReturnMetadata.GetMetaDataForDouble(mco);
+                return mco;
+            };
+            var impressions = new Mco("Impressions", new Collection<List<Mco>>
+            {
+                new List<Mco> { counter("BlankSides", 2), counter("ColorImpressions", 10), counter("MonochromeImpressions", 30), counter("TotalImpressions", 40) },
+                new List<Mco> { counter("BlankSides", 3), counter("ColorImpressions", 5), counter("MonochromeImpressions", 15), counter("TotalImpressions", 20) },
+            }, McoType.Complex);
+            ReturnMetadata.GetMetaDataForMcoCollectionSet(impressions);
+            var byPrintMode = new Mco("ImpressionsCountsByPrintMode", new List<Mco> { impressions }, McoType.Complex);
+            ReturnMetadata.GetMetaDataForMcoSet(byPrintMode);
+            var total = new Mco("TotalPrintModeImpressionsCounts", new List<Mco>(), McoType.Complex);
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(total, new McoResponseResult { ResultCode = McoResultCode.Success });
+            response.AddMcoResponse(byPrintMode, new McoResponseResult { ResultCode = McoResultCode.Success });
+
+            Assert.True(new TPMicMcoResponseProcessor(response, RequestOperationType.Get).Process(total.Name));
+
+            var counters = ((List<Mco>)total.Value).ToDictionary(mco => mco.Name, mco => mco.Value);
+            Assert.Equal(5.0, counters["ImpressionsBlankSides"]);
+            Assert.Equal(15.0, counters["ImpressionsColorImpressions"]);
+            Assert.Equal(45.0, counters["ImpressionsMonochromeImpressions"]);
+            Assert.Equal(60.0, counters["ImpressionsTotalImpressions"]);
         }
 
         [Fact]
