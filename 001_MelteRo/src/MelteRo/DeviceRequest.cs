@@ -2309,8 +2309,8 @@ namespace MelteRo
 
         private void GetDeviceFirmwareVersion(DeviceInstance instance)
         {
-            // SingleOrDefault throws if more than one printer, sender or scanner identity exists.
-            var identity = instance.DeviceIdentities.SingleOrDefault(p => (p.InstanceType == DeviceType.Printer || p.InstanceType == DeviceType.DigitalSender || p.InstanceType == DeviceType.Scanner));
+            // The first printer, sender or scanner identity in insertion order is used.
+            var identity = instance.DeviceIdentities.FirstOrDefault(p => (p.InstanceType == DeviceType.Printer || p.InstanceType == DeviceType.DigitalSender || p.InstanceType == DeviceType.Scanner));
             if (identity == null)
             {
                 return;
@@ -2361,7 +2361,7 @@ namespace MelteRo
             // Named printerIdentity but selects the Network identity; both identities receive the
             // same MAC address.
             var printerIdentity = instance.DeviceIdentities.SingleOrDefault(p => p.InstanceType == DeviceType.Network);
-            var deviceIdentity = instance.DeviceIdentities.SingleOrDefault(p => (p.InstanceType == DeviceType.Printer || p.InstanceType == DeviceType.DigitalSender || p.InstanceType == DeviceType.Scanner));
+            var deviceIdentity = instance.DeviceIdentities.FirstOrDefault(p => (p.InstanceType == DeviceType.Printer || p.InstanceType == DeviceType.DigitalSender || p.InstanceType == DeviceType.Scanner));
             if (printerIdentity == null && deviceIdentity == null)
             {
                 return;
