@@ -199,6 +199,22 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             Assert.Null(sent["advancedSettings"]);
             Assert.Null(sent["firewallRules"][0]["ruleScope"]);
             Assert.Equal("allow", (string)sent["firewallRules"][0]["ruleConfiguration"]["action"]);
+        public void Pipeline_RunsTheStepsAfterALabelGivenTwice()
+        {
+            // A duration read from the device, written back, and read again; the first two steps share a label.
+            var pipeline = new Pipeline(new DeviceAccess("127.0.0.1", new DeviceCredentials()), new ConfigItemRequest(new ConfigItem("SessionIdleTimeout")), new RequestOptions());
+            string[][] steps = { new[] { "Get", "Convert" }, new[] { "$Set", "Convert" }, new[] { "Get", null } };
+            foreach (string[] operandAndLabel in steps)
+            {
+                PipelineStep step = new PipelineStepPrimitiveFactory().Create("ConvertToSeconds");
+                step.Initialize(pipeline);
+                step.Operand = operandAndLabel[0];
+                step.LabelName = operandAndLabel[1];
+                pipeline.AddStep(step);
+            }
+            pipeline.LastResult = "PT2M5S";
+
+            Assert.Equal("125", pipeline.Execute());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -15,6 +16,7 @@ using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using McoTranslation.CustomProcessors.TotalPrintModeImpressionsCounts;
 using McoTranslation.Message;
 using MelteRo;
+using MelteRo.Binding;
 using Xunit;
 
 namespace Tests
@@ -169,6 +171,30 @@ namespace Tests
             Assert.Equal(15.0, counters["ImpressionsColorImpressions"]);
             Assert.Equal(45.0, counters["ImpressionsMonochromeImpressions"]);
             Assert.Equal(60.0, counters["ImpressionsTotalImpressions"]);
+        }
+
+        [Fact]
+        public void ManagementContractId_ReadsLevelAndVersionInEitherOrderAndAnyCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var versionBeforeLevel = DeviceClassManagementContract.Create("MCType:MF|MCVersion:1.1|MCLevel:CDM");
+                var levelBeforeVersion = DeviceClassManagementContract.Create("MCType:PR|MCLevel:EN|MCVersion:2.5");
+
+                Assert.NotNull(versionBeforeLevel);
+                Assert.Equal(ManagementContractType.MF, versionBeforeLevel.ManagementContractType);
+                Assert.Equal(ManagementContractLevel.CDM, versionBeforeLevel.ManagementContractLevel);
+                Assert.Equal(1.1m, versionBeforeLevel.Version);
+                Assert.Equal("MCType:MF|MCVersion:1.1|MCLevel:CDM", versionBeforeLevel.McidNormalized);
+                Assert.Equal(ManagementContractLevel.EN, levelBeforeVersion.ManagementContractLevel);
+                Assert.Equal(2.5m, levelBeforeVersion.Version);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
