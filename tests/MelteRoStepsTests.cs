@@ -14,14 +14,23 @@ using McoTranslation.Message;
 using MelteRo;
 using MelteRo.Pipes;
 using MelteRo.Steps;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
     /// MelteRo (001) steps run on a pipeline as PipelineFactory builds them from a transform (primitive, operand,
-    /// parameters): Zebra printer settings and files over SGD/ZPL (against a label printer of the test's on a free
-    /// port), the backup's callback address and the CSR subject-alternative-name check; and the WS event
+    /// parameters): Zebra printer settings, files and certificates over SGD/ZPL (against a label printer of the test's
+    /// on a free port), the backup's callback address, the CSR subject-alternative-name check and the certificate usage
+    /// lookup; and the WS event
     /// subscription, from transforms in the XML data, up to the device indication it raises.
     /// </summary>
     public class MelteRoStepsTests
@@ -142,6 +151,31 @@ namespace Tests
         }
 
         [Fact]
+        public void CertificateForZebra_LeavesNoPfxBehindWhenThePrinterCannotBeReached()
+        {
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            Environment.SetEnvironmentVariable("ZEBRA_ZPL_PORT", ((IPEndPoint)closed.LocalEndpoint).Port.ToString());
+            closed.Stop();
+            try
+            {
+                byte[] pfx = SelfSignedPfx("secret");
+                Pipeline pipeline = PipelineWith("CertificateForZebra", null, new ConfigItem("Certificate", "x"), Convert.ToBase64String(pfx),
+                    new Dictionary<string, object> { { "ConnectionType", "Wired" }, { "password", "secret" } });
+
+                pipeline.Execute();
+
+                Assert.Equal(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
+                Assert.DoesNotContain(Directory.GetFiles(Environment.CurrentDirectory),
+                    name => new FileInfo(name).Length == pfx.Length && File.ReadAllBytes(name).SequenceEqual(pfx));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ZEBRA_ZPL_PORT", null);
+            }
+        }
+
+        [Fact]
         public void CreateBackup_SendsTheCallbackAddressOfTheSetting()
         {
             Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(PipelineStep).Assembly.Location);
@@ -215,6 +249,13 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             pipeline.LastResult = "PT2M5S";
 
             Assert.Equal("125", pipeline.Execute());
+        public void CertDeviceidentityusageCdm_FindsNoSelectedCertificateWhenNoThumbprintsWereRead()
+        {
+            Pipeline pipeline = PipelineWith("CertDeviceidentityusageCdm", null, new ConfigItem("CertificateUsage"), null,
+                new Dictionary<string, object> { { "url", "/cdm/certificate/v1/certificates" }, { "selectorValue", "0a1b2c" } });
+
+            Assert.Equal(string.Empty, pipeline.Execute());
+            Assert.Equal(McoResultCode.Success, pipeline.ConfigItemResponse.Result);
         }
 
         [Fact]
@@ -250,6 +291,29 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             finally
             {
                 EapDeviceManager.Instance.DeviceIndication -= handler;
+            }
+        }
+
+        /// <summary>A PFX holding a self-signed certificate and its private key, as a user installs on a printer.</summary>
+        private static byte[] SelfSignedPfx(string password)
+        {
+            var keyGenerator = new RsaKeyPairGenerator();
+            keyGenerator.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            AsymmetricCipherKeyPair keys = keyGenerator.GenerateKeyPair();
+            var generator = new X509V3CertificateGenerator();
+            generator.SetSerialNumber(BigInteger.One);
+            generator.SetIssuerDN(new X509Name("CN=printer"));
+            generator.SetSubjectDN(new X509Name("CN=printer"));
+            generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            generator.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            generator.SetPublicKey(keys.Public);
+            X509Certificate certificate = generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
+            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+            store.SetKeyEntry("printer", new AsymmetricKeyEntry(keys.Private), new[] { new X509CertificateEntry(certificate) });
+            using (var stream = new MemoryStream())
+            {
+                store.Save(stream, password.ToCharArray(), new SecureRandom());
+                return stream.ToArray();
             }
         }
 
