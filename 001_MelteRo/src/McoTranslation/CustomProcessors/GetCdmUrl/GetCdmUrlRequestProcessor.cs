@@ -113,12 +113,20 @@ namespace McoTranslation.CustomProcessors.GetCdmUrl
                     Version maxVersion = new Version(0, 0, 0, 0);
 
                     // Only a strictly greater version replaces the current pick, so when two nodes
-                    // share the highest version the first one found wins. Version.Parse throws on
-                    // a missing or malformed "version" value, and that exception is not a
-                    // JsonException, so it is not turned into NotSupported.
+                    // share the highest version the first one found wins. A single-part value such
+                    // as "2" is read as a major version; a node with a missing or unreadable
+                    // version is skipped.
                     foreach (var cdmJsonNode in cdmJsonNodes)
                     {
-                        Version tokenVersion = System.Version.Parse(cdmJsonNode.SelectToken("version").ToString());
+                        string versionText = cdmJsonNode.SelectToken("version")?.ToString();
+                        Version tokenVersion;
+                        int major;
+                        if (!Version.TryParse(versionText, out tokenVersion))
+                        {
+                            if (!int.TryParse(versionText, out major) || major < 0)
+                                continue;
+                            tokenVersion = new Version(major, 0);
+                        }
                         if (maxVersion.CompareTo(tokenVersion) < 0)
                         {
                             maxVersion = tokenVersion;
