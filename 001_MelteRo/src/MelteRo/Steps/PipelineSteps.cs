@@ -651,8 +651,8 @@ namespace MelteRo.Steps
             {
                 object insertOperandObject;
                 Pipeline.Parameters.TryGetValue(insertOperand, out insertOperandObject);
-                // A missing or null parameter here throws NullReferenceException.
-                insertingString = insertOperandObject.ToString();
+                // A missing or null parameter prepends nothing.
+                insertingString = insertOperandObject?.ToString();
             }
             else
             {
@@ -707,7 +707,7 @@ namespace MelteRo.Steps
             {
                 object appendOperandObject;
                 Pipeline.Parameters.TryGetValue(appendOperand, out appendOperandObject);
-                // Unlike Prepend, a missing parameter appends nothing instead of throwing.
+                // A missing parameter appends nothing.
                 appendingString = appendOperandObject?.ToString();
             }
             else
@@ -763,8 +763,8 @@ namespace MelteRo.Steps
                 object resolvedOldValueObject;
                 var key = oldString.Replace("$", string.Empty);
                 Pipeline.Parameters.TryGetValue(key, out resolvedOldValueObject);
-                // A "$" reference to a missing parameter throws NullReferenceException.
-                oldString = resolvedOldValueObject.ToString();
+                // A "$" reference to a missing parameter gives an empty value, rejected below.
+                oldString = resolvedOldValueObject != null ? resolvedOldValueObject.ToString() : string.Empty;
             }
 
             // The check runs after "$" resolution, because string.Replace throws on an empty
@@ -838,11 +838,11 @@ namespace MelteRo.Steps
                 object resolvedPatternObject;
                 var key = pattern.Replace("$", string.Empty);
                 Pipeline.Parameters.TryGetValue(key, out resolvedPatternObject);
-                pattern = resolvedPatternObject.ToString();
+                pattern = resolvedPatternObject != null ? resolvedPatternObject.ToString() : string.Empty;
             }
 
-            // The emptiness check follows "$" resolution, so a parameter that resolves to "" is
-            // rejected too.
+            // The emptiness check follows "$" resolution, so a parameter that is missing or
+            // resolves to "" is rejected too.
             if (pattern.Length == 0)
             {
                 var message = string.Format("  PipelineStep #{0} Regex: input parameter 'pattern' cannot be zero length.", Pipeline.ExecuteNextOrderNumber);
