@@ -56,8 +56,9 @@ namespace MelteRo.Steps
             {
                 object variableValue;
                 Pipeline.Parameters.TryGetValue(variableName, out variableValue);
-                // An absent "$" parameter makes variableValue null, and ToString then throws.
-                timeSpanUnitsString = variableValue.ToString();
+                // An absent "$" parameter makes variableValue null, which is then reported as an
+                // invalid operand.
+                timeSpanUnitsString = variableValue != null ? variableValue.ToString() : string.Empty;
             }
             else
             {
