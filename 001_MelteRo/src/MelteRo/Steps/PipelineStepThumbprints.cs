@@ -54,9 +54,8 @@ namespace MelteRo.Steps
                     object operandValue;
                     this.Pipeline.Parameters.TryGetValue(operand, out operandValue);
 
-                    // If the named parameter is missing, operandValue is null and this line throws
-                    // a NullReferenceException, which the catch below does not handle.
-                    crossValidationValue = operandValue.ToString();
+                    // If the named parameter is missing, operandValue is null and no key matches.
+                    crossValidationValue = operandValue != null ? operandValue.ToString() : string.Empty;
                 }
                 else
                 {
