@@ -32,6 +32,10 @@ namespace Tests
     /// on a free port), the backup's callback address, the CSR subject-alternative-name check and the certificate usage
     /// lookup; and the WS event
     /// subscription, from transforms in the XML data, up to the device indication it raises.
+    /// parameters): Zebra printer settings and files over SGD/ZPL (against a label printer of the test's on a free
+    /// port), the backup's callback address and job polling, the microcontroller version check for retained jobs and
+    /// the CSR subject-alternative-name check; and the WS event subscription, from transforms in the XML data, up to
+    /// the device indication it raises.
     /// </summary>
     public class MelteRoStepsTests
     {
@@ -194,6 +198,33 @@ namespace Tests
         }
 
         [Fact]
+        public void CreateBackupForDI_WaitsTillTheDeviceReportsTheJobCompleted()
+        {
+            var device = new BackupJobDevice("Processing", "Processing", "Completed");
+            Pipeline pipeline = PipelineWith("CreateBackupForDI", null, new ConfigItem("Backup", "x"), null,
+                new Dictionary<string, object> { { "url", "/DevMgmt/BackupRestoreMgmt/Jobs" }, { "password", "secret" } });
+            ((PipelineStepCreateBackupForDI)pipeline.GetStep(0)).WebClientFactory = device;
+
+            Assert.Equal("Completed", pipeline.Execute());
+            Assert.Equal(McoResultCode.Success, pipeline.ConfigItemResponse.Result);
+            Assert.Equal(3, device.JobPageReads);
+        }
+
+        [Fact]
+        public void CheckMCVersionForRetainJob_OrdersMicrocontrollerVersionsByNumber()
+        {
+            Pipeline newer = PipelineWith("CheckMCVersionForRetainJob", null, new ConfigItem("StoredJobTimeout", "3 DAYS"), null,
+                new Dictionary<string, object> { { "MCV", "10.0" }, { "ValueToSet", "3 DAYS" } });
+            Assert.Equal("3 DAYS", newer.Execute());
+            Assert.Equal(McoResultCode.Success, newer.ConfigItemResponse.Result);
+
+            Pipeline inRange = PipelineWith("CheckMCVersionForRetainJob", null, new ConfigItem("StoredJobTimeout", "3 DAYS"), null,
+                new Dictionary<string, object> { { "MCV", "4.0" }, { "ValueToSet", "3 DAYS" } });
+            inRange.Execute();
+            Assert.Equal(McoResultReason.ValueNotSupported, inRange.ConfigItemResponse.ResultReason);
+        }
+
+        [Fact]
         public void DecodeSanInCsr_TellsWhetherTheRequestHasSubjectAlternativeNames()
         {
             const string withSans = @"-----BEGIN CERTIFICATE REQUEST-----
@@ -347,6 +378,49 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             public EapHttpResponseMessage<byte[]> DownloadData(EapHttpRequestMessage request) => throw new NotSupportedException();
 
             public EapHttpResponseMessage<string> DownloadString(EapHttpRequestMessage request) => throw new NotSupportedException();
+
+            public EapHttpResponseMessage<byte[]> UploadData(EapHttpRequestMessage request) => throw new NotSupportedException();
+
+            public EapHttpResponseMessage<string> CallOtpServiceKey(EapHttpRequestMessage requestMessage) => throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// A device's backup job: the POST is answered with the job's Location, and each read of the job page gives
+        /// the next of the given job states (the last one stays).
+        /// </summary>
+        private sealed class BackupJobDevice : IEapWebClientFactory, IEapWebClient
+        {
+            private readonly Queue<string> states;
+
+            public BackupJobDevice(params string[] states)
+            {
+                this.states = new Queue<string>(states);
+            }
+
+            public int JobPageReads { get; private set; }
+
+            public CookieContainer Cookies { get; } = new CookieContainer();
+
+            public IEapWebClient Create(string address, IInternalHttpClientFactory factory = null, IWebProxy proxy = null) => this;
+
+            public EapHttpResponseMessage<string> UploadString(EapHttpRequestMessage request)
+            {
+                var response = new HttpResponseMessage(HttpStatusCode.Created) { Content = new StringContent(string.Empty) };
+                response.Headers.TryAddWithoutValidation("Location", "http://{device_name}:8080/DevMgmt/BackupRestoreMgmt/Jobs/1");
+                return new HttpStringResponseMessage(response);
+            }
+
+            public EapHttpResponseMessage<string> DownloadString(EapHttpRequestMessage request)
+            {
+                JobPageReads++;
+                string state = states.Count > 1 ? states.Dequeue() : states.Peek();
+                return new HttpStringResponseMessage(new HttpResponseMessage(HttpStatusCode.OK)
+                {
+                    Content = new StringContent("<j:Job xmlns:j=\"http://www.hp.com/schemas/imaging/con/ledm/jobs/2009/04/30\"><j:JobState>" + state + "</j:JobState></j:Job>")
+                });
+            }
+
+            public EapHttpResponseMessage<byte[]> DownloadData(EapHttpRequestMessage request) => throw new NotSupportedException();
 
             public EapHttpResponseMessage<byte[]> UploadData(EapHttpRequestMessage request) => throw new NotSupportedException();
 
