@@ -291,10 +291,18 @@ namespace MelteRo.Steps
                     return ReturnError("AuthorizationConnectionTimeout and AuthorizationResponseTimeout should be within the range 1-300", McoTranslation.Message.McoResultReason.InvalidInput);
                 }
 
-                // A null domain returns false and drops "Domain" from the key list; a malformed
-                // one records an error but still returns true and stays in the list.
+                // A null domain drops "Domain" from the key list; a malformed one records an
+                // error and the step fails.
                 if (!CheckDomain(domain))
+                {
+                    if (domain != null)
+                    {
+                        stepResult = Pipeline.LastResult;
+                        return false;
+                    }
+
                     RemoveValueFromDictionary(dictionaryKeyName, "Domain", popvalueUrl);
+                }
 
 
                 // Boolean flags are normalised to lowercase "true" or "false" text; "True" becomes
