@@ -258,15 +258,36 @@ namespace MelteRo.Steps
                 }
 
                 // Domains are optional: a null domain is removed from the key list, while a
-                // malformed one records an InvalidInput error but is kept.
+                // malformed one records an InvalidInput error and fails the step.
                 if (!CheckDomain(domain))
+                {
+                    if (domain != null)
+                    {
+                        stepResult = Pipeline.LastResult;
+                        return false;
+                    }
                     RemoveValueFromDictionary(dictionaryKeyName, "Domain", popvalueUrl);
+                }
 
                 if (!CheckDomain(domainStartJobUserPromptTarget))
+                {
+                    if (domainStartJobUserPromptTarget != null)
+                    {
+                        stepResult = Pipeline.LastResult;
+                        return false;
+                    }
                     RemoveValueFromDictionary(dictionaryKeyName, "DomainStartJobUserPromptTarget", popvalueUrl);
+                }
 
                 if (!CheckDomain(domainLimitReachedUserPromptTarget))
+                {
+                    if (domainLimitReachedUserPromptTarget != null)
+                    {
+                        stepResult = Pipeline.LastResult;
+                        return false;
+                    }
                     RemoveValueFromDictionary(dictionaryKeyName, "DomainLimitReachedUserPromptTarget", popvalueUrl);
+                }
 
                 // Optional fields left null are removed from the key list so they are not sent.
                 if (initialPostQueryFormatStringStartJobUserPromptTarget == null)
@@ -349,8 +370,8 @@ namespace MelteRo.Steps
             return false;
         }
         /// <summary>
-        /// Returns false only for null. The regex is unanchored, so it matches when any letter
-        /// appears anywhere in the text; on no match it records an error and still returns true.
+        /// Returns false for null. The regex is unanchored, so it matches when any letter
+        /// appears anywhere in the text; on no match it records an error and returns false.
         /// </summary>
         private bool CheckDomain(object value)
         {
@@ -359,7 +380,7 @@ namespace MelteRo.Steps
             if (value == null)
                 return false;
             if (!check)
-                ReturnError(value?.ToString() + "is not in proper format", McoTranslation.Message.McoResultReason.InvalidInput);
+                return ReturnError(value?.ToString() + "is not in proper format", McoTranslation.Message.McoResultReason.InvalidInput);
 
             return true;
         }
