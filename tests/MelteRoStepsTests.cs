@@ -264,6 +264,9 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             Assert.Null(sent["advancedSettings"]);
             Assert.Null(sent["firewallRules"][0]["ruleScope"]);
             Assert.Equal("allow", (string)sent["firewallRules"][0]["ruleConfiguration"]["action"]);
+        }
+
+        [Fact]
         public void Pipeline_RunsTheStepsAfterALabelGivenTwice()
         {
             // A duration read from the device, written back, and read again; the first two steps share a label.
@@ -280,6 +283,9 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             pipeline.LastResult = "PT2M5S";
 
             Assert.Equal("125", pipeline.Execute());
+        }
+
+        [Fact]
         public void CertDeviceidentityusageCdm_FindsNoSelectedCertificateWhenNoThumbprintsWereRead()
         {
             Pipeline pipeline = PipelineWith("CertDeviceidentityusageCdm", null, new ConfigItem("CertificateUsage"), null,
@@ -287,6 +293,45 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
 
             Assert.Equal(string.Empty, pipeline.Execute());
             Assert.Equal(McoResultCode.Success, pipeline.ConfigItemResponse.Result);
+        }
+
+        [Fact]
+        public void GetSSIDList_DecodesEveryNetworkNameInOrder()
+        {
+            // "HomeNet", an unnamed network, and the Japanese name of UTF-8 bytes E6 97 A5 E6 9C AC.
+            Pipeline pipeline = PipelineWith("GetSSIDList", null, new ConfigItem("SsidList"), "486F6D654E6574|00|E697A5E69CAC");
+
+            Assert.Equal("HomeNet|Unnamed Network|\u65E5\u672C", pipeline.Execute());
+        }
+
+        [Fact]
+        public void LostMessageNotification_SendsNoBodyLeftFromAnEarlierDevice()
+        {
+            var step = (PipelineStepLostMessageNotification)PipelineWith("LostMessageNotification", null, new ConfigItem("LostMessaging", "x")).GetStep(0);
+            Assert.Contains("\"lostMessagingEnabled\":\"True\"", step.JsonStructure("true", null, "7", "DI"));
+
+            // An EN device needs the message list; without one nothing is built for it.
+            Assert.Equal(string.Empty, step.JsonStructure("true", null, "7", "EN"));
+        }
+
+        [Fact]
+        public void RegisterAuthenticationAgent_FailsForADomainOutOfFormat()
+        {
+            var parameters = new Dictionary<string, object>
+            {
+                { "dictionaryKeyNames", "AgentId|Name|Domain|WebAppDomain" }, { "AgentId", Guid.NewGuid().ToString() }, { "Name", "Badge" },
+                { "LocalizedName", "Badge" }, { "LocalizedDescription", "Badge sign-in" }, { "EnablePrePromptCheck", "true" },
+                { "EnableSignoutNotification", "false" }, { "SignoutNotificationMaxRetries", "3" }, { "SignoutNotificationRetryInterval", "60" },
+                { "WebAppUri", "https://auth.example.test/app" }, { "AuthUri", "https://auth.example.test/agent" }, { "AuthConnectionTimeout", "30" },
+                { "AuthResponseTimeout", "30" }, { "UserName", "agent" }, { "Password", "secret" }, { "WebAppUserName", "app" },
+                { "WebAppPassword", "secret" }, { "Domain", "1234" }
+            };
+            Pipeline pipeline = PipelineWith("RegisterAuthenticationAgent", null, new ConfigItem("AuthenticationAgent", "x"), "x", parameters);
+
+            pipeline.Execute();
+
+            Assert.Equal(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
+            Assert.Equal(McoResultReason.InvalidInput, pipeline.ConfigItemResponse.ResultReason);
         }
 
         [Fact]
