@@ -445,6 +445,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 {
                     EapLog.EapMpsBillingLog.Verbose(
                         $"src=CannonTemplate, method=queryCanonTrapTable_Toner_Bucket3003, message=Device query failure, address={DeviceAddress?.HostAddress}, message={queryEx.Message}");
+                    getNext = false;
                 }
             } while (getNext);
         }
@@ -648,6 +649,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                 {
                     EapLog.EapMpsBillingLog.Verbose(
                         $"src=CannonTemplate, method=queryCanonTrapTable_Waste_Toner_Bottle, message=Device query failure, address={DeviceAddress?.HostAddress}, message={queryEx.Message}");
+                    getNext = false;
                 }
             } while (getNext);
             // kALERT_INVALID when no row matched, or when the walk stopped on a logged query
