@@ -9,10 +9,12 @@ using System.Xml.Linq;
 using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
+using McoTranslation.CustomProcessors.A4EquivalentImpressionsCounts;
+using McoTranslation.CustomProcessors.AccessControlPermissionsJedi;
 using McoTranslation.CustomProcessors.CountTotals;
 using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
-using McoTranslation.CustomProcessors.ScanToCopy;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
+using McoTranslation.CustomProcessors.ScanToCopy;
 using McoTranslation.CustomProcessors.TotalPrintModeImpressionsCounts;
 using McoTranslation.Message;
 using MelteRo;
@@ -22,11 +24,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// MelteRo (001) with its XML repository (040): the MCO device request job, typed configuration item values
-    /// read through BindingItems.xml, package tickets built from PackageDocumentDescriptions.xml, and response
-    /// processors that reshape a device's answers.
-    /// read through BindingItems.xml, package tickets built from PackageDocumentDescriptions.xml, and the
-    /// print-mode impressions response processor.
+    /// MelteRo (001) with its XML repository (040): the MCO device request job and its response processors, typed
+    /// configuration item values read through BindingItems.xml, and package tickets built from PackageDocumentDescriptions.xml.
     /// One class, so the singletons that load the XML data once see the data written here first.
     /// </summary>
     public class MelteRoTests
@@ -237,6 +236,59 @@ namespace Tests
 
             Assert.Equal("3", preset["NoOfCopies"]);
             Assert.Equal("4", preset["Darkness"]);
+        }
+
+        [Fact]
+        public void A4ImpressionsResponse_DerivesMonoWhenTheDeviceGivesNoMonoValue()
+        {
+            var counts = new List<Mco>
+            {
+                new Mco("ImpressionsTotalImpressions", "100", McoType.Simple),
+                new Mco("ImpressionsColorImpressions", "40", McoType.Simple),
+                new Mco("ImpressionsMonochromeImpressions", null, McoType.Simple),
+            };
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(new Mco("A4EquivalentImpressions", counts, McoType.Complex), Success());
+            response.AddMcoResponse(new Mco("ColourSupport", "True", McoType.Simple), Success());
+
+            Assert.True(new A4EquivalentImpressionsMcoResponseProcessorForFleetAware(response, RequestOperationType.Get).Process("A4EquivalentImpressions"));
+
+            Assert.Equal(60, counts.Single(mco => mco.Name == "ImpressionsMonochromeImpressions").Value);
+        }
+
+        [Fact]
+        public void JediAccessControlResponse_ListsAPermissionSharedByReadOnlyRolesOnce()
+        {
+            var builtIn = new Collection<List<Mco>> { Role("deviceUser", "copy") };
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(new Mco("AccessControlPermissions", null, McoType.Complex), Success());
+            response.AddMcoResponse(new Mco("AccessControlPermissionsForBuiltInRoles", builtIn, McoType.Complex), Success());
+            response.AddMcoResponse(new Mco("AccessControlPermissionsForCustomRoles", new Collection<List<Mco>>(), McoType.Complex), Success());
+            response.AddMcoResponse(new Mco("AccessControlPermissionsForAdmin",
+                new Collection<List<Mco>> { Role("deviceAdministrator", "copy", "print"), Role("serviceID", "print") }, McoType.Complex), Success());
+
+            Assert.True(new AccessControlResponseProcessor(response, RequestOperationType.Get).Process("AccessControlPermissions"));
+
+            var userPermissions = (Collection<List<Mco>>)builtIn[0].Single(mco => mco.Name == "Permissions").Value;
+            Assert.Equal(new[] { "copy=True", "print=False" }, userPermissions.Select(pair => pair[0].Value + "=" + pair[1].Value));
+        }
+
+        private static List<Mco> Role(string deviceRole, params string[] permissions)
+        {
+            return new List<Mco>
+            {
+                new Mco("RoleType", "", McoType.Simple),
+                new Mco("DeviceRole", deviceRole, McoType.Simple),
+                new Mco("Permissions", new Collection<Mco>(permissions.Select(name => new Mco("Permission", name, McoType.Simple)).ToList()), McoType.Complex)
+                {
+                    Metadata = new McoMetadata(McoCommonLib.CapabilityValueType.McoCollection)
+                },
+            };
+        }
+
+        private static McoResponseResult Success()
+        {
+            return new McoResponseResult { ResultCode = McoResultCode.Success, ResultReason = McoResultReason.None };
         }
     }
 }
