@@ -8,11 +8,12 @@ namespace McoCommonLib.MCObjectModel
     public static class IdentifierTypeExtensions
     {
         /// <summary>
-        /// The identifier type named by the text, in any case; throws for a name that is no IdentifierType.
+        /// The identifier type named by the text, in any case and with or without hyphens ("cdm-path" is CdmPath);
+        /// throws for a name that is no IdentifierType.
         /// </summary>
         public static IdentifierType ToIdentifierType(this string identifierType)
         {
-            return (IdentifierType)Enum.Parse(typeof(IdentifierType), identifierType.Trim(), true);
+            return (IdentifierType)Enum.Parse(typeof(IdentifierType), identifierType.Trim().Replace("-", string.Empty), true);
         }
     }
 }
