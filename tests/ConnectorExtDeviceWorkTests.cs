@@ -235,6 +235,7 @@ namespace Tests
         public const string ReadWork = "read-work";
         public const string WriteWork = "write-work";
         public const string WrongCommunityWork = "wrong-community-work";
+        public const string ValuelessSetWork = "valueless-set-work";
         public const string MVWork = "mv-work";
         public const string SmartUXWork = "smartux-work";
 
@@ -259,6 +260,13 @@ namespace Tests
             {
                 ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
                 ["ConfigItems"] = new JArray(new JObject { ["Name"] = "DeviceLocation", ["Operation"] = "Set", ["Value"] = Location })
+            });
+            Queue(ValuelessSetWork, "Device", new JObject
+            {
+                ["DeviceIdentifier"] = Device(ReadCommunity, WriteCommunity),
+                ["ConfigItems"] = new JArray(
+                    new JObject { ["Name"] = "DeviceLocation", ["Operation"] = "Set", ["Value"] = Location },
+                    new JObject { ["Name"] = "DeviceAnnouncementEnable", ["Operation"] = "Set" })
             });
             Queue(WrongCommunityWork, "Device", new JObject
             {
@@ -312,6 +320,15 @@ namespace Tests
             Assert.Equal("Success", (string)write["Response"]["State"]["Result"]);
             Assert.Equal("Success", (string)Item(write, "DeviceLocation")["State"]["Result"]);
             Assert.Equal(fixture.Location, SnmpGet("1.3.6.1.2.1.1.6.0"));
+        }
+
+        [Fact]
+        public void DeviceWork_SetWithAnItemWithoutValue_FailsThatItemAndWritesTheOther()
+        {
+            var result = fixture.ResultFor(DeviceWorkFixture.ValuelessSetWork);
+
+            Assert.Equal("Success", (string)Item(result, "DeviceLocation")["State"]["Result"]);
+            Assert.Equal("Failed", (string)Item(result, "DeviceAnnouncementEnable")["State"]["Result"]);
         }
 
         [Fact]
