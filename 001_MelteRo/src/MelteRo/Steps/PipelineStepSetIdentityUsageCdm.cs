@@ -72,11 +72,12 @@ namespace MelteRo.Steps
                     // list in LastResult must be lower case.
                     if (thumbPrint == selectorValue)
                     {
-                        // Without parentheses, && binds tighter than ||, so any CaSigned
-                        // certificate matches whatever its thumbprint.
+                        // The thumbprint is tested in each alternative of the certificate
+                        // type, so the filter holds however && and || are grouped.
                         hrefId = "certificates[?(@.thumbPrint=='" + selectorValue + "' " +
                                       "&& @.certificateType == 'identityCertificateProductSigned' ||  " +
-                                      "@.certificateType == 'identityCertificateCaSigned')].certificateId";
+                                      "@.thumbPrint=='" + selectorValue + "' " +
+                                      "&& @.certificateType == 'identityCertificateCaSigned')].certificateId";
                         Log.Debug(hrefId);
                         certIdResponse = JsonRest.GetJsonRestValue(Pipeline, certUsageUrl,
                         new JsonSelectionParams { JsonPath = hrefId }, null, string.Empty);
