@@ -429,21 +429,21 @@ namespace MelteRo.Steps
 				// stays PUT.
 				selectorParameterExist = ticketsToRemove.Any(childNode =>
 					{
-						var selectorMcoExist = mcoList.SingleOrDefault(mc => selectorMcoDictionary.Keys.Any(key => key == mc.Name));
-						if (childNode.XPathSelectElement(selectorMcoExist.Metadata.Identifier.Id, ticket1.NsMgr) == null)
+						var selectorMcosExist = mcoList.Where(mc => selectorMcoDictionary.Keys.Any(key => key == mc.Name)).ToList();
+						if (selectorMcosExist.Count == 0 || selectorMcosExist.Any(selectorMcoExist => childNode.XPathSelectElement(selectorMcoExist.Metadata.Identifier.Id, ticket1.NsMgr) == null))
 						{
 							return false;
 						}
 
-						if (selectorMcoExist.Value.ToString() == childNode.XPathSelectElement(selectorMcoExist.Metadata.Identifier.Id, ticket1.NsMgr).Value)
+						if (selectorMcosExist.All(selectorMcoExist => selectorMcoExist.Value.ToString() == childNode.XPathSelectElement(selectorMcoExist.Metadata.Identifier.Id, ticket1.NsMgr).Value))
 						{
 							if (ticket1.NsMgr.HasNamespace("dd:ResourceURI".Split(':').FirstOrDefault())
 									&& childNode.XPathSelectElement("dd:ResourceURI", ticket1.NsMgr) != null)
 							{
 								this.url = childNode.XPathSelectElement("dd:ResourceURI", ticket1.NsMgr).Value;
 
-								// Dictionary Add throws if the key is already present. This can
-								// happen when more than one item or more than one entry sets it.
+								// Any address already set by an earlier item is replaced.
+								this.Pipeline.Parameters.Remove("mcoResourceUriForUpdate");
 								this.Pipeline.Parameters.Add("mcoResourceUriForUpdate", this.url);
 							}
 							else if (ticket1.NsMgr.HasNamespace("cpjob:ResourceURI".Split(':').FirstOrDefault())
@@ -451,6 +451,7 @@ namespace MelteRo.Steps
 							{
 								this.url = childNode.XPathSelectElement("cpjob:ResourceURI", ticket1.NsMgr).Value;
 
+								this.Pipeline.Parameters.Remove("mcoResourceUriForUpdate");
 								this.Pipeline.Parameters.Add("mcoResourceUriForUpdate", this.url);
 							}
 
