@@ -25,8 +25,8 @@ namespace MelteRo.Steps
         private List<McoAttribute> mcoAttributeList;
         private object replacementBehavior;
         /// <summary>
-        /// Starts true and is only cleared, so the ReplacePayloadAtExactOrder clear of a parent
-        /// runs once per step instance, not once per collection set.
+        /// Set true at the start of each collection set and cleared on first use, so the
+        /// ReplacePayloadAtExactOrder clear of a parent runs once per collection set, not once per item.
         /// </summary>
         private bool reset = true;
 
@@ -195,6 +195,7 @@ namespace MelteRo.Steps
 
                     AddMissingNamespaces(mco.Metadata);
 
+                    reset = true;
                     foreach (var childMcoItem in mcoCollectionSetObjectList)
                     {
                         XElement khelper = ConstructXmlElementHierarchyFromXpath(helelper);
@@ -271,8 +272,12 @@ namespace MelteRo.Steps
         private bool CheckWhetherElementIsExist(XElement parentElement, XElement currentElement, string mcoXpath, IDictionary<string, string> selectorDictionary)
         {
             var existingValueList = new List<string>();
-            // Only the first selector is compared; the dictionary must hold at least one entry or
-            // First throws.
+            // Only the first selector is compared; with no selectors the new element is always
+            // added, and the dictionary must otherwise hold at least one entry or First throws.
+            if (selectorDictionary == null)
+            {
+                return true;
+            }
             var selectorXpath = selectorDictionary.First().Value;
 
             foreach (var element in parentElement.XPathSelectElements(mcoXpath, ticket.NsMgr))
