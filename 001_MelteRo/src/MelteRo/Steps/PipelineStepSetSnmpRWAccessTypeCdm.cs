@@ -71,9 +71,9 @@ namespace MelteRo.Steps
         public string SnmpV1V2RWAccessStructure(string response, string Snmpv1v2)
         {
             string dumyvalue = "";
-			// Execute always passes an empty response, and deserializing an empty string yields
-			// null. In that case result is null and the null-conditional reads in Values give
-			// null.
+			// Execute's first call passes an empty response, and deserializing an empty string
+			// yields null. In that case result is null and the null-conditional reads in Values
+			// give null. Each set calls again with the URL's current settings.
 			result = JsonConvert.DeserializeObject<Snmpv1v2>(response);
 			string snmpv1v2Enabled = string.Empty;
             
@@ -200,7 +200,8 @@ namespace MelteRo.Steps
                         }
                     });
                 });
-                // The request body is built once and reused for every candidate URL.
+                // An initial request body is built here. Each set rebuilds it from that URL's
+                // current settings.
                 var SnmpRWAccessTypeResult = SnmpV1V2RWAccessStructure(response, value.ToString());
                 
                 foreach (string Url in UrlItems)
@@ -315,9 +316,10 @@ namespace MelteRo.Steps
                     object value = null;
                     Pipeline.Parameters?.TryGetValue("InputValue", out value);
 
-                // The GET result is read before writing but is not used for the body. Any network
+                // The GET result is read before writing and the body is rebuilt from it. Any network
                 // error from it ends the attempt the same way a failed set does.
                 response = NetworkManager.GetRawData(Pipeline, url).Content;
+                result = SnmpV1V2RWAccessStructure(Pipeline.ParsePCConnectedDeviceResponse(response), value.ToString());
                 var value2 = NetworkManager.SetRawData(Pipeline, url, result).Content;
             }
                 catch (EapNetworkLib.EapNetworkException ex)
