@@ -52,12 +52,13 @@ namespace MelteRo.Steps
                 string getCommunityname = Pipeline.Access.Credentials.SnmpGetCommunityName;
                 string setCommunityname = Pipeline.Access.Credentials.SnmpSetCommunityName;
 
-                // "disable" returns before any request is posted. The device's community table is
-                // left untouched here.
+                // "disable" posts a single clear command, leaving the device's community table empty.
                 if (newAccessMode.Equals("disable"))
                 {
-                    stepResult = Pipeline.LastResult.ToString();
-                    return true;
+                    stringBuilder.Append("ncmd=1" +
+                        "&cmd1=clear" +
+                        "&name1=" +
+                        "&permission1=");
                 }
                 else if (newAccessMode.Equals("read"))
                 {
@@ -114,8 +115,7 @@ namespace MelteRo.Steps
 
                 xmlPostData = stringBuilder.ToString();
 
-                // The disable branch returns before reaching this point, so its flags below are
-                // never applied.
+                // Each mode sets its response flags below.
                 if (newAccessMode == "readwrite")
                 {
                     // These response flags are set before the post, so they stay changed even if
@@ -142,10 +142,12 @@ namespace MelteRo.Steps
                 {
                     Pipeline.Result = McoResultCode.Success;
                     Pipeline.ResultReason = McoResultReason.None;
-                    // After any successful post, later steps authenticate as "public", even in
-                    // read mode where "public" may not have been added.
-                    Pipeline.Access.Credentials.SnmpGetCommunityName = "public";
-                    Pipeline.Access.Credentials.SnmpSetCommunityName = "public";
+                    // After a successful read-write post, later steps authenticate as "public".
+                    if (newAccessMode == "readwrite")
+                    {
+                        Pipeline.Access.Credentials.SnmpGetCommunityName = "public";
+                        Pipeline.Access.Credentials.SnmpSetCommunityName = "public";
+                    }
                 }
                 else if (responseData.Contains("fail"))
                 {
