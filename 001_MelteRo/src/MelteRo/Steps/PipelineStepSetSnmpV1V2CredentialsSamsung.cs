@@ -59,8 +59,9 @@ namespace MelteRo.Steps
                     return false;
                 }
 
-                // The new name comes from LastResult and is put into the form body unencoded.
+                // The new name comes from LastResult and is put into the form body percent-encoded.
                 string newCommunityName = Pipeline.LastResult.ToString();
+                string encodedCommunityName = System.Uri.EscapeDataString(newCommunityName);
                 // The probes below overwrite the pipeline credentials with the new name, so the
                 // originals are saved here and put back before posting.
                 string oldGetCommunityname = Pipeline.Access.Credentials.SnmpGetCommunityName;
@@ -76,14 +77,14 @@ namespace MelteRo.Steps
                     {
                         stringBuilder.Append("ncmd=1" +
                             "&cmd1=add" +
-                            "&name1=" + newCommunityName + "" +
+                            "&name1=" + encodedCommunityName + "" +
                             "&permission1=3");
                     }
                     else if (!communityWithRead)
                     {
                         stringBuilder.Append("ncmd=1" +
                             "&cmd1=add" +
-                            "&name1=" + newCommunityName + "" +
+                            "&name1=" + encodedCommunityName + "" +
                             "&permission1=1");
                     }
                 }
@@ -96,14 +97,14 @@ namespace MelteRo.Steps
                     {
                         stringBuilder.Append("ncmd=1" +
                             "&cmd1=add" +
-                            "&name1=" + newCommunityName + "" +
+                            "&name1=" + encodedCommunityName + "" +
                             "&permission1=3");
                     }
                     if(!communityWithWrite)
                     {
                         stringBuilder.Append("ncmd=1" +
                             "&cmd1=add" +
-                            "&name1=" + newCommunityName + "" +
+                            "&name1=" + encodedCommunityName + "" +
                             "&permission1=3");
                     }
 
