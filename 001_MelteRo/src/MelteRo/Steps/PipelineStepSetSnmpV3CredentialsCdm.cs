@@ -112,6 +112,11 @@ namespace MelteRo.Steps
                     Pipeline.GlobalVariables.Add("global_privacyProtocol", privacyProtocol);
                     Pipeline.GlobalVariables.Add("global_snmpv3status", "True");
                 }
+                else
+                {
+                    stepResult = responseContent;
+                    return false;
+                }
             }
             catch (EapUnauthorizedAccessException e)
             {
@@ -212,13 +217,12 @@ namespace MelteRo.Steps
             snmpV3Cdm snmpV3SetStructureForEnabled = JsonConvert.DeserializeObject<snmpV3Cdm>(responseString);
             if (snmpV3SetStructureForEnabled.snmpV3Config.enabled == True)
             {
-                // The expected algorithm is derived in two ways only. "SHA" expects "sha1" and any
-                // other value expects "md5"; "AES" expects "aes128" and any other value expects
-                // "des". For example, a request of "SHA256" is stored as "sha256" but the check
-                // expects "md5", so only SHA/MD5 with AES/DES can verify true.
-                if (snmpV3SetStructureForEnabled.snmpV3Config.authenticationAlgorithm == ((authenticationAlgorithm == "SHA") ? "sha1" : "md5"))
+                // The expected algorithm ignores case. "SHA" and "SHA1" expect "sha1", "SHA256",
+                // "SHA384" and "SHA512" their lowercase forms, and any other value "md5"; "AES" and
+                // "AES128" expect "aes128", "AES256" expects "aes256", and any other value "des".
+                if (snmpV3SetStructureForEnabled.snmpV3Config.authenticationAlgorithm == ((authenticationAlgorithm.ToLower() == "sha" || authenticationAlgorithm.ToLower() == "sha1") ? "sha1" : (authenticationAlgorithm.ToLower() == "sha256" ? "sha256" : (authenticationAlgorithm.ToLower() == "sha384" ? "sha384" : (authenticationAlgorithm.ToLower() == "sha512" ? "sha512" : "md5")))))
                 {
-                    if (snmpV3SetStructureForEnabled.snmpV3Config.privacyAlgorithm == ((privacyAlgorithm == "AES") ? "aes128" : "des"))
+                    if (snmpV3SetStructureForEnabled.snmpV3Config.privacyAlgorithm == ((privacyAlgorithm.ToLower() == "aes" || privacyAlgorithm.ToLower() == "aes128") ? "aes128" : (privacyAlgorithm.ToLower() == "aes256" ? "aes256" : "des")))
                     {
                         Pipeline.Result = McoTranslation.Message.McoResultCode.Success;
                         Pipeline.ResultReason = McoTranslation.Message.McoResultReason.None;
