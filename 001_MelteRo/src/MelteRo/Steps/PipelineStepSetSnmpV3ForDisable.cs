@@ -42,9 +42,8 @@ namespace MelteRo.Steps
             List<string> items = new List<string>();
             object value = null;
             bool verify=false;
-            // PipelineInputValue must be exactly "False" or "True". A null value makes
-            // value.Equals throw, and any other string is marked InvalidInput with verify left
-            // false.
+            // PipelineInputValue must be exactly "False" or "True". A null value or any other
+            // string is marked InvalidInput with verify left false.
             Pipeline.Parameters?.TryGetValue("PipelineInputValue", out value);
             var urlvalue = (string)Pipeline.LastResult;
             try
@@ -68,7 +67,7 @@ namespace MelteRo.Steps
                     {
                         if (!verify)
                         {
-                            if (value.Equals("False"))
+                            if ("False".Equals(value))
                             {
                                 var json = SnmpV3SetStructureForDisabled((string)value);
                                 if (ConfigureSnmpv3Disable(itemurl, json))
@@ -76,7 +75,7 @@ namespace MelteRo.Steps
                                     verify = VerifyMethod(itemurl, value.ToString());
                                 }
                             }
-                            else if (value.Equals("True"))
+                            else if ("True".Equals(value))
                             {
                                 verify = GetSnmpV3Response(itemurl, value);
                             }
