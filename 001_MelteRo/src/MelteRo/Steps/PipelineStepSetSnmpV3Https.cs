@@ -297,14 +297,13 @@ namespace MelteRo.Steps
             // The device reports its flag in lowercase ("true"), while the payload sends "TRUE".
             if (Json.snmpv3Enabled == "true")
             {
-                // This mapping matches exact uppercase names only. "SHA" maps to sha1 and
-                // "SHA256", "SHA384" and "SHA512" map to their lowercase forms; any other value,
-                // lowercase "sha" included, is expected as md5.
-                if(Json.authenticationAlgorithm==(authenticationAlgorithm=="SHA"? "sha1": (authenticationAlgorithm=="SHA256"? "sha256": (authenticationAlgorithm == "SHA384" ? "sha384": (authenticationAlgorithm == "SHA512" ? "sha512" : "md5")))))
+                // This mapping ignores case. "SHA" and "SHA1" map to sha1 and "SHA256", "SHA384"
+                // and "SHA512" map to their lowercase forms; any other value is expected as md5.
+                if(Json.authenticationAlgorithm==((authenticationAlgorithm.ToLower()=="sha" || authenticationAlgorithm.ToLower()=="sha1")? "sha1": (authenticationAlgorithm.ToLower()=="sha256"? "sha256": (authenticationAlgorithm.ToLower() == "sha384" ? "sha384": (authenticationAlgorithm.ToLower() == "sha512" ? "sha512" : "md5")))))
                 {
-                    // "AES" maps to aes128 and "AES256" to aes256; every other value is expected
-                    // as des.
-                    if(Json.privacyAlgorithm ==(privacyAlgorithm=="AES"? "aes128" : (privacyAlgorithm== "AES256" ? "aes256" : "des")))
+                    // Ignoring case, "AES" and "AES128" map to aes128 and "AES256" to aes256;
+                    // every other value is expected as des.
+                    if(Json.privacyAlgorithm ==((privacyAlgorithm.ToLower()=="aes" || privacyAlgorithm.ToLower()=="aes128")? "aes128" : (privacyAlgorithm.ToLower()== "aes256" ? "aes256" : "des")))
                     {
                          Pipeline.Result = McoResultCode.Success;
                             Pipeline.ResultReason = McoResultReason.None;
