@@ -57,9 +57,19 @@ namespace MelteRo.Steps
                 }
 
                 var defaultDomain = values[0];
-                // Throws if defaultDomain is absent from the read configuration; this is not
-                // caught as a JsonException.
-                rs.SelectToken("windowsSignInConfig.defaultDomain").Replace(defaultDomain);
+                // Fails the step if defaultDomain is absent from the read configuration.
+                JToken defaultDomainToken = rs.SelectToken("windowsSignInConfig.defaultDomain");
+                if (defaultDomainToken == null)
+                {
+                    stepResult = "";
+                    this.Pipeline.ConfigItemResponse.Result = McoResultCode.Failed;
+                    this.Pipeline.ConfigItemResponse.ResultReason = McoResultReason.InvalidInput;
+                    string missingMessage = "windowsSignInConfig.defaultDomain is missing from the read configuration.";
+                    PipelineStep.Log.Error(missingMessage);
+                    AddResultDetails(missingMessage);
+                    return false;
+                }
+                defaultDomainToken.Replace(defaultDomain);
                 // The verify step compares the whole document, so jsonPath is set to the root.
                 this.Pipeline.Parameters["jsonPath"] = "$";
                 
