@@ -487,10 +487,16 @@ namespace MelteRo.Steps
             }
             byte[] cpkstreambyte = Convert.FromBase64String(cpkBase64Stream.ToString());
             ConnectrType connectorTypeEnum = ConnectrType.NotDetermined;
-            // The Extract result is not checked here. On failure, the parameters below carry
-            // whatever values the fields already held, which may be null or values left from an
-            // earlier call.
-            this.Extract(cpkstreambyte, out connectorTypeEnum);
+            // A failed extraction is reported as an invalid connector file, so no parameters are
+            // passed on.
+            if (!this.Extract(cpkstreambyte, out connectorTypeEnum))
+            {
+                stepResult = "Not a valid connector file";
+                this.Pipeline.ConfigItemResponse.Result = McoResultCode.Failed;
+                this.Pipeline.ConfigItemResponse.ResultReason = McoResultReason.InvalidInput;
+                this.AddResultDetails(stepResult.ToString());
+                return false;
+            }
             // TitleLoc and DescriptionLoc are instance fields that are never cleared. Locales
             // added by an earlier extraction on the same step instance stay in these lists.
             foreach (KeyValuePair<string, string> pair in this.TitleLoc)
@@ -558,9 +564,21 @@ namespace MelteRo.Steps
                 }
 
                 byte[] cpkstreambyte = Convert.FromBase64String(cpkStream.ToString());
-                // InstallWithPacManInstaller runs Extract only indirectly: UUID and ConnectorName
-                // must already have been set on this instance by an earlier Extract, otherwise
-                // they are null here.
+                // UUID and ConnectorName are read from this package before
+                // InstallWithPacManInstaller uses them.
+                ConnectrType connectorTypeEnum;
+                this.UUID = null;
+                this.ConnectorName = null;
+                this.Extract(cpkstreambyte, out connectorTypeEnum);
+                if (string.IsNullOrEmpty(this.UUID) || string.IsNullOrEmpty(this.ConnectorName))
+                {
+                    stepResult = "Not a valid connector file";
+                    this.Pipeline.ConfigItemResponse.Result = McoResultCode.Failed;
+                    this.Pipeline.ConfigItemResponse.ResultReason = McoResultReason.InvalidInput;
+                    this.AddResultDetails(stepResult.ToString());
+                    return operationSuccess;
+                }
+
                 operationSuccess = this.InstallWithPacManInstaller(cpkstreambyte);
                 if (operationSuccess)
                 {
@@ -1170,9 +1188,12 @@ namespace MelteRo.Steps
                                  singleNode.SelectSingleNode("id")?.InnerText + "|";
                 }
 
-                // With no records, LastIndexOf returns -1 and Remove throws. The catch then
-                // records the error and rethrows it.
-                stepResult = stepResult.ToString().Remove(stepResult.ToString().LastIndexOf("|", StringComparison.Ordinal));
+                // With no records, the result stays an empty string.
+                int lastSeparator = stepResult.ToString().LastIndexOf("|", StringComparison.Ordinal);
+                if (lastSeparator >= 0)
+                {
+                    stepResult = stepResult.ToString().Remove(lastSeparator);
+                }
                 Log.Debug("Successfully retieved SolutionUuids via OXPD");
                 success = true;
             }
@@ -1693,6 +1714,15 @@ namespace MelteRo.Steps
                 this.AddingExceptionToResultDetails(ex);
             }
 
+            if (jsonArr.Count == 0)
+            {
+                stepResult = "Solution Config is not valid.";
+                this.Pipeline.ConfigItemResponse.Result = McoResultCode.Failed;
+                this.Pipeline.ConfigItemResponse.ResultReason = McoResultReason.InvalidInput;
+                this.AddResultDetails(stepResult.ToString());
+                return false;
+            }
+
             if (type.Equals("PacMan"))
             {
                 Log.Debug("Update using Packman");
@@ -1954,9 +1984,8 @@ namespace MelteRo.Steps
             catch (EapNetworkException ex)
             {
                 string exceptionContent = (ex?.InnerException as EapWebProtocolException)?.Content;
-                // The direct cast throws InvalidCastException when the inner exception is of
-                // another type. It is placed after the null-safe reads above.
-                string exceptionStatusCode = (EapWebProtocolException)ex.InnerException != null ? ((EapWebProtocolException)ex.InnerException).Status.ToString() : string.Empty;
+                // The status code is empty when the inner exception is of another type.
+                string exceptionStatusCode = (ex?.InnerException as EapWebProtocolException)?.Status.ToString() ?? string.Empty;
                 var exceptionReason = (ex?.InnerException as EapWebProtocolException)?.Reason;
 
                 Log.Info($"The details of the error occured for InstallSolutionForJALinkApp : exception type={ex.GetType().Name}, exception message={ex.Message}");
