@@ -65,9 +65,9 @@ namespace MelteRo.Steps
                 {
                     string isPasswordSet = userCredential.SelectToken("isPasswordSet")?.ToString();
 
-                    // Only the exact lowercase text "true" counts as set; a missing or any other
+                    // Only the text "true", in any letter case, counts as set; a missing or any other
                     // value gives NOT_SET.
-                    if (!string.IsNullOrEmpty(isPasswordSet) && isPasswordSet.Equals("true"))
+                    if (!string.IsNullOrEmpty(isPasswordSet) && isPasswordSet.Equals("true", StringComparison.OrdinalIgnoreCase))
                     {
                         listDict.Add(counter.ToString(), SET);
                     }
