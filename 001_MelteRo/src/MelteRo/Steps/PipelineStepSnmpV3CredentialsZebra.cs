@@ -83,7 +83,7 @@ namespace MelteRo.Steps
                     // "{}{" is prefixed, so an empty object precedes the command.
                     jsonString1 = "{}{" + jsonString1.Substring(2);
 
-                    // Send errors are swallowed, so a failed delete still goes on to the create
+                    // Send errors are rethrown, so a failed delete stops the step before the create
                     // request.
                     SendSnmpV3JsonToDevice(ipAddress, port, jsonString1);
                 }
@@ -155,8 +155,8 @@ namespace MelteRo.Steps
         }
 
         /// <summary>
-        /// One connection per command. The reply is read but not checked, and exceptions are only
-        /// logged, so the step returns true even when the printer rejects the user.
+        /// One connection per command. The reply is read but not checked, so the step returns true
+        /// even when the printer rejects the user. Exceptions are logged and rethrown.
         /// </summary>
         public static void SendSnmpV3JsonToDevice(string ipAddress, int port, string jsonPayload)
         {
@@ -191,6 +191,7 @@ namespace MelteRo.Steps
             {
                 string exceptionMsg = string.Format("An Exception occured at PipelineStepEnableProtectedModeForZebra : " + e.Message);
                 Log.Error(exceptionMsg);
+                throw;
             }
         }
 
