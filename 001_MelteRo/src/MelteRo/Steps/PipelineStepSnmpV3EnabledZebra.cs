@@ -174,8 +174,7 @@ namespace MelteRo.Steps
 
         /// <summary>
         /// Opens a new TCP connection per command, ends the payload with CRLF and reads at most one
-        /// 1024-byte reply. Any exception is logged and swallowed, so the caller cannot tell a
-        /// failed send from a sent one.
+        /// 1024-byte reply. Any exception is logged and rethrown to the caller.
         /// </summary>
         public static void SendSnmpV3JsonToDevice(string ipAddress, int port, string jsonPayload)
         {
@@ -212,6 +211,7 @@ namespace MelteRo.Steps
             {
                 string exceptionMsg = string.Format("An Exception occured at PipelineStepEnableProtectedModeForZebra : " + e.Message);
                 Log.Error(exceptionMsg);
+                throw;
             }
         }
 
