@@ -67,9 +67,9 @@ namespace MelteRo.Steps
             }
             catch (Exception e)
             {
-                // Only the format error is matched, by its message text, and reported as invalid
+                // Only the format error is matched, by its exception type, and reported as invalid
                 // input. Every other exception is logged and rethrown.
-                if (e.Message.Contains("Guid should contain 32 digits with 4 dashes"))
+                if (e is FormatException)
                 {
                     stepResult = "Parameter AgentId for UnregisterStatisticsAgent not in proper format of guid.";
                     Log.Error("Parameter AgentId for UnregisterStatisticsAgent not in proper format of guid. Exiting operation.");
