@@ -78,9 +78,9 @@ namespace MelteRo.Steps
 
                     result = NetworkManager.GetRawData(Pipeline, strUrl).Content;
                     // Any response body containing the text "404" counts as invalid input, even
-                    // when it is not an HTTP status. A null Content would throw here before the
-                    // null handling below runs.
-                    if (result.Contains("404"))
+                    // when it is not an HTTP status. A null Content skips this check and reaches
+                    // the null handling below.
+                    if (result != null && result.Contains("404"))
                     {
                         Pipeline.Result = McoTranslation.Message.McoResultCode.Failed;
                         Pipeline.ResultReason = McoTranslation.Message.McoResultReason.InvalidInput;
