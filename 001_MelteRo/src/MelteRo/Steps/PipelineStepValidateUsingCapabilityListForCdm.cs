@@ -161,11 +161,17 @@ namespace MelteRo.Steps
             // JsonRest was set explicitly.
             var stepGetUrl = new PipelineStepGetCdmUrl() { JsonRest = this.jsonRest };
             stepGetUrl.Initialize(this.Pipeline);
-            stepGetUrl.ExecuteStep(out object outcome);
-            var url = this.Pipeline.Parameters["url"]?.ToString();
-            var value = this.JsonRest.GetJsonRestValue(this.Pipeline, url, new JsonSelectionParams() { JsonPath = capability[3] }, null, string.Empty);
-
-            this.Pipeline.Parameters["url"] = this.parentUrl;
+            string value;
+            try
+            {
+                stepGetUrl.ExecuteStep(out object outcome);
+                var url = this.Pipeline.Parameters["url"]?.ToString();
+                value = this.JsonRest.GetJsonRestValue(this.Pipeline, url, new JsonSelectionParams() { JsonPath = capability[3] }, null, string.Empty);
+            }
+            finally
+            {
+                this.Pipeline.Parameters["url"] = this.parentUrl;
+            }
             if (resultType.Equals("PossibleValueCheck"))
             {
                 // Possible values are a '|'-separated list, e.g. "Auto|Manual" allows only "Auto"
