@@ -42,9 +42,11 @@ namespace MelteRo.Steps
                 // JsonReaderException and so is not caught here.
                 var parsedJson = JObject.Parse(deviceResponse?.ToString());            
 
-                // When no tokens match the path, the loop never runs and the check passes.
+                // When no tokens match the path, the check fails.
+                bool tokenFound = false;
                 foreach (var jToken in parsedJson.SelectTokens(jsonPath))
                 {
+                    tokenFound = true;
                     if (!jToken.ToString().Equals(Operand))
                     {
                         // Dictionary.Add throws if "ResponseDetails" is already present in the
@@ -54,6 +56,14 @@ namespace MelteRo.Steps
                         Log.Error("Mismatch in the requested eventCategory value '" + Operand + "' and the response '" + deviceResponse + "'");
                         return false;
                     }
+                }
+                if (!tokenFound)
+                {
+                    var missingMsg = "No eventCategory value found in the response for the requested value '" + Operand + "'";
+                    stepResult = Pipeline.LastResult;
+                    Log.Error(missingMsg);
+                    AddResultDetails(missingMsg);
+                    return false;
                 }
                 stepResult = requestResult;
                 return true;
