@@ -166,7 +166,7 @@ namespace MelteRo.Steps
                         // Null entries are dropped before joining, so the expected value and the
                         // device value are both '|'-joined strings and can be compared directly.
                         textValues = textValues?.ToList().Where(item => item != null).ToList();
-                        JToken jTokenValues = string.Join("|", textValues);
+                        JToken jTokenValues = textValues != null ? string.Join("|", textValues) : requestmco.Value?.ToString();
                         requestmco.Value = jTokenValues;
                     }
                     else
@@ -462,8 +462,9 @@ namespace MelteRo.Steps
                         // catch.
                         string mcoValue = ((JValue)mcoElement)?.Value?.ToString();
                         // String.Equals(object) is true only when mco.Value is a string with the
-                        // same text. A non-string value such as an int never matches.
-                        if (mcoValue.Equals(mco.Value))
+                        // same text. A non-string value such as an int never matches, nor does a
+                        // missing or null element.
+                        if (mcoValue != null && mcoValue.Equals(mco.Value))
                         {
                             return true;
                         }
