@@ -45,7 +45,13 @@ namespace MelteRo.Steps
 
             // With no group key, groupName stays null and only items whose identifier ticket is
             // null are selected.
-            var filteredMcoItems = mcoItems.Where(cir => ((McoMetadata) cir.ConfigItem.Parameters["McoMetadata"]).Identifier.Ticket == (string) groupName);
+            var filteredMcoItems = mcoItems.Where(cir =>
+            {
+                object md;
+                cir.ConfigItem.Parameters.TryGetValue("McoMetadata", out md);
+                var identifier = (md as McoMetadata)?.Identifier;
+                return identifier == null || identifier.Ticket == (string) groupName;
+            });
 
             // Any other result type, including null, means the get failed, so every filtered item
             // is marked as failed unless it is skip-flagged.
@@ -111,7 +117,7 @@ namespace MelteRo.Steps
                 IPAddress ipaddress;
                 // IP addresses are exempt from trimming, because they could otherwise fail the
                 // character check through ':' and lose characters.
-                bool isIpAddress = IPAddress.TryParse(snmpSetting?.Value.ToString(), out ipaddress);
+                bool isIpAddress = IPAddress.TryParse(snmpSetting?.Value?.ToString(), out ipaddress);
                 // The length above 2 check ensures the removal always leaves at least one
                 // character. Empty values are kept so they can still be compared.
                 if (!string.IsNullOrEmpty(snmpSetting?.Value) //dont remove if empty string returned in response
