@@ -29,7 +29,7 @@ namespace MelteRo.Steps
                 bool.TryParse(rawReturnHeaderDictionary.ToString(), out returnHeaderDictionary);
             }
 
-            string setResult = string.Empty;
+            object setResult = string.Empty;
             try
             {
                 Log.DebugFormat("  PipelineStep #{0} WriteBackXmlRest address: {1}", Pipeline.ExecuteNextOrderNumber, Pipeline.Access.Address);
