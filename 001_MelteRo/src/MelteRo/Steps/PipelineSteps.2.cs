@@ -125,6 +125,7 @@ namespace MelteRo.Steps
             }
             catch (EapSnmpTimeoutException exception)
             {
+                stepResult = string.Empty;
                 foreach (Setting setting in exception.SettingsErrorList)
                 {
                     ConfigItemResponse r = (ConfigItemResponse)setting.Cookie;
