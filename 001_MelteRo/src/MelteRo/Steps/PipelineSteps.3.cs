@@ -44,8 +44,8 @@ namespace MelteRo.Steps
             }
             // The port override applies only to the device reads below and is removed again before
             // the checks. Parameters.Add throws if the key is already present, so the early
-            // returns before line 163 that leave it in place make a second run on the same
-            // pipeline throw here.
+            // returns before line 163 remove it first, or a second run on the same
+            // pipeline would throw here.
             Pipeline.Parameters.Add("portOverride", 7627);
             string gettingPasswordComplexityNode = null;
             string pwdValueToSet = Pipeline.LastResult.ToString();
@@ -104,9 +104,10 @@ namespace MelteRo.Steps
                 }
 
                 // This branch returns before the shared checks below, so "Complexity" is not
-                // stored and the port override stays in the parameters.
+                // stored; the port override is removed before returning.
                 if (lastResult < deviceMinLength || lastResult > maxLength)
                 {
+                    Pipeline.Parameters.Remove("portOverride");
                     stepResult = Operand;
                     return true; // return true to get out of the current PipelineStep chain and move on to the next one.
                 }
