@@ -73,9 +73,8 @@ namespace MelteRo.Steps
             string adminPassword = Pipeline.LastResult.ToString();
             string userName = Pipeline.Access.Credentials.AdminUserName;
             string password = Pipeline.Access.Credentials.AdminPassword;
-            // The values are concatenated without URL encoding, so '&' or '=' in a name or
-            // password changes the form fields.
-            string postdata = "adminID=" + userName + "&adminPW=" + adminPassword;
+            // The values are URL encoded before they are concatenated into the form fields.
+            string postdata = "adminID=" + Uri.EscapeDataString(userName ?? string.Empty) + "&adminPW=" + Uri.EscapeDataString(adminPassword);
 
 
             if (url == null || scheme == null)
