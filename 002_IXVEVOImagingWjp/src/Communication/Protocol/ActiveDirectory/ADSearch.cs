@@ -244,11 +244,9 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.ActiveDirectory
                     {
                         if (sAMAccountNameAttribute.Value != null)
                         {
-                            // A bare "*" matches every name, and such children are skipped rather
-                            // than listed.
+                            // A bare "*" matches every name, so such children are all listed.
                             if (sAMAccountNameAttribute.Value.Equals("*"))
                             {
-                                continue;
                             }
                             else
                             {
@@ -1643,7 +1641,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.ActiveDirectory
 
         /// <summary>
         /// Formats the path string to remove the trailing \ or / if it exists and convert
-        /// the other \ to / so it can be handled by LDAP
+        /// the other \ to / for non-LDAP providers; in LDAP and GC paths \ escapes DN characters
         /// </summary>
         private String GetNormalizedPathString(String path)
         {
@@ -1657,7 +1655,10 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.ActiveDirectory
             }
             try
             {
-                path = path.Replace("\\", "/");
+                if (!path.StartsWith("LDAP:", StringComparison.OrdinalIgnoreCase) && !path.StartsWith("GC:", StringComparison.OrdinalIgnoreCase))
+                {
+                    path = path.Replace("\\", "/");
+                }
             }
             catch (System.ArgumentNullException) { }
             catch (System.ArgumentException) { }
