@@ -29,10 +29,10 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.ActiveDirectory
             IntPtr pBuf = IntPtr.Zero;
             try
             {
-                // Level 0 returns only group names. Preferred length 1024 bytes caps the result,
-                // so entries beyond what fits are not read (dwTotalEntries is not checked).
+                // Level 0 returns only group names. Preferred length -1 (MAX_PREFERRED_LENGTH) lets
+                // the API allocate a buffer large enough for all entries.
                 if (NetUserGetGroupsWrapper.NativeMethods.NetUserGetGroups(servername, username, 0,
-                out pBuf, 1024, out dwEntriesRead, out dwTotalEntries) != 0)
+                out pBuf, -1, out dwEntriesRead, out dwTotalEntries) != 0)
                 {
                     return userGroups;
                 }
