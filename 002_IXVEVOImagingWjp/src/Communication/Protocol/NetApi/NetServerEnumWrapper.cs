@@ -129,7 +129,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi
 			ServerInfo101[] si101 = null;
 
 			// Repeats while fewer entries were read than reported in total, and stops as soon as a
-			// call reads none.
+			// call reads none or reports more data, because a repeated call starts from the beginning.
 			do
 			{
 				IntPtr pNetServerInfo = new IntPtr();
@@ -149,7 +149,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi
 				// success nor more-data.
 				if (retVal == ERROR_SUCCESS || retVal == ERROR_MORE_DATA || entriesRead > 0)
 				{
-					Int32 bufOffset = pNetServerInfo.ToInt32();
+					Int64 bufOffset = pNetServerInfo.ToInt64();
 					NativeMethods.SERVER_INFO_101 svrInfo101 = new NativeMethods.SERVER_INFO_101();
 					ServerInfo101 srvInfo = null;
 
@@ -184,6 +184,13 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi
 				// The LPWStr fields are already marshalled into managed strings, so the native
 				// buffer can be freed here; this runs on both the success and the error path.
 				NativeMethods.NetApiBufferFree(pNetServerInfo);
+
+				if (retVal == ERROR_MORE_DATA)
+				{
+					tracer.Error("GetServers() - Only " + entriesRead + " of " + totalEntries + " servers read");
+					Array.Resize(ref si101, entriesRead);
+					break;
+				}
 			} while (entriesRead < totalEntries && entriesRead != 0);
 
 			return si101;
