@@ -124,9 +124,9 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
         {
             get
             {
-                // default = 27893 (0x6cf5)
-                int port = 27893;
-                // This passes the same 27893 default as the discovery port. A missing or
+                // default = 27894 (0x6cf6)
+                int port = 27894;
+                // This passes the 27894 default, one above the discovery port. A missing or
                 // unreadable setting is written back just as it is for the discovery port.
                 port = GetLedmProxyListenerPort(MethodBase.GetCurrentMethod().DeclaringType.FullName, port);
 
@@ -238,8 +238,8 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
                 {
                     string xAddrString = xAddrElementString;
 
-                    // clear the Uri Object for every xaddr
-                    ipTransferUri = null;
+                    // use a fresh candidate Uri for every xaddr
+                    Uri candidateUri = null;
 
                     // for non-EWS devices, the return string format is different 
                     if (!adaptedProbeMatch)
@@ -257,12 +257,12 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
                         // Get the full uri
                         string ipTransferUriString = xAddrString + endpointUriAppend;
 
-                        // A malformed combined string leaves ipTransferUri null for this
+                        // A malformed combined string leaves candidateUri null for this
                         // candidate, and the loop moves on to the next address.
                         try
                         {
                             // Build an Uri out of it.
-                            ipTransferUri = new Uri(ipTransferUriString);
+                            candidateUri = new Uri(ipTransferUriString);
                         }
                         #pragma warning disable 168
                         catch (Exception ex)
@@ -275,7 +275,12 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
                     else
                     {
                         // Build an Uri out of it.
-                        ipTransferUri = new Uri(xAddrString);
+                        Uri.TryCreate(xAddrString, UriKind.Absolute, out candidateUri);
+                    }
+
+                    if (candidateUri != null)
+                    {
+                        ipTransferUri = candidateUri;
                     }
 
                     // If we have a specific Host type for Url, break.
@@ -285,6 +290,11 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
                         break;
                     }
                 }
+            }
+
+            if (ipTransferUri == null)
+            {
+                return null;
             }
 
             // Get the Extra Address Header Parameters
@@ -1282,7 +1292,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Web.Services
             }
 
             ConfigurationHelper configurationManager = ConfigurationHelper.Instance;
-            ConfigurationItemString configurationSetting = new ConfigurationItemString("LedmAdaptorUri", null);
+            ConfigurationItemString configurationSetting = new ConfigurationItemString("WSHelper.LedmAdaptorUri", null);
 
             configurationSetting.StringValue = uri.ToString();
 
