@@ -150,7 +150,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Windows
 		/// <returns>string representation of the credential</returns>
 		public override string ToString()
 		{
-			return "Domain = " + this.Domain + "\nUsername = " + this.DomainUser + "\nPassword = " + Password;
+			return "Domain = " + this.Domain + "\nUsername = " + this.DomainUser + "\nPassword = ********";
 		}
 
 		/// <summary>
@@ -160,7 +160,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Windows
 		/// <returns>true if equal</returns>
 		public override bool Equals(object obj)
 		{
-			// Equality compares the ToString output, which includes domain, user and password;
+			// Equality compares the ToString output, which includes domain and user, and the password;
 			// GetHashCode uses the same string, so equal credentials hash equally.
 			WindowsCredential wr = obj as WindowsCredential;
 			if (wr == null)
@@ -169,7 +169,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Windows
 			}
 			if (wr != null)
 			{
-				if (wr.ToString().Equals(this.ToString()))
+				if (wr.ToString().Equals(this.ToString()) && string.Equals(wr.Password, this.Password))
 				{
 					return true;
 				}
