@@ -70,7 +70,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Text
 
         /// <summary>
         /// Reverse lookup built from byteToCharMap. When a char appears at several byte positions,
-        /// it keeps the lowest byte index.
+        /// it keeps the lowest byte index, except that printable ASCII keeps its own byte.
         /// </summary>
         private readonly Dictionary<char, byte> charToIndexDictionary = new Dictionary<char, byte>();
 
@@ -109,6 +109,11 @@ namespace IXVEVO.Imaging.Wjp.Communication.Text
                 if (!charToIndexDictionary.ContainsKey(ch))
                 {
                     charToIndexDictionary.Add(ch, (byte)index);
+                }
+                else if (ch == index && index >= 0x20 && index <= 0x7E)
+                {
+                    // Printable ASCII encodes to its own byte.
+                    charToIndexDictionary[ch] = (byte)index;
                 }
                 else
                 {
