@@ -607,10 +607,15 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Client
       ipVHash.Clear();
     }
 
+    protected override void SetItem(int index, NetworkNode item)
+    {
+      RemoveItem(index);
+      InsertItem(index, item);
+    }
+
     /// <summary>
     /// Removal tries the same address order as insertion but skips an address that is not a key.
-    /// With two nodes sharing an IPv4 address, removing the second drops the key that points to the
-    /// first.
+    /// A key is dropped only when it points to the node being removed.
     /// </summary>
     protected override void RemoveItem(int index)
     {
@@ -619,27 +624,27 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Client
       if (item == null)
       {
       }
-      else if (item.AddressIpv4 != null && ipVHash.ContainsKey(item.AddressIpv4))
+      else if (item.AddressIpv4 != null && ipVHash.ContainsKey(item.AddressIpv4) && Object.ReferenceEquals(ipVHash[item.AddressIpv4], item))
       {
         ipVHash.Remove(item.AddressIpv4);
       }
-      else if (item.AddressIpv6GlobalUnicast != null && ipVHash.ContainsKey(item.AddressIpv6GlobalUnicast))
+      else if (item.AddressIpv6GlobalUnicast != null && ipVHash.ContainsKey(item.AddressIpv6GlobalUnicast) && Object.ReferenceEquals(ipVHash[item.AddressIpv6GlobalUnicast], item))
       {
         ipVHash.Remove(item.AddressIpv6GlobalUnicast);
       }
-      else if (item.AddressIpv6LinkLocal != null && ipVHash.ContainsKey(item.AddressIpv6LinkLocal))
+      else if (item.AddressIpv6LinkLocal != null && ipVHash.ContainsKey(item.AddressIpv6LinkLocal) && Object.ReferenceEquals(ipVHash[item.AddressIpv6LinkLocal], item))
       {
         ipVHash.Remove(item.AddressIpv6LinkLocal);
       }
-      else if (item.AddressIpv6SiteLocal != null && ipVHash.ContainsKey(item.AddressIpv6SiteLocal))
+      else if (item.AddressIpv6SiteLocal != null && ipVHash.ContainsKey(item.AddressIpv6SiteLocal) && Object.ReferenceEquals(ipVHash[item.AddressIpv6SiteLocal], item))
       {
         ipVHash.Remove(item.AddressIpv6SiteLocal);
       }
-      else if (item.AddressIpv6UniqueLocal != null && ipVHash.ContainsKey(item.AddressIpv6UniqueLocal))
+      else if (item.AddressIpv6UniqueLocal != null && ipVHash.ContainsKey(item.AddressIpv6UniqueLocal) && Object.ReferenceEquals(ipVHash[item.AddressIpv6UniqueLocal], item))
       {
         ipVHash.Remove(item.AddressIpv6UniqueLocal);
       }
-      else if (item.AddressIpv6Other != null && ipVHash.ContainsKey(item.AddressIpv6Other))
+      else if (item.AddressIpv6Other != null && ipVHash.ContainsKey(item.AddressIpv6Other) && Object.ReferenceEquals(ipVHash[item.AddressIpv6Other], item))
       {
         ipVHash.Remove(item.AddressIpv6Other);
       }
