@@ -271,9 +271,15 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Client
                 return;
             }
 
-            // SearchRootType is not written by GetObjectData, so it reads back as the default
-            // Location whatever it was before.
+            // Data written without SearchRootType reads back as the default Location.
             this.containers = (ADSearchContainerCollection)si.GetValue("Containers", typeof(ADSearchContainerCollection));
+            foreach (SerializationEntry entry in si)
+            {
+                if (entry.Name == "SearchRootType")
+                {
+                    this.searchRootType = (ADClassType)si.GetValue("SearchRootType", typeof(ADClassType));
+                }
+            }
         }
 
         /// <summary>
@@ -286,6 +292,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Client
         {
             base.GetObjectData(info, context);
             info.AddValue("Containers", this.containers);
+            info.AddValue("SearchRootType", this.searchRootType);
         }
     }
     
@@ -575,8 +582,15 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Client
                 return;
             }
 
-            // SearchRootType is not serialized and comes back as Location.
+            // Data written without SearchRootType comes back as Location.
             this.containers = (ADSearchContainerCollection)si.GetValue("Containers", typeof(ADSearchContainerCollection));
+            foreach (SerializationEntry entry in si)
+            {
+                if (entry.Name == "SearchRootType")
+                {
+                    this.searchRootType = (ADClassType)si.GetValue("SearchRootType", typeof(ADClassType));
+                }
+            }
         }
 
         /// <summary>
@@ -589,6 +603,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Client
         {
             base.GetObjectData(info, context);
             info.AddValue("Containers", this.containers);            
+            info.AddValue("SearchRootType", this.searchRootType);
         }
     }
 
