@@ -109,9 +109,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Library
 
             foreach (NetworkNode node in nodes)
             {
-                // Unlike AddNetworkNode, this keys only on IPv4, so a node without an IPv4 address
-                // fails the guard here.
-                AddNetworkNodePrivate(node.AddressIpv4, node);
+                // Keys on the same address order as AddNetworkNode.
+                AddNetworkNodePrivate(AssignNodeIP(node), node);
             }
         }
 
