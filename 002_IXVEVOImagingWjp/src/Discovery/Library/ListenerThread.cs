@@ -51,8 +51,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Library
                     return;
                 }
 
-                // The state is set before the thread starts, so Run does not start the listener
-                // right away.
+                // The state is set to Running before the thread starts, so Run starts the listener
+                // on its first pass.
                 listener.State = ListenerState.Running;
                 tracer.Debug("Start() - " + listener.Name + " ListenerState = Running");
 
@@ -85,8 +85,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Library
             {
                 if (listener != null)
                 {
-                    // Run sees Stopped and calls listener.Start again within about a second, so
-                    // this restarts the listener rather than halting it.
+                    // Run sees Stopped and leaves the listener idle until Start sets Running
+                    // again.
                     listener.State = ListenerState.Stopped;
                     tracer.Debug("Stop() - " + listener.Name + " ListenerState = Stopped");
                 }
@@ -147,7 +147,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Library
             // shutdown is not volatile, and this loop depends on it to notice Shutdown.
             while (!shutdown)
             {
-                if (listener.State == ListenerState.Stopped)
+                if (listener.State == ListenerState.Running)
                 {
                     try
                     {
