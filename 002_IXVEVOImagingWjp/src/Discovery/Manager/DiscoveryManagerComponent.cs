@@ -367,7 +367,10 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
          // Keyed by the Guid's string form, which is the form every lookup uses. If the same id is
          // still present, Hashtable.Add throws ArgumentException, and by then the thread has
          // already been started.
-         this.discoveryThreads.Add(thread.DiscoveryId.ToString(), thread);
+         lock (this.discoveryThreads)
+         {
+            this.discoveryThreads.Add(thread.DiscoveryId.ToString(), thread);
+         }
 
       }
 
@@ -411,6 +414,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
 
          // Enumerates every entry regardless of its state, so stopped discoveries that are still
          // in the table are included.
+         lock (this.discoveryThreads)
+         {
          IDictionaryEnumerator enumerator = this.discoveryThreads.GetEnumerator();
          while (enumerator.MoveNext())
          {
@@ -419,6 +424,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
                discoveryArrayList = new ArrayList();
             }
             discoveryArrayList.Add((DiscoveryThread)enumerator.Value);
+         }
          }
 
          if (discoveryArrayList != null)
@@ -565,6 +571,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
 
          DiscoveryThread thread = null;
 
+         lock (this.discoveryThreads)
+         {
          IDictionaryEnumerator enumerator = this.discoveryThreads.GetEnumerator();
 
          // Find the discovery
@@ -575,6 +583,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
             {
                thread = (DiscoveryThread)enumerator.Value;
             }
+         }
          }
 
          return thread;
@@ -712,7 +721,10 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
                thread.Dispose();
                // Removed only after Dispose succeeds. If Dispose throws one of the caught
                // exceptions, the entry stays in the table.
-               discoveryThreads.Remove(discoveryId);
+               lock (this.discoveryThreads)
+               {
+                  discoveryThreads.Remove(discoveryId);
+               }
 
             }
             catch (System.NotSupportedException nse)
@@ -763,6 +775,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
 
             // The key is the IPv4 address string, so every event must carry a DiscoveredNode with
             // AddressIpv4 set. ProcessDiscoveredNode writes the skip list under the same key.
+            lock( listenerProcessedIPAddresses )
+            {
             if (! this.listenerProcessedIPAddresses.ContainsKey(nodeDiscoveredEvent.DiscoveredNode.AddressIpv4.ToString()))
             {
                 this.processNodeThreadPool.QueueUserWorkItem(this.ProcessDiscoveredNode, nodeDiscoveredEvent);
@@ -780,6 +794,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
                         listenerProcessedIPAddresses.Remove(nodeDiscoveredEvent.DiscoveredNode.AddressIpv4.ToString());
                     }
                 }
+            }
             }
 
 
