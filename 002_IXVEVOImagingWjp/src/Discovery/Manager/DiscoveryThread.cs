@@ -331,7 +331,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Manager
                     {
                         // The join is limited to 2 seconds so that disposing cannot hang on a run
                         // that does not stop.
-                        if (this.discoveryThread.ThreadState.Equals(ThreadState.Running))
+                        this.State = DiscoveryState.Stopped;
+                        if (this.discoveryThread.IsAlive)
                         {
                             this.discoveryThread.Join(2000);
                         }
