@@ -327,10 +327,11 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
                 // Binds to listenPort on the IPv6 wildcard address; if the port cannot be opened,
                 // the outer catch logs the error and the thread ends, while the subscription stays
                 // in the dictionary.
-                using (UdpClient listener = new UdpClient(listenPort, AddressFamily.InterNetworkV6))
+                using (UdpClient listener = new UdpClient(AddressFamily.InterNetworkV6))
                 {
                     // IPv6 = SocketOptionName.ReuseAddress (IPv4 used SocketOptionName.ReuseAddress)
                     listener.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                    listener.Client.Bind(new IPEndPoint(IPAddress.IPv6Any, listenPort));
 
                     // The thread receives multicast probes only after joining the group; the port
                     // alone would give it unicast traffic only.
@@ -391,10 +392,11 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
             {
                 // Same as the IPv6 listener, but bound to the IPv4 wildcard address; each
                 // subscribed port has one thread of each family.
-                using (UdpClient listener = new UdpClient(listenPort))
+                using (UdpClient listener = new UdpClient())
                 {
                     // IPv6 = SocketOptionName.ReuseAddress (IPv4 used SocketOptionName.ReuseAddress)
                     listener.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                    listener.Client.Bind(new IPEndPoint(IPAddress.Any, listenPort));
 
                     listener.JoinMulticastGroup(WSHelper.MulticastIpv4Address);
 
@@ -454,9 +456,15 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
                 return;
             }
 
-            // This reads the subscriber dictionary without syncRoot while Subscribe or Unsubscribe
-            // may change it on another thread, and the enumeration can then throw.
-            foreach (ProcessMessage notify in subscriptions[data.Port].Values)
+            // The subscriber callbacks are copied under syncRoot so Subscribe or Unsubscribe
+            // on another thread cannot change them during the enumeration.
+            List<ProcessMessage> callbacks;
+            lock (syncRoot)
+            {
+                callbacks = new List<ProcessMessage>(subscriptions[data.Port].Values);
+            }
+
+            foreach (ProcessMessage notify in callbacks)
             {
                 try
                 {
@@ -526,7 +534,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
             UdpClient socket = null;
             try
             {
-                socket = new UdpClient();
+                socket = new UdpClient(AddressFamily.InterNetworkV6);
                 socket.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 // Local IPv6 counterpart of the IPv4 wake-up; the content does not matter, only
                 // that a datagram arrives.
