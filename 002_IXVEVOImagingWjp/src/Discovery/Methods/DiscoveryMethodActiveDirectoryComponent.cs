@@ -391,6 +391,11 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
                     // Grouping runs only after every work item has finished, because it reads and
                     // reshapes the complete node list.
                     nodes = FilterPrintQueues(nodes);
+                    if (nodes == null)
+                    {
+                        Tracer.Debug("StartDiscovery - Discovery stopped - return 10");
+                        return null;
+                    }
                     nodesDiscovered = nodes.Count;
                 }
 
@@ -427,8 +432,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
 
                 if (DiscoveryState != MethodState.Running)
                 {
-                    // Null signals a stop to the caller, which checks the state again before using
-                    // the result.
+                    // Null signals a stop to the caller, which then returns null itself.
                     return null;
                 }
                 #endregion
