@@ -67,6 +67,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
             // alone.
             if (disposing)
             {
+                state = ListenerState.Stopped;
                 if (socket != null)
                 {
                     CloseSocket();
@@ -148,7 +149,7 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
                 try
                 {
                     #region Sanity check Socket
-                    if (state == ListenerState.Stopped)
+                    if (state != ListenerState.Running || socket == null)
                     {
                         tracer.Debug("Start() - Listener Stopped");
                         CloseSocket();
@@ -220,10 +221,11 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Methods
                 catch (SocketException sockExc)
                 {
                     tracer.Debug("Start() - socket exception caught,SocketErrorCode : " + sockExc.SocketErrorCode.ToString(), sockExc);
-                    // Error code 10060 keeps the loop receiving while the state is Running. Any
+                    // Error code 10060, an oversized datagram and a connection reset keep the loop
+                    // receiving while the state is Running. Any
                     // other socket error ends Start after a wait of up to 10 minutes in 500 ms
                     // steps. Setting State to Stopped cuts that wait short; Error does not.
-                    if (sockExc.ErrorCode == 10060)
+                    if (sockExc.ErrorCode == 10060 || sockExc.SocketErrorCode == SocketError.MessageSize || sockExc.SocketErrorCode == SocketError.ConnectionReset)
                     {
                         if (state != ListenerState.Running)
                         {
