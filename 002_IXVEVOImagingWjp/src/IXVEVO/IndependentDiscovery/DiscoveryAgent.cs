@@ -311,9 +311,9 @@ namespace IXVEVO.IndependentDiscovery
 
                 if (!string.IsNullOrEmpty(fw)) // Final Check to make sure we have a valid "FW:231.8.0;" string)
                 {
-                    // Keeps the first three characters, so "231.8.0" gives "231". Substring throws
-                    // if the value is shorter than three characters.
-                    string SignificantVersion = fw.Substring(0, 3).Trim();
+                    // Keeps the first three characters, so "231.8.0" gives "231". A shorter value
+                    // is kept whole.
+                    string SignificantVersion = fw.Substring(0, Math.Min(3, fw.Length)).Trim();
                     ticket.Mcid = "MCType:MF|MCLevel:CDM|MCVersion:" + SignificantVersion; // should contain at least 2 chars before CDVER only send Firmware CDM version.
                     // Appends to the ticket's Bitronics id, which was copied from the node above.
                     ticket.BitronicsId = ticket.BitronicsId + "MCT:MF;MCL:CDM;MCV:" + SignificantVersion + ";";
