@@ -71,8 +71,10 @@ namespace IXVEVO.IndependentDiscovery
             switch (Uri.CheckHostName(_address))
             {
                 default:
-                    // Events are already subscribed at this point and OnComplete is not called on
-                    // this path.
+                    // Events are already subscribed at this point; completion is reported as a
+                    // failure before throwing.
+                    MultipleRequestsThreadSafe.OnComplete(_discoveryId);
+                    _discoveryAgent.SendDiscoveryComplete(_discoveryId, DiscoveryResult.Failure, 0);
                     throw new EAPDiscoveryException("Invalid ip address or hostname: " + _address);
 
                 case UriHostNameType.IPv4:
