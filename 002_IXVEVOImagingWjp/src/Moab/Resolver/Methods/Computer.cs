@@ -300,10 +300,8 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
 					}
 					tracer.Info ( "DiscoverPorts() - could not connect to {0}, error code: {1} ({2})", computerName, e.ErrorCode.ToString(), errorType, e );
 
-					// With Retries clamped to at least 1 this holds only if the counter has
-					// already passed zero; the usual end is the success flag set after the
-					// decrement.
-					if ( attemptsRemaining == 0 )
+					// On the last allowed attempt the failure is reported to the caller.
+					if ( attemptsRemaining <= 1 )
 					{
 						throw new DiscoveryException("DiscoverPorts() - discoverRetries is zero", e);
 					}
@@ -327,8 +325,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
 					continueTries = false;
 					throw new DiscoveryException("DiscoverPorts() - UnauthorizedAccessException caught", auth);
 				}
-				// Each failed attempt counts down; at zero the loop stops and whatever ports were
-				// already found are returned.
+				// Each failed attempt counts down; the last one throws in the COM handler above.
 				attemptsRemaining--;
 				if ( attemptsRemaining == 0 )
 				{
@@ -388,7 +385,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
 			String localName = iDns.GetHostName();
 			// Credentials are set only for a remote host; WMI rejects explicit credentials for a
 			// local connection, so the current user is used there.
-			if ( !GetUnqualifiedName(localName).Equals(computerName) )
+			if ( !GetUnqualifiedName(localName).Equals(computerName, StringComparison.OrdinalIgnoreCase) )
 			{
 				if ( String.IsNullOrEmpty(domainName) )
 				{
