@@ -206,10 +206,10 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver.Methods
 				sb.Append("0000");
 
 				Byte[] ipBytes = dNode.AddressIpv4.GetAddressBytes();
-				sb.Append(ipBytes[0].ToString("X"));
-				sb.Append(ipBytes[1].ToString("X"));
-				sb.Append(ipBytes[2].ToString("X"));
-				sb.Append(ipBytes[3].ToString("X"));
+				sb.Append(ipBytes[0].ToString("X2"));
+				sb.Append(ipBytes[1].ToString("X2"));
+				sb.Append(ipBytes[2].ToString("X2"));
+				sb.Append(ipBytes[3].ToString("X2"));
 
 				dNode.AddressMac = sb.ToString();
 			}
