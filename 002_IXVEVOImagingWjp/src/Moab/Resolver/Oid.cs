@@ -269,7 +269,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver
         /// <summary>
         /// NP appletalk id of the unit instance oid.
         /// </summary>
-        internal const string OID_INSTANCE_NP_NPI_PAE_APPLETALK_ID = OID_NP_NPI_PAE_ID + OID_INSTANCE;
+        internal const string OID_INSTANCE_NP_NPI_PAE_APPLETALK_ID = OID_NP_NPI_PAE_APPLETALK_ID + OID_INSTANCE;
         #endregion
 
         #region PRINTER MODEL NUMBER (v1.8)
