@@ -308,6 +308,7 @@ namespace IXVEVO.Imaging.Wjp.Moabdevice.Client
             sysDesc = deviceNode.SysDesc;
             sysName = deviceNode.SysName;
             sysUpTime = deviceNode.SysUpTime;
+            downloadImageState = deviceNode.DownloadImageState;
 
             // Private fields are read directly here because the public property for probeMatch is
             // named WSProbeMatch.
@@ -649,6 +650,7 @@ namespace IXVEVO.Imaging.Wjp.Moabdevice.Client
             sysDesc = deviceNode.SysDesc;
             sysName = deviceNode.SysName;
             sysUpTime = deviceNode.SysUpTime;
+            downloadImageState = deviceNode.DownloadImageState;
 
             wsTransferGet = deviceNode.wsTransferGet;
             probeMatch = deviceNode.probeMatch;
@@ -701,6 +703,8 @@ namespace IXVEVO.Imaging.Wjp.Moabdevice.Client
                 Equals(sysDesc, deviceNode.SysDesc)&&
                 Equals(sysName, deviceNode.SysName)&&
                 Equals(sysUpTime, deviceNode.SysUpTime)&&
+                downloadImageState.Equals(deviceNode.DownloadImageState)&&
+                Equals(resolvedOids, deviceNode.ResolvedOids)&&
                 Equals(wsTransferGet, deviceNode.wsTransferGet)&&
                 Equals(probeMatch, deviceNode.probeMatch)&&
                 Equals(adaptedProbeMatch,deviceNode.adaptedProbeMatch)&&
