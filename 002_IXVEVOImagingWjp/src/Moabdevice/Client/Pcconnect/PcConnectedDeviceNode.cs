@@ -116,13 +116,13 @@ namespace IXVEVO.Imaging.Wjp.Moabdevice.Client.Pcconnect
             }
 
             Boolean eq = false;
-            // When this node has no port, the result depends only on whether the other node also
-            // lacks one. The base fields are not compared in that case.
+            // When this node has no port, the other node must also lack one. The base fields are
+            // then compared.
             if (port == null)
             {
                 if (pcNode.DirectConnectPort == null)
                 {
-                    return true;
+                    return base.Equals(pcNode);
                 }
                 else
                 {
@@ -144,7 +144,7 @@ namespace IXVEVO.Imaging.Wjp.Moabdevice.Client.Pcconnect
                 return eq;
             }
 
-            // Base fields are compared only when both ports are present and equal.
+            // Base fields are compared when both ports are present and equal, or both absent.
             eq = base.Equals(pcNode);
 
             return eq;
