@@ -77,6 +77,8 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
                 if (_isLoaded)
                     return true;	// already loaded!
 
+                _propertiesTable.Clear();
+
                 try
                 {
                     bool doFlush = true;
@@ -189,12 +191,13 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
                             {
                                 // not going to fail the load, but yes, we will report.
                                 _tracer.Warning("Load() - Unable to find ConfigurationItem of type: {0}", typeElement.InnerText);
+                                doFlush = false;
                             }
                         }
                     }
 
-                    // doFlush is never cleared, so a load that reaches here always counts as
-                    // loaded.
+                    // doFlush is cleared when a type cannot be found, so such a load does not
+                    // count as loaded.
                     _isLoaded = doFlush;
 
                     // Rewrites the file once so later loads find the current type names.
@@ -209,10 +212,10 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
                 }
                 catch (Exception e)
                 {
-                    // A parse or syntax error keeps the items read so far and still marks the
-                    // table loaded.
+                    // A parse or syntax error keeps the items read so far but leaves the
+                    // table unloaded, so changes are refused.
                     _tracer.Warning("Load() - Error parsing configuration file - ignoring rest of file", e);
-                    _isLoaded = true;
+                    _isLoaded = false;
                 }
             }
 
@@ -402,7 +405,7 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
         {
             if (!_isLoaded)
                 Load();
-            // Load always leaves _isLoaded true, so this check passes once Load has run.
+            // Load leaves _isLoaded false when items could not be read, so this check refuses the change.
             if (!_isLoaded)
             {
                 _tracer.Warning("SetConfigurationItem() - Unable to set the ConfigurationItem '{0}' in {1} because one or more types from the xml file could not be loaded.",
@@ -465,8 +468,8 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
                 _isLoaded = false;
             }
 
-            // Load runs outside _lockObject; it reloads into the existing table, so items missing
-            // from the file are not removed.
+            // Load runs outside _lockObject; it clears the table before reading, so items missing
+            // from the file are removed.
             Load();
         }
 
