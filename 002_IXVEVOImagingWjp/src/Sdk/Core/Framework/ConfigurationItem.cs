@@ -153,9 +153,9 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
         public void FromPropertyXmlElement(XmlElement el)
         {
             this.Name = el.GetAttribute(NAME_ATTRIBUTE);
-            // Searches all descendants. If several <value> elements are found, the last one sets
+            // Searches direct children only. If several <value> elements are found, the last one sets
             // both the value and the UserID.
-            foreach (XmlElement valueElement in el.GetElementsByTagName(VALUE_ELEMENT))
+            foreach (XmlElement valueElement in el.SelectNodes(VALUE_ELEMENT))
             {
                 this.FromXmlElement(valueElement);
                 if (valueElement.HasAttribute(USER_ATTRIBUTE))
