@@ -210,8 +210,8 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
 
     public static string GetDynamicViewDirectory(string append)
     {
-        // Resolves to the plugins folder, not a views folder.
-        return GetApplicationDataDirectory(PLUGINS_DIRECTORY_PATH, append);
+        // Resolves to the per-user views folder.
+        return GetApplicationDataDirectory(VIEWS_DIRECTORY_PATH, append);
     }
 
     public static string GetCommonApplicationDirectory()
