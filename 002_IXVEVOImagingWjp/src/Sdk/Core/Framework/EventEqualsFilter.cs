@@ -43,8 +43,8 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
             }
 
             // The comparison ignores case through ToUpper using the current culture; a null val
-            // with a present attribute throws.
-            return s.ToUpper().Equals(val.ToUpper());
+            // with a present attribute does not match.
+            return val != null && s.ToUpper().Equals(val.ToUpper());
         }
     }
 }
