@@ -52,8 +52,7 @@ namespace IXVEVO.Imaging.Wjp.Sdk.Core.Framework
             {
                 if (value != null)
                 {
-                    System.Guid[] dummy = new System.Guid[ 0 ];
-                    value.CopyTo(dummy, value.Length);
+                    itsGuids = new List<System.Guid>(value);
                 }
             }
         }
