@@ -544,6 +544,12 @@ namespace EapNetworkLib
                     {
                         // We need to add a new Domain to the list
                         var newDomain = XElement.Parse(DomainElementXml);
+                        if (setting.DomainNameHint != null)
+                        {
+                            setting.DomainNameHint = setting.DomainNameHint.ToUpper();
+                            xpath = this.GenerateXPath(setting);
+                        }
+
                         var newDomainPath = xpath.Substring(DomainListXpath.Length);
 
                         // If a domain name hint was provided, set the attribute appropriately
@@ -560,7 +566,7 @@ namespace EapNetworkLib
                         // Test to see if our new Domain has the setting we want to update
                         if (newDomain.XPathSelectElement(newDomainPath) != null)
                         {
-                            element.ReplaceAll(newDomain.Element("Domain"));
+                            element.Add(newDomain.Element("Domain"));
                             Manager.Log.DebugFormat("Dsmp.UpdateDocument (Kerberos special case - added domain ({0}) to request ticket (cached)", newDomain.Element("Domain")?.Value);
                         }
                     }
