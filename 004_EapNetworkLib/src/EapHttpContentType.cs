@@ -86,7 +86,7 @@ namespace EapNetworkLib
                 mediaType = mediaTypeKvp.Key;
             }
 
-            var charsetKvp = SupportedCharsets.FirstOrDefault(kvp => typeParts.Any(p => p.Trim().ToLowerInvariant() == kvp.Value));
+            var charsetKvp = SupportedCharsets.FirstOrDefault(kvp => typeParts.Any(p => p.Trim().ToLowerInvariant() == kvp.Value || p.Trim().ToLowerInvariant() == "charset=" + kvp.Value));
             if (!charsetKvp.Equals(default(KeyValuePair<SupportedCharset, string>)))
             {
                 charset = charsetKvp.Key;
