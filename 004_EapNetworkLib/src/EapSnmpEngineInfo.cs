@@ -25,12 +25,12 @@ namespace EapNetworkLib
             get
             {
                 // Each read adds the whole seconds since the previous read; for example, 2.7 s
-                // adds 2. The remaining 0.7 s is lost because the reference time is reset, so
-                // across many reads the time can fall behind.
-                snmpEngineInfo.Time += (int)TimeSpan.FromTicks(DateTime.Now.Ticks - discoverTime).TotalSeconds;
-                // Reading this property changes the shared engine information, so two reads close
-                // together add less than the full elapsed time.
-                discoverTime = DateTime.Now.Ticks;
+                // adds 2. The remaining 0.7 s is carried over because the reference time only
+                // advances by the whole seconds added.
+                int elapsedSeconds = (int)TimeSpan.FromTicks(DateTime.Now.Ticks - discoverTime).TotalSeconds;
+                snmpEngineInfo.Time += elapsedSeconds;
+                // Reading this property changes the shared engine information.
+                discoverTime += elapsedSeconds * TimeSpan.TicksPerSecond;
                 return snmpEngineInfo;
             }
         }
