@@ -45,7 +45,7 @@ namespace EapNetworkLib
         private static void InitializeServicePointManager()
         {
             ServicePointManager.Expect100Continue = false;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
         }
 
         private void InitializeTlsValidationDelegate()
@@ -68,7 +68,7 @@ namespace EapNetworkLib
                 else
                 {
                     ServicePointManager.Expect100Continue = false;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 }
 
                 ServicePointManager.ServerCertificateValidationCallback = ( sender, certificate, chain, errors ) =>
@@ -149,7 +149,12 @@ namespace EapNetworkLib
             }
 
             string address = request.RequestUri.Host;
-            deviceTlsValidationFlags.TryGetValue( address, out TlsValidationInformation validationInformation );
+            TlsValidationInformation validationInformation;
+
+            lock( DeviceTlsValidationFlagsLock )
+            {
+                deviceTlsValidationFlags.TryGetValue( address, out validationInformation );
+            }
 
             if( validationInformation == null || validationInformation.Enforce == false )
             {
@@ -201,7 +206,7 @@ namespace EapNetworkLib
 
                     foreach( string san in validationInformation.SubjectAlternativeNames )
                     {
-                        if( cert.Subject.Contains( "CN=" + san ) )
+                        if( string.Equals( cert.GetNameInfo( X509NameType.SimpleName, false ), san, StringComparison.OrdinalIgnoreCase ) )
                         {
                             Log.DebugFormat( "EapWebClient: Certificate validation succeeded for address {0}, SAN {1}", address, san );
                             return true;
@@ -441,6 +446,11 @@ namespace EapNetworkLib
             {
                 string baseUri = requestMessage.RequestUri.GetLeftPart( UriPartial.Authority );
                 redirectLocation = new Uri( baseUri + redirectLocation );
+
+                if( locations.Contains( redirectLocation.ToString().ToLowerInvariant() ) )
+                {
+                    throw new EapNetworkException( $"address={requestMessage.RequestUri.Host}, url={requestMessage.RequestUri}, message=The device returned a redirect to the same location as the original request.  Stopping request." );
+                }
             }
 
             return redirectLocation;
@@ -454,7 +464,7 @@ namespace EapNetworkLib
 
             if( response.StatusCode == HttpStatusCode.TemporaryRedirect && response.RequestMessage.Content != null )
             {
-                byte[] content = response.GetByteContent();
+                byte[] content = response.RequestMessage.Content.ReadAsByteArrayAsync().Result;
                 redirectRequestMessage.Content = new ByteArrayContent( content );
 
                 foreach( var header in response.RequestMessage.Content.Headers )
