@@ -94,7 +94,7 @@ namespace EapNetworkLib
               return;
           }
 
-          this.SetUnexpectedException( httpRequestException.InnerException );
+          this.SetUnexpectedException( httpRequestException.InnerException ?? httpRequestException );
         }
 
         private void SetUnexpectedException( AggregateException ae )
