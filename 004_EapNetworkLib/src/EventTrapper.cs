@@ -70,9 +70,15 @@ namespace EapNetworkLib
                 {
                     // Lookup is by exact sender IP, so events from an unregistered address are
                     // logged and dropped.
-                    if (registrations.ContainsKey(deviceEvent.Source))
+                    EventNotify callback;
+                    bool found;
+                    lock (registrations)
                     {
-                        registrations[deviceEvent.Source].Invoke(deviceEvent);
+                        found = registrations.TryGetValue(deviceEvent.Source, out callback);
+                    }
+                    if (found)
+                    {
+                        callback.Invoke(deviceEvent);
                     }
                     else
                     {
