@@ -90,6 +90,13 @@ namespace EapNetworkLib
             var stringBytes = new byte[ntwOctetString.ValueByteArray.Length];
             ntwOctetString.ValueByteArray.CopyTo(stringBytes, 0);
 
+            // Too few bytes for an encoding prefix: keep every byte with the default encoding.
+            if (stringBytes.Length < EncodingBytesCount)
+            {
+                encodedBytes = stringBytes;
+                return;
+            }
+
             // An unknown two-byte prefix falls back to Encoding.Default.
             encoding = hpProprietaryEncoding.GetWindowsEncoding(stringBytes);
 
