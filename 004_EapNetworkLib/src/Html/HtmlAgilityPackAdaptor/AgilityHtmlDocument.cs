@@ -42,7 +42,7 @@ namespace EapNetworkLib.Html.HtmlAgilityPackAdaptor
             }
         }
 
-        public string Title => htmlDocument?.DocumentNode?.Descendants("title")?.SingleOrDefault()?.InnerText;
+        public string Title => htmlDocument?.DocumentNode?.Descendants("title")?.FirstOrDefault()?.InnerText;
 
         public string Url { get => url; set => url = value; }
 
