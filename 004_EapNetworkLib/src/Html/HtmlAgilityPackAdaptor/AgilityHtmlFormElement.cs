@@ -23,8 +23,8 @@ namespace EapNetworkLib.Html.HtmlAgilityPackAdaptor
             {
                 // The first attribute named "action" in any case is used, and "&amp;" is turned
                 // back into "&" so the URL can be requested as written. A form with no action
-                // attribute makes First throw.
-                return htmlFormElement?.Attributes?.First(attribute => attribute.Name.Equals("action", StringComparison.OrdinalIgnoreCase)).Value.Replace("&amp;", "&");
+                // attribute gives null.
+                return htmlFormElement?.Attributes?.FirstOrDefault(attribute => attribute.Name.Equals("action", StringComparison.OrdinalIgnoreCase))?.Value?.Replace("&amp;", "&");
             }
         }
 
