@@ -54,11 +54,12 @@ namespace EapNetworkLib
             Log.Debug("HttpEventSink: GetEventInfo - blocking on waiting for HTTP request");
             var result = listener.BeginGetContext(ListenerCallback, listener);
             // The request's wait handle is pushed on top of the trigger stack, so WaitAny checks
-            // the shutdown trigger and every earlier handle alongside it.
+            // the shutdown trigger and every other trigger alongside it; it is popped after the wait.
             triggers.Push(result.AsyncWaitHandle);
             var handles = triggers.Cast<WaitHandle>().ToArray();
 
             var index = WaitHandle.WaitAny(handles);
+            triggers.Pop();
             if (handles[index] == (object)shutdownTrigger)
             {
                 Log.Debug("HttpEventSink: Shutdown request received");
