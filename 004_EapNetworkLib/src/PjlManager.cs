@@ -34,9 +34,10 @@ namespace EapNetworkLib
     public class PjlManager : Manager
     {
         /// <summary>
-        /// Shared by every PjlManager instance. Each request closes it and builds a new one, so
-        /// creating a manager or starting a request ends any connection still open from another.
+        /// Each thread has its own client. Each request on a thread closes it and builds a new one, so
+        /// creating a manager or starting a request ends any connection still open from an earlier one on that thread.
         /// </summary>
+        [ThreadStatic]
         private static TcpClient client = null;
         public static int DefaultPort = 9100;
         public static int DefaultByteArraySize = 512;
@@ -91,15 +92,30 @@ namespace EapNetworkLib
             Byte[] ba = Encoding.ASCII.GetBytes(cmd);
             stream.Write(ba, 0, ba.Length);
 
-            Byte[] b = new byte[512];
-            // A single Read, so only what has arrived by then is returned, up to 512 bytes. The
-            // byte count it returns is not kept.
-            stream.Read(b, 0, b.Length);
-
-            // The whole buffer is decoded, so unread bytes appear as '\0' and the string is always
-            // 512 characters long.
-            return Encoding.ASCII.GetString(b);
+            return ReadReply(stream);
             
+        }
+
+        /// <summary>
+        /// Reads the device reply. Reads keep going while more data is already waiting on the stream,
+        /// and only the bytes actually read are decoded.
+        /// </summary>
+        private static string ReadReply(NetworkStream stream)
+        {
+            Byte[] b = new byte[512];
+            int n = stream.Read(b, 0, b.Length);
+            StringBuilder sb = new StringBuilder();
+            while (n > 0)
+            {
+                sb.Append(Encoding.ASCII.GetString(b, 0, n));
+                if (!stream.DataAvailable)
+                {
+                    break;
+                }
+                n = stream.Read(b, 0, b.Length);
+            }
+
+            return sb.ToString();
         }
 
 
@@ -129,10 +145,7 @@ namespace EapNetworkLib
             Byte[] ba = Encoding.ASCII.GetBytes(cmd);
             stream.Write(ba, 0, ba.Length);
 
-            Byte[] b = new byte[512];
-            stream.Read(b, 0, b.Length);
-
-            return Encoding.ASCII.GetString(b);
+            return ReadReply(stream);
 
         }
 
