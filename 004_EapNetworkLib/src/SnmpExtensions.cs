@@ -208,7 +208,7 @@ namespace EapNetworkLib
         /// </returns>
         public static byte[] ToRealNumberStringBytes(this string value)
         {
-            // Null or empty gives an empty array. The text is parsed with the current culture.
+            // Null or empty gives an empty array. The text is parsed with the invariant culture.
             // Example: "1" gives 0x3F 0x80 0x00 0x00.
             if (string.IsNullOrEmpty(value))
             {
@@ -216,7 +216,7 @@ namespace EapNetworkLib
             }
 
             float floatValue;
-            if (!float.TryParse(value, out floatValue))
+            if (!float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue))
             {
                 throw new SnmpSettingException("Invalid integer string (" + value + ")");
             }
