@@ -297,7 +297,7 @@ namespace EapNetworkLib
                         variable = new SnmpNSAPVariable(setting.Oid, setting.Value);
                         break;
                     case SnmpOidType.Gauge32:
-                        variable = new SnmpNSAPVariable(setting.Oid, setting.Value);
+                        variable = new SnmpGauge32Variable(setting.Oid, uint.Parse(setting.Value, CultureInfo.InvariantCulture));
                         break;
                 }
 
@@ -374,9 +374,31 @@ namespace EapNetworkLib
                 }
                 else
                 {
-                    // With no walks, every OID goes out in one GET, with the first setting's
-                    // options. GetNext settings are also sent as plain GETs here.
-                    collection = manager.Get(new SnmpCommunicationOptions(device, settings.First()), settings.Select(setting => setting.Oid).ToArray());
+                    // With no walks, GetNext settings are sent one at a time as GETNEXT, and the
+                    // other OIDs go out in one GET, with the first such setting's options.
+                    if (settings.Exists(a => a.GetOperation == SnmpGetOperationType.SnmpGetNext))
+                    {
+                        collection = new SnmpVariableCollection();
+                        foreach (var x in settings.FindAll(a => a.GetOperation == SnmpGetOperationType.SnmpGetNext))
+                        {
+                            foreach (var y in manager.GetNext(new SnmpCommunicationOptions(device, x), x.Oid))
+                            {
+                                collection.Add(y);
+                            }
+                        }
+                        var settingsGet = settings.FindAll(a => a.GetOperation != SnmpGetOperationType.SnmpGetNext);
+                        if (settingsGet.Count > 0)
+                        {
+                            foreach (var y in manager.Get(new SnmpCommunicationOptions(device, settingsGet.First()), settingsGet.Select(setting1 => setting1.Oid).ToArray()))
+                            {
+                                collection.Add(y);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        collection = manager.Get(new SnmpCommunicationOptions(device, settings.First()), settings.Select(setting => setting.Oid).ToArray());
+                    }
                 }
             }
             catch (ResolveException e)
