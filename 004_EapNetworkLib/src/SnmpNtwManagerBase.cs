@@ -92,11 +92,11 @@ namespace EapNetworkLib
                 var variables = Manager.GetNext(deviceAddress, oid, timeoutInMillis);
                 EapLog.EapNetworkLibLog.Verbose(this.Manager?.ToString() + ".Walk device address=" + deviceAddress + " rootoid=" + oid + " timeout=" + timeoutInMillis.ToString());
 
-                // Uses a plain text prefix test, so a root like "1.3.6.1.2" also matches
+                // Matches whole arcs only, so a root like "1.3.6.1.2" does not match
                 // "1.3.6.1.20..." outside its subtree. The walk ends at the first identifier
                 // outside the prefix, and an agent that returns no variable makes variables[0]
                 // throw.
-                while (variables[0].ObjectIdentifier.StartsWith(oid))
+                while ((variables[0].ObjectIdentifier + ".").StartsWith(oid + "."))
                 {
                     variableCollection.Add(variables[0]);
 
