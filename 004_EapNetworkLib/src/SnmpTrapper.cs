@@ -257,10 +257,17 @@ namespace EapNetworkLib
                         source.ScopeId = 0;
                     }
 
-                    if (registrations.ContainsKey(source))
+                    SnmpEventNotify callback;
+                    bool found;
+                    lock (registrations)
+                    {
+                        found = registrations.TryGetValue(source, out callback);
+                    }
+
+                    if (found)
                     {
                         // A callback that throws is caught and logged below; Trigger is still set.
-                        registrations[source].Invoke(info);
+                        callback.Invoke(info);
                     }
                     else
                     {
@@ -303,15 +310,18 @@ namespace EapNetworkLib
         /// </summary>
         public void Register(IPAddress device, SnmpEventNotify callback)
         {
-            if (listener.PortBindings.Count == 0)
+            lock (registrations)
             {
-                var any = device.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
-                listener.PortBindings.Add(new IPEndPoint(any, Port));
-            }
+                if (listener.PortBindings.Count == 0)
+                {
+                    var any = device.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
+                    listener.PortBindings.Add(new IPEndPoint(any, Port));
+                }
 
-            // Dictionary.Add throws on a second registration for the same address; call Unregister
-            // first to replace a callback.
-            registrations.Add(device, callback);
+                // Dictionary.Add throws on a second registration for the same address; call Unregister
+                // first to replace a callback.
+                registrations.Add(device, callback);
+            }
         }
 
         /// <summary>
@@ -320,18 +330,24 @@ namespace EapNetworkLib
         /// </summary>
         public void Unregister(IPAddress device)
         {
-            registrations.Remove(device);
-
-            if (registrations.Count == 0)
+            lock (registrations)
             {
-                listener.PortBindings.Clear();
+                registrations.Remove(device);
+
+                if (registrations.Count == 0)
+                {
+                    listener.PortBindings.Clear();
+                }
             }
         }
 
         public void Unregister()
         {
-            registrations.Clear();
-            listener.PortBindings.Clear();
+            lock (registrations)
+            {
+                registrations.Clear();
+                listener.PortBindings.Clear();
+            }
         }
     }
 }
