@@ -142,10 +142,10 @@ namespace EapNetworkLib
 
                 var next = this.GetNext(snmpCommunicationOptions, oid);
 
-                // The walk stops at the first OID outside the root prefix. This is a plain string
-                // prefix test, so root "1.3.6.1.2.1.1" also matches "1.3.6.1.2.1.10". A null or
+                // The walk stops at the first OID outside the root subtree. The prefix test
+                // includes the trailing dot, so root "1.3.6.1.2.1.1" does not match "1.3.6.1.2.1.10". A null or
                 // empty reply throws here and is logged and rethrown below.
-                while (next[0].ObjectIdentifier.StartsWith(oid))
+                while (next[0].ObjectIdentifier.StartsWith(oid + ".", StringComparison.Ordinal))
                 {
                     results.Add(next[0]);
 
