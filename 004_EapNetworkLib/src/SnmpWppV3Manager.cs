@@ -56,11 +56,14 @@ namespace EapNetworkLib
         /// <param name="device">Device to remove SnmpAuthoritiveEngineInformation for</param>
         public void RemoveEngineInfo(DeviceAddress device)
         {
-            // Removing an unknown host is a no-op. This runs outside the cache lock, so it should
+            // Removing an unknown host is a no-op. This runs under the cache lock, so it does
             // not race with a discovery call.
-            if (this.engineInfoCache.ContainsKey(device.HostAddress))
+            lock (this.engineInfoCache)
             {
-                this.engineInfoCache.Remove(device.HostAddress);
+                if (this.engineInfoCache.ContainsKey(device.HostAddress))
+                {
+                    this.engineInfoCache.Remove(device.HostAddress);
+                }
             }
 
             EapLog.EapNetworkLibLog.DebugFormat("  {0}.RemoveEngineInfo({1}) - {2} engine info entries left in cache after remove", this, device.HostAddress, this.engineInfoCache.Count);
@@ -97,16 +100,21 @@ namespace EapNetworkLib
                     };
 
                     var response = this.ExecuteSnmpRequest(snmpCommunicationOptions, request.Encode());
+                    if (response == null)
+                    {
+                        return null;
+                    }
+
                     request.Decode(response);
 
                     // Cached until RemoveEngineInfo is called; stale engine time after a device
                     // reboot shows up later as a Report.
                     this.engineInfoCache.Add(hostAddress, new EapSnmpEngineInfo(request.Header.AuthoritiveEngineInformation));
                 }
-            }
 
-            // Read outside the lock, so a concurrent removal can make this lookup throw.
-            return this.engineInfoCache[hostAddress].EngineInfo;
+                // Read under the lock, so a concurrent removal cannot make this lookup throw.
+                return this.engineInfoCache[hostAddress].EngineInfo;
+            }
         }
 
         /// <summary>
@@ -122,6 +130,10 @@ namespace EapNetworkLib
             // Discovery must run first, because the authenticated header needs the agent's engine
             // values.
             var getAuthoritativeEngineInformation = this.GetAuthoritativeEngineInformation(snmpCommunicationOptions);
+            if (getAuthoritativeEngineInformation == null)
+            {
+                return variables;
+            }
 
             var request = new SnmpVersion3
             {
