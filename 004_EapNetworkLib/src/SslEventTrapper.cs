@@ -4,6 +4,7 @@ using System.Net.Security;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
+using System.Text;
 
 using System;
 namespace EapNetworkLib
@@ -83,6 +84,7 @@ namespace EapNetworkLib
                 }
 
                 var expectContinue = false;
+                var contentLength = -1;
                 // Headers are read until the blank line that ends them. A null line means the
                 // connection closed first.
                 while ((line = reader.ReadLine()) != String.Empty)
@@ -101,6 +103,14 @@ namespace EapNetworkLib
                         {
                             expectContinue = true;
                         }
+                        else if (string.Equals(handleHeader[0].Trim(), "Content-Length", StringComparison.OrdinalIgnoreCase))
+                        {
+                            int length;
+                            if (int.TryParse(handleHeader[1].Trim(), out length) && length >= 0)
+                            {
+                                contentLength = length;
+                            }
+                        }
                     }
                     else
                     {
@@ -116,8 +126,28 @@ namespace EapNetworkLib
                     writer.WriteLine("HTTP/1.1 100 Continue" + Environment.NewLine);
                 }
 
-                // The body is read line by line until an empty line or the end of the stream. The
-                // line breaks are dropped when the lines are joined.
+                // The body is read line by line until an empty line or the end of the stream, or up
+                // to Content-Length bytes when that header is given. The line breaks are dropped
+                // when the lines are joined.
+                if (contentLength >= 0)
+                {
+                    var body = new StringBuilder();
+                    var buffer = new char[1];
+                    var remaining = contentLength;
+                    while (remaining > 0 && reader.Read(buffer, 0, 1) > 0)
+                    {
+                        body.Append(buffer[0]);
+                        remaining -= reader.CurrentEncoding.GetByteCount(buffer);
+                    }
+                    var bodyReader = new StringReader(body.ToString());
+                    retVal = bodyReader.ReadLine();
+                    while (!string.IsNullOrEmpty(line = bodyReader.ReadLine()))
+                    {
+                        retVal += line;
+                    }
+                    writer.WriteLine("HTTP/1.1 200 OK" + Environment.NewLine);
+                    return retVal;
+                }
                 retVal = reader.ReadLine();
                 if(reader.Peek() > 0)
                 {
