@@ -36,11 +36,11 @@ namespace EapNetworkLib
             }
             using (var reader = new StreamReader(stream))
             {
-                // The buffer size comes from Peek, which returns a single character value, or -1
-                // at end of stream. This is not the length of the message.
-                var buffer = new char[reader.Peek()];
-                reader.Read(buffer, 0, buffer.Length);
-                retVal.List.Add(ContentKey, new string(buffer));
+                // The buffer size comes from the socket's receive buffer size, and only the
+                // characters actually read are kept as the message.
+                var buffer = new char[client.ReceiveBufferSize];
+                var count = reader.Read(buffer, 0, buffer.Length);
+                retVal.List.Add(ContentKey, new string(buffer, 0, count));
 
                 // Disposing the reader first closes the shared network stream.
                 using (var writer = new StreamWriter(stream))
