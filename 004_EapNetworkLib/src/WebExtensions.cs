@@ -74,6 +74,8 @@ namespace EapNetworkLib
                                 siblingInputElement.Checked = false;
                             }
                         }
+
+                        return;
                     }
                 }
             }
