@@ -876,6 +876,10 @@ namespace EapNetworkLib
                 // A binary result of a chain is returned as Base64 text.
                 retValue = Convert.ToBase64String(document as byte[]);
             }
+            else if(document is EapHttpResponseMessage<byte[]>)
+            {
+                retValue = Convert.ToBase64String(((EapHttpResponseMessage<byte[]>)document).Content);
+            }
 
             Manager.Log.DebugFormat("Web.GetSettingValue ({0},{1}) = ({2}) ({3})",
                 device.HostAddress, setting.Id, setting.ObfuscateLogValue(retValue), "device");
