@@ -33,6 +33,7 @@ namespace EapNetworkLib.Wpp
                     var tracer = new WppTracer();
                     wppClient = new WppClient(settings, tracer);
                 }
+                instanceCount++;
             }
         }
 
@@ -78,15 +79,28 @@ namespace EapNetworkLib.Wpp
 
         private static WppAuthSettings wppAuthSettings;
         private static WppClient wppClient;
+        private static int instanceCount;
+        private bool disposed;
 
         /// <summary>
         /// Dispose this class.
         /// </summary>
         public void Dispose()
         {
-            // Disposes the shared static client, which affects every other instance; the field is
-            // not cleared.
-            wppClient?.Dispose();
+            // The shared static client is disposed and cleared only when the last instance is disposed.
+            lock (wppClientLock)
+            {
+                if (disposed)
+                {
+                    return;
+                }
+                disposed = true;
+                if (--instanceCount == 0)
+                {
+                    wppClient?.Dispose();
+                    wppClient = null;
+                }
+            }
         }
     }
 
