@@ -122,7 +122,7 @@ namespace EapNetworkLib
             }
 
             // Several enqueues can collapse into one signal of the AutoResetEvent, so each wake-up
-            // takes only one item. An empty queue gives null, which ends the work loop.
+            // takes one item and raises the signal again while items remain. An empty queue gives null, which ends the work loop.
             lock (EventMessageQueue)
             {
                 if (EventMessageQueue.Count > 0)
@@ -131,6 +131,10 @@ namespace EapNetworkLib
                         EventMessageQueue.Count);
 
                     retVal = EventMessageQueue.Dequeue();
+                    if (EventMessageQueue.Count > 0)
+                    {
+                        EnqueueTrigger.Set();
+                    }
                 }
                 else
                 {
