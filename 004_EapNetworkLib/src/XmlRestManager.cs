@@ -147,15 +147,15 @@ namespace EapNetworkLib
                 // Select a local endpoint
                 IPEndPoint localEndpoint = new IPEndPoint(IPAddress.Any, 0);
                 // Takes the first IPv4 address whose first octet is not 192; if none matches, the
-                // last address tried is returned, which may be IPv6 or a 192.x address.
+                // IPv4 any-address endpoint is returned.
                 for (int i = 0; i < host.AddressList.Length; i++)
                 {
-                    localEndpoint = new IPEndPoint(host.AddressList[i], 0);
+                    IPEndPoint candidate = new IPEndPoint(host.AddressList[i], 0);
 
                     // Check that this is an IPV-4 address
-                    if (IsPublicIPv4(localEndpoint))
+                    if (IsPublicIPv4(candidate))
                     {
-                        localEndpoint.Address = host.AddressList[i];
+                        localEndpoint = candidate;
                         break;
                     }
                 }
@@ -1557,7 +1557,7 @@ namespace EapNetworkLib
                     if (xmlString == null)
                     {
                         // The credential switch below edits the shared DeviceCredentials object;
-                        // it is restored only on success, since an exception skips the restore.
+                        // it is restored after the write, whether or not the write succeeds.
                         string oldCredential = firstSetting.DeviceCredentials.AdminPassword;
                         string oldUserName = firstSetting.DeviceCredentials.AdminUserName;
                         
@@ -1574,13 +1574,18 @@ namespace EapNetworkLib
 
                         // The largest SetDelay among the non-ticket settings is kept for the wait
                         // after the write.
-                        this.deviceDelay = UpdateDocumentValues(document, nonTicketizedSettings);
-                        response = this.Set(device, firstSetting, document);
-
-                        if (useWebServicesCredentials)
+                        try
                         {
-                            firstSetting.DeviceCredentials.AdminUserName = oldUserName;
-                            firstSetting.DeviceCredentials.AdminPassword = oldCredential;
+                            this.deviceDelay = UpdateDocumentValues(document, nonTicketizedSettings);
+                            response = this.Set(device, firstSetting, document);
+                        }
+                        finally
+                        {
+                            if (useWebServicesCredentials)
+                            {
+                                firstSetting.DeviceCredentials.AdminUserName = oldUserName;
+                                firstSetting.DeviceCredentials.AdminPassword = oldCredential;
+                            }
                         }
                     }
                     else
@@ -1720,13 +1725,18 @@ namespace EapNetworkLib
                     }
 
                     // deviceDelay is stored but SetNow itself never waits on it.
-                    this.deviceDelay = this.UpdateDocumentValues(document, nonTicketizedSettings);
-                    response = this.Set(device, xmlRestSetting, document);
-
-                    if (useWebServicesCredentials)
+                    try
                     {
-                        xmlRestSetting.DeviceCredentials.AdminUserName = oldUserName;
-                        xmlRestSetting.DeviceCredentials.AdminPassword = oldCredential;
+                        this.deviceDelay = this.UpdateDocumentValues(document, nonTicketizedSettings);
+                        response = this.Set(device, xmlRestSetting, document);
+                    }
+                    finally
+                    {
+                        if (useWebServicesCredentials)
+                        {
+                            xmlRestSetting.DeviceCredentials.AdminUserName = oldUserName;
+                            xmlRestSetting.DeviceCredentials.AdminPassword = oldCredential;
+                        }
                     }
                 }
                 else
