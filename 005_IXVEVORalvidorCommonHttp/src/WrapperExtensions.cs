@@ -23,8 +23,8 @@ namespace IXVEVO.Ralvidor.Common.Http
 
             if (wrapper != null)
             {
-                // Only the declared length is checked. An unknown length is reported as -1, which
-                // passes this test, and CopyTo then reads the whole stream.
+                // Only the declared length is checked here. An unknown length is reported as -1, which
+                // passes this test, and the copy then enforces the same maximum while reading.
                 if (wrapper.ContentLength > WrapperExtensions.MAX_CONTENT_BYTES)
                 {
                     throw new InvalidDataException(string.Format(CultureInfo.InvariantCulture, "Content length exceeds maximum of {0} bytes.", WrapperExtensions.MAX_CONTENT_BYTES));
@@ -45,7 +45,18 @@ namespace IXVEVO.Ralvidor.Common.Http
             {
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    contentStream.CopyTo(memoryStream);
+                    byte[] buffer = new byte[81920];
+                    int read;
+                    while ((read = contentStream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        if (memoryStream.Length + read > WrapperExtensions.MAX_CONTENT_BYTES)
+                        {
+                            contentStream.Close();
+                            throw new InvalidDataException(string.Format(CultureInfo.InvariantCulture, "Content length exceeds maximum of {0} bytes.", WrapperExtensions.MAX_CONTENT_BYTES));
+                        }
+
+                        memoryStream.Write(buffer, 0, read);
+                    }
                     // The response stream is closed here after copying, so the caller does not
                     // have to close it.
                     contentStream.Close();
