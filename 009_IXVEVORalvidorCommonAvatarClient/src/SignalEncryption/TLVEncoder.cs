@@ -135,7 +135,7 @@ namespace IXVEVO.Ralvidor.Common.AvatarClient.SignalEncryption
                 }
             }
 
-            return null;
+            return new byte[] { 0 };
         }
     }
 }
