@@ -594,8 +594,11 @@ namespace IXVEVO.Ralvidor.Common.Code.EventRouter {
                 // running.
                 Thread.CurrentThread.CurrentCulture = Culture;
                 this.startExecutionTime = DateTime.Now;
-                this.Callback(this.Data);
-                this.finishExecutionTime = DateTime.Now;
+                try {
+                    this.Callback(this.Data);
+                } finally {
+                    this.finishExecutionTime = DateTime.Now;
+                }
             }
 
             /// <summary>
