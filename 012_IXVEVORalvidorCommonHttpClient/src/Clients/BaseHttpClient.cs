@@ -75,18 +75,36 @@ namespace IXVEVO.Ralvidor.Common.HttpClient.Clients
             CancellationToken cancellationToken,
             params Action<HttpRequestMessage>[] requestMods)
         {
-            HttpResult retVal = await this.RunCall(verb, destination, credentials, content, cancellationToken, requestMods);
             var session = credentials as ISession;
+            HttpContent retryContent = null;
+            if (session != null && content != null)
+            {
+                // The first request disposes its content, so a buffered copy is kept for a retry.
+                retryContent = CopyContent(content, await content.ReadAsByteArrayAsync());
+            }
+
+            HttpResult retVal = await this.RunCall(verb, destination, credentials, content, cancellationToken, requestMods);
             // Retries only once, and only for ISession credentials. The second result is returned
             // even if the session has expired again.
             if (session != null && session.IsSessionExpired(retVal))
             {
                 // The same credentials run AddAuthentication again on a new request, so a session
                 // can supply fresh data here.
-                retVal = await this.RunCall(verb, destination, credentials, content, cancellationToken, requestMods);
+                retVal = await this.RunCall(verb, destination, credentials, retryContent, cancellationToken, requestMods);
             }
 
             return retVal;
+        }
+
+        private static HttpContent CopyContent(HttpContent content, byte[] body)
+        {
+            var copy = new ByteArrayContent(body);
+            foreach (KeyValuePair<string, IEnumerable<string>> header in content.Headers)
+            {
+                copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+
+            return copy;
         }
 
         /// <summary>
