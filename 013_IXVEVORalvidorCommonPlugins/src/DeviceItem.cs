@@ -132,7 +132,11 @@ namespace IXVEVO.Ralvidor.Common.Plugins
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = this.Name == null ? 0 : this.Name.GetHashCode();
+                return (hash * 397) ^ this.parameters.Count;
+            }
         }
     }            
 }
