@@ -60,7 +60,7 @@ namespace IXVEVO.Ralvidor.Common.Plugins
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((this.Value == null ? 0 : this.Value.GetHashCode()) * 397) ^ this.ValueType.GetHashCode();
         }
     }
 }
