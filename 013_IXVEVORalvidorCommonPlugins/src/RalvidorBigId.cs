@@ -56,7 +56,7 @@ namespace IXVEVO.Ralvidor.Common.Plugins
         {
             RalvidorBigId other = obj as RalvidorBigId;
 
-            return this == other;
+            return this.Equals(other);
         }
 
         public bool Equals(RalvidorBigId ralvidorId)
