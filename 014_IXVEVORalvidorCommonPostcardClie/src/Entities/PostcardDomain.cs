@@ -43,6 +43,7 @@ namespace IXVEVO.Ralvidor.Common.PostcardClient.Entities
         {
             List<PostcardDomain> list = new List<PostcardDomain>();
             list.Add(PostcardDomain.CertificateDevice);
+            list.Add(PostcardDomain.CertificateEntity);
             list.Add(PostcardDomain.CertificateModel);
             foreach (PostcardDomain postcardDomain in list)
             {
