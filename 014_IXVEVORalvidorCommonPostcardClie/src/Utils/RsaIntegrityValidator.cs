@@ -15,6 +15,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Crypto.Signers;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
+using Org.BouncyCastle.Utilities;
 
 namespace IXVEVO.Ralvidor.Common.PostcardClient.Utils
 {
@@ -93,7 +94,7 @@ namespace IXVEVO.Ralvidor.Common.PostcardClient.Utils
 
             // The expected signature is recomputed and compared as Base64 text, so Base64 text
             // that differs in any character, such as its padding, fails even for equal bytes.
-            if (!encodedSignature.Equals(postcardSignatureToBeValidated.Signature))
+            if (!ConstantTimeEquals(encodedSignature, postcardSignatureToBeValidated.Signature))
             {
                 tracer.ErrorMsg("signature validation failed.");
                 throw new InvalidSignatureException("signature validation failed.");
@@ -314,6 +315,16 @@ namespace IXVEVO.Ralvidor.Common.PostcardClient.Utils
                 throw new PostcardException("Exception while generating signature", e);
             }
             return hash;
+        }
+
+        private static bool ConstantTimeEquals(string expected, string actual)
+        {
+            if (expected == null || actual == null)
+            {
+                return false;
+            }
+
+            return Arrays.ConstantTimeAreEqual(Encoding.UTF8.GetBytes(expected), Encoding.UTF8.GetBytes(actual));
         }
 
         private static RsaKeyParameters ReadPrivateKey(string filePath)
