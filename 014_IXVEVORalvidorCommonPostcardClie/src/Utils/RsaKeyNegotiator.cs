@@ -150,7 +150,7 @@ namespace IXVEVO.Ralvidor.Common.PostcardClient.Utils
         {
             try
             {
-                var publicKeyParameter = new RsaKeyParameters(false, new Org.BouncyCastle.Math.BigInteger(key), new Org.BouncyCastle.Math.BigInteger(key));
+                var publicKeyParameter = (RsaKeyParameters)PublicKeyFactory.CreateKey(key);
                 return publicKeyParameter;
             }
             catch (IOException e)
@@ -533,7 +533,7 @@ namespace IXVEVO.Ralvidor.Common.PostcardClient.Utils
         private static void VerifyDeviceSignature(SignatureData deviceSignatureData)
         {
             byte[] computedDeviceSignature = GenerateSignature(deviceSignatureData.GetData(), deviceSignatureData.GetKey());
-            if (!computedDeviceSignature.SequenceEqual(deviceSignatureData.GetSignatureToBeVerified()))
+            if (!Org.BouncyCastle.Utilities.Arrays.ConstantTimeAreEqual(computedDeviceSignature, deviceSignatureData.GetSignatureToBeVerified()))
             {
                 tracer.ErrorMsg("Device signature validation failed. Device signature generated: " + Convert.ToBase64String(computedDeviceSignature) +
                 ", Device signature received: " + Convert.ToBase64String(deviceSignatureData.GetSignatureToBeVerified()));
