@@ -485,14 +485,14 @@ namespace IXVEVO.Ralvidor.Common.Utility
 
         static public string Encrypt(Int32? plainValue)
         {
-            // ToString uses the current culture; decimals written under a comma-decimal culture
-            // may fail the invariant parse on read.
+            // ToString uses the current culture; decimals are written with the invariant culture
+            // to match the invariant parse on read.
             return Encrypt<Int32?>(plainValue, v => v.ToString());
         }
 
         static public string Encrypt(decimal? plainValue)
         {
-            return Encrypt<decimal?>(plainValue, v => v.ToString());
+            return Encrypt<decimal?>(plainValue, v => v.Value.ToString(CultureInfo.InvariantCulture));
         }
 
         static public string Encrypt(bool? plainValue)
