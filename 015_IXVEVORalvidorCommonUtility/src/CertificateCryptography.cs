@@ -14,6 +14,11 @@ namespace IXVEVO.Ralvidor.Common.Utility
         /// </summary>
         private readonly Func<X509Certificate2Collection> certificateProvider;
 
+        /// <summary>
+        /// Serialises use of the shared accessor in CertEncryption.
+        /// </summary>
+        private static readonly object AccessorLock = new object();
+
         /*
          * The CertificateCryptography implements ICertificateCryptography, the properties methods
          * Encrypt and Decrypt.
@@ -40,7 +45,12 @@ namespace IXVEVO.Ralvidor.Common.Utility
         {
             Guard.ArgumentNotNull(plaintext, "plaintext");
 
-            var result = CertEncryption.Encrypt(plaintext);
+            string result;
+            lock (AccessorLock)
+            {
+                this.ApplyCertAccessor();
+                result = CertEncryption.Encrypt(plaintext);
+            }
             // The XML holds only base64 and element names, so ASCII encoding loses nothing here.
             return Convert.ToBase64String(Encoding.ASCII.GetBytes(result));
         }
@@ -52,7 +62,23 @@ namespace IXVEVO.Ralvidor.Common.Utility
             var decoded = Convert.FromBase64String(encryptedText);
             // Input must be the base64 form Encrypt returns; invalid base64 throws
             // FormatException, which is not wrapped.
-            return CertEncryption.Decrypt(Encoding.ASCII.GetString(decoded));
+            lock (AccessorLock)
+            {
+                this.ApplyCertAccessor();
+                return CertEncryption.Decrypt(Encoding.ASCII.GetString(decoded));
+            }
+        }
+
+        private void ApplyCertAccessor()
+        {
+            if (this.certificateProvider == null)
+            {
+                CertEncryption.SetDefaultCertAccessors();
+            }
+            else
+            {
+                CertEncryption.SetCertAccessor(this.certificateProvider);
+            }
         }
     }
 }
