@@ -156,9 +156,14 @@ namespace IXVEVO.Ralvidor.Common.Utility
             string pluginsDirectory = PLUGINS_DIRECTORY_PATH;
             if (plugin != null)
             {
-                // Path.Combine discards the base when plugin is rooted, so the result can leave
-                // the plugins folder.
+                // Path.Combine discards the base when plugin is rooted, so the resolved path is
+                // checked against the plugins folder below.
                 pluginsDirectory = Path.Combine(pluginsDirectory, plugin);
+            }
+
+            if (!IsWithinPluginsDirectory(pluginsDirectory, append))
+            {
+                return null;
             }
 
             return GetApplicationDataDirectory(pluginsDirectory, append);
@@ -394,6 +399,20 @@ namespace IXVEVO.Ralvidor.Common.Utility
                     }
                 }
             }
+        }
+
+        private static bool IsWithinPluginsDirectory(string directory, string append)
+        {
+            string root = GetApplicationDataDirectory();
+            if (root == null)
+            {
+                return true;
+            }
+
+            string pluginsRoot = Path.GetFullPath(Path.Combine(root, PLUGINS_DIRECTORY_PATH));
+            string target = Path.GetFullPath(Path.Combine(root, directory, append ?? string.Empty));
+            return target.Equals(pluginsRoot, StringComparison.OrdinalIgnoreCase)
+                || target.StartsWith(pluginsRoot + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
         }
 
         private static FileSystemAccessRule FullControlRule(
