@@ -9,17 +9,25 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter
     internal class NtwV1V2CMessageFactory : IV1V2CMessageFactory
     {
         /// <summary>
-        /// The version is read from a fixed offset; this fits a message whose outer sequence length
-        /// and version fields use short forms. Shorter arrays throw IndexOutOfRangeException.
+        /// Offset of the version byte when the outer sequence length and version fields use short
+        /// forms; a long-form outer length shifts it by its extra length bytes. Shorter arrays
+        /// throw IndexOutOfRangeException.
         /// </summary>
         private const int VersionIndex = 4;
+
+        private static int GetVersionIndex(byte[] bytes)
+        {
+            int lengthByte = bytes[1];
+            int extraLengthBytes = (lengthByte & 0x80) != 0 ? lengthByte & 0x7F : 0;
+            return VersionIndex + extraLengthBytes;
+        }
 
         // ReSharper disable TooManyDeclarations
         public V1V2CRequestMessage CreateRequest(byte[] bytes)
         {
             if (bytes != null)
             {
-                byte version = bytes[VersionIndex];
+                byte version = bytes[GetVersionIndex(bytes)];
                 switch (version)
                 {
                     // Version byte 0 is SNMP v1 and 1 is v2c; any other value falls through to the
@@ -46,7 +54,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.NetToolWorksAdapter
         {
             if (responseMessage != null)
             {
-                byte version = responseMessage[VersionIndex];
+                byte version = responseMessage[GetVersionIndex(responseMessage)];
                 switch (version)
                 {
                     case 0:
