@@ -22,12 +22,14 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
         {
             get
             {
-                // Whole seconds are truncated, so up to a second is lost on each read, for example
-                // 1.9 seconds adds 1.
-                this.snmpEngineInfo.Time += (int)(TimeSpan.FromTicks(DateTime.Now.Ticks - this.discoverTime)).TotalSeconds; //Update time to engineInfo to accurately keep report time
-                // Resetting the reference point keeps each elapsed interval from being counted
-                // twice.
-                this.discoverTime = DateTime.Now.Ticks;
+                // Only whole seconds are added, for example 1.9 seconds adds 1; the remainder is
+                // carried over to the next read.
+                long now = DateTime.Now.Ticks;
+                int elapsedSeconds = (int)(TimeSpan.FromTicks(now - this.discoverTime)).TotalSeconds;
+                this.snmpEngineInfo.Time += elapsedSeconds; //Update time to engineInfo to accurately keep report time
+                // Advancing the reference point by the seconds counted keeps each elapsed interval
+                // from being counted twice.
+                this.discoverTime += elapsedSeconds * TimeSpan.TicksPerSecond;
                 return this.snmpEngineInfo;
             }
         }
