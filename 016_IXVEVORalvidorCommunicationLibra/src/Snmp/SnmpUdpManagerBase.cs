@@ -151,6 +151,9 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
 
                 // Cancel task to avoid any memory leaks
                 tokenSource.Cancel();
+
+                // Propagate any send or receive failure to the caller
+                await sendReceiveTask;
             }
 
             // Return result
