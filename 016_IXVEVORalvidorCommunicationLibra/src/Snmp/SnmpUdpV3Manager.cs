@@ -62,8 +62,13 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
                     snmp3.Decode(snmpResult);
                 }
 
-                // The entry is stored even when no reply arrived, so an unanswered discovery is
-                // cached and never retried for that host.
+                // The entry is stored only when an engine ID was discovered, so an unanswered
+                // discovery is retried on the next request to that host.
+                if (snmp3.Header.AuthoritiveEngineInformation.EngineID == null)
+                {
+                    return snmp3.Header.AuthoritiveEngineInformation;
+                }
+
                 this.engineInfoCache.AddOrUpdate(device.HostAddress, new SnmpEngineInfo(snmp3.Header.AuthoritiveEngineInformation), (x, y) => new SnmpEngineInfo(snmp3.Header.AuthoritiveEngineInformation));
             }
 
