@@ -34,6 +34,8 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
                     return SnmpPrivacyAlgorithm.AES128;
                 case SnmpV3PrivacyAlgorithm.AES192:
                     return SnmpPrivacyAlgorithm.AES192;
+                case SnmpV3PrivacyAlgorithm.AES256:
+                    return SnmpPrivacyAlgorithm.AES256;
                 // Any unrecognised privacy value maps to None, so encryption is silently disabled
                 // for it.
                 default:
