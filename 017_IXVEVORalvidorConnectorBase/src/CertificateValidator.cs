@@ -155,9 +155,9 @@ namespace IXVEVO.Ralvidor.Connector.Base
                 return new X509CertificateRevocationList();
             }
 
-            // Entries are keyed by the URI's host name, not the full URI. This first lookup runs
+            // Entries are keyed by the full URI. This first lookup runs
             // without the lock so that cached lists are returned without waiting.
-            X509CertificateRevocationList crl = this._crlCache.GetCrl(currentUri.DnsSafeHost);
+            X509CertificateRevocationList crl = this._crlCache.GetCrl(currentUri.AbsoluteUri);
             if (crl != null)
             {
                 _tracer.DebugMsg("CertificateValidator.HasCertificateBeenRevoked - Returning cached CRL for URI {0}", null, currentUri.ToString());
@@ -168,7 +168,7 @@ namespace IXVEVO.Ralvidor.Connector.Base
             {
                 // Checked again under the lock so that threads that waited while another thread
                 // downloaded use its result instead of downloading again.
-                crl = this._crlCache.GetCrl(currentUri.DnsSafeHost);
+                crl = this._crlCache.GetCrl(currentUri.AbsoluteUri);
 
                 if (crl != null)
                 {
@@ -204,7 +204,7 @@ namespace IXVEVO.Ralvidor.Connector.Base
 
                     // If the add fails, the downloaded list is still used for this call, but the
                     // next call downloads it again.
-                    if (!this._crlCache.AddCrl(currentUri.DnsSafeHost, crl))
+                    if (!this._crlCache.AddCrl(currentUri.AbsoluteUri, crl))
                     {
                         _tracer.WarningMsg("CertificateValidator.HasCertificateBeenRevoked - Failed to add CRL to cache.");
                     }
