@@ -202,7 +202,10 @@ namespace IXVEVO.Ralvidor.Connector.Base
             // Load must run before the entropy check. Otherwise an entropy value already stored on
             // disk would be missed, a new one would be generated, and existing protected values
             // could no longer be unprotected.
-            Load();
+            if (!Load())
+            {
+                throw new InvalidOperationException("Unable to load config files.");
+            }
 
             // If not found, a random entropy is generated from the DPAPI and persisted in
             // the config database, otherwise the cached version is just returned.
