@@ -128,9 +128,8 @@ namespace IXVEVO.Ralvidor.Connector.Base
 				}
 			}
 
-			// GetHttpResponseFromRalvidorUrl catches its own exceptions. This catch runs only for
-			// errors raised before its try, such as an invalid URI or a failed request creation,
-			// so a non-OK status does not make verifyResult false.
+			// GetHttpResponseFromRalvidorUrl logs and rethrows its errors and raises one for a
+			// non-OK status, so either case makes verifyResult false here.
 			try
 			{
 				// RALVIDOR: Connect to Cloud RALVIDOR
@@ -225,6 +224,7 @@ namespace IXVEVO.Ralvidor.Connector.Base
 					else
 					{
 						logger.LogInfo(componentName, string.Format(CultureInfo.InvariantCulture, "TROUBLESHOOTING FAIL - RALVIDOR Server Url - {0} {1}", "Connection to RALVIDOR Server failed", ralvidorUrl));
+						throw new WebException(string.Format(CultureInfo.InvariantCulture, "Connection to RALVIDOR Server failed with status {0}", response.StatusCode));
 					}
 				}
 			}
@@ -233,6 +233,7 @@ namespace IXVEVO.Ralvidor.Connector.Base
 				tracer.ErrorMsg("Error in GetHttpResponseFromRalvidorUrl()", e);
 
 				logger.LogError("ConectorValidator","GetHttpResponseFromRalvidorUrl() Exception", e);
+				throw;
 			}
 			finally
 			{
