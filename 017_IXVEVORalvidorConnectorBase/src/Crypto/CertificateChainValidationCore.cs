@@ -354,9 +354,18 @@ namespace IXVEVO.Ralvidor.Connector.Base.Crypto
         /// <returns>A list of zero or more values containing all of the issuing chain certificates for the passed in certificate</returns>
         private IEnumerable<X509Certificate2> InternalAcquireCertificateChain(X509Certificate2 certificate, IWebProxy proxy)
         {
+            return InternalAcquireCertificateChain(certificate, proxy, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// recursive worker for the AIA walk; a certificate whose thumbprint was already seen in this walk is not followed again
+        /// </summary>
+        private IEnumerable<X509Certificate2> InternalAcquireCertificateChain(X509Certificate2 certificate, IWebProxy proxy, HashSet<string> visitedThumbprints)
+        {
             // The guard repeats on each recursive call, because the certificate parsed from
             // downloaded data is passed back in here.
             Guard.ArgumentNotNull(certificate, "certificate");
+            visitedThumbprints.Add(certificate.Thumbprint);
 
             List<X509Certificate2> certificateChainList = new List<X509Certificate2>();
 
@@ -408,12 +417,17 @@ namespace IXVEVO.Ralvidor.Connector.Base.Crypto
                                 // Bytes that do not parse as a certificate (for example an HTML
                                 // page) raise CryptographicException and this URI is skipped.
                                 foundCertificate = new X509Certificate2(certContent);
+                                if (visitedThumbprints.Contains(foundCertificate.Thumbprint))
+                                {
+                                    tracer.InfoMsg("Certificate retrieved from " + uri + " was already seen in this chain walk and is not followed again");
+                                    continue;
+                                }
                                 certificateChainList.Add(foundCertificate);
 
                                 // since the found certificate might itself have further certificates in the chain that
                                 // may need to be downloaded, check for further issuers after we've successfully parsed the
                                 // current certificate
-                                List<X509Certificate2> subCertificateList = new List<X509Certificate2>(InternalAcquireCertificateChain(foundCertificate, proxy));
+                                List<X509Certificate2> subCertificateList = new List<X509Certificate2>(InternalAcquireCertificateChain(foundCertificate, proxy, visitedThumbprints));
                                 certificateChainList.AddRange(subCertificateList);
                                 
                                 // no further processing needed here, move to next iteration of the foreach loop
