@@ -48,10 +48,6 @@ namespace IXVEVO.Ralvidor.Connector.Base
                 {
                     try
                     {
-                        if (OSPlatform.IsMono())
-                        {
-                            return true;
-                        }
                         X509Certificate noSigs509 = X509Certificate.CreateFromSignedFile(noSigsFilename);
                         X509Certificate2 noSigsCertificate = new X509Certificate2(noSigs509);
 
@@ -293,7 +289,8 @@ namespace IXVEVO.Ralvidor.Connector.Base
             const string oldHpSearchString = "CN=Velvito-Calmelix";
             const string newHpSearchString = "CN=IXVEVO Inc.";
 
-            bool signerIsHP = certificateSubjectName.Contains(oldHpSearchString) || certificateSubjectName.Contains(newHpSearchString);
+            string certificateCommonName = "CN=" + fileCertificate.GetNameInfo(X509NameType.SimpleName, false);
+            bool signerIsHP = String.Equals(certificateCommonName, oldHpSearchString, StringComparison.Ordinal) || String.Equals(certificateCommonName, newHpSearchString, StringComparison.Ordinal);
 
             if (!signerIsHP)
             {
