@@ -354,7 +354,20 @@ namespace IXVEVO.Ralvidor.Connector.Base
                 lock (lockObj)
                 {
                     var item = cachedImages.OrderByDescending().First(pair2 => pair2.Value.RefCount == 0);
-                    success = RemoveImage(item.Key);
+                    tracer.DebugMsg("Cleaning up fw image: {0}", null, item.Key);
+                    CachedImageInfo cachedImageInfo;
+                    success = cachedImages.TryRemove(item.Key, out cachedImageInfo);
+                    if (success && File.Exists(cachedImageInfo.ImageFileName))
+                    {
+                        try
+                        {
+                            File.Delete(cachedImageInfo.ImageFileName);
+                        }
+                        catch (Exception e)
+                        {
+                            tracer.InfoMsg("Exception while removing cached image: {0}", e, cachedImageInfo.ImageFileName);
+                        }
+                    }
                 }
             }
             catch (InvalidOperationException)
