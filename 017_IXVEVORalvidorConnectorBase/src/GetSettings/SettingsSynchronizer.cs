@@ -109,10 +109,9 @@ namespace IXVEVO.Ralvidor.Connector.Base.GetSettings
                             }
 
                             Tracer.InfoMsg("Configuration settings successfully sent to cloud");
-                            // Returns true once the PUT completes without throwing, even when the
-                            // status is not OK or the response is null; those cases are only
-                            // logged.
-                            return true;
+                            // Returns true only when the PUT completes with an OK status; a
+                            // non-OK status or a null response is logged and returns false.
+                            return message != null && message.StatusCode == HttpStatusCode.OK;
                         }
                         catch (Exception e)
                         {
