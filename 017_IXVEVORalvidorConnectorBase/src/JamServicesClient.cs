@@ -61,7 +61,7 @@ namespace IXVEVO.Ralvidor.Connector.Base
             }
             catch (Exception e)
             {
-                tracer.ErrorMsg("PostJsonAsync caught unexpected exception for base uri={0}, path={1}, message={2}", e, this.Client.BaseAddress.ToString(), subpath, e.Message);
+                tracer.ErrorMsg("PostJsonAsync caught unexpected exception for base uri={0}, path={1}, message={2}", e, this.Client.BaseAddress, subpath, e.Message);
                 return new HttpResponseMessage(HttpStatusCode.InternalServerError);
             }
         }
@@ -91,7 +91,7 @@ namespace IXVEVO.Ralvidor.Connector.Base
             }
             catch (Exception e)
             {
-                tracer.ErrorMsg("PatchAsync caught unexpected exception for base uri={0}, path={1}, message={2}", e, this.Client.BaseAddress.ToString(), subpath, e.Message);
+                tracer.ErrorMsg("PatchAsync caught unexpected exception for base uri={0}, path={1}, message={2}", e, this.Client.BaseAddress, subpath, e.Message);
                 return new HttpResponseMessage(HttpStatusCode.InternalServerError);
             }
         }
