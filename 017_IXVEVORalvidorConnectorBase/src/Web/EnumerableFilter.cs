@@ -38,14 +38,15 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web
                             {
                                 // This checks whether the runtime type of the value is generic. A
                                 // generic List, for example, passes.
-                                if (incomingValue.GetType().IsGenericType)
+                                Type[] declaredArguments = objectContent.GetType().IsGenericType ? objectContent.GetType().GetGenericArguments()[0].GetGenericArguments() : Type.EmptyTypes;
+                                if (incomingValue.GetType().IsGenericType && declaredArguments.Length == 1)
                                 {
                                     // The element type is taken from the generic type argument of
                                     // ObjectContent<T>, which is the declared return type and not
                                     // the runtime type. For IEnumerable<Foo> this gives
-                                    // EnumerableResults<Foo>. A declared type with no generic
-                                    // arguments makes MakeGenericType throw.
-                                    Type queryableType = typeof(EnumerableResults<>).MakeGenericType(objectContent.GetType().GetGenericArguments()[0].GetGenericArguments());
+                                    // EnumerableResults<Foo>. Other declared types take the
+                                    // non-generic path below.
+                                    Type queryableType = typeof(EnumerableResults<>).MakeGenericType(declaredArguments);
 
                                     // If the formatter cannot write the wrapper type, the original
                                     // content is kept.
