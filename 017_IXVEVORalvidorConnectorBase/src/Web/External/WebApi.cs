@@ -54,6 +54,7 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web.External
             {
                 Status = ConnectorModuleStatus.Stopped;
                 Tracer.InfoMsg("External WebApi Stopped.");
+                t.GetAwaiter().GetResult();
             });
         }
 
@@ -100,7 +101,7 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web.External
         {
             Guard.ArgumentNotNull(appBuilder, nameof(appBuilder));
 
-            using (HttpConfiguration config = ResolverHelpers.CreateTypedConfiguration<BaseExternalController>())
+            HttpConfiguration config = ResolverHelpers.CreateTypedConfiguration<BaseExternalController>();
             {
                 config.DependencyResolver = new DependencyResolver(apiConfig.Container);
                 config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Never;
