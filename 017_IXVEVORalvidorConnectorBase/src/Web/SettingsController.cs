@@ -325,8 +325,10 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web
             {
                 webProxyInformation.UseCredentials = settings.UseProxyCredentials;
                 webProxyInformation.IsUserStored = true;
-                webProxyInformation.UserName = ValidateString(settings.ProxyUserName, false, 0);
-                webProxyInformation.Password = ValidateString(settings.ProxyPassword, false, 0);
+                if (settings.ProxyUserName != "********")
+                    webProxyInformation.UserName = ValidateString(settings.ProxyUserName, false, 0);
+                if (settings.ProxyPassword != "********")
+                    webProxyInformation.Password = ValidateString(settings.ProxyPassword, false, 0);
             }
             else
             {
