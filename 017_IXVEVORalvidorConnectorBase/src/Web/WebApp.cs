@@ -94,10 +94,10 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web
                 catch (Exception e)
                 {
                     Status = ConnectorModuleStatus.Starting;
-                    if (this.shutdown != null)
+                    if (this.shutdown != null && retry >= 4)
                     {
-                        // Cancels the shared shutdown token; its source is never recreated, so any
-                        // later attempt starts with that token already cancelled.
+                        // Cancels the shared shutdown token; its source is never recreated, so this
+                        // is done only after the last attempt has failed.
                         this.shutdown.Stop();
                     }
                     // Releases whatever this attempt left bound, so the next attempt can listen on
@@ -142,7 +142,7 @@ namespace IXVEVO.Ralvidor.Connector.Base.Web
             OwinHttpListener server;
             /////////////////////////////////////////////////////////////////////////////////////////////
             // API /////////////////////////////////////////////////////////////////////////////////////
-            using (HttpConfiguration config = ResolverHelpers.CreateTypedConfiguration<BaseInternalController>())
+            HttpConfiguration config = ResolverHelpers.CreateTypedConfiguration<BaseInternalController>();
             {
                 //We only want the host check when windows is on 
                 if(! OSPlatform.IsDocker()) {
