@@ -120,7 +120,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.AssessAndRemediate
                 {
                     value = ConvertCert(request);
                 }
-                catch (System.Security.Cryptography.CryptographicException excep)
+                catch (Exception excep) when (excep is System.Security.Cryptography.CryptographicException || excep is FormatException)
                 {
                     Tracer.ErrorMsg("Exception while converting to certificate", excep);
                     // A certificate that cannot be decoded ends the assessment here as a failure,
@@ -297,7 +297,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.AssessAndRemediate
                                     }
 
                                 }
-                                catch (System.Security.Cryptography.CryptographicException excep)
+                                catch (Exception excep) when (excep is System.Security.Cryptography.CryptographicException || excep is FormatException)
                                 {
                                     Tracer.ErrorMsg("Exception while converting to certificate", excep);
                                     // The detail is keyed by the exception's type name, and the
