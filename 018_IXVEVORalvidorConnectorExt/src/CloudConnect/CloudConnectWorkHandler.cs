@@ -215,10 +215,14 @@ namespace IXVEVO.Ralvidor.Connector.Ext.CloudConnect
             // Deserialize the device json response
             try
             {
-                // If the value is the JSON literal null, this returns null without throwing. The
-                // caller then treats that as "failure already reported" even though nothing was
-                // posted.
+                // If the value is the JSON literal null, this returns null without throwing, so a
+                // failure is posted here before returning null.
                 var deserialized = JsonConvert.DeserializeObject<HPWebServiceGetDetails>(enabledState);
+                if (deserialized == null)
+                {
+                    PostDeviceResponseFailure(correlationData, getEnableHPWebServicesResponse, request, "UnexpectedResponseState", "Unexpected response from device. Failed to determine the current IXVEVO Web Services state.");
+                    return null;
+                }
                 _tracer.InfoMsg($"{GetRequestInfoForTrace(request)}, msg=Successfully retrieved the current IXVEVO Web Services connection state., value='{deserialized}'");
                 return deserialized;
             }
