@@ -88,7 +88,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Credentials
                 Guard.ArgumentNotNull(request, nameof(request));
 
                 return credentialsDS.UpdateCredentials(new DeviceDSCredentials(DSDevice.DeviceDocIdGlobal,
-                    request.Credentials, DSCredentialsType.Cloud.ToString()), true);
+                    request.Credentials, credentialType.ToString()), true);
             }
 
             DSDevice dsDevice = deviceDS.GetDeviceByDocumentId(deviceDocumentId);
@@ -286,9 +286,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Credentials
                 {
                     return credentialsDS.UpdateCredentials(new DeviceDSCredentials(deviceDocumentId, EncryptCredentials(deviceCredentials, encryption), credentialType.ToString()), false);
                 }
-                // An empty set deletes the local entry even when the global id was passed, so an
-                // empty global store clears local credentials, not global ones.
-                return credentialsDS.DeleteCredentials(DSDevice.DeviceDocIdLocal, DSCredentialsType.Local);
+                // An empty set deletes the entry for the id and type that were passed.
+                return credentialsDS.DeleteCredentials(deviceDocumentId, credentialType);
             }
 
             DSDevice dsDevice = deviceDS.GetDeviceByDocumentId(deviceDocumentId);
@@ -359,15 +358,14 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Credentials
 
             dsDevice.LastGoodCrossPoolCredentials = incomingDevice.LastGoodCrossPoolCredentials;
             // If the last good admin credstore type is IsvCallback then we don't want to set the password
-            if (incomingDevice.LastGoodAdminCredStore == DSCredentialsType.IsvCallback)
+            if (incomingDevice.LastGoodAdminCredStore == DSCredentialsType.IsvCallback && dsDevice.LastGoodCrossPoolCredentials != null)
             {
-                // Throws if the incoming cross-pool credentials are null while the store type is
-                // IsvCallback.
+                // Skipped when the incoming cross-pool credentials are null.
                 dsDevice.LastGoodCrossPoolCredentials.Admin = null;
             }
 
             // If the last good snmp credstore type is IsvCallback then we don't want to set any of the snmp creds
-            if (incomingDevice.LastGoodSnmpCredStore == DSCredentialsType.IsvCallback)
+            if (incomingDevice.LastGoodSnmpCredStore == DSCredentialsType.IsvCallback && dsDevice.LastGoodCrossPoolCredentials != null)
             {
                 dsDevice.LastGoodCrossPoolCredentials.SnmpV3 = null;
                 dsDevice.LastGoodCrossPoolCredentials.SnmpV1V2ReadWrite = null;
