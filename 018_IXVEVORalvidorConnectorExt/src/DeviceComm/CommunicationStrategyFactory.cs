@@ -133,7 +133,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 }
                 else
                 {
-                    Tracer.DebugMsg($"IsOauth() Not WPP Connected Device for deviceId: {deviceIdentifier.DeviceIdentity.DeviceId}");
+                    Tracer.DebugMsg($"IsOauth() Not WPP Connected Device for deviceId: {deviceIdentifier.DeviceIdentity?.DeviceId}");
                 }
             }
             return false;
