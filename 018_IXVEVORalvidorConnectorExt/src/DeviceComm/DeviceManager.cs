@@ -77,11 +77,16 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 // Throttle device request. you need to wait until a resource (eap thread) is available.
                 LimitedItem<DeviceIdentifierMatcher> waiting = await this.deviceRateLimiter.WaitItemRateAsync(deviceIdentifier);
 
-                // Handle device request. It will take time to complete.
-                response = await this.EapSubmitAsync(request, dsDevice, ocvStatus, cancelToken, performDeviceVerification);
-
-                // Release the device wait to release the resource.
-                this.deviceRateLimiter.Release(waiting);
+                try
+                {
+                    // Handle device request. It will take time to complete.
+                    response = await this.EapSubmitAsync(request, dsDevice, ocvStatus, cancelToken, performDeviceVerification);
+                }
+                finally
+                {
+                    // Release the device wait to release the resource.
+                    this.deviceRateLimiter.Release(waiting);
+                }
             }
             else
             {
