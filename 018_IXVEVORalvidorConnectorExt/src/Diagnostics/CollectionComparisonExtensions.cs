@@ -40,12 +40,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
                 return false;
             }
 
-            // Values are compared as sets, not per key, and duplicates collapse. For {a:1,b:1}
-            // against {a:1,b:2} the intersection is {1}, giving 1 against a count of 2 and
-            // returning false. For {a:1,b:2} against {a:2,b:1} it returns true.
-            var valuesReadOnlyList = dictionary.Values.Intersect(other.Values).ToList();
-
-            return dictionary.Count == valuesReadOnlyList.Count;
+            // Values are compared per key, so each key must map to the same value in both
+            // dictionaries.
+            return dictionary.All(kvp => kvp.Value == other[kvp.Key]);
         }
 
         /// <summary>
@@ -56,9 +53,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
         /// <returns>Hash code of the dictionary</returns>
         public static int GetDictionaryHashCode<T>(this Dictionary<string, T> dictionary)
         {
-            // XOR makes the result independent of entry order. Aggregate without a seed throws on
-            // an empty dictionary, and a null value throws on GetHashCode.
-            return dictionary.Select(kvp => kvp.Key.GetHashCode() ^ kvp.Value.GetHashCode()).Aggregate((entryHash, nextEntryHash) => entryHash ^ nextEntryHash);
+            // XOR makes the result independent of entry order. An empty dictionary hashes to the
+            // seed, and a null value throws on GetHashCode.
+            return dictionary.Select(kvp => kvp.Key.GetHashCode() ^ kvp.Value.GetHashCode()).Aggregate(0, (entryHash, nextEntryHash) => entryHash ^ nextEntryHash);
         }
 
         /// <summary>
@@ -70,8 +67,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
         public static int GetEnumerableHashCode<T>(this IEnumerable<T> element)
         {
             // XOR is order-insensitive, so {1,2} and {2,1} hash alike and equal elements cancel in
-            // pairs. An empty sequence throws, and a null element throws.
-            return element.Select(e => e.GetHashCode()).Aggregate((e, next) => e.GetHashCode() ^ next.GetHashCode());
+            // pairs. An empty sequence hashes to the seed, and a null element throws.
+            return element.Select(e => e.GetHashCode()).Aggregate(0, (e, next) => e ^ next);
         }
     }
 }
