@@ -35,9 +35,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
         {
             unchecked
             {
-                // Name is left out of the hash, matching Equals, which also ignores Name; requests
-                // differing only by name compare equal.
-                var hashCode = Retries;
+                // Name is part of the hash, matching Equals, which also compares Name; requests
+                // differing only by name compare unequal.
+                var hashCode = Name != null ? Name.GetHashCode() : 0;
+                hashCode = (hashCode * 397) ^ Retries;
                 hashCode = (hashCode * 397) ^ Timeout;
                 hashCode = (hashCode * 397) ^ (Parameters != null ? Parameters.GetDictionaryHashCode() : 0);
                 return hashCode;
@@ -59,6 +60,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
             // Parameters are compared by content, not by reference, so two separately built
             // dictionaries with the same pairs match.
             return other != null &&
+                   string.Equals(Name, other.Name) &&
                    Retries == other.Retries &&
                    Timeout == other.Timeout &&
                    Parameters.StringToStringDictionaryEquals(other.Parameters);
