@@ -29,8 +29,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
         public async Task<DiagnosticTestResponse> DiagnosticTestAsync(IDictionary<string, string> correlationData, DiagnosticRequest request)
         {
             DiagnosticTestResponse diagnosticTestResponse = new DiagnosticTestResponse();
-            // accessInfo is dereferenced in the two checks below before the null check further
-            // down, so a null result throws unless every test is HttpExternal.
+            // accessInfo may be null; the two checks below tolerate that, and the null check
+            // further down then skips the tests.
             var accessInfo = this.addressSelector.ResolveAccess(request.Device);
 
             // If there is an invalid device access, unknown device, bypass the tests and return failure responses
@@ -38,7 +38,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
 
             // Only one placeholder result is returned for a bad address, and no requested test
             // runs, not even HttpExternal ones mixed into the same request.
-            if (isTestRequired && accessInfo.MainAccess == "InvalidDeviceAccess")
+            if (isTestRequired && accessInfo?.MainAccess == "InvalidDeviceAccess")
             {
                 var invalidResult = new DeviceDiagnosticTestResult()
                 {
@@ -48,7 +48,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
 
                 diagnosticTestResponse.TestResults.Add(invalidResult);          
             }
-            else if (isTestRequired && accessInfo.MainAccess == "UnknownDevice")
+            else if (isTestRequired && accessInfo?.MainAccess == "UnknownDevice")
             {
                 var unknownResult = new DeviceDiagnosticTestResult()
                 {
