@@ -53,7 +53,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
 
         /// <summary>
         /// Validates first and calls the executor only when validation passes; invalid requests are
-        /// traced but nothing is posted back.
+        /// traced and their failure response is posted back.
         /// </summary>
         protected override async Task HandleAsync(IDictionary<string, string> correlationData, DiagnosticRequest request, CancellationToken cancelToken)
         {
@@ -77,6 +77,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics
                 this.PostResult("wr.connector.op.diagnostics", correlationData, response);
 
                 Tracer.VerboseMsg("DiagnosticTestWorkHandler: Exit");
+            }
+            else
+            {
+                Tracer.VerboseMsg("DiagnosticTestWorkHandler: posting validation failure, operationResult:{0}", null, response.OperationResult);
+                this.PostResult("wr.connector.op.diagnostics", correlationData, response);
             }
         }
 
