@@ -110,9 +110,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Dns
             else
             {
                 var resolvedHost = await ResolveIPs(deviceIPs, dnsTestResult);
-                // host is null or empty here. An empty string stays as it is, so no resolved name
-                // replaces it and ResolveHostNames gets "".
-                host = host ?? resolvedHost;
+                // host is null or empty here, so the first resolved name (or null) replaces it.
+                host = string.IsNullOrEmpty(host) ? resolvedHost : host;
 
                 await ResolveHostNames(host, dnsTestResult, extensions);
             }
