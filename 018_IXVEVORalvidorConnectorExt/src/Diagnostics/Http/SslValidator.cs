@@ -6,7 +6,7 @@ using System.Security.Authentication;
 namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Http
 {
     /// <summary>
-    /// Checks that a TLS handshake with the device succeeds on the fixed HTTPS port 443.
+    /// Checks that a TLS handshake with the device succeeds on the port given in the address, or on HTTPS port 443 by default.
     /// </summary>
     public class SslValidator : ISslValidation
     {
@@ -15,15 +15,23 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Diagnostics.Http
         {//https secure port # = 443, http = 80
             // The connect is synchronous and is not bounded by timeout. The timeout only sets
             // ReadTimeout on the stream.
-            using (TcpClient client = new TcpClient(address, 443))
+            string host = address;
+            int port = 443;
+            Uri uri;
+            if (Uri.TryCreate(address, UriKind.Absolute, out uri) && !string.IsNullOrEmpty(uri.DnsSafeHost))
+            {
+                host = uri.DnsSafeHost;
+                port = uri.Port;
+            }
+            using (TcpClient client = new TcpClient(host, port))
             using (SslStream sslStream = new SslStream(client.GetStream(), true, callback))
             {
                 sslStream.ReadTimeout = timeout;
 
-                // The address doubles as the target host name for SNI and certificate checks. No
+                // The host from the address doubles as the target host name for SNI and certificate checks. No
                 // client certificates are offered, and revocation is not checked. Certificate
                 // acceptance is decided by the callback passed in.
-                await sslStream.AuthenticateAsClientAsync(address, new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(), protocol, false);
+                await sslStream.AuthenticateAsClientAsync(host, new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(), protocol, false);
             }
         }
     }
