@@ -284,12 +284,12 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
                     {
                         if (device.DeviceIdentity?.DeviceId != null)
                         {
-                            Tracer.InfoMsg("Removing device from JAM: address={0}, deviceId={1}", null, device.Addressing.Address, device.DeviceIdentity.DeviceId.Value);
+                            Tracer.InfoMsg("Removing device from JAM: address={0}, deviceId={1}", null, device.Addressing?.Address, device.DeviceIdentity.DeviceId.Value);
                             deviceIdsToDelete.Add(device.DeviceIdentity.DeviceId.Value);
                         }
                         else
                         {
-                            Tracer.ErrorMsg("Device to remove from JAM does not have a deviceId: address={0}", null, device.Addressing.Address);
+                            Tracer.ErrorMsg("Device to remove from JAM does not have a deviceId: address={0}", null, device.Addressing?.Address);
                         }
                     }
                 }
