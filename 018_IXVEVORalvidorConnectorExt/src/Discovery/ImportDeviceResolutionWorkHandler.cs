@@ -119,7 +119,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
                         }
 
                         discoveryRequest.Ranges = ipRanges;
-                        await DiscoverAndPostResult(correlationData, discoveryRequest, ImportDeviceResolutionResponse.ResolutionType.Hostname);
+                        await DiscoverAndPostResult(correlationData, discoveryRequest, ImportDeviceResolutionResponse.ResolutionType.Hostname, cancelToken);
                     }
                     else
                     {
@@ -151,7 +151,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
             if (ipRanges.Count > 0)
             {
                 discoveryRequest.Ranges = ipRanges;
-                await DiscoverAndPostResult(correlationData, discoveryRequest, ImportDeviceResolutionResponse.ResolutionType.IP);
+                await DiscoverAndPostResult(correlationData, discoveryRequest, ImportDeviceResolutionResponse.ResolutionType.IP, cancelToken);
             }
         }
 
@@ -163,7 +163,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
         private async Task DiscoverAndPostResult(
             IDictionary<string, string> correlationData,            
             DiscoveryRequest discoveryRequest,
-            ImportDeviceResolutionResponse.ResolutionType type)
+            ImportDeviceResolutionResponse.ResolutionType type,
+            System.Threading.CancellationToken cancelToken)
         {
             var localJobId = Guid.NewGuid();
             // Job id 0 together with a fresh local GUID identifies this one-off discovery to the
@@ -174,7 +175,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
                     localJobId,
                     jobId,
                     correlationData,
-                    (id, callbackCorrelationData, resp) => { });
+                    (id, callbackCorrelationData, resp) => { }) { CancelToken = cancelToken };
 
             this.discoveryManager.StartIPRangeDiscovery(
                 jobId,
@@ -184,8 +185,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
                 this.eapBindingManager.SupportedModels,
                 DiscoveryManager.Transform(discoveryRequest.Oids),
                 discoveryRequest.Credentials);
-            // Does not return until the discovery object has a response; there is no timeout or
-            // cancellation here.
+            // Does not return until the discovery object has a response or the work item is
+            // cancelled; there is no timeout here.
             var discoveryResponse = await discovery.GetDiscoveryResponse();
             var autoResolveResponse = new ImportDeviceResolutionResponse { DiscoveryResponse = discoveryResponse };
             // Reverse DNS uses only the first range, which for the IP pass is the IPv4 address
@@ -230,6 +231,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
 
             private DiscoveryResponse discoveryResponse;
 
+            public System.Threading.CancellationToken CancelToken { get; set; }
+
             public ImportDeviceResolutionDiscoveryObject(Guid localJobId, long? jobId, IDictionary<string, string> correlationData, Action<Guid, IDictionary<string, string>, DiscoveryResponse> callback)
                 : base(localJobId, jobId, correlationData, callback)
             {
@@ -238,10 +241,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
             public async Task<DiscoveryResponse> GetDiscoveryResponse()
             {
                 // Polls until DiscoveryComplete or NodesDiscovered sets the response; if neither
-                // ever runs, this loop never ends.
+                // ever runs, this loop ends only when CancelToken is cancelled.
                 while (discoveryResponse == null)
                 {
-                    await Task.Delay(this.delaySeconds);
+                    await Task.Delay(this.delaySeconds, this.CancelToken);
                 }
 
                 return discoveryResponse;
