@@ -112,11 +112,12 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
 
 			    Tracer.InfoMsg("Attempting to download FW from downloadSourceUrl={0}", null, firmwareImageInfo.SourceUrl);
 
-                using (CancellationTokenRegistration subscription = cancelToken.Register(() => client?.CancelAsync()))
+                CancellationTokenRegistration subscription = cancelToken.Register(() => client?.CancelAsync());
                 {
                     try
                     {
                         client.DownloadFileCompleted += DownloadCompletedEventHandler;
+                        client.DownloadFileCompleted += (sender, args) => subscription.Dispose();
 
                         Tracer.InfoMsg("DownloadFirmwareImage - Starting Download, SourceUrlString=" + firmwareImageInfo?.SourceUrl + ", cacheFilename="
                                         + firmwareImageInfo?.ImageFileName);
@@ -143,6 +144,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
 
                         // No completion event handler will be triggered, cleanup slot in the shared dictionary.
                         client.DownloadFileCompleted -= DownloadCompletedEventHandler;
+                        subscription.Dispose();
                         imageDictionary.TryRemove(firmwareImageInfo.ImageFileName, out downloadTaskCompletion);
                         downloadTaskCompletion.TrySetException(ex);
                     }
@@ -187,6 +189,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                         if (string.IsNullOrWhiteSpace(cacheFilename))
                         {
                             downloadTaskCompletion.TrySetException(new ArgumentException("Invalid cacheFilename", firmwareImageInfo.ImageFileName));
+                            imageDictionary.TryRemove(firmwareImageInfo.ImageFileName, out downloadTaskCompletion);
                             return;
                         }
                         else
