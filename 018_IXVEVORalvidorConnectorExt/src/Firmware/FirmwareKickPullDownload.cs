@@ -147,11 +147,12 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
             {
                 client.Proxy = this.cloudProxyData.WebProxy;
                 Tracer.InfoMsg(  "FWUDL11 Attempting to download FW from downloadSourceUrl={0}", null, firmwareImageInfo.SourceUrl);
-                using (CancellationTokenRegistration reg = cancelToken.Register(() => { client?.CancelAsync(); }))
+                CancellationTokenRegistration reg = cancelToken.Register(() => { client?.CancelAsync(); });
                 {
                     try
                     {
                         client.DownloadFileCompleted += this.DownloadCompletedEventHandler;
+                        client.DownloadFileCompleted += (completedSender, completedArgs) => reg.Dispose();
 
                         Tracer.DebugMsg("FWUDL12 firmwareImageInfo = " + firmwareImageInfo);
                         Tracer.DebugMsg("FWUDL12 firmwareImageInfo.SourceUrlString = " + firmwareImageInfo.SourceUrl);
@@ -208,6 +209,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                             firmwareImageInfo.SourceUrl,
                             ex.Message);
                         client.DownloadFileCompleted -= this.DownloadCompletedEventHandler;
+                        reg.Dispose();
                         imageDictionary.TryRemove(firmwareImageInfo.ImageFileName, out tcs);
                         tcs.TrySetException(ex);
                     }
@@ -258,11 +260,22 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                     {
                         Tracer.DebugMsg("DownloadCompletedEH: Invalid cacheFileName={0}", null, cacheFilename);
                         tcs.TrySetException(new ArgumentException("Invalid cacheFilename", imageInfo.ImageFileName));
+                        imageDictionary.TryRemove(imageInfo.ImageFileName, out tcs);
                         return;
                     }
 
                     Tracer.DebugMsg("DownloadCompletedEH: ConvertFirmwareImage from={0}", null, cacheFilename);
-                    cacheFilename = this.ConvertFirmwareImage(cacheFilename, imageInfo);
+                    try
+                    {
+                        cacheFilename = this.ConvertFirmwareImage(cacheFilename, imageInfo);
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.TrySetException(ex);
+                        imageDictionary.TryRemove(imageInfo.ImageFileName, out tcs);
+                        return;
+                    }
+
                     Tracer.DebugMsg("DownloadCompletedEH: ConvertFirmwareImage to={0}", null, cacheFilename);
 
                     Tracer.DebugMsg("DownloadCompletedEH: Setting results for downloadTaskCompletion.");
@@ -361,6 +374,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                     {
                         File.Delete(zipFilename);
                     }
+
+                    throw;
                 }
             }
 
