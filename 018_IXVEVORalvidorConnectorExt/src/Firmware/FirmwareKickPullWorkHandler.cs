@@ -479,6 +479,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                     response.Reason = UpgradeReason.Failed;
                     response.Details = DeviceResultReason.FailedToGetResponseFromDevice.ToString();
                 }
+                else
+                {
+                    response.Reason = UpgradeReason.Failed;
+                    response.Details = DeviceResultReason.FailedToGetResponseFromDevice.ToString();
+                }
 
                 return;
             }
@@ -675,6 +680,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
             bool success = await firmwareUpgrade.SendFirmwareToDeviceAsync(job, streamProxy);
             Tracer.InfoMsg(string.Format("Finished pushing bits to deviceId={0} ret=", deviceIdentifier?.DeviceIdentity?.DeviceId) + success);
             fwInfo.StatusOk = success;
+            if (!success)
+            {
+                response.Reason = UpgradeReason.Failed;
+                response.Details = "Failed to send firmware to the printer";
+            }
 
             return fwInfo;
         }
@@ -1372,11 +1382,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
                                     rebootResult.DeviceResultReason = "ErrorDuringReboot";
                                     hasFinalRebootStatus = false;
                                     rebootResult.StatusOk = false;
-                                    // If FailureDetails is absent, actual stays null and
-                                    // string.Join throws ArgumentNullException, which the outer
-                                    // handler in HandleAsync catches.
+                                    // If FailureDetails is absent, actual stays null and the
+                                    // details are logged as empty.
                                     configItem.State.ResultDetails.TryGetValue(FAILURE_DETAILS, out List<string> actual);
-                                    string actualDetails = string.Join(", ", actual);
+                                    string actualDetails = actual == null ? string.Empty : string.Join(", ", actual);
                                     Tracer.ErrorMsg("et=FWUJ6.2 Device response suggests device errored or was manually restarted during install process, operationId={0}, value={1}, cid={2}, elapsed={3}, details={4}", operationId, configItem.Value, cid, elapsedMin, "[ " + actualDetails + " ]");
 
                                     return rebootResult;
