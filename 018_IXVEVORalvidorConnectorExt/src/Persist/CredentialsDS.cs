@@ -82,6 +82,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
           {
             var collection = db.GetCollection<DeviceDSCredentials>(collectionName);
             var persisted = collection.Find(x => x.DeviceDocumentId == deviceDocumentId && x.DSCredentialsType == credentialsType.ToString()).FirstOrDefault();
+            if (persisted == null)
+            {
+              return true;
+            }
             switch (subtype)
             {
               case CredentialType.AdminCredentials:
@@ -139,7 +143,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
             var entities = collection.Find(x => x.DeviceDocumentId == credentials.DeviceDocumentId && x.DSCredentialsType == credentials.DSCredentialsType);
             if (entities == null || !entities.Any())
             {
-              collection.Insert(credentials);
+              if (!isDeleteCredentials)
+              {
+                collection.Insert(credentials);
+              }
             }
             else
             {
