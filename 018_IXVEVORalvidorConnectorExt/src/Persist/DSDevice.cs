@@ -74,6 +74,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
                 LastGoodCredStore = dsDevice.LastGoodCredStore;
                 LastGoodAdminCredStore = dsDevice.LastGoodAdminCredStore;
                 LastGoodSnmpCredStore = dsDevice.LastGoodSnmpCredStore;
+                ResolutionAddressMethod = dsDevice.ResolutionAddressMethod;
             }
         }
         public DSDevice(DeviceIdentifier identifier, DiscoveredDevice discoveredDevice) : base(identifier, discoveredDevice)
