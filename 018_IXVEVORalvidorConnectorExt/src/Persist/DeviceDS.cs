@@ -450,15 +450,15 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
                     {
                         persisted.Admin = null;
                     }
-                    else if (incoming.SnmpV1V2Read != null && incoming.SnmpV1V2Read.Password == null)
+                    if (incoming.SnmpV1V2Read != null && incoming.SnmpV1V2Read.Password == null)
                     {
                         persisted.SnmpV1V2Read = null;
                     }
-                    else if (incoming.SnmpV1V2ReadWrite != null && incoming.SnmpV1V2ReadWrite.Password == null)
+                    if (incoming.SnmpV1V2ReadWrite != null && incoming.SnmpV1V2ReadWrite.Password == null)
                     {
                         persisted.SnmpV1V2ReadWrite = null;
                     }
-                    else if (incoming.SnmpV3 != null && SnmpV3Null(incoming.SnmpV3))
+                    if (incoming.SnmpV3 != null && SnmpV3Null(incoming.SnmpV3))
                     {
                         persisted.SnmpV3 = null;
                     }
