@@ -260,7 +260,13 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Poller
                                     // response, which already holds it from the earlier preserve
                                     // call. The new response replaces the one processed later, so
                                     // the set results are what ProcessDeviceResponse sees.
-                                    deviceResponse = PreserveCredentialStateInformation(newResp, deviceResponse);
+                                    var setResp = PreserveCredentialStateInformation(newResp, deviceResponse);
+                                    if (setResp == null)
+                                    {
+                                        throw new InvalidOperationException("SubmitAsync returned null");
+                                    }
+
+                                    deviceResponse = setResp;
                                     opMsgResultExternal = deviceResponse.State.Result;
 
                                     // Fill the Device Announcement Config Parameter results into message
