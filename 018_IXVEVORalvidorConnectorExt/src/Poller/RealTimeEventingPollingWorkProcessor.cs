@@ -140,7 +140,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Poller
                             ? "Success"
                             : "Failed";
                     // Returning inside the try still runs the trace and ProcessDeviceResponse
-                    // below the catch blocks, because the early returns only leave the try.
+                    // in the finally block below the catch blocks.
                     return;
                 }
 
@@ -339,13 +339,15 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Poller
                 subscriptionReconciliationStatus = ex.Message;
                 subscriptionReconciliationResult = "Failed";
             }
-
-            Tracer.InfoMsg(
-                $"et=RTE1, Subscription Reconciliation, status={subscriptionReconciliationStatus}, result={subscriptionReconciliationResult}");
-            // This runs on every path that reaches the end, including caught exceptions. It passes
-            // the latest response, which may be the delete or create response rather than the
-            // retrieval.
-            await this.pollingWorkProcessorUtility.ProcessDeviceResponse(overdueWork, response);
+            finally
+            {
+                Tracer.InfoMsg(
+                    $"et=RTE1, Subscription Reconciliation, status={subscriptionReconciliationStatus}, result={subscriptionReconciliationResult}");
+                // This runs on every path out of the try, including caught exceptions. It passes
+                // the latest response, which may be the delete or create response rather than the
+                // retrieval.
+                await this.pollingWorkProcessorUtility.ProcessDeviceResponse(overdueWork, response);
+            }
         }
 
         private static string GetProtocol()
