@@ -52,8 +52,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.PrintQuality
             Guard.ArgumentNotNull(correlationData, "correlationData");
             Guard.ArgumentNotNull(request, "request");
             Guard.ArgumentNotNull(cancelToken, "cancelToken");
-            // Starts as "Success"; if the device lookup returns null, no device work runs and this
-            // default is what gets posted.
+            // Starts as "Success"; if the device lookup returns null, no device work runs and
+            // "DeviceNotFound" is posted instead.
             var result = new PrintQualityWorkResponse() { Result = "Success", ResultDetails = new StateDetailsDictionary() };
             // A placeholder instance so the finally block has a device to log even when the lookup
             // never runs.
@@ -71,6 +71,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.PrintQuality
                     if (device != null)
                     {
                         result = await ProcessRemotePrintDiagnosticService(device.ToDeviceIdentifier(), request, cancelToken);
+                    }
+                    else
+                    {
+                        Tracer.WarningMsg("et={0} Device was not found. Returning without performing work", null, "PQWH1.0");
+                        result.Result = "DeviceNotFound";
                     }
                 }
             }
