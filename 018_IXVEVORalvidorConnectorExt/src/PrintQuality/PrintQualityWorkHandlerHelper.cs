@@ -99,7 +99,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.PrintQuality
 
         internal static bool IsSuccessAndIdle(PrintQualityWorkResponse response)
         {
-            return response.Result == "Success" && !response.CommandResult.ToString().Equals("jobInProgress");
+            return response.Result == "Success" && response.CommandResult != null && response.CommandResult.ToString() != "jobInProgress";
         }
 
 
