@@ -93,7 +93,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RealTimeEvents
 
             try
             {
-                this.client.PostAsJsonAsync(customerUri, devicesToSend);
+                this.client.PostAsJsonAsync(customerUri, devicesToSend).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 EventNotification.Tracer.InfoMsg("EventNotification.SendDeviceChangedNotification() Successful POST to {0}.", null, customerUri);
             }
             catch (Exception ex)
@@ -112,7 +112,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RealTimeEvents
 
             try
             {
-                this.client.PostAsJsonAsync(customerUri, invalidDevices);
+                this.client.PostAsJsonAsync(customerUri, invalidDevices).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 EventNotification.Tracer.InfoMsg("EventNotification.SendInvalidSerialNumberNotification() Successful POST to {0}.", null, customerUri);
             }
             catch (Exception ex)
