@@ -84,8 +84,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RealTimeEvents
             var validEvents = new List<ConfigItemResponse>();
             DeviceRequest deviceRequest = new DeviceRequest();
             DeviceResponse deviceResponse = new DeviceResponse();
-            // Reset per event, so only the last event decides: if it was a duplicate, the whole
-            // batch is dropped without posting, even if earlier events succeeded.
+            // Reset per event, so only the last event decides: if it was a duplicate and no
+            // events were fetched, the method returns without posting.
             var hasNoEvents = false;
             try
             {
@@ -147,7 +147,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RealTimeEvents
                                         eventItem.EventCategory + " and deviceId="+ request.DeviceId );
                     }
                 }
-                if (hasNoEvents)
+                if (hasNoEvents && !validEvents.Any())
                 {
                     return;
                 }
