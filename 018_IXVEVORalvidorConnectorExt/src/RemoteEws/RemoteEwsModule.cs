@@ -173,7 +173,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RemoteEws
                 }
             }
 
-            var newTask = Task.Factory.StartNew(() => this.PerformRemoteEwsWork(remoteEwsEvent));
+            var newTask = Task.Run(() => this.PerformRemoteEwsWork(remoteEwsEvent));
             if (this.remoteEwsTasks.TryAdd(remoteEwsEvent.DeviceIdentifier, newTask))
             {
                 tracer.InfoMsg("DoWork() Successfully added the remote ews task.");
@@ -225,9 +225,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RemoteEws
             var addressTypes = new [] {AddressType.HostName, AddressType.IPv6, AddressType.IPv4};
             connection.Received += async data => { await HandleReceivedData(data, remoteEwsEvent, deviceId, connection, addressTypes); };
 
-            if (this.signalRConnections.ContainsKey(deviceId))
+            Connection oldConnection;
+            if (this.signalRConnections.TryGetValue(deviceId, out oldConnection))
             {
-                tracer.InfoMsg("SignalR connection for DeviceID: {0} already exists! Overwriting old connection", null, deviceId);
+                tracer.InfoMsg("SignalR connection for DeviceID: {0} already exists! Stopping old connection", null, deviceId);
+                StopConnection(oldConnection, deviceId);
             }
 
 
