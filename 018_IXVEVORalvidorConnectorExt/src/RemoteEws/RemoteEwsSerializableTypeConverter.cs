@@ -38,7 +38,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.RemoteEws
             // that are not valid text are not carried through unchanged.
             if (message.Method != HttpMethod.Get)
             {
-                var contentInBytes = System.Text.Encoding.UTF8.GetBytes(request.Content);
+                var contentInBytes = System.Text.Encoding.UTF8.GetBytes(request.Content ?? string.Empty);
                 var byteArray = new ByteArrayContent(contentInBytes);             
 
                 if (!string.IsNullOrWhiteSpace(request.ContentType))
