@@ -12,6 +12,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.SDA.Converters
 
         private WorkResponse _workResponse;
 
+        private bool _ledmResponseMerged;
+
         public WorkRequest WorkRequest { get; private set; }
 
         public WorkRequestType WorkRequestType { get; private set; }
@@ -37,9 +39,15 @@ namespace IXVEVO.Ralvidor.Connector.Ext.SDA.Converters
 
                 if (WorkRequestType == WorkRequestType.Ledm)
                 {
-                    // The stored LEDM response is rebuilt on every read so that unsupported OIDs
+                    // The stored LEDM response is rebuilt once, on the first read, so that unsupported OIDs
                     // are filled back into their original positions.
-                    return CreateLedmWorkResponse(_workResponse as LedmHttpWorkResponse);
+                    if (!_ledmResponseMerged)
+                    {
+                        _workResponse = CreateLedmWorkResponse(_workResponse as LedmHttpWorkResponse);
+                        _ledmResponseMerged = true;
+                    }
+
+                    return _workResponse;
                 }
                 else
                 {
@@ -50,6 +58,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.SDA.Converters
             set
             {
                 _workResponse = value;
+                _ledmResponseMerged = false;
             }
         }
 
