@@ -41,6 +41,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Snmp
 						var valueType = getResponse.ObjectIdentifierType;
 						switch (valueType)
 						{
+							case SnmpOidType.Counter32:
+								variableBinding.value = Convert.ToString(v.Value, CultureInfo.InvariantCulture);
+								break;
 							case SnmpOidType.Counter64:
 								variableBinding.value = ((ulong)v.Value).ToString(CultureInfo.InvariantCulture);
 								break;
@@ -69,7 +72,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Snmp
 							case SnmpOidType.IPAddress:
 								variableBinding.value = (string)v.Value;
 								break;
-							// Types with no case here, including Counter, get a null value
+							// Types with no case here get a null value
 							// although their type is still mapped.
 							default:
 								variableBinding.value = null;
