@@ -195,10 +195,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.External
                     sdaId = hostName.Substring(hostName.LastIndexOf(".", StringComparison.Ordinal) + 1);
                 }
 
-                // When an SDA model is present this always overwrites the value taken from the
-                // host name, even with an empty stored id. An empty result falls through to a
-                // newly generated id below.
-                if (!string.IsNullOrWhiteSpace(previouslyAnnouncedDevice.SdaModel))
+                // When an SDA model and a stored id are present, the stored id replaces the value
+                // taken from the host name. An empty result falls through to a newly generated id
+                // below.
+                if (!string.IsNullOrWhiteSpace(previouslyAnnouncedDevice.SdaModel) && !string.IsNullOrWhiteSpace(previouslyAnnouncedDevice.SdaDeviceId))
                 {
                     sdaId = previouslyAnnouncedDevice.SdaDeviceId;
                 }
@@ -227,6 +227,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.External
                             ModelName = previouslyAnnouncedDevice.DeviceIdentity.ModelName,
                             SerialNumber = previouslyAnnouncedDevice.DeviceIdentity.SerialNumber
                         };
+
+                        if (string.IsNullOrWhiteSpace(sdaId))
+                        {
+                            sdaId = WorkStreamManager.GenerateSdaDeviceId();
+                        }
 
                         deviceCache.PostSdaDevice(device, sdaId);
 
@@ -427,7 +432,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.External
 
         /// <summary>
         /// Runs in the background after the response is sent. Exceptions here are not observed by
-        /// the request, and the shared statics are used without locking.
+        /// the request. Only the kick history is locked; the other shared statics are used without locking.
         /// </summary>
         private async Task CheckLastWorkTimeAsync(DSDevice announcedDevice, string sdaId)
         {
@@ -444,7 +449,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.External
 
             // This reads the device identity's DeviceId.Value below. A device without one throws,
             // and that is lost inside the background task.
-            bool kickOCV = CheckCollectionStatus(announcedDevice.DataCollectionLastSuccess, TimeSpan.FromSeconds(CollectionWork.IntervalInSeconds), sdaId);
+            bool kickOCV;
+            lock (KickWatcher)
+            {
+                kickOCV = CheckCollectionStatus(announcedDevice.DataCollectionLastSuccess, TimeSpan.FromSeconds(CollectionWork.IntervalInSeconds), sdaId);
+            }
 
             if (kickOCV)
             {
@@ -474,13 +483,16 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.External
 
                 // The kick time is recorded before the work starts, so concurrent announcements
                 // inside the interval are held back even if this run fails.
-                if (KickWatcher.ContainsKey(sdaId))
+                lock (KickWatcher)
                 {
-                    KickWatcher[sdaId] = DateTime.Now.ToUniversalTime();
-                }
-                else
-                {
-                    KickWatcher.Add(sdaId, DateTime.Now.ToUniversalTime());
+                    if (KickWatcher.ContainsKey(sdaId))
+                    {
+                        KickWatcher[sdaId] = DateTime.Now.ToUniversalTime();
+                    }
+                    else
+                    {
+                        KickWatcher.Add(sdaId, DateTime.Now.ToUniversalTime());
+                    }
                 }
 
                 // A copy of the collection work aimed at this single device. The correlation data
