@@ -301,11 +301,14 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
             if (stream == null)
             {
                 // The static list limits the InvalidStream warning to once per device until a
-                // stream reappears; it is shared across requests without locking.
-                if (!InvalidSteams.Contains(sdaDeviceId))
+                // stream reappears; it is shared across requests under a lock.
+                lock (InvalidSteams)
                 {
-                    InvalidSteams.Add(sdaDeviceId);
-                    Tracer.WarningMsg("et=SDA, SdaDeviceId=" + sdaDeviceId + ", Result=InvalidStream");
+                    if (!InvalidSteams.Contains(sdaDeviceId))
+                    {
+                        InvalidSteams.Add(sdaDeviceId);
+                        Tracer.WarningMsg("et=SDA, SdaDeviceId=" + sdaDeviceId + ", Result=InvalidStream");
+                    }
                 }
 
                 throw new WebException("Unable to connect", WebExceptionStatus.ConnectFailure);
@@ -313,9 +316,12 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
 
             // Clearing the entry once a stream exists lets a later loss of the stream be logged
             // again.
-            if (InvalidSteams.Contains(sdaDeviceId))
+            lock (InvalidSteams)
             {
-                InvalidSteams.Remove(sdaDeviceId);
+                if (InvalidSteams.Contains(sdaDeviceId))
+                {
+                    InvalidSteams.Remove(sdaDeviceId);
+                }
             }
 
             Tracer.DebugMsg("et=SDA, SdaDeviceId=" + sdaDeviceId + ", Action=CreateGetRequest");
@@ -384,9 +390,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
         /// <returns>The Work Response based on the request</returns>
         private async Task<HttpResponseMessage> PerformPostPutWork(string sdaDeviceId, bool post, String bodyContent)
         {
-            // ASCII encoding turns any non-ASCII character into '?', so the forwarded bytes match
-            // the input only for ASCII bodies.
-            Byte[] body = Encoding.ASCII.GetBytes(bodyContent);
+            // The body is forwarded as UTF-8 bytes, so non-ASCII characters are kept intact.
+            Byte[] body = Encoding.UTF8.GetBytes(bodyContent);
             // A one-byte body is treated as invalid content, on top of the whitespace check in
             // Post and Put.
             if (body.Length <= 1)
@@ -410,18 +415,24 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
             WorkStream stream = this.GetStreamInfo(sdaDeviceId);
             if (stream == null)
             {
-                if (!InvalidSteams.Contains(sdaDeviceId))
+                lock (InvalidSteams)
                 {
-                    InvalidSteams.Add(sdaDeviceId);
-                    Tracer.WarningMsg("et=SDA, SdaDeviceId=" + sdaDeviceId + ", Result=InvalidStream");
+                    if (!InvalidSteams.Contains(sdaDeviceId))
+                    {
+                        InvalidSteams.Add(sdaDeviceId);
+                        Tracer.WarningMsg("et=SDA, SdaDeviceId=" + sdaDeviceId + ", Result=InvalidStream");
+                    }
                 }
 
                 throw new WebException("Unable to connect", WebExceptionStatus.ConnectFailure);
             }
 
-            if (InvalidSteams.Contains(sdaDeviceId))
+            lock (InvalidSteams)
             {
-                InvalidSteams.Remove(sdaDeviceId);
+                if (InvalidSteams.Contains(sdaDeviceId))
+                {
+                    InvalidSteams.Remove(sdaDeviceId);
+                }
             }
 
             Dictionary<String, String> requestHeaders = HttpController.GetRequestHeaders(this.Request.Headers);
@@ -588,7 +599,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
             }
 
             // SdaProtocols is a string here, so this is a substring match on "PML".
-            if (device.SdaProtocols.Contains("PML"))
+            if (device.SdaProtocols != null && device.SdaProtocols.Contains("PML"))
             {
                 String protoMessage = String.IsNullOrWhiteSpace(device.SdaProtocols) ? "none" : device.SdaProtocols;
                 Tracer.InfoMsg("et=SDA, Result=ResourceNotSupported, SdaDeviceID=" + sdaDeviceId + ", Protocols="
