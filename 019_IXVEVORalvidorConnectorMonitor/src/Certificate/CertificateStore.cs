@@ -40,7 +40,8 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Certificate
                 var cspParams = new CspParameters
                 {
                     KeyContainerName = Guid.NewGuid().ToString(),
-                    KeyNumber = (int)KeyNumber.Exchange
+                    KeyNumber = (int)KeyNumber.Exchange,
+                    Flags = CspProviderFlags.UseMachineKeyStore
                 };
 
                 X509Certificate2 newCert;
