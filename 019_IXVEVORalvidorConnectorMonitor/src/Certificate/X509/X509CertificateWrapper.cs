@@ -34,11 +34,9 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Certificate.X509
         {
             // The key must be RSA parameters in XML form. It is attached after the chained
             // constructor has imported the certificate.
-            using (var key = RSA.Create())
-            {
-                key.FromXmlString(privateKeyParameters);
-                itsX509.PrivateKey = key;
-            }
+            var key = RSA.Create();
+            key.FromXmlString(privateKeyParameters);
+            itsX509.PrivateKey = key;
         }
 
         public bool HasPrivateKey
