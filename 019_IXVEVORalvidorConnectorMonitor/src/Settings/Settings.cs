@@ -104,7 +104,7 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Settings
 
             var elements = doc.Root
                 ?.Elements("Setting")
-                .Where(element => (string)element.Element("Name") == setting)
+                .Where(element => (string)element.Attribute("Id") == id && (string)element.Element("Name") == setting)
                 .Select(element => element.Element("Value"))
                 .ToList();
 
