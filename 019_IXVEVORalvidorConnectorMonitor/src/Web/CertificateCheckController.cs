@@ -62,8 +62,8 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
                     csr = CreateCertificateSigningRequest(correlationId);
                 }
 
-		        // A null CSR from a failed request is reported as 200 CertificateValid, since an
-		        // empty csr reads as no certificate needed.
+		        // A failed request raises CsrCreationException; an empty csr reads as no
+		        // certificate needed.
 		        return BuildResponseMessage(correlationId, csr);
             }
             catch (CsrCreationException)
@@ -131,7 +131,7 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
 
             try
             {
-                // Exceptions are logged and yield null; the stack is logged only at verbose level,
+                // Exceptions are logged and raised as CsrCreationException; the stack is logged only at verbose level,
                 // otherwise a single error line.
                 csr = itsCertificateRequestor.RequestCertificate(correlationId);
             }
@@ -147,6 +147,7 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
                 {
                     Tracer.ErrorMsg(eventText);
                 }
+                throw new CsrCreationException(eventText);
             }
 
             return csr;
