@@ -58,7 +58,7 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
 		/// <param name="appBuilder">The object that is used to build a pipeline (Application Builder) that will handle the request and responses from the JAMCPlugin.</param>
 		void Configuration(IAppBuilder appBuilder)
         {
-            using (var config = new System.Web.Http.HttpConfiguration())
+            var config = new System.Web.Http.HttpConfiguration();
             {
                 config.MapHttpAttributeRoutes();
                 config.DependencyResolver = new DependencyResolver(itsAppConfig.Container);
