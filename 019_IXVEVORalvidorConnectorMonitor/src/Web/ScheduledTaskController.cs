@@ -176,6 +176,12 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
         /// <returns></returns>
         private static bool CertificateSignedByHP(X509Certificate2 fileCertificate)
         {
+            X509Chain chain = new X509Chain();
+            if (!chain.Build(fileCertificate))
+            {
+                return false;
+            }
+
             string subject = fileCertificate.SubjectName.Name;
             // A null or empty subject is replaced with text that cannot match, so it fails the
             // check.
