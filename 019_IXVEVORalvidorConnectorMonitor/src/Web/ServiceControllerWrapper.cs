@@ -23,6 +23,7 @@ namespace IXVEVO.Ralvidor.Connector.Monitor.Web
         public void RestartService()
         {
             // Only a running service is stopped; any other state goes straight to the wait below.
+            controller.Refresh();
             if (controller.Status.Equals(ServiceControllerStatus.Running))
             {
                 controller.Stop();
