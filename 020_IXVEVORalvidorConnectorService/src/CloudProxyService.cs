@@ -121,7 +121,8 @@ namespace IXVEVO.Ralvidor.Connector.Service
             // startupTask.
             if (this.startupTask.IsFaulted)
             {
-                throw this.startupTask.Exception;
+                TraceMessage(log4net.Core.Level.Error, "Startup failed; stopping the service.", this.startupTask.Exception);
+                this.Stop();
             }
         }
 
