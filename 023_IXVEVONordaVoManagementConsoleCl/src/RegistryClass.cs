@@ -293,14 +293,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                             // Matches subkey names, lower-cased, against field, yet deletes a
                             // value named field on rk. The match is case-sensitive, so field
                             // should be given in lower case.
-                            if (keyName.ToLower().Contains(field)) { rk.DeleteValue(field); }
+                            if (keyName.ToLower().Contains(field)) { rk.DeleteValue(field, false); }
                         }
                         foreach (String keyName in rk.GetSubKeyNames())
                         {
                             // Only subkeys that themselves have children are descended into.
                             if (rk.OpenSubKey(keyName).SubKeyCount > 0)
                             {
-                                DeleteFieldValue(rk.OpenSubKey(keyName), field);
+                                DeleteFieldValue(rk.OpenSubKey(keyName, true), field);
                             }
                         }
                     }
