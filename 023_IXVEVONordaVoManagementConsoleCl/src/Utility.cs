@@ -144,9 +144,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
       try
       {
         NordaVoExceptionAndLogger.Log(NordavoLogCategory.INFO, "Start::Utility::RestartService()");
-        // Stop and Start are only requested; neither waits for a status change, so Start can be
-        // called while the service is still stopping.
+        // Start is only requested after the service has reported that it is stopped.
         service.Stop();
+        service.WaitForStatus(ServiceControllerStatus.Stopped);
         service.Start();
         NordaVoExceptionAndLogger.Log(NordavoLogCategory.INFO, "End::Utility::RestartService()");
       }
@@ -369,6 +369,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             filePath = string.Format(@"""{0}""", filePath);
             string arguments = @"verify /pa " + filePath;
             string output = string.Empty;
+            int exitCode = -1;
 
             using (Process process = new Process())
             {
@@ -383,13 +384,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
               // on a full output pipe while this thread waits.
               output = process.StandardOutput.ReadToEnd();
               process.WaitForExit();
+              exitCode = process.ExitCode;
               process.Close();
             }
 
             NordaVoExceptionAndLogger.Log(NordavoLogCategory.APPLICATION, "Utility:ValidateSignature():output :" + output);
-            // Success is judged only by a case-insensitive "success" in signtool's standard
-            // output; the exit code is not read.
-            if (!string.IsNullOrEmpty(output) && output.ToLower().Contains("success"))
+            // Success needs a zero exit code from signtool and a case-insensitive "success" in
+            // its standard output.
+            if (exitCode == 0 && !string.IsNullOrEmpty(output) && output.ToLower().Contains("success"))
             {
               retVal = true;
             }
@@ -462,9 +464,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
               for (int k = 0; k < fileExtensions.Length; k++)
               {
                 string filePath = allFiles[j];
-                // An extension matches if its text appears anywhere in the full path. The break
+                // An extension matches if its text appears anywhere in the file name. The break
                 // keeps a file from being added twice when several extensions match.
-                if (filePath.Contains(fileExtensions[k]))
+                if (Path.GetFileName(filePath).Contains(fileExtensions[k]))
                 {
                   filePaths.Add(filePath);
                   break;
