@@ -35,13 +35,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             byte[] contentBytes = null;
             if (null != wrapper)
             {
-                // The declared length is checked before reading, but the copy itself is not
-                // capped, so a body with no declared length (-1) is read in full.
+                // The declared length is checked before reading, and the copy itself is also
+                // capped, so a body with no declared length (-1) cannot exceed the maximum.
                 if (wrapper.ContentLength64 > MaxContentBytes)
                 {
                     throw new InvalidDataException(string.Format(CultureInfo.InvariantCulture, "Content length exceeds maximum of {0} bytes.", MaxContentBytes));
                 }
-                contentBytes = ContentBytes(wrapper.InputStream);
+                contentBytes = LimitedContentBytes(wrapper.InputStream);
             }
             return contentBytes;
         }
@@ -324,7 +324,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
 
                 try
                 {
-                    if (item == "Content-Length")
+                    if (string.Equals(item, "Content-Length", StringComparison.OrdinalIgnoreCase))
                     {
                         long ret = 0;
 
@@ -402,7 +402,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
 
                 try
                 {
-                    switch (item)
+                    switch (KnownHeaderName(item))
                     {
                         case "Accept":
                             wrapper.Accept = header;
@@ -483,7 +483,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
         /// <returns>True if the specified key is a hop-by-hop header, false otherwise</returns>
         private static bool IsHopByHopHeader(string key)
         {
-            HashSet<string> hopByHopHeaders = new HashSet<string>()
+            HashSet<string> hopByHopHeaders = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             {
                 "Connection",
                 "Keep-Alive",
@@ -557,6 +557,44 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
             }
 
             return bytes;
+        }
+
+        private static byte[] LimitedContentBytes(Stream contentStream)
+        {
+            byte[] bytes = null;
+            if (null != contentStream)
+            {
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    byte[] buffer = new byte[81920];
+                    int num;
+                    while ((num = contentStream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        if (ms.Length + num > MaxContentBytes)
+                        {
+                            throw new InvalidDataException(string.Format(CultureInfo.InvariantCulture, "Content length exceeds maximum of {0} bytes.", MaxContentBytes));
+                        }
+                        ms.Write(buffer, 0, num);
+                    }
+                    contentStream.Close();
+                    bytes = ms.ToArray();
+                }
+            }
+
+            return bytes;
+        }
+
+        private static string KnownHeaderName(string key)
+        {
+            string[] known = { "Accept", "Content-Type", "Content-Length", "Expect", "Host", "If-Modified-Since", "Range", "Referer", "User-Agent", "Proxy-Connection" };
+            foreach (string name in known)
+            {
+                if (string.Equals(name, key, StringComparison.OrdinalIgnoreCase))
+                {
+                    return name;
+                }
+            }
+            return key;
         }
 
         private static string ContentString(Stream contentStream)
