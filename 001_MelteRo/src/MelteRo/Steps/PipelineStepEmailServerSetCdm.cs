@@ -315,6 +315,12 @@ namespace MelteRo.Steps
             catch (JsonSerializationException jsonEx)
             {
                 Log.Debug($"Error in Json Serialization: exception {jsonEx}");
+                stepResult = string.Empty;
+                Pipeline.ConfigItemResponse.Result = McoResultCode.Failed;
+                Pipeline.ConfigItemResponse.ResultReason = McoResultReason.InvalidInput;
+                AddResultDetails(jsonEx.Message);
+
+                return false;
             }
 
             catch (JsonException jsonEx)
