@@ -296,6 +296,45 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void SetSnmpV3CredentialsCdm_FailsWhenTheDeviceReadsBackOtherAlgorithms()
+        {
+            var parameters = new Dictionary<string, object>
+            {
+                { "url", "/cdm/snmp/v1/snmpV3Config" }, { "username", "admin3" }, { "authPassword", "authsecret" },
+                { "privacyPassword", "privsecret" }, { "authProtocol", "SHA" }, { "privacyProtocol", "AES" }
+            };
+            var keeping = new CdmDevice("{\"snmpV3Config\":{\"enabled\":\"true\",\"authenticationAlgorithm\":\"md5\",\"privacyAlgorithm\":\"des\"}}", false);
+            Pipeline kept = PipelineWith("SetSnmpV3CredentialsCdm", null, new ConfigItem("SnmpV3Credentials", "x"), "x", parameters);
+            ((PipelineStepSetSnmpV3CredentialsCdm)kept.GetStep(0)).XmlRest = keeping;
+
+            kept.Execute();
+
+            Assert.Equal(McoResultCode.Failed, kept.ConfigItemResponse.Result);
+            Assert.Equal(McoResultReason.SetVerifyFailed, kept.ConfigItemResponse.ResultReason);
+
+            // Algorithms named with their key size are read back as the device stores them.
+            parameters["authProtocol"] = "SHA256";
+            parameters["privacyProtocol"] = "AES256";
+            var applying = new CdmDevice("{}", true);
+            Pipeline applied = PipelineWith("SetSnmpV3CredentialsCdm", null, new ConfigItem("SnmpV3Credentials", "x"), "x", parameters);
+            ((PipelineStepSetSnmpV3CredentialsCdm)applied.GetStep(0)).XmlRest = applying;
+
+            applied.Execute();
+
+            Assert.Equal(McoResultCode.Success, applied.ConfigItemResponse.Result);
+        }
+
+        [Fact]
+        public void SmartUX_ListsNoSolutionIdentifiersWhenTheDeviceHasNoButtons()
+        {
+            Pipeline pipeline = PipelineWith("SmartUX", "ListSolutionIdentifiersOXPd", new ConfigItem("SolutionIdentifiers"),
+                "<Body><GetTopLevelButtonRecordsResponse><GetTopLevelButtonRecordsResult/></GetTopLevelButtonRecordsResponse></Body>");
+
+            Assert.Equal(string.Empty, pipeline.Execute());
+            Assert.Equal(McoResultCode.Success, pipeline.ConfigItemResponse.Result);
+        }
+
+        [Fact]
         public void GetSSIDList_DecodesEveryNetworkNameInOrder()
         {
             // "HomeNet", an unnamed network, and the Japanese name of UTF-8 bytes E6 97 A5 E6 9C AC.
@@ -427,6 +466,48 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             public EapHttpResponseMessage<byte[]> UploadData(EapHttpRequestMessage request) => throw new NotSupportedException();
 
             public EapHttpResponseMessage<string> CallOtpServiceKey(EapHttpRequestMessage requestMessage) => throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// A device's CDM resource: reads give its document, and a write replaces the document when the device applies
+        /// what it is sent.
+        /// </summary>
+        private sealed class CdmDevice : INetworkManagerXmlRest
+        {
+            private readonly bool applies;
+
+            private string document;
+
+            public CdmDevice(string document, bool applies)
+            {
+                this.document = document;
+                this.applies = applies;
+            }
+
+            public EapHttpResponseMessage<string> GetRawData(IPipeline pipeline, string url) =>
+                new HttpStringResponseMessage(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(document) });
+
+            public EapHttpResponseMessage<string> SetRawData(IPipeline pipeline, string url, string setTicket)
+            {
+                if (applies)
+                {
+                    document = setTicket;
+                }
+
+                return new HttpStringResponseMessage(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(string.Empty) });
+            }
+
+            public string GetXmlRestValue(IPipeline pipeline, string url, XmlSelectionParams selParams, HttpRequestOptions options, string getTicket) => throw new NotSupportedException();
+
+            public void SetXmlRestValue(IPipeline pipeline, string url, XmlSelectionParams selParams, HttpRequestOptions options, string getTicket, string setTicket, string value) => throw new NotSupportedException();
+
+            public XmlRestResponse SetXmlRestValueNow(IPipeline pipeline, string url, XmlSelectionParams selParams, HttpRequestOptions options, string getTicket, string setTicket, string value) => throw new NotSupportedException();
+
+            public XmlRestResponse XmlRestWriteBackCache(DeviceAddress device) => throw new NotSupportedException();
+
+            public EapHttpResponseMessage<string> SetRawData(IPipeline pipeline, string url, int timeOut, MultipartFormDataContent setTicket) => throw new NotSupportedException();
+
+            public EapHttpResponseMessage<byte[]> GetRawDataByte(IPipeline pipeline, string url) => throw new NotSupportedException();
         }
 
         /// <summary>
