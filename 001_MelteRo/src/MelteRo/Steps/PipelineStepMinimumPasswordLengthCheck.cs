@@ -52,8 +52,9 @@ namespace MelteRo.Steps
                 return false;
             }
 
-            // Add throws if "portOverride" is already present, and it is only removed at the end
-            // of the normal path, so the early returns below leave it in the parameters.
+            // Add throws if "portOverride" is already present. It is removed at the end of the
+            // normal path and before the short-password return; the return for an overlong
+            // password without a MinLength endpoint leaves it in the parameters.
             Pipeline.Parameters.Add("portOverride", 7627);
 
             // Default maximum; the branches below raise or lower it for the operand's password
@@ -87,6 +88,7 @@ namespace MelteRo.Steps
                     // Passwords shorter than 8 are rejected before any SNMP query is made.
                     if (length < 8)
                     {
+                        Pipeline.Parameters.Remove("portOverride");
                         stepResult = Operand;
                         return true;
                     }
