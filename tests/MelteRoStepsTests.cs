@@ -374,6 +374,59 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void SnmpV3CredentialsZebra_FailsWhenThePrinterJsonPortCannotBeReached()
+        {
+            // Nothing listens on 127.0.0.1:9200, the printer's fixed JSON port, so the user is never created; the
+            // socket error goes on to the device request, as the step's other errors do.
+            using (var printer = new LabelPrinter())
+            {
+                printer.Settings["ip.snmpv3"] = "off";
+                Pipeline pipeline = PipelineWith("SnmpV3CredentialsZebra", null, new ConfigItem("SnmpV3Credentials", "x"), null,
+                    new Dictionary<string, object>
+                    {
+                        { "username", "fleet" }, { "authPassword", "authsecret" }, { "authProtocol", "SHA" },
+                        { "privacyPassword", "privsecret" }, { "privacyProtocol", "AES" }, { "protectedModePassword", "1234" }
+                    });
+
+                Assert.Throws<SocketException>(() => pipeline.Execute());
+                Assert.Equal(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
+            }
+        }
+
+        [Fact]
+        public void StatisticsAgent_ReportsAnEmptyAgentIdAsInvalidInput()
+        {
+            Pipeline pipeline = PipelineWith("StatisticsAgent", "CheckAgentId", new ConfigItem("StatisticsAgent", "x"), "x",
+                new Dictionary<string, object> { { "AgentId", string.Empty } });
+
+            pipeline.Execute();
+
+            Assert.Equal(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
+            Assert.Equal(McoResultReason.InvalidInput, pipeline.ConfigItemResponse.ResultReason);
+        }
+
+        [Fact]
+        public void SetVerifyBootloaderSnmp_KeepsThePasswordOutOfTheDetailsOfAWriteBackTimeout()
+        {
+            var credentials = new DeviceCredentials { BootLoaderPassword = "Boot-Secret-7" };
+            var pipeline = new Pipeline(new DeviceAccess("127.0.0.1", credentials), new ConfigItemRequest(new ConfigItem("BootLoaderPassword", "Boot-Secret-7")),
+                new RequestOptions { IgnoreDSSManagementServer = true });
+            pipeline.ConfigItemResponse.DeviceResponse = new DeviceResponse(null);
+            var step = (PipelineStepSetVerifyBootloaderSnmp)new PipelineStepPrimitiveFactory().Create("SetVerifyBootloaderSnmp");
+            step.Initialize(pipeline);
+            step.Operand = "BootLoaderPassword";
+            step.SnmpManager = new TimingOutSnmp();
+            pipeline.AddStep(step);
+            pipeline.LastResult = "Boot-Secret-7";
+
+            pipeline.Execute();
+
+            Assert.Equal(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
+            var details = pipeline.ConfigItemResponse.ResultDetails;
+            Assert.DoesNotContain(details.AllKeys.SelectMany(key => details.GetValues(key)), detail => detail.Contains("Boot-Secret-7"));
+        }
+
+        [Fact]
         public void EventSubscription_RaisesTheDeviceIndicationForEachEventTillUnsubscribed()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -466,6 +519,30 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             public EapHttpResponseMessage<byte[]> UploadData(EapHttpRequestMessage request) => throw new NotSupportedException();
 
             public EapHttpResponseMessage<string> CallOtpServiceKey(EapHttpRequestMessage requestMessage) => throw new NotSupportedException();
+        }
+
+        /// <summary>A device whose SNMP write-back times out after the set was queued.</summary>
+        private sealed class TimingOutSnmp : INetworkManagerSnmp
+        {
+            public void ClearSnmpCache(DeviceAddress address) => throw new NotSupportedException();
+
+            public string GetSnmpValue(IPipeline pipeline, string oid, string oidtype) => throw new NotSupportedException();
+
+            public string GetSnmpValue(IPipeline pipeline, string oid, string oidtype, NetLibDeviceCredentials credentialsOverride) => throw new NotSupportedException();
+
+            public List<SnmpSetting> GetSnmpVarbindValues(IPipeline pipeline, List<SnmpSetting> snmpVarbind) => throw new NotSupportedException();
+
+            public SnmpSetting CreateSnmpSetting(IPipeline pipeline, string oid, string oidtype) => throw new NotSupportedException();
+
+            public void SetSnmpValue(IPipeline pipeline, string oid, string oidType, string value, bool verifySet, bool ignoreExceptions)
+            {
+            }
+
+            public void SetSnmpValue(IPipeline pipeline, string oid, string oidType, string value, NetLibDeviceCredentials credentialsOverride) => throw new NotSupportedException();
+
+            public void SetSnmpValue(IPipeline pipeline, string oid, string oidType, string value, bool verifySet, bool ignoreExceptions, int setDelay) => throw new NotSupportedException();
+
+            public void SnmpWriteBackCache(DeviceAddress address) => throw new EapSnmpTimeoutException("timed out");
         }
 
         /// <summary>
