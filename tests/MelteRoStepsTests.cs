@@ -427,6 +427,17 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void VerifyEventResponse_FailsWhenTheResponseHoldsNoEventCategory()
+        {
+            Pipeline pipeline = PipelineWith("VerifyEventResponse", "EntityEventHistory", new ConfigItem("RetrieveSubscriptionDetails"), null,
+                new Dictionary<string, object> { { "verifyPath", "$.eventCategory" }, { "deviceResponse", "{\"subscriptionId\":\"7\"}" } });
+
+            pipeline.Execute();
+
+            Assert.Equal(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
+        }
+
+        [Fact]
         public void EventSubscription_RaisesTheDeviceIndicationForEachEventTillUnsubscribed()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
