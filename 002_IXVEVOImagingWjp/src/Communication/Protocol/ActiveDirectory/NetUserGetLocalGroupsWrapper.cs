@@ -36,10 +36,10 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.ActiveDirectory
             }
             try
             {
-                // Level 0 returns only group names, within a preferred length of 1024 bytes;
-                // dwTotalEntries is not compared with dwEntriesRead.
+                // Level 0 returns only group names. Preferred length -1 (MAX_PREFERRED_LENGTH) lets
+                // the API allocate a buffer large enough for all entries.
                 if (NetUserGetLocalGroupsWrapper.NativeMethods.NetUserGetLocalGroups(servername, username, 0, flags,
-                    out pBuf, 1024, out dwEntriesRead, out dwTotalEntries) != 0)
+                    out pBuf, -1, out dwEntriesRead, out dwTotalEntries) != 0)
                 {
                     return userGroups;
                 }
