@@ -14,7 +14,7 @@ namespace Tests
     /// <summary>
     /// IP-range discovery through 003's facade as 018 calls it, against a printer stand-in: Debian snmpd on
     /// 127.0.0.1 and a free port, serving a printer's sysDescr, MAC, model (hrDeviceDescr) and serial
-    /// (prtGeneralSerialNumber). The discovery reads the port from the Snmp component's SnmpPort setting.
+    /// (prtGeneralSerialNumber) and GD status id. The discovery reads the port from the Snmp component's SnmpPort setting.
     /// </summary>
     public class IndependentDiscoveryTests : IClassFixture<IndependentDiscoveryTests.PrinterStandIn>
     {
@@ -89,6 +89,16 @@ namespace Tests
             PrinterIdentificationTicket ticket = Assert.Single(result.WaitForTickets(1));
             Assert.Equal("PRN-TEST", ticket.ResolvedOids["1.3.6.1.2.1.1.5.0"]);
             Assert.Equal("00:11:22:AA:BB:CC", ticket.ResolvedOids["1.3.6.1.2.1.2.2.1.6.1"]);
+        }
+
+        [Fact]
+        public void IpRangeDiscoveryReportsTheCdmVersionOfAOneDigitFirmware()
+        {
+            // The stand-in's GD status id names a CDM device whose firmware field is "FW:7;".
+            Collector result = Discover(new IPRange("127.0.0.1", "127.0.0.1"), Credentials());
+
+            PrinterIdentificationTicket ticket = Assert.Single(result.WaitForTickets(1));
+            Assert.Equal("MCType:MF|MCLevel:CDM|MCVersion:7", ticket.Mcid);
         }
 
         [Fact]
@@ -228,6 +238,7 @@ namespace Tests
                     "override .1.3.6.1.2.1.2.2.1.6.1 octet_str 0x001122AABBCC",
                     "override .1.3.6.1.2.1.25.3.2.1.3.1 octet_str \"" + Model + "\"",
                     "override .1.3.6.1.2.1.43.5.1.1.17.1 octet_str \"" + Serial + "\"",
+                    "override .1.3.6.1.4.1.11.2.3.9.1.1.7.0 octet_str \"CDMDIS=<MCtype>47;<CDMVer>3.0;FW:7;\"",
                 });
 
                 var start = new ProcessStartInfo("/usr/sbin/snmpd", "-f -Lo -C -c " + conf + " -p " + Path.Combine(dir, "snmpd.pid"))
