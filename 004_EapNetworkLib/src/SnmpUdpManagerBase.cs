@@ -131,7 +131,7 @@ namespace EapNetworkLib
 
                 // Unlike the NetToolWorks-based walk, each step uses the caller's timeout
                 // unchanged. The prefix test and the empty-response behaviour are the same.
-                while (variables[0].ObjectIdentifier.StartsWith(oid))
+                while ((variables[0].ObjectIdentifier + ".").StartsWith(oid + "."))
                 {
                     variableCollection.Add(variables[0]);
 
