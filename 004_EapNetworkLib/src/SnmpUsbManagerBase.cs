@@ -150,10 +150,10 @@ namespace EapNetworkLib
                 EapLog.EapNetworkLibLog.Verbose("USB Snmp.Walk device address=" + snmpCommunicationOptions.DeviceAddress.HostAddress + " rootoid=" + oid + " timeout=" + snmpCommunicationOptions.Timeout);
                 var result = new SnmpVariableCollection();
                 SnmpVariableCollection walkResults = this.GetNext(snmpCommunicationOptions, oid);
-                // The walk stops at the first OID outside the root prefix. The prefix test is
-                // textual, so for root "1.2.3" an OID of "1.2.30" still counts as inside. Only the
+                // The walk stops at the first OID outside the root subtree. The prefix test
+                // includes the trailing dot, so for root "1.2.3" an OID of "1.2.30" is outside. Only the
                 // first variable of each response is read.
-                while (walkResults[0].ObjectIdentifier.StartsWith(oid))
+                while (walkResults[0].ObjectIdentifier.StartsWith(oid + ".", StringComparison.Ordinal))
                 {
                     result.Add(walkResults[0]);
                     walkResults = this.GetNext(snmpCommunicationOptions, walkResults[0].ObjectIdentifier);
