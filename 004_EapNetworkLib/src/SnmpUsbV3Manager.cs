@@ -55,11 +55,14 @@ namespace EapNetworkLib
         public void RemoveEngineInfo(DeviceAddress device)
         {
             // Removing an unknown host is a no-op, so callers can drop a stale entry without
-            // checking first. This runs outside the lock that guards the cache, so it should not
+            // checking first. This runs under the lock that guards the cache, so it does not
             // race with a discovery call.
-            if (this.engineInfoCache.ContainsKey(device.HostAddress))
+            lock (this.engineInfoCache)
             {
-                this.engineInfoCache.Remove(device.HostAddress);
+                if (this.engineInfoCache.ContainsKey(device.HostAddress))
+                {
+                    this.engineInfoCache.Remove(device.HostAddress);
+                }
             }
 
             EapLog.EapNetworkLibLog.DebugFormat("  {0}.RemoveEngineInfo({1}) - {2} engine info entries left in cache after remove", this, device.HostAddress, this.engineInfoCache.Count);
@@ -97,18 +100,22 @@ namespace EapNetworkLib
 
                     var response = this.ExecuteSnmpRequest(snmpCommunicationOptions, request.Encode());
                     // Decoding without passwords is enough here because the discovery reply is not
-                    // authenticated; a null response is not guarded and fails in Decode.
+                    // authenticated; a null response gives null.
+                    if (response == null)
+                    {
+                        return null;
+                    }
+
                     request.Decode(response);
 
                     // Engine data is cached per host string until RemoveEngineInfo is called, so
                     // later requests skip discovery.
                     this.engineInfoCache.Add(hostAddress, new EapSnmpEngineInfo(request.Header.AuthoritiveEngineInformation));
                 }
-            }
 
-            // Read after the lock is released; a concurrent RemoveEngineInfo for this host between
-            // the two steps would make this lookup throw.
-            return this.engineInfoCache[hostAddress].EngineInfo;
+                // Read under the lock, so a concurrent RemoveEngineInfo cannot make this lookup throw.
+                return this.engineInfoCache[hostAddress].EngineInfo;
+            }
         }
 
         /// <summary>
@@ -124,6 +131,10 @@ namespace EapNetworkLib
             // Discovery has to come first, because the engine ID, boots and time it returns are
             // needed to build an authenticated header the agent will accept.
             var getAuthoritativeEngineInformation = this.GetAuthoritativeEngineInformation(snmpCommunicationOptions);
+            if (getAuthoritativeEngineInformation == null)
+            {
+                return variables;
+            }
 
             var request = new SnmpVersion3
             {
