@@ -696,7 +696,7 @@ namespace EapNetworkLib
 
                         // When a web services login is configured and the first setting is not an
                         // admin password change, the request is sent with web services
-                        // credentials. The admin credentials are put back right after Set, but not
+                        // credentials. The admin credentials are put back right after Set, also
                         // if Set throws.
                         if (webServicesResetEnabled)
                         {
@@ -711,13 +711,18 @@ namespace EapNetworkLib
                         // NOTE: Writing back to /psui/security-pin does not currently return JSON but
                         //       instead returns a JSON null -- it's an artifact of the internal
                         //       web server (so this comment applies to both the 'IF' and the 'ELSE').
-                        response = Set(device, firstSetting, existingCache.ToString());
-
-                        // Restore the admin credentials following a WebServices login
-                        if (webServicesResetEnabled)
+                        try
                         {
-                            firstSetting.DeviceCredentials.AdminUserName = adminUsername;
-                            firstSetting.DeviceCredentials.AdminPassword = adminPassword;
+                            response = Set(device, firstSetting, existingCache.ToString());
+                        }
+                        finally
+                        {
+                            // Restore the admin credentials following a WebServices login
+                            if (webServicesResetEnabled)
+                            {
+                                firstSetting.DeviceCredentials.AdminUserName = adminUsername;
+                                firstSetting.DeviceCredentials.AdminPassword = adminPassword;
+                            }
                         }
                     }
 
