@@ -205,6 +205,14 @@ namespace Tests
         }
 
         [Fact]
+        public void BatchGetNextReadsTheFollowingObject()
+        {
+            var values = new SnmpManager().GetSettingValue(device, new List<SnmpSetting> { V2c("1.3.6.1.2.1.1.1", SnmpGetOperationType.SnmpGetNext) });
+
+            Assert.Contains(values, s => s.Oid == "1.3.6.1.2.1.1.1.0" && s.Value == SnmpAgentStandIn.Description);
+        }
+
+        [Fact]
         public void WalkReadsTheWholeSubtree()
         {
             var values = new SnmpManager().GetValues(device, new List<SnmpSetting> { V2c("1.3.6.1.2.1.1", SnmpGetOperationType.SnmpWalk) });
@@ -266,6 +274,83 @@ namespace Tests
             setting.DeviceCredentials.SnmpReadCommunityName = "wrong";
 
             Assert.Throws<EapSnmpTimeoutException>(() => new SnmpManager().GetSettingValue(device, setting));
+        }
+    }
+
+    /// <summary>
+    /// 004 PjlManager and TcpEventTrapper against a printer's raw TCP side stood in on 127.0.0.1.
+    /// </summary>
+    public class EapNetworkLibRawTcpTests
+    {
+        public EapNetworkLibRawTcpTests()
+        {
+            EapLog.InitializeLogging(AppDomain.CurrentDomain.BaseDirectory, Path.Combine(Path.GetTempPath(), "eapnetworklib-tests"));
+        }
+
+        [Fact]
+        public void PjlReplyIsReturnedAsTheDeviceSentIt()
+        {
+            // Stand-in for the printer's PJL port: echoes the command, then the value the test gives.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int defaultPort = PjlManager.DefaultPort;
+            PjlManager.DefaultPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var printer = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    var stream = client.GetStream();
+                    var request = new byte[256];
+                    int n = stream.Read(request, 0, request.Length);
+                    var reply = Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(request, 0, n) + "\"Test LaserJet 400\"\r\n\f");
+                    stream.Write(reply, 0, reply.Length);
+                    Thread.Sleep(500);
+                }
+            });
+
+            try
+            {
+                var value = new PjlManager().GetSettingValue(new DeviceAddress { HostAddress = "127.0.0.1" }, new PjlSetting("@PJL INFO ID\r\n"));
+
+                Assert.Equal("@PJL INFO ID\r\n\"Test LaserJet 400\"\r\n\f", value);
+                printer.Wait(5000);
+            }
+            finally
+            {
+                PjlManager.DefaultPort = defaultPort;
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void TcpEventIsDeliveredAsTheDeviceSentIt()
+        {
+            int port;
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var events = new BlockingCollection<string>();
+            TcpEventTrapper.Instance.Register(IPAddress.Loopback, info => events.Add((string)info.List[EventTrapper.ContentKey]), port);
+            try
+            {
+                foreach (var message in new[] { "", "<event>paper low</event>" })
+                {
+                    using (var device = new TcpClient("127.0.0.1", port))
+                    {
+                        var bytes = Encoding.ASCII.GetBytes(message);
+                        device.GetStream().Write(bytes, 0, bytes.Length);
+                        device.Client.Shutdown(SocketShutdown.Send);
+                        Assert.True(events.TryTake(out var received, 5000), "no event for \"" + message + "\"");
+                        Assert.Equal(message, received);
+                    }
+                }
+            }
+            finally
+            {
+                TcpEventTrapper.Instance.Unregister();
+            }
         }
     }
 
