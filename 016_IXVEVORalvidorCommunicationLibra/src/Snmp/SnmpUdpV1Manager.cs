@@ -51,8 +51,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp
             // left to IUdpClient.
             byte[] buffer = await ExecuteSnmpRequestAsync(device.HostAddress, message.Encode(), udpClient, timeout);
 
-            // A null buffer (for example, from a faulted send or receive) yields null instead of
-            // an exception.
+            // A null buffer yields null instead of an exception; a faulted send or receive throws.
             if (null != buffer)
             {
                 message.Decode(buffer);
