@@ -103,5 +103,19 @@ namespace Tests
                 Assert.Empty(listener.Received);
             }
         }
+
+        // An item that throws is timed up to the throw, so the pool's averages stay non-negative.
+        [Fact]
+        public void WorkerThreadPool_TimesAnItemThatThrows()
+        {
+            using (var pool = new WorkerThreadPool(1, "test"))
+            {
+                pool.QueueUserWorkItem(_ => { throw new InvalidOperationException("item fault"); });
+                Assert.True(pool.WaitForAllItems(10000));
+
+                Assert.InRange(pool.AverageProcessingTime, 0d, 10000d);
+                Assert.InRange(pool.AverageTotalTime, 0d, 10000d);
+            }
+        }
     }
 }
