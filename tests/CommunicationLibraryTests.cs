@@ -238,6 +238,19 @@ namespace Tests
         }
 
 
+        // A v1 response over 127 bytes has a long-form outer length, which moves the version byte.
+        [Fact]
+        public void MessageFactoryKeepsTheVersionOfAV1ResponseLongerThan127Bytes()
+        {
+            var v1 = new SnmpVersion1 { Community = "public", PDU = new ResponsePdu { RequestID = 7 } };
+            v1.PDU.Variables.Add(new SnmpOctetStringVariable(SysDescr, new string('a', 200)));
+            byte[] responseBytes = v1.Encode();
+
+            V1V2CResponseMessage response = new SnmpV1V2MessageClient().MessageFactory.CreateResponse(responseBytes);
+
+            Assert.Equal(responseBytes, response.ToBytes());
+        }
+
         // snmpbulkget -v2c -c public -Cn0 -Cr2 ifSpeed ifInOctets
         private const string V2BulkRequest = "303902010104067075626C6963A52C0204222A5F05020100020102301E300D06092B06010201020201050500300D06092B060102010202010A0500";
         private const string V2BulkResponse = "306402010104067075626C6963A2570204222A5F0502010002010030493012060A2B0601020102020105014204009896803011060A2B060102010202010A0141032734F4300F060A2B060102010202010502420100300F060A2B060102010202010A02410100";
