@@ -57,7 +57,7 @@ namespace IXVEVO.Ralvidor.Common.Plugins
         {
             RalvidorId other = obj as RalvidorId;
 
-            return this == other;
+            return this.Equals(other);
         }
 
         public bool Equals(RalvidorId ralvidorId)
