@@ -488,6 +488,17 @@ namespace Tests
         }
 
         [Fact]
+        public void DiagnosticsWork_WithAnEmptyTestList_PostsEmptyTestList()
+        {
+            fixture.Handle(WorkType.DeviceDiagnostics, "diagnostics-no-tests", new JObject { ["Tests"] = new JArray() },
+                new Dictionary<string, string> { ["ConnectorOperationId"] = "1", ["Descriptor"] = "wr.connector.op.diagnostics" });
+
+            var result = fixture.ResultFor("diagnostics-no-tests");
+
+            Assert.True("EmptyTestList" == (string)result["Response"]["OperationResult"], result.ToString());
+        }
+
+        [Fact]
         public void PrintQualityWork_WithoutADeviceId_PostsDeviceNotFound()
         {
             fixture.Handle(WorkType.InitiatePrintQualityWork, "printquality-no-device", new JObject { ["testRunMetadata"] = "run-2" });
