@@ -81,6 +81,18 @@ namespace Tests
         }
 
         [Fact]
+        public void GlobalCloudCredentials_StoredEmpty_AreDeleted()
+        {
+            var store = new CredentialStore(new CredentialsDS(), Inert<IDeviceDS>.Create());
+            var community = "community-" + Guid.NewGuid().ToString("N");
+            store.StoreCredentials(DSDevice.DeviceDocIdGlobal, new DeviceCredentials { SnmpV1V2Read = new SnmpV1V2Read { Password = community } }, DSCredentialsType.Cloud);
+
+            Assert.True(store.StoreCredentials(DSDevice.DeviceDocIdGlobal, new DeviceCredentials(), DSCredentialsType.Cloud));
+
+            Assert.Null(store.GetCredentials(DSDevice.DeviceDocIdGlobal, DSCredentialsType.Cloud));
+        }
+
+        [Fact]
         public void ScheduledDiscoveryRoute_CreatesListsAndDeletesASchedule()
         {
             var manager = new DiscoveryScheduleManager(Inert<IDiscoveryManager>.Create(), new ScheduledDiscoveryDS(),
