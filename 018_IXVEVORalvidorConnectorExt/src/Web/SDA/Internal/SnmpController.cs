@@ -37,8 +37,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
         /// <summary>
         /// Static and shared by all requests and controller instances. It records device ids whose
         /// stream lookup failed, so the InvalidStream warning is logged once per outage rather than
-        /// on every request. List&lt;string&gt; is not synchronized, and concurrent requests reach
-        /// it.
+        /// on every request. List&lt;string&gt; is not synchronized, so concurrent requests use it
+        /// under a lock.
         /// </summary>
         private static readonly List<string> InvalidSteams = new List<string>();
 
@@ -94,19 +94,25 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
 
                 if (streamInfo == null)
                 {
-                    if (!InvalidSteams.Contains(sdaDeviceId))
+                    lock (InvalidSteams)
                     {
-                        InvalidSteams.Add(sdaDeviceId);
-                        Tracer.WarningMsg("et=SDA, SdaDeviceId=" + sdaDeviceId + ", Result=InvalidStream");
+                        if (!InvalidSteams.Contains(sdaDeviceId))
+                        {
+                            InvalidSteams.Add(sdaDeviceId);
+                            Tracer.WarningMsg("et=SDA, SdaDeviceId=" + sdaDeviceId + ", Result=InvalidStream");
+                        }
                     }
                     throw new WebException("Unable to connect", WebExceptionStatus.ConnectFailure);
                 }
 
                 // A stream was found, so the device leaves the failed set. If the stream is lost
                 // again, the warning is logged again.
-                if (InvalidSteams.Contains(sdaDeviceId))
+                lock (InvalidSteams)
                 {
-                    InvalidSteams.Remove(sdaDeviceId);
+                    if (InvalidSteams.Contains(sdaDeviceId))
+                    {
+                        InvalidSteams.Remove(sdaDeviceId);
+                    }
                 }
                 // A new client is created on each request. It is stored in a field, but this
                 // method only uses it locally.
