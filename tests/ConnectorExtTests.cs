@@ -93,6 +93,34 @@ namespace Tests
         }
 
         [Fact]
+        public void CredentialsRoute_DeletingAKindThatIsNotStored_Succeeds()
+        {
+            var store = new CredentialStore(new CredentialsDS(), Inert<IDeviceDS>.Create());
+            var controller = new CredentialsController(store, Inert<IWebAppShutdown>.Create(), Inert<IEapDeviceManager>.Create());
+            controller.Delete(DSDevice.DeviceDocIdLocal);
+
+            controller.Delete(DSDevice.DeviceDocIdLocal, "v3");
+
+            var gone = Assert.Throws<System.Web.Http.HttpResponseException>(() => controller.Get(DSDevice.DeviceDocIdLocal));
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, gone.Response.StatusCode);
+        }
+
+        [Fact]
+        public void CloudCredentialsDelete_WithNothingStored_StoresNothing()
+        {
+            var credentialsDS = new CredentialsDS();
+            credentialsDS.DeleteCredentials(DSDevice.DeviceDocIdGlobal, DSCredentialsType.Cloud);
+            var store = new CredentialStore(credentialsDS, Inert<IDeviceDS>.Create());
+
+            Assert.True(store.DeleteCredentials(DSDevice.DeviceDocIdGlobal, DSCredentialsType.Cloud, new DeviceCredentialsRequest
+            {
+                Credentials = new DeviceCredentials { SnmpV1V2Read = new SnmpV1V2Read { Password = "public" } }
+            }));
+
+            Assert.Null(credentialsDS.RetrieveCredentials(DSDevice.DeviceDocIdGlobal, DSCredentialsType.Cloud));
+        }
+
+        [Fact]
         public void ScheduledDiscoveryRoute_CreatesListsAndDeletesASchedule()
         {
             var manager = new DiscoveryScheduleManager(Inert<IDiscoveryManager>.Create(), new ScheduledDiscoveryDS(),
