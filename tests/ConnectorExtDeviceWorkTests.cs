@@ -509,6 +509,17 @@ namespace Tests
         }
 
         [Fact]
+        public void PrintQualityWork_ForADeviceNotStored_PostsDeviceNotFound()
+        {
+            fixture.Handle(WorkType.InitiatePrintQualityWork, "printquality-unknown-device", new JObject { ["testRunMetadata"] = "run-3" },
+                new Dictionary<string, string> { ["DeviceId"] = "6999" });
+
+            var result = fixture.ResultFor("printquality-unknown-device");
+
+            Assert.True("DeviceNotFound" == (string)result["Response"]["result"], result.ToString());
+        }
+
+        [Fact]
         public void RemoteEwsWork_HandsTheVerifiedDeviceToTheRemoteEwsModule()
         {
             fixture.CacheThePrinter(6003, addressingVerified: true);
