@@ -417,5 +417,71 @@ namespace Tests
             Assert.Equal(new Uri("http://127.0.0.1/delta.crl"), list.DeltaCertificateRevocationListUri);
             Assert.Throws<System.ComponentModel.Win32Exception>(() => new X509CertificateRevocationList(new byte[] { 1, 2, 3 }));
         }
+
+        [Fact]
+        public void External_api_started_on_a_port_in_use_ends_its_task_faulted()
+        {
+            // The fixture's external API already listens on WebApiPort.
+            var api = new IXVEVO.Ralvidor.Connector.Base.Web.External.WebApi(new IXVEVO.Ralvidor.Connector.Base.Web.External.WebApiConfig(new CloudProxyData(ConfigFile.Instance, new LocalNetworkInfo())), null);
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => api.StartAsync().Wait(TimeSpan.FromSeconds(10)));
+            }
+            finally
+            {
+                api.Stop();
+            }
+        }
+
+        [Fact]
+        public void Base_and_delta_revocation_lists_of_one_host_are_each_downloaded()
+        {
+            var keys = new RsaKeyPairGenerator();
+            keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new SecureRandom(), 1024));
+            var pair = keys.GenerateKeyPair();
+            Func<string, byte[]> list = serial =>
+            {
+                var crl = new X509V2CrlGenerator();
+                crl.SetIssuerDN(new X509Name("CN=Test CA"));
+                crl.SetThisUpdate(DateTime.UtcNow);
+                crl.SetNextUpdate(DateTime.UtcNow.AddDays(1));
+                crl.AddCrlEntry(new BigInteger(serial, 16), DateTime.UtcNow, CrlReason.KeyCompromise);
+                return crl.Generate(new Asn1SignatureFactory("SHA256WithRSA", pair.Private)).GetEncoded();
+            };
+            var lists = new Dictionary<string, byte[]> { ["/base.crl"] = list("0A01"), ["/delta.crl"] = list("0B02") };
+
+            string address = "http://127.0.0.1:" + TestPorts.FreePort() + "/";
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(address);
+                listener.Start();
+                Task.Run(() =>
+                {
+                    while (listener.IsListening)
+                    {
+                        var context = listener.GetContext();
+                        var body = lists[context.Request.Url.AbsolutePath];
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                });
+
+                var reader = new CrlReader(new IXVEVO.Ralvidor.Connector.Base.Crypto.CrlCache(new CloudProxyData(ConfigFile.Instance, new LocalNetworkInfo())));
+                Assert.Equal("0A01", Assert.Single(reader.Read(new Uri(address + "base.crl")).RevocationEntries).SerialNumber);
+                Assert.Equal("0B02", Assert.Single(reader.Read(new Uri(address + "delta.crl")).RevocationEntries).SerialNumber);
+            }
+        }
+
+        private class CrlReader : CertificateValidator
+        {
+            public CrlReader(IXVEVO.Ralvidor.Connector.Base.Crypto.ICrlCache cache) : base(null, new HttpWebRequestFactory(), cache)
+            {
+            }
+
+            public X509CertificateRevocationList Read(Uri address)
+            {
+                return GetCrlFromUri(address, null, null);
+            }
+        }
     }
 }
