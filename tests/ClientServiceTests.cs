@@ -187,6 +187,11 @@ namespace Tests
             return Utility.UtilityInstance.GetData(value);
         }
 
+        public int RemoveOldFiles(string folder, DateTime lastModified, string extension)
+        {
+            return Utility.UtilityInstance.RemoveOldFiles(new[] { folder }, lastModified, new[] { extension });
+        }
+
         public override object InitializeLifetimeService()
         {
             return null;
@@ -392,6 +397,31 @@ namespace Tests
             Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.Repicked));
             Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.ProcessCompleted));
             Assert.Equal("auth-key-5", fixture.Service.Unprotect(ClientServiceFixture.RegistryValue("AuthorizationKey")));
+        }
+
+        [Fact]
+        public void OldLogCleaningDeletesOnlyFilesOfTheGivenExtensionInALogsFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "client-logs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string log = Path.Combine(folder, "client.log");
+                string notes = Path.Combine(folder, "notes.txt");
+                foreach (string file in new[] { log, notes })
+                {
+                    File.WriteAllText(file, "old");
+                    File.SetLastWriteTime(file, DateTime.Now.AddMonths(-3));
+                }
+
+                Assert.Equal(1, fixture.Service.RemoveOldFiles(folder, DateTime.Now.AddMonths(-1), "log"));
+                Assert.False(File.Exists(log));
+                Assert.True(File.Exists(notes));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>The client service started once more, in a domain of its own, waiting the given seconds for the users' answer.</summary>
