@@ -292,13 +292,13 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
                 // The configured folder is upper-cased and appended directly to the application
                 // base directory. It therefore has to be a relative path with no leading separator
                 // problems.
-                var configfilepath = System.Configuration.ConfigurationManager.AppSettings["ConfigFilePath"].ToUpper();
+                var configfilepath = (System.Configuration.ConfigurationManager.AppSettings["ConfigFilePath"] ?? string.Empty).ToUpper();
                 if (!string.IsNullOrEmpty(configfilepath))
                 {
                     this.destinationPath = AppDomain.CurrentDomain.BaseDirectory + configfilepath;
                 }
 
-                var schedulecomparetimelimit = System.Configuration.ConfigurationManager.AppSettings["ScheduleCompareTimeLimit"].ToUpper();
+                var schedulecomparetimelimit = (System.Configuration.ConfigurationManager.AppSettings["ScheduleCompareTimeLimit"] ?? string.Empty).ToUpper();
                 if (!string.IsNullOrEmpty(schedulecomparetimelimit))
                 {
                     // A non-numeric value makes Convert.ToInt32 throw, which aborts
@@ -393,12 +393,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
                 }
 
                 var maximumDownloadCountResult = from downloadCount in xdoc.Descendants("MaximumDownloadCount")
-                                                 select downloadCount.Value.First<char>();
+                                                 select downloadCount.Value;
 
-                if (maximumDownloadCountResult.Count<char>() > 0)
+                if (maximumDownloadCountResult.Count<string>() > 0)
                 {
                     Int32 downloadCount = 0;
-                    Int32.TryParse(maximumDownloadCountResult.First<char>().ToString(), out downloadCount);
+                    Int32.TryParse(maximumDownloadCountResult.First<string>(), out downloadCount);
                     this.ServerConfig.FileVersionChecker.MaximumDownloadCount = downloadCount;
                 }
 
@@ -699,19 +699,18 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
 
 
                 var maximumDownloadCountResult = from downloadCount in xdoc.Descendants("MaximumDownloadCount")
-                                                 select downloadCount.Value.First<char>();
+                                                 select downloadCount.Value;
 
-                if (maximumDownloadCountResult.Count<char>() > 0)
+                if (maximumDownloadCountResult.Count<string>() > 0)
                 {
                     Int32 downloadCount = 0;
-                    char firstResult = maximumDownloadCountResult.First<char>();
+                    string firstResult = maximumDownloadCountResult.First<string>();
 
-                    Int32.TryParse(firstResult.ToString(), out downloadCount);
+                    Int32.TryParse(firstResult, out downloadCount);
 
                     if (this.ServerConfig.FileVersionChecker.MaximumDownloadCount != downloadCount)
                     {
-                        char first = maximumDownloadCountResult.First<char>();
-                        this.ServerConfig.FileVersionChecker.MaximumDownloadCount = int.Parse(first.ToString());
+                        this.ServerConfig.FileVersionChecker.MaximumDownloadCount = int.Parse(firstResult);
                         isXMLReloaded = true;
                     }
                 }
