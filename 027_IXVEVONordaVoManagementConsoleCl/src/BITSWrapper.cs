@@ -541,9 +541,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
                         proc.Start ();
                         string stdoutx = proc.StandardOutput.ReadToEnd ();
                         proc.WaitForExit ();
+                        int exitCode = proc.ExitCode;
                         proc.Close ();
                         NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "BITSWrapper:ValidateSignature(string):output :" + this.isValidMessage(stdoutx));
-                        if (!string.IsNullOrEmpty(stdoutx) && stdoutx.ToLower().Contains("success"))
+                        if (exitCode == 0 && !string.IsNullOrEmpty(stdoutx) && stdoutx.ToLower().Contains("success"))
                         {
                             return true;
                         }
