@@ -27,8 +27,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
         /// </summary>
         private static volatile Downloader instance = null;
         /// <summary>
-        /// This lock also serialises CheckInProgressJobProgress and GetDownloadVersionInfoList, so
-        /// those handlers cannot run while the instance is still being created.
+        /// This lock also serialises CheckInProgressJobProgress, GetDownloadVersionInfoList and
+        /// DownloadFiles, so they cannot run on another thread while the instance is still being
+        /// created.
         /// </summary>
         private static object syncRootForDownloaderInstance = new Object();
         #endregion
@@ -429,6 +430,9 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
         /// </summary>
         private void DownloadFiles(List<VersionInfo> versionInfoList)
         {
+            // Holds the singleton lock so the scan cannot interleave with a rebuild of the list or
+            // with another caller queueing the same version.
+            Monitor.Enter(syncRootForDownloaderInstance);
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Debug, "Begin::Downloader:DownloadFiles()");
@@ -499,6 +503,10 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Downloader
 
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Exception, "Exception::Downloader:DownloadFiles():Exception occurred while downloading version");
                 throw;
+            }
+            finally
+            {
+                Monitor.Exit(syncRootForDownloaderInstance);
             }
         }
 
