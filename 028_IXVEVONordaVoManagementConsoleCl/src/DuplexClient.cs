@@ -108,6 +108,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Info, "Begin::DuplexClient:StopConnection()");
+                StopTimer();
                 if (hubConnection != null)
                 {
                     // The flag is set before Stop so that HubConnectionClosed, which Stop raises,
@@ -197,8 +198,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient
             catch (Exception ex)
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.Error, "Exception::DuplexClient:StartDuplexThread():Exception occurred while starting connection. " + ex.Message);
+                //clean the thread since it is completed
+                if (duplexThread != null)
+                    duplexThread = null;
                 // Failures are not rethrown here. They start the retry timer, which calls this
-                // method again after each interval until a start succeeds.
+                // method again after each interval until a start succeeds or a disconnect stops it.
                 StartTimer();
             }
         }
@@ -406,7 +410,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient
                 retryTimer.Elapsed += TimerCallback;
                 retryTimer.Enabled = true;
                 // The timer fires every interval on a thread-pool thread until StopTimer is called
-                // after a successful start.
+                // after a successful start or at a disconnect.
                 retryTimer.Start();
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::DuplexClient:StartTimer()");
             }
