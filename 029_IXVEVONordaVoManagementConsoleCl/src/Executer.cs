@@ -292,7 +292,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                         else if (status == Installation_Status.Error.ToString())
                         {
                             this.UpdateStatus(this.currVersionNum, VersionExecutionStatus.Error, Installation_Status.Error);
-                            this.versionInfo.ExecutionErrorInfo = NotificationErrorType.InstallationExecutionException;
+                            versionInfo.ExecutionErrorInfo = NotificationErrorType.InstallationExecutionException;
                             this.UpdateServer("Setup Failed", this.currVersionNum, false, NotificationErrorType.InstallationExecutionException);
 
                             BalloonNotificationPayload balloonNotificationPayload1 = new BalloonNotificationPayload();
@@ -393,8 +393,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                     }
 
                     //// starting wait time.
-                    this.installationWaitTimer = new System.Timers.Timer();
-                    if (this.installationWaitTimer.Enabled)
+                    if (this.installationWaitTimer != null && this.installationWaitTimer.Enabled)
                     {
                         this.installationWaitTimer.Elapsed -= new ElapsedEventHandler(this.OnInstallationWaitTimerEvent);
                         this.installationWaitTimer.Stop();
@@ -402,6 +401,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                         this.installationWaitTimer.Close();
                     }
 
+                    this.installationWaitTimer = new System.Timers.Timer();
                     this.installationWaitTimer.Elapsed += new ElapsedEventHandler(this.OnInstallationWaitTimerEvent);
 
                     string waitTime = string.Empty;
@@ -415,7 +415,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                     // example, "5" gives 300000. An empty setting becomes "0".
                     double waitTimeValue = double.Parse(waitTime) * 60.0 * 1000.0;
 
-                    this.installationWaitTimer.Interval = waitTimeValue;
+                    // A zero wait keeps the timer's default interval.
+                    if (waitTimeValue > 0)
+                    {
+                        this.installationWaitTimer.Interval = waitTimeValue;
+                    }
                     this.installationWaitTimer.Enabled = true;
                     this.installationWaitTimer.Start();
                     // Keeps the timer referenced until this point. The field also holds it
@@ -774,7 +778,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                     else if (status == Installation_Status.Error.ToString())
                     {
                         this.UpdateStatus(this.currVersionNum, VersionExecutionStatus.Error, Installation_Status.Error);
-                        this.versionInfo.ExecutionErrorInfo = NotificationErrorType.InstallationExecutionException;
+                        versPayload.VersionInfoObj.ExecutionErrorInfo = NotificationErrorType.InstallationExecutionException;
                         this.UpdateServer("Setup Failed", this.currVersionNum, false, NotificationErrorType.InstallationExecutionException);
 
                         BalloonNotificationPayload balloonNotificationPayload1 = new BalloonNotificationPayload();
@@ -1045,6 +1049,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                                 // RunScript reads the exe name from settings again, so the
                                 // upper-cased value set just above is not the one used.
                                 this.RunScript(this.destinationPath);
+                                break;
                             }
                         }
                     }
@@ -1803,6 +1808,15 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.GeneralInformation, "Begin::Executer:InstallationTimeoutTimer(double interval)");
 
+                // A countdown that is running goes on: each tick takes the interval off the stored
+                // remainder, so a second timer would count twice, and a new one would start the
+                // interval over at each InProgress check (every heartbeat with a version list).
+                if (this.installationTimer != null)
+                {
+                    NordaVoExceptionAndLogger.Log(NordavoLogCategory.GeneralInformation, "End::Executer:InstallationTimeoutTimer(double interval)");
+                    return;
+                }
+
                 this.installationTimer = new System.Timers.Timer();
                 this.installationTimer.Elapsed += new ElapsedEventHandler(this.OnInstallationTimedintervalEvent);
                 this.installationTimer.Interval = interval;
@@ -1856,7 +1870,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.GeneralInformation, "Begin::Executer:OnInstallationTimedintervalEvent(object source, ElapsedEventArgs e)");
 
-                double countdownInterval = Convert.ToDouble(System.Configuration.ConfigurationManager.AppSettings["InstallationTimeoutClockInterval"].ToUpper());
+                string clockInterval = System.Configuration.ConfigurationManager.AppSettings["InstallationTimeoutClockInterval"].ToUpper();
+                double countdownInterval = Convert.ToDouble(string.IsNullOrEmpty(clockInterval) ? "60000" : clockInterval);
                 string installState = RegistryClass.RegClassInstance.GetRegistryFieldValue("Installation_Status");
 
                 if (installState == Installation_Status.InProgress.ToString())
@@ -1904,7 +1919,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Executer
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.GeneralInformation, "Begin::Executer:EnableInstallationTimer()");
                 string timerinterval = System.Configuration.ConfigurationManager.AppSettings["InstallationTimeoutClockInterval"].ToUpper();
                 // An empty setting falls back to 60000 ms, which is one tick per minute.
-                // OnInstallationTimedintervalEvent reads the same key without this fallback.
+                // OnInstallationTimedintervalEvent reads the same key with the same fallback.
                 timerinterval = string.IsNullOrEmpty(timerinterval) ? "60000" : timerinterval;
                 this.InstallationTimeoutTimer(Convert.ToDouble(timerinterval));
 
