@@ -92,16 +92,16 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.NotificationManager
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.functionEntryExit, "Begin::NotificationManager:Subscribe<TEvent>(Action action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)");
-                // The closure is a new delegate that only the aggregator refers to. With
-                // keepSubscriberReferenceAlive false, Prism holds subscribers weakly, so this
-                // wrapper can be garbage collected and the handler then stops firing without any
-                // error. Pass true when the caller keeps no other reference to the subscription.
+                // The closure is a new delegate that only the aggregator refers to. Prism would
+                // hold it weakly, so it could be garbage collected and the handler would then stop
+                // firing without any error; it is therefore always held strongly. Remove it with
+                // the returned token.
                 SubscriptionToken subscriptionToken = Subscribe<TEvent>((e) =>
                 {
                     action();
                 },
             threadOption,
-            keepSubscriberReferenceAlive);
+            true);
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.functionEntryExit, "End::NotificationManager:Subscribe<TEvent>(Action action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)");
 
                 return subscriptionToken;
