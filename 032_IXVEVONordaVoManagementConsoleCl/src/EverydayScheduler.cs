@@ -117,11 +117,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
                 if (ConfigurationManager.ConfigurationManagerInstance.ServerConfig != null && RegistryClass.RegClassInstance.GetRegistryFieldValue("Registered").Trim() == "Y" && ConfigurationManager.ConfigurationManagerInstance.ServerConfig.IsAutoUpdateRequired)
                 {
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "Begin::EverydayScheduler:InitializeEverydayScheduler(StringValuePayload everydayschedulerPayload)");
-                    // A new timer is created on every initialisation and the earlier one is only
-                    // replaced, not stopped here.
-                    everydayschedulerTimer = new ScheduleTimer();
-                    //Add the Elapsed event handler to the timer
-                    everydayschedulerTimer.Elapsed += new ScheduledEventHandler(EverydayschedulerTimer_Elapsed);
+                    // A timer is created on the first initialisation and reused afterwards;
+                    // TaskSchedulerTimer stops it and clears its jobs before adding them again.
+                    if (everydayschedulerTimer == null)
+                    {
+                        everydayschedulerTimer = new ScheduleTimer();
+                        //Add the Elapsed event handler to the timer
+                        everydayschedulerTimer.Elapsed += new ScheduledEventHandler(EverydayschedulerTimer_Elapsed);
+                    }
                     TaskSchedulerTimer();
                     NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, "End::EverydayScheduler:InitializeEverydayScheduler(StringValuePayload everydayschedulerPayload)");
 
