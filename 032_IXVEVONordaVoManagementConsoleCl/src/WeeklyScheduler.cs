@@ -119,6 +119,12 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Scheduler
             try
             {
                 NordaVoExceptionAndLogger.Log(NordavoLogCategory.General, $"Begin::WeeklyScheduler:InitializeWeeklyScheduler(StringValuePayload everyMonthchedulerPayload)");
+                if (weeklychedulerTimer != null)
+                {
+                    weeklychedulerTimer.Stop();
+                    weeklychedulerTimer.ClearJobs();
+                    weeklychedulerTimer.Elapsed -= new ScheduledEventHandler(WeeklySchedulerTimer_Elapsed);
+                }
                 // A fresh timer here gets exactly one Elapsed handler.
                 weeklychedulerTimer = new ScheduleTimer();
                 weeklychedulerTimer.Elapsed += new ScheduledEventHandler(WeeklySchedulerTimer_Elapsed);
