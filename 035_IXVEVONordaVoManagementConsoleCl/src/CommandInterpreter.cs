@@ -91,19 +91,33 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             string name = string.Empty;
             string guid = string.Empty;
 
-            // CRLF pairs are removed before parsing, and the same cleaned string is what Execute
-            // receives.
-            var commandXml = commandElement.StringValue.Trim().Replace("\r\n", string.Empty);
-            // Only the first Command element counts; any later ones are ignored.
-            var ele = XDocument.Parse(commandXml).Descendants("Command").Select(item => item).FirstOrDefault();
-            // With no Command element, name stays empty, the lookup fails and an error status is
-            // published with an empty Guid.
-            if (ele != null)
+            string commandXml;
+            try
             {
-                // A Command element lacking Name or Guid throws here, before the try block, so no
-                // status is published for it.
-                name = ele.Attribute("Name").Value.Trim();
-                guid = ele.Attribute("Guid").Value.Trim();
+                // CRLF pairs are removed before parsing, and the same cleaned string is what Execute
+                // receives.
+                commandXml = commandElement.StringValue.Trim().Replace("\r\n", string.Empty);
+                // Only the first Command element counts; any later ones are ignored.
+                var ele = XDocument.Parse(commandXml).Descendants("Command").Select(item => item).FirstOrDefault();
+                // With no Command element, name stays empty, the lookup fails and an error status is
+                // published with an empty Guid.
+                if (ele != null)
+                {
+                    // A Command element lacking Name or Guid throws here, and an Error status is
+                    // published for it.
+                    guid = ele.Attribute("Guid").Value.Trim();
+                    name = ele.Attribute("Name").Value.Trim();
+                }
+            }
+            catch (Exception ex)
+            {
+                UpdateCommandStatusPayload updateCommandPyl = new UpdateCommandStatusPayload();
+                updateCommandPyl.Guid = guid;
+                updateCommandPyl.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.Error;
+                updateCommandPyl.Message = ex.Message;
+
+                NotificationManager.NotificationManagerInstance.Publish(updateCommandPyl);
+                return;
             }
 
             // The lookup uses the trimmed name, so a library entry whose Name has surrounding
@@ -148,12 +162,27 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             string name = string.Empty;
             string guid = string.Empty;
 
-            var commandXml = commandElement.StringValue.Trim().Replace("\r\n", string.Empty);
-            var ele = XDocument.Parse(commandXml).Descendants("Command").Select(item => item).FirstOrDefault();
-            if (ele != null)
+            string commandXml;
+            try
             {
-                name = ele.Attribute("Name").Value.Trim();
-                guid = ele.Attribute("Guid").Value.Trim();
+                commandXml = commandElement.StringValue.Trim().Replace("\r\n", string.Empty);
+                var ele = XDocument.Parse(commandXml).Descendants("Command").Select(item => item).FirstOrDefault();
+                if (ele != null)
+                {
+                    // As in RunCommand, Guid is read first so a missing Name is reported for it.
+                    guid = ele.Attribute("Guid").Value.Trim();
+                    name = ele.Attribute("Name").Value.Trim();
+                }
+            }
+            catch (Exception ex)
+            {
+                UpdateCommandStatusPayload updateCommandPyl = new UpdateCommandStatusPayload();
+                updateCommandPyl.Guid = guid;
+                updateCommandPyl.CommandStatus = UpdateCommandStatusPayload.PayLoadCommandStatus.Error;
+                updateCommandPyl.Message = ex.Message;
+
+                NotificationManager.NotificationManagerInstance.Publish(updateCommandPyl);
+                return;
             }
 
             var command = (Command)this.commands[name];
