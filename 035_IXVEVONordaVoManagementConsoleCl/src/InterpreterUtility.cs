@@ -180,6 +180,11 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             // Only the first Command element of the incoming document is processed.
             XElement singleCommandForProcessing = (from p in XDocument.Parse(commandXmlString).Descendants("Command")
                                                    select p).Select(item => item).FirstOrDefault();
+            // The table, the Guid and the timer are set under the lock the reply and timer
+            // handlers take, so a decision still being made for the last command does not
+            // clear or stop this one's.
+            lock (hashTableSync)
+            {
             // The Guid is kept in a field. Responses and the timer handler match against it, and
             // it is reset to empty once a decision has been published.
             currentProcessingCommandGuid = singleCommandForProcessing.Attribute("Guid").Value.Trim();
@@ -267,6 +272,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 balloonNotificationPayloadForCommandInterpreter.Message = "Command '" + message + "' received from server. Do you need to accept?";
                 balloonNotificationPayloadForCommandInterpreter.NotificationType = CommandInterpreterBalloonPayloadNotificationType.OkayCancelChoice;
                 NotificationManager.NotificationManagerInstance.Publish<BalloonNotificationPayloadForCommandInterpreter>(balloonNotificationPayloadForCommandInterpreter);                
+            }
             }
         }
 
@@ -421,7 +427,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 {
                     // UniqueId is kept so the same command can be found again later, even if the
                     // queue is changed while this check runs on its pool thread.
-                    lastInProcessCommandUniqueId = InProcessCommand.Attribute("UniqueId").Value.ToUpper();
+                    lastInProcessCommandUniqueId = InProcessCommand.Attribute("UniqueId").Value;
                     if (InProcessCommand.Attribute("Name").Value.ToUpper() == "RESTARTSERVER")
                     {                        
 
@@ -444,14 +450,16 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                         DateTime completionDateTimeEvent = DateTime.MinValue;
                         // Without a start-up event, the comparison value stays at the earliest
                         // possible DateTime.
-                        completionDateTimeEvent = Convert.ToDateTime(new DateTime().ToString(new CultureInfo("en-US")));
+                        completionDateTimeEvent = Convert.ToDateTime(new DateTime().ToString(new CultureInfo("en-US")), new CultureInfo("en-US"));
                         if (completionEvent != null)
                         {
 
-                            completionDateTimeEvent = Convert.ToDateTime(completionEvent.TimeGenerated.ToString(new CultureInfo("en-US")));
+                            completionDateTimeEvent = Convert.ToDateTime(completionEvent.TimeGenerated.ToString(new CultureInfo("en-US")), new CultureInfo("en-US"));
                         }
                         
-                        DateTime restartServerInitiatedTimeInCommandPipeLine = Convert.ToDateTime(processStartUtcTimeOfLastInprocessCommand.ToString(new CultureInfo("en-US")));
+                        // The start time is stored with its UTC offset ("o"), so it parses to local time,
+                        // as TimeGenerated is.
+                        DateTime restartServerInitiatedTimeInCommandPipeLine = Convert.ToDateTime(processStartUtcTimeOfLastInprocessCommand.ToString(new CultureInfo("en-US")), new CultureInfo("en-US"));
 
                         // The restart counts as completed only when a start-up event exists and
                         // was generated after the recorded process start time. Without a
@@ -517,6 +525,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
         private void OnCommandExecutionWaitTimerEvent(Object sender,
                                                         ElapsedEventArgs e)
         {
+            lock (hashTableSync)
+            {
+            // A null table means a decision was already made for this command; an elapse of a
+            // timer that was since replaced belongs to an earlier command.
+            if (loggedInUserResponseForCommand == null || (sender != null && sender != commandWaitTimer))
+            {
+                return;
+            }
             bool isUserRejectedTheCommandForExecution = false;
             // One reply of "FALSE" rejects the command for everyone. Slots that are still empty
             // when the timer fires count as acceptance, so with no replies at all the command is
@@ -572,6 +588,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
             }
             //Clear Current Processing Command GUID
             currentProcessingCommandGuid = string.Empty;
+            }
         }
         #endregion
 
@@ -628,8 +645,8 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.CommandInterpreter
                 }
 
                 // Once every slot holds an answer, the decision is made at once instead of waiting
-                // for the timer. The handler is called directly with null sender and arguments,
-                // which it does not use.
+                // for the timer. The handler is called directly with null sender and arguments;
+                // a null sender counts as the current timer.
                 if (completedAllUsersResponse)
                 {
                     object sender = null;
