@@ -30,7 +30,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager
         /// <summary>
         /// Directory Path in which the xml is stored
         /// </summary>
-        private static string xmlFileDirectory = (AppDomain.CurrentDomain.BaseDirectory + System.Configuration.ConfigurationManager.AppSettings["ConfigFilePath"].ToUpper());
+        private static string xmlFileDirectory = (AppDomain.CurrentDomain.BaseDirectory + System.Configuration.ConfigurationManager.AppSettings["ConfigFilePath"]?.ToUpper());
 
         /// <summary>
         /// Absolute file path for the version xml file
