@@ -167,6 +167,11 @@ namespace Tests
             return string.Join(" ", config.Scheduler.DaySchedules.Select(d => d.DayId + "@" + d.Time)) + " duplex=" + (config.IsInternalDuplexEnabled || config.IsExternalDuplexEnabled);
         }
 
+        public int MaximumDownloadCount()
+        {
+            return ConfigurationManager.ConfigurationManagerInstance.ServerConfig.FileVersionChecker.MaximumDownloadCount;
+        }
+
         public void SendRegistrationKeyToServer(string key)
         {
             ClientCommunicationManager.CommunicationManagerInstance.SendRegistrationKeyToServer(new JAMRegistrationDetailDataContract { DCRegistrationkey = key, InstanceName = "host1" });
@@ -330,6 +335,23 @@ namespace Tests
             {
                 fixture.Service.EditRegistry("Registered", "N");
                 fixture.Service.EditRegistry("InstanceID", string.Empty);
+                File.WriteAllText(serverConfigFile, shipped);
+            }
+        }
+
+        [Fact]
+        public void ServerConfigWithATwoDigitMaximumDownloadCountIsHeldWhole()
+        {
+            string serverConfigFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CONFIG", "ServerConfig.xml");
+            string shipped = File.ReadAllText(serverConfigFile);
+            try
+            {
+                fixture.Server.GiveTaskConfig(new TaskConfig { ServerConfig = ServerConfigXml("N").Replace("<MaximumDownloadCount>3<", "<MaximumDownloadCount>25<") });
+                fixture.Service.PublishProvisioningAndSchedulerStart();
+                Assert.Equal(25, fixture.Service.MaximumDownloadCount());
+            }
+            finally
+            {
                 File.WriteAllText(serverConfigFile, shipped);
             }
         }
