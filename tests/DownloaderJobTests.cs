@@ -12,6 +12,7 @@ using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using IXVEVO.NordaVo.ManagementConsole.Client.Downloader;
 using Microsoft.CSharp;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
 using SharpBits.Base;
 using Xunit;
@@ -83,6 +84,32 @@ namespace Tests
             Assert.True(foreign.DownloadStatus == VersionExecutionStatus.Failed, foreign.DownloadStatus.ToString());
             Assert.Equal(NotificationErrorType.InvalidDownloadSite, foreign.DownloadErrorInfo);
             Assert.Single(host.Requests);
+        }
+
+        [Fact]
+        public void DownloadedPackageIsHandedToTheExecuter()
+        {
+            string checksum = IXVEVO.NordaVo.ManagementConsole.Security.Common.GetChecksum(Path.Combine(Served, "Pack.exe"));
+            VersionInfo handed = null;
+            Action<VersionInfo> executer = v => handed = v;
+            Notifications.NotificationManagerInstance.Subscribe(executer, ThreadOption.PublisherThread, true);
+            try
+            {
+                VersionInfo version = Announce("https://localhost:" + host.Port + "/Pack.exe", checksum);
+
+                var watch = Stopwatch.StartNew();
+                while (handed == null && watch.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.True(handed != null, "the downloaded version was not handed to the executer");
+                Assert.Same(version, handed);
+            }
+            finally
+            {
+                Notifications.NotificationManagerInstance.Unsubscribe(executer);
+            }
         }
 
         /// <summary>
