@@ -446,6 +446,48 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void RestartThatTheSystemLogShowsCompletedIsReportedAtTheNextStart()
+        {
+            string library = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandLibrary.xml");
+            string shipped = File.ReadAllText(library), guid = Guid.NewGuid().ToString();
+            string eventLog = Path.Combine(Path.GetTempPath(), "client-eventlog-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // Mono's file-backed event log holds the machine's start-up event (6005), written after the restart began.
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
+                System.Diagnostics.EventLog.CreateEventSource("NordaVoTests", "System");
+                System.Diagnostics.EventLog.WriteEntry("NordaVoTests", "The Event log service was started.", System.Diagnostics.EventLogEntryType.Information, 6005);
+                File.WriteAllText(library, shipped.Replace("</Commands>", "<Command Name=\"RESTARTSERVER\" Message=\"Restart\" Trigger=\"SHELL\" FileName=\"restart.bat\" CheckSum=\"\" CommandProcessingTimeOutInSeconds=\"300\" /></Commands>"));
+                File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandQueue.xml"), "<NordaVoCommandQueue><Commands><Command Id=\"1\" Guid=\"" + guid + "\" UniqueId=\"u-" + guid
+                    + "\" Name=\"RESTARTSERVER\" Parameters=\"\" Status=\"3\" ProcessStartUTCTime=\"" + DateTime.UtcNow.AddMinutes(-1).ToString("o") + "\" /></Commands></NordaVoCommandQueue>");
+
+                StartAgain(1);
+
+                ClientServiceFixture.WaitFor(() => HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.SuccessWithResultFile), 40);
+                Assert.True(HasStatus(guid, UpdateCommandStatusPayload.PayLoadCommandStatus.SuccessWithResultFile));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+                File.WriteAllText(library, shipped);
+                Directory.Delete(eventLog, true);
+            }
+        }
+
+        [Fact]
+        public void RepickedCommandWithoutANameEndsAsFailed()
+        {
+            string guid = Guid.NewGuid().ToString(), queue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "COMMANDLIBRARY", "CommandQueue.xml");
+            File.WriteAllText(queue, "<NordaVoCommandQueue><Commands><Command Id=\"1\" Guid=\"" + guid + "\" UniqueId=\"u-" + guid + "\" Parameters=\"\" Status=\"1\" ProcessStartUTCTime=\"\" /></Commands></NordaVoCommandQueue>");
+
+            StartAgain(1);
+
+            // Its Error status ends it (Failed, 6) and lets the queue go on; it is not left re-picked (9) for good.
+            ClientServiceFixture.WaitFor(() => Regex.IsMatch(File.ReadAllText(queue), "Guid=\"" + guid + "\"[^>]*Status=\"6\""), 40);
+            Assert.Matches("Guid=\"" + guid + "\"[^>]*Status=\"6\"", File.ReadAllText(queue));
+        }
+
         /// <summary>The client service started once more, in a domain of its own, waiting the given seconds for the users' answer.</summary>
         private static ServiceDomain StartAgain(int waitSeconds)
         {
