@@ -9,6 +9,7 @@ using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using IXVEVO.NordaVo.ManagementConsole.Client.CommunicationManagerContract.DataContract;
 using IXVEVO.NordaVo.ManagementConsole.Client.ConfigManager;
+using IXVEVO.NordaVo.ManagementConsole.Client.DuplexClient;
 using IXVEVO.NordaVo.ManagementConsole.Client.LicenseManager;
 using IXVEVO.NordaVo.ManagementConsole.ClientService;
 using ManagementServerStandIn;
@@ -153,6 +154,13 @@ namespace Tests
         {
             NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.ProvisioningUpdater, StringValue = string.Empty });
             NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.StartScheduler, StringValue = "HeartbeatTimer" });
+        }
+
+        /// <summary>What the Controller publishes when the duplex flags turn on (connect) or off.</summary>
+        public void PublishDuplex(bool connect)
+        {
+            DuplexClient client = DuplexClient.DuplexClientInstance;
+            NotificationManager.NotificationManagerInstance.Publish(new StringValuePayload { StringPayloadEnum = connect ? StringValuePayloadEnum.DuplexConnect : StringValuePayloadEnum.DuplexDisConnect, StringValue = string.Empty });
         }
 
         public void EditRegistry(string name, string value)
@@ -353,6 +361,50 @@ namespace Tests
             finally
             {
                 File.WriteAllText(serverConfigFile, shipped);
+            }
+        }
+
+        [Fact]
+        public void DuplexChannelThatCannotConnectRetriesUntilADisconnectAndTriesAgainAtTheNextConnect()
+        {
+            const string failed = "Exception::DuplexClient:StartDuplexThread()", refused = "Exception::DuplexClient:StartConnection()";
+            // A client of its own (with a registry key of its own), whose duplex address nobody serves, retrying every second.
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory, config = Path.Combine(baseDirectory, "ClientService.duplex.config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(baseDirectory, "ClientService.test.config")).Replace(fixture.Server.DuplexAddress, "http://127.0.0.1:" + TestPorts.FreePort() + "/")
+                .Replace("\"DuplexRetryTime\" value=\"60000\"", "\"DuplexRetryTime\" value=\"1000\"").Replace("NordaVoServiceTests", "NordaVoDuplexTests"));
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IXVEVO\NordaVoDuplexTests\Client"))
+            {
+                key.SetValue("Registered", "N");
+                key.SetValue("InstanceID", "instance-2");
+                key.SetValue("Proxy", string.Empty);
+            }
+
+            AppDomain domain = AppDomain.CreateDomain("DuplexClient", null, new AppDomainSetup { ApplicationBase = baseDirectory, ConfigurationFile = config });
+            var client = (ServiceDomain)domain.CreateInstanceAndUnwrap(typeof(ServiceDomain).Assembly.FullName, typeof(ServiceDomain).FullName);
+            int failures = Logged(failed), refusals = Logged(refused);
+            try
+            {
+                client.PublishDuplex(true);
+                ClientServiceFixture.WaitFor(() => Logged(failed) >= failures + 2, 10);
+                Assert.True(Logged(failed) >= failures + 2);
+
+                // The disconnect, in the second between two tries, ends the retries.
+                client.PublishDuplex(false);
+                Thread.Sleep(500);
+                failures = Logged(failed);
+                Thread.Sleep(2500);
+                Assert.Equal(failures, Logged(failed));
+
+                // The next connect tries again on a thread of its own, and retries.
+                client.PublishDuplex(true);
+                ClientServiceFixture.WaitFor(() => Logged(failed) >= failures + 2, 10);
+                Assert.True(Logged(failed) >= failures + 2);
+                Assert.Equal(refusals, Logged(refused));
+            }
+            finally
+            {
+                client.PublishDuplex(false);
+                TestRegistry.DeleteKey(@"SOFTWARE\IXVEVO\NordaVoDuplexTests");
             }
         }
 
