@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoads;
 using IXVEVO.NordaVo.ManagementConsole.Client.Executer;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
@@ -109,6 +110,60 @@ namespace Tests
             finally
             {
                 Notifications.NotificationManagerInstance.Unsubscribe(server);
+            }
+        }
+
+        [Fact]
+        public void SetupThatFailedWhileTheServiceWasStoppedIsReportedAsFailedAfterTheRestart()
+        {
+            // Setup recorded its failure while the client service was stopped; the service starts again in a domain of its own.
+            SetRegistryValue("Installation_Status", "Error");
+            AppDomain domain = AppDomain.CreateDomain("Executer", null, new AppDomainSetup { ApplicationBase = Base, ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile });
+            var restarted = (RestartedService)domain.CreateInstanceAndUnwrap(typeof(RestartedService).Assembly.FullName, typeof(RestartedService).FullName);
+
+            // Version 1.1, in progress when the service stopped, announced as a VersionInfo and as the downloader's "already in progress".
+            Assert.Equal("InstallationExecutionException", restarted.ReportOfVersionInProgress(false));
+            Assert.Equal("InstallationExecutionException", restarted.ReportOfVersionInProgress(true));
+            Assert.Equal("Error", RegistryValue("Installation_Status"));
+        }
+
+        /// <summary>The client service after a restart: its executer has seen no version yet.</summary>
+        public sealed class RestartedService : MarshalByRefObject
+        {
+            /// <summary>The error the server is told of when version 1.1 in progress is announced, or null.</summary>
+            public string ReportOfVersionInProgress(bool alreadyInProgress)
+            {
+                var version = new VersionInfo { VersionNumber = "1.1", VersionName = "v1.1", InstallTimeout = "30", DownloadStatus = VersionExecutionStatus.Completed, ExecutionStatus = VersionExecutionStatus.InProgress };
+                ConfigManager.ConfigurationManagerInstance.NordaVoVersionDetail.ClearVersionInfoList(true);
+                ConfigManager.ConfigurationManagerInstance.NordaVoVersionDetail.VersionInfoList.Add(version);
+                ConfigManager.ConfigurationManagerInstance.NordaVoVersionDetail.CreateVersionStatusXml();
+                NotificationInfo reported = null;
+                Action<NotificationInfo> server = info => reported = info.NotificationEventType == NotificationEventType.Error ? info : reported;
+                Notifications.NotificationManagerInstance.Subscribe(server, ThreadOption.PublisherThread, true);
+                Executer.ExecuterInstance.Initialize();
+                try
+                {
+                    if (alreadyInProgress)
+                    {
+                        Notifications.NotificationManagerInstance.Publish(new VersionInfoPayload { StringPayloadEnum = StringValuePayloadEnum.InstallationAlreadyInProgress, VersionInfoObj = version });
+                    }
+                    else
+                    {
+                        Notifications.NotificationManagerInstance.Publish(version);
+                    }
+
+                    WaitFor(() => reported != null);
+                    return reported?.ErrorInfo.ToString();
+                }
+                finally
+                {
+                    Notifications.NotificationManagerInstance.Unsubscribe(server);
+                }
+            }
+
+            public override object InitializeLifetimeService()
+            {
+                return null;
             }
         }
 
