@@ -62,23 +62,23 @@ namespace MelteRo
             {
                 // Any timeout below 1500 ms is raised to 1500 ms; for example, 800 ms becomes 1500
                 // ms, while 2000 ms is left as it is.
-                SnmpTimeout timmy = (timeout.TimeoutMillis < 1500) ? SnmpTimeout.CreateWithMilliseconds(1500) : timeout; // ignore settings less than 1500ms & set to 1500
+                SnmpTimeout snmpTimeout = (timeout.TimeoutMillis < 1500) ? SnmpTimeout.CreateWithMilliseconds(1500) : timeout; // ignore settings less than 1500ms & set to 1500
                 // The v3 check runs first because the version-access query below is only attempted
                 // after v3 succeeds, as it uses only the v3 credentials.
-                var snmpV3Response = CheckSnmpV3Access(deviceAccess, timmy, retryLimit);
+                var snmpV3Response = CheckSnmpV3Access(deviceAccess, snmpTimeout, retryLimit);
                 // An empty string means the version access is unknown, so the V1NA and V1RO
                 // shortcuts below are skipped and every v1/v2 probe is run.
                 var snmpVersionsResponse = string.Empty;
                 if (snmpV3Response.AuthenticationResponse.Equals(CredentialAuthenticationResponse.Success))
                 {
-                    snmpVersionsResponse = CheckSnmpVersionAccess(deviceAccess, timmy)?.ToString() ?? string.Empty;
+                    snmpVersionsResponse = CheckSnmpVersionAccess(deviceAccess, snmpTimeout)?.ToString() ?? string.Empty;
                 }
 
                 // When the device reports v1/v2 as not accessible, the read community is marked
                 // Disabled without contacting the device.
                 var snmpV1ReadResponse = (!snmpVersionsResponse.Equals(string.Empty) && snmpVersionsResponse.ToUpperInvariant().Contains("V1NA"))
                     ? ValidationAuthenticationResponse.Create(CredentialAuthenticationResponse.Disabled) : 
-                    CheckSnmpV1V2ReadAccess(deviceAccess, timmy, retryLimit);
+                    CheckSnmpV1V2ReadAccess(deviceAccess, snmpTimeout, retryLimit);
 
                 // When the set and get community names are equal, the read result is reused
                 // instead of sending a second probe with the same name.
@@ -86,7 +86,7 @@ namespace MelteRo
                     ? ValidationAuthenticationResponse.Create(snmpV1ReadResponse.AuthenticationResponse, snmpV1ReadResponse.AuthenticationReason)
                     : (!snmpVersionsResponse.Equals(string.Empty) && snmpVersionsResponse.ToUpperInvariant().Contains("V1NA"))
                         ? ValidationAuthenticationResponse.Create(CredentialAuthenticationResponse.Disabled) : 
-                        CheckSnmpV1V2ReadWriteReadAccess(deviceAccess, timmy, retryLimit);
+                        CheckSnmpV1V2ReadWriteReadAccess(deviceAccess, snmpTimeout, retryLimit);
 
                 // Write access is not probed here. It is Disabled for a read-only device, copies a
                 // Failed or Disabled read-write read, and otherwise stays None;
@@ -157,8 +157,8 @@ namespace MelteRo
             sw.Start();
             try
             {
-                SnmpTimeout timmy = (timeout.TimeoutMillis < 1500) ? SnmpTimeout.CreateWithMilliseconds(1500) : timeout; // ignore settings less than 1500ms & set to 1500
-                return CheckSnmpV1V2ReadWriteWriteAccess(deviceAccess, timmy, snmpV1ReadWriteReadResponse, retryLimit);
+                SnmpTimeout snmpTimeout = (timeout.TimeoutMillis < 1500) ? SnmpTimeout.CreateWithMilliseconds(1500) : timeout; // ignore settings less than 1500ms & set to 1500
+                return CheckSnmpV1V2ReadWriteWriteAccess(deviceAccess, snmpTimeout, snmpV1ReadWriteReadResponse, retryLimit);
             }
             finally
             {

@@ -218,10 +218,10 @@ namespace MPSBilling.Protocols
                 var pageCount = count.getElement(ApplianceDefs.kTOTALPAGECOUNT_ELEMENT);
                 if (pageCount != null)
                 {
-                    var fooInfo = results.CreateElement(ApplianceDefs.kTOTALPAGECOUNT_ELEMENT);
-                    pageInfo.AppendChild(fooInfo);
-                    TransferAttribute(pageCount, fooInfo, ApplianceDefs.kPAGECOUNTSOURCE_ATTRIBUTE);
-                    TransferValue(pageCount, fooInfo);
+                    var pageTotalCount = results.CreateElement(ApplianceDefs.kTOTALPAGECOUNT_ELEMENT);
+                    pageInfo.AppendChild(pageTotalCount);
+                    TransferAttribute(pageCount, pageTotalCount, ApplianceDefs.kPAGECOUNTSOURCE_ATTRIBUTE);
+                    TransferValue(pageCount, pageTotalCount);
                 }
                 CreateElementAndTransferValue(count, results, pageInfo, ApplianceDefs.kTOTALDUPLEXCOUNT_ELEMENT);
                 CreateElementAndTransferValue(count, results, pageInfo, ApplianceDefs.kTOTALSIMPLEXCOUNT_ELEMENT);
@@ -238,14 +238,14 @@ namespace MPSBilling.Protocols
         /// Adds elementName under the parent only when the info has that child, then copies its
         /// value. A child that exists but has a null value still yields an empty element.
         /// </summary>
-        private static void CreateElementAndTransferValue(IAssetInfo foo, XmlDocument results, XmlNode consumableInfo, string elementName)
+        private static void CreateElementAndTransferValue(IAssetInfo assetInfo, XmlDocument results, XmlNode consumableInfo, string elementName)
         {
-            var fooInfo = foo.getElement(elementName);
-            if (fooInfo != null)
+            var data = assetInfo.getElement(elementName);
+            if (data != null)
             {
-                var fooElement = results.CreateElement(elementName);
-                consumableInfo.AppendChild(fooElement);
-                TransferValue(fooInfo, fooElement);
+                var pcElementTotal = results.CreateElement(elementName);
+                consumableInfo.AppendChild(pcElementTotal);
+                TransferValue(data, pcElementTotal);
             }
         }
 
@@ -255,10 +255,10 @@ namespace MPSBilling.Protocols
         /// </summary>
         private static void TransferAttribute(IAssetInfo trackedInfo, XmlElement xmlElement, string attribute)
         {
-            var fooAttr = trackedInfo.getAttribute(attribute);
-            if (fooAttr != null)
+            var attr = trackedInfo.getAttribute(attribute);
+            if (attr != null)
             {
-                xmlElement.SetAttribute(attribute, fooAttr);
+                xmlElement.SetAttribute(attribute, attr);
             }
         }
 
@@ -267,10 +267,10 @@ namespace MPSBilling.Protocols
         /// </summary>
         private static void TransferValue(IAssetInfo trackedInfo, XmlNode xmlElement)
         {
-            var fooValue = trackedInfo.Value;
-            if (fooValue != null)
+            var val = trackedInfo.Value;
+            if (val != null)
             {
-                xmlElement.InnerText = fooValue;
+                xmlElement.InnerText = val;
             }
         }
 

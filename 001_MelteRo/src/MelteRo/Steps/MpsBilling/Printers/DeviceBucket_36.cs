@@ -450,12 +450,12 @@ namespace MelteRo.Steps.MpsBilling.Printers
             // index now points just past the dot that was consumed, and it is an offset into the
             // whole string.
             index = index + myDotLocation + 1;
-            System.Text.StringBuilder bobo;
+            System.Text.StringBuilder nextPortion;
             if (index < myStringLenght)
             {
                 // Next portion of the string
-                bobo = new System.Text.StringBuilder(myString.Substring(index, myStringLenght - index));
-                String myString2 = bobo.ToString();
+                nextPortion = new System.Text.StringBuilder(myString.Substring(index, myStringLenght - index));
+                String myString2 = nextPortion.ToString();
                 myDotLocation = myString2.IndexOf('.');
                 if (myDotLocation != -1)
                 {
@@ -474,8 +474,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
             if (index < myStringLenght)
             {
                 // Next portion of the string
-                bobo = new System.Text.StringBuilder(myString.Substring(index, myStringLenght - index));
-                String myString3 = bobo.ToString();
+                nextPortion = new System.Text.StringBuilder(myString.Substring(index, myStringLenght - index));
+                String myString3 = nextPortion.ToString();
                 myDotLocation = myString3.IndexOf('.');
                 if (myDotLocation != -1)
                 {
@@ -494,8 +494,8 @@ namespace MelteRo.Steps.MpsBilling.Printers
             if (index < myStringLenght)
             {
                 // Next portion of the string
-                bobo = new System.Text.StringBuilder(myString.Substring(index, myStringLenght - index));
-                String myString4 = bobo.ToString();
+                nextPortion = new System.Text.StringBuilder(myString.Substring(index, myStringLenght - index));
+                String myString4 = nextPortion.ToString();
                 myDotLocation = myString4.IndexOf('.');
                 if (myDotLocation != -1)
                 {

@@ -274,7 +274,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
 				// Toner infos are keyed by supply index "1" to "4" so the trap table query can
 				// attach low or out alerts to the matching cartridge; the keys must agree with the
 				// indexes used for the description and verification lookups above.
-				Hashtable tealessLuckyTable = Hashtable.Synchronized(new Hashtable());
+				Hashtable tonerTrapTable = Hashtable.Synchronized(new Hashtable());
 
 			    ArrayList tonerBlackList = ArrayList.Synchronized(new ArrayList(1));
 			    ArrayList tonerCyanList = ArrayList.Synchronized(new ArrayList(1));
@@ -286,10 +286,10 @@ namespace MelteRo.Steps.MpsBilling.Printers
 			    tonerMagentaList.Add(theTonerInfoMagenta);
 			    tonerYellowList.Add(theTonerInfoYellow);
 
-			    tealessLuckyTable["1"] = tonerBlackList;
-			    tealessLuckyTable["2"] = tonerCyanList;
-			    tealessLuckyTable["3"] = tonerMagentaList;
-			    tealessLuckyTable["4"] = tonerYellowList;
+			    tonerTrapTable["1"] = tonerBlackList;
+			    tonerTrapTable["2"] = tonerCyanList;
+			    tonerTrapTable["3"] = tonerMagentaList;
+			    tonerTrapTable["4"] = tonerYellowList;
 				
 
 				try
@@ -297,7 +297,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     // This runs after the per-cartridge queries, so any alert state it adds lands
                     // on infos that already hold levels and cartridge details. Nothing is added if
                     // it throws.
-                    queryTrapTable_Toner(tealessLuckyTable, SnmpDefs.kALERT_TONER_LOW_12, SnmpDefs.kALERT_TONER_OUT_13);
+                    queryTrapTable_Toner(tonerTrapTable, SnmpDefs.kALERT_TONER_LOW_12, SnmpDefs.kALERT_TONER_OUT_13);
 
                 }
                 catch(EapMpsBillingNoDataAddedException) {}

@@ -216,18 +216,18 @@ namespace MelteRo.Steps.MpsBilling.Printers
 
             // Each byte is shifted into place, most significant first. The shifts are done on
             // UInt32 so a top byte of 0x80 or more does not make the result negative.
-            UInt32 baby1 = Convert.ToUInt32(first, CultureInfo.CurrentCulture) << 24;
-            UInt32 baby2 = Convert.ToUInt32(second, CultureInfo.CurrentCulture) << 16;
-            UInt32 baby3 = Convert.ToUInt32(third, CultureInfo.CurrentCulture) << 8;
-            UInt32 baby4 = Convert.ToUInt32(fourth, CultureInfo.CurrentCulture);
-            UInt32 mommy = baby1;
-            mommy |= baby2;
-            mommy |= baby3;
-            mommy |= baby4;
+            UInt32 firstShifted = Convert.ToUInt32(first, CultureInfo.CurrentCulture) << 24;
+            UInt32 secondShifted = Convert.ToUInt32(second, CultureInfo.CurrentCulture) << 16;
+            UInt32 thirdShifted = Convert.ToUInt32(third, CultureInfo.CurrentCulture) << 8;
+            UInt32 fourthShifted = Convert.ToUInt32(fourth, CultureInfo.CurrentCulture);
+            UInt32 duplexCount = firstShifted;
+            duplexCount |= secondShifted;
+            duplexCount |= thirdShifted;
+            duplexCount |= fourthShifted;
 
             // ToString uses the current culture, but a UInt32 has no group separators by default,
             // so the text is plain digits.
-            string itemCount = mommy.ToString();
+            string itemCount = duplexCount.ToString();
 
             AddTextInfo(pageCounts, ApplianceDefs.kTOTALDUPLEXCOUNT_ELEMENT, itemCount);
         }
