@@ -35,8 +35,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Starts 017's base registrations plus 018's registrations for the connector modules of
-    /// issue 11, as ExtendedProxyContainerExtension writes them, through ContainerResolution as the
+    /// Starts 017's base registrations plus 018's registrations for the device monitor, discovery and
+    /// device cache modules, as ExtendedProxyContainerExtension writes them, through ContainerResolution as the
     /// service does, pointed at the cloud stand-in. The discovery engine (002's DiscoveryFacade) is
     /// not built, so a recording facade stands in for it.
     /// </summary>
@@ -143,7 +143,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// The lines of ExtendedProxyContainerExtension the issue 11 modules need, as written there;
+    /// The lines of ExtendedProxyContainerExtension these modules need, as written there;
     /// the poller's timing is shortened and the discovery engine is the recording facade.
     /// </summary>
     public sealed class ExtModulesRegistrations : UnityContainerExtension
