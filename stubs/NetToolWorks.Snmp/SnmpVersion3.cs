@@ -75,7 +75,8 @@ namespace NetToolWorks.Snmp
             byte[] usm = Ber.Tlv(Ber.Sequence, usmFields);
             byte[] securityParameters = Ber.Tlv(Ber.OctetString, usm);
 
-            int flags = (authenticate ? 1 : 0) | (encrypt ? 2 : 0) | ((header.MessageFlags & SnmpMessageFlags.Reportable) != 0 ? 4 : 0);
+            SnmpMessageFlags flags = (authenticate ? SnmpMessageFlags.Authentication : SnmpMessageFlags.None) | (encrypt ? SnmpMessageFlags.Privacy : SnmpMessageFlags.None)
+                                     | ((header.MessageFlags & SnmpMessageFlags.Reportable) != 0 ? SnmpMessageFlags.Reportable : SnmpMessageFlags.None);
             byte[] version = Ber.EncodeInteger(Ber.Integer, VersionField);
             byte[] globalData = Ber.Tlv(
                 Ber.Sequence,
