@@ -141,7 +141,7 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Controller
         {
             if (client.State == CommunicationState.Faulted)
             {
-                client?.Abort();
+                client.Abort();
             }
             else
             {
