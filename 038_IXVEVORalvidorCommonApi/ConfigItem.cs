@@ -75,7 +75,7 @@ namespace IXVEVO.Ralvidor.Common.Api.Proxy
                 var array = item?.Value as JArray;
                 if (array != null && !item.IsCollection())
                 {
-                    item.Value = array.Select(t => t is JValue ? ((JValue)t).Value : (object)t).ToList();
+                    item.Value = array.Select(t => t is JValue ? ((JValue)t).Value : t).ToList();
                 }
             }
         }
