@@ -40,7 +40,7 @@ namespace IXVEVO.JamServices.Libraries.Wpp
                 return true;
             }
 
-            expirations.TryRemove(cloudId, out expiration);
+            expirations.TryRemove(cloudId, out _);
 
             return false;
         }

@@ -49,14 +49,12 @@ namespace IXVEVO.Ralvidor.Connector.Base.SDA
 
         public bool RemoveTaskWork(string workItemId)
         {
-            TaskCompletionSource<WorkResponse> work;
-            return this.taskWork.TryRemove(workItemId, out work);
+            return this.taskWork.TryRemove(workItemId, out _);
         }
 
         public void RemoveWorkStream(string sdaId)
         {
-            WorkStream stream;
-            this.workStreams.TryRemove(sdaId, out stream);
+            this.workStreams.TryRemove(sdaId, out _);
         }
     }
 }
