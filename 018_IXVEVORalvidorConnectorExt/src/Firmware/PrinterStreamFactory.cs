@@ -20,7 +20,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Firmware
         private readonly int port;
 
         public PrinterStreamFactory(string address, AddressType addressType, TimeSpan timeout)
-            : this(address, addressType, timeout, int.TryParse(Environment.GetEnvironmentVariable("RAW_PORT"), out int moved) ? moved : PrinterPort)
+            : this(address, addressType, timeout, int.TryParse(Environment.GetEnvironmentVariable("RAW_PORT"), out int rawPort) ? rawPort : PrinterPort)
         {
         }
 
