@@ -21,8 +21,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// <returns>The matching Pnp DeviceResultStatus.</returns>
         public static DeviceResultStatus ToDeviceResultStatus(MelteRo.DeviceResultCode resultCode, MelteRo.DeviceResultReason resultReason)
         {
-            // Every code not matched by a case below, Skipped included, falls to the default
-            // branch, which logs an error and still returns Failed.
+            // Every code not matched by a case below falls to the default branch, which logs an
+            // error and still returns Failed.
             switch (resultCode)
             {
                 case MelteRo.DeviceResultCode.DeviceSupported:
@@ -38,8 +38,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 case MelteRo.DeviceResultCode.SnmpV3AuthenticationFailure:
                 case MelteRo.DeviceResultCode.OAuthAuthenticationFailure:
                 case MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure:
-                    // Fail is the only code whose status depends on the reason. A lockout failure
-                    // maps to Failed, and every other reason under Fail maps to NotSuccessful.
+                    // The FIPS compliance failure maps to NotSuccessful, the other access failures
+                    // to Failed.
                     if (resultCode != MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure)
                     {
                         return DeviceResultStatus.Failed;
@@ -49,8 +49,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                         return DeviceResultStatus.NotSuccessful;
                     }
 
-                // UnSupported and Cancel are the only codes here with their own status rather than
-                // Failed.
+                // The unsupported and canceled codes have their own status rather than Failed.
                 case MelteRo.DeviceResultCode.DeviceNotSupported:
                 case MelteRo.DeviceResultCode.UnrecognizableDevice:
                     return DeviceResultStatus.NotSupported;
@@ -71,7 +70,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 case MelteRo.DeviceResultCode.DeviceNotSame:
                     return DeviceResultStatus.Failed;
 
-                // Skipped and any code added to the library later arrive here. The method never
+                // Any code added to the library later arrives here. The method never
                 // throws; callers always get Failed, and the trace message names the raw code.
                 default:
                     ConvertDeviceResult.Tracer.ErrorMsg("InternalError: Encountered unhandled Eap Device resultCode=" + resultCode + " is not mapped in the ConversionManager.");
@@ -87,8 +86,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// <returns>The matching Pnp ConfigItemResultReason.</returns>
         public static DeviceResultReason ToDeviceResultReason(MelteRo.DeviceResultCode resultCode, MelteRo.DeviceResultReason resultReason)
         {
-            // Each code gives one reason here, except Created and Fail, which also look at
-            // resultReason. Skipped has no case and goes to the default branch.
+            // Each code gives one reason here; resultReason is not read.
             switch (resultCode)
             {
                 case MelteRo.DeviceResultCode.DeviceSupported:
@@ -145,12 +143,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// <returns>The matching Pnp ConfigItemResultStatus.</returns>
         public static ConfigItemResultStatus ToOverallConfigItemResultStatus(MelteRo.DeviceResultCode resultCode)
         {
-            // Only the code is used here. The reason does not change the overall status, even for
-            // a lockout failure under Fail.
+            // Only the code is used here.
             switch (resultCode)
             {
-                // Created is the only code that gives ConfigItemResultStatus.Success. Fail is the
-                // only code that gives NotSuccessful.
+                // The access failures are the only codes that give NotSuccessful.
                 case MelteRo.DeviceResultCode.DeviceSupported:
                     return ConfigItemResultStatus.Failed;
 
@@ -164,8 +160,6 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 case MelteRo.DeviceResultCode.HostSnmpV3FipsComplianceFailure:
                     return ConfigItemResultStatus.NotSuccessful;
 
-                // Unlike the two per-device methods, this method has a case for Skipped, so
-                // Skipped does not reach the default branch or log an error here.
                 case MelteRo.DeviceResultCode.Canceled:
                     return ConfigItemResultStatus.Cancelled;
 
@@ -197,8 +191,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
         /// <returns>The matching Pnp ConfigItemResultStatus.</returns>
         public static ConfigItemResultReason ToOverallConfigItemResultReason(MelteRo.DeviceResultCode resultCode, MelteRo.DeviceResultReason resultReason)
         {
-            // The reason only matters under Fail. For every other code the result depends on the
-            // code alone.
+            // The result depends on the code alone.
             switch (resultCode)
             {
                 case MelteRo.DeviceResultCode.DeviceSupported:
@@ -232,14 +225,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
                 case MelteRo.DeviceResultCode.ProxyError:
                     return ConfigItemResultReason.CannotRetrieveSettings;
 
-                // Skipped and Success both give ModificationSuccessful, so this reason alone
-                // cannot tell a skipped item from a successful one.
                 case MelteRo.DeviceResultCode.InvalidSerialNumber:
                 case MelteRo.DeviceResultCode.DeviceNotSame:
                     return ConfigItemResultReason.DeviceError;
 
-                // Unmapped codes give OperationAbortedError, which differs from the
-                // OperationAborted returned for Aborted. The extra value marks the result as an
+                // Unmapped codes give OperationAbortedError, which marks the result as an
                 // unmapped code.
                 default:
                     ConvertDeviceResult.Tracer.ErrorMsg("InternalError: Encountered unhandled Eap Device resultCode=" + resultCode + " is not mapped in the ConversionManager.");
