@@ -1626,7 +1626,7 @@ namespace EapNetworkLib
                     this.HandleException(xmlRestSettings, e);
                 }
 
-                // CR 7544 - MobileAppService - Hub in DE Sends SetPaperTray request to device but devices tray size is not correctly set.
+                // MobileAppService - Hub in DE Sends SetPaperTray request to device but devices tray size is not correctly set.
                 // Get call success/failure cache cleared again after writing as X requires device delay after a write
                 // The version that is in the device cache is stale, we must re-query the device for the true value after writing settings
                 this.deviceCache.Clear(hostAddress);

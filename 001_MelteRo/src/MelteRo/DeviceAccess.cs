@@ -165,7 +165,7 @@ namespace MelteRo
 		/// added to LEDM request messages. Presumably the caller using this
 		/// <see cref="DeviceAccess"/> instance is planning to add it.
 		/// 
-		/// See LEDM acceptance requirements WI #107600 for calls that do not
+		/// See LEDM acceptance requirements for calls that do not
 		/// require a "Authentication" header.
 		/// </summary>
 		public bool ManageOAuth { get; set; }

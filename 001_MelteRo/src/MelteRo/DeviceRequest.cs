@@ -2525,7 +2525,7 @@ namespace MelteRo
         private void UpdateConfigItemResponseResultReasonForMco(McoResultReason ciResultReason)
         {
             // Updating the item responses for all items that used the same MCO ConfigItem
-            // Before you retry on VerifyFailed response, update the response to reflect the correct reason - bug 69119
+            // Before you retry on VerifyFailed response, update the response to reflect the correct reason
 
             foreach (var pipeline in this.pipelineList)
             {
@@ -2917,7 +2917,7 @@ namespace MelteRo
             {
                 this.HandleSocketException(socketException);
             }
-            // ISSUE-ID  #50111 -> UCDv2.5 - "OAuth: Invalid OAuth Token", if OAuth token is not valid for the device. only MCO item get failed.
+            // UCDv2.5 - "OAuth: Invalid OAuth Token", if OAuth token is not valid for the device. only MCO item get failed.
             // Rest should work properly
             catch (EapOAuthAccessException e)
             {
@@ -3254,7 +3254,7 @@ namespace MelteRo
             mcoDeviceResponse.ResolvedDeviceInformation = this.deviceResponse.ResolvedDeviceInformation;
 
             // Device is not supported, return failed response for all client request mcos
-            // Bug id - #60216 - MCO - Request with modelname should return NotSupported when device is not supported
+            // MCO - Request with modelname should return NotSupported when device is not supported
             if (!this.isValidDevice && this.deviceResponse.Result != DeviceResultCode.DeviceSupported)
             {
                 mcoDeviceResponse.responseResultCode = ResponseResultCode.Failed;

@@ -269,7 +269,7 @@ namespace MelteRo.Steps
                 Log.Info(string.Format("Delaying {0} millis", pipelineStepDelay));
                 Thread.Sleep(pipelineStepDelay);
 
-                // Bug 226038, regression: Checking the availability of the installed file in the printers.
+                // Checking the availability of the installed file in the printers.
 
                 // Verifying the installation of "PRIV_KEY_BASE_FILE_NAME".
                 if (uploadedPrivKey)

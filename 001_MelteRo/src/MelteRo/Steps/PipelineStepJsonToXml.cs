@@ -22,7 +22,7 @@ namespace MelteRo.Steps
 
             try
             {
-                // Bug 214822 - Replace the double quote with single quote in the string
+                // Replace the double quote with single quote in the string
                 input = input.Replace("\"", "'");
                 // Wrapping in a "root" element lets JSON with several top-level properties become
                 // valid XML; only the inner XML is returned, so the wrapper is dropped again.

@@ -58,7 +58,7 @@ namespace MelteRo.Steps
                // top-level property.
                jsonResult = JsonConvert.SerializeXmlNode(document);                
 
-               // Bug 232594: Some models are uses the ApplicationId as the DefaultApplication, instead of the GetDefaultApplicationResult.
+               // Some models are uses the ApplicationId as the DefaultApplication, instead of the GetDefaultApplicationResult.
                // This is to extract the right ApplicationId from the original string.
                if(Pipeline.ConfigItemRequest.ConfigItemId.Equals("DefaultApplication"))
                {
@@ -78,7 +78,6 @@ namespace MelteRo.Steps
                }
                Log.Debug("Xml successfully converted to json");
             }
-            // Bug 201991
             // serialization of xml, with missing tag value
             // returns Json serialization exception
             catch (JsonSerializationException jsonException)

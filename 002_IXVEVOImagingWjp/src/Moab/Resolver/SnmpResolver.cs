@@ -638,7 +638,6 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver
             }
         }
 
-        //issue#1555057
         /// <summary>
         /// Ensures that the value is formatted to a hex string if value is not in the 17-character format.
         /// </summary>
@@ -911,7 +910,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver
 
         private void ResolveSerialNumberForCanon(DeviceNode dNode, SnmpResults snmpResponse)
         { 
-            //Issue#1632513 - Additionally query for serial number in Canon Devices
+            //Additionally query for serial number in Canon Devices
 
             if (DeviceIsCanon(dNode.SysDesc))
             {
@@ -1264,7 +1263,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver
             }
 
             // As a last resort, make a guess, use device name plus the word "NIC" if possible
-            // This happens to work for some non-FutureSmart devices (issue#1060090)
+            // This happens to work for some non-FutureSmart devices
             if (string.IsNullOrEmpty(dNode.NicModel))
             {
                 if (!String.IsNullOrEmpty(dNode.DeviceModel))
@@ -1751,7 +1750,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver
             {
                 if (ResolverHelper.ValidStringValue(dNode.StandardPrinterId))
                 {
-                    //Additional check for Canon devices. Issue#1632513
+                    //Additional check for Canon devices.
 
                     if (DeviceIsCanon(dNode.StandardPrinterId))
                     {
@@ -1918,7 +1917,7 @@ namespace IXVEVO.Imaging.Wjp.Moab.Resolver
                                 case 10:
                                 case 11:
                                 case 12:
-                                case 14: //Issue:1936005- To fix Downloadable column group in Multi-vendor devices as enabled.
+                                case 14: //To fix Downloadable column group in Multi-vendor devices as enabled.
                                 case 15:
                                 case 16:
                                 case 17:

@@ -145,7 +145,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsJedi
                         McoRequest.mcos.OrderByDescending(mco => mco.Name).ToList().ForEach(mco => mcoRequest.AddMco(mco));
                     }
 
-                    //Issue 327618 - Though this mco has only default access to "True" for 2.3 and above version, it has to be added also for the version below.
+                    //Though this mco has only default access to "True" for 2.3 and above version, it has to be added also for the version below.
                     //this is because mcrequest.mcos is having some MCOs like AccessControlPermissionsForAdmin and higher version (2.3) MCR not able to parse it.
                     //so, the mitigation for that.
 
