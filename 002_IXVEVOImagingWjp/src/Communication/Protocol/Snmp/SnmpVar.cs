@@ -50,7 +50,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.Snmp
         /// A variable with a string value and the raw bytes it was decoded from (octet strings).
         /// </summary>
         public SnmpVar(string oid, SnmpValueType type, string value, byte[] valueBytes)
-            : this(oid, type, (object)value)
+            : this(oid, type, value)
         {
             this.valueBytes = valueBytes;
         }
