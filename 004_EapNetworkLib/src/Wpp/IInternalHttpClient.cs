@@ -326,14 +326,14 @@ namespace EapNetworkLib.Wpp
         {
             if (!string.IsNullOrWhiteSpace(policy))
             {
-                var walue = new System.Collections.Generic.List<double>();
+                var policyValues = new System.Collections.Generic.List<double>();
                 foreach (var part in policy.Split(','))
                 {
                     // Uses the current culture, so decimal separators follow the machine's locale;
                     // one bad entry discards the whole policy.
                     if (double.TryParse(part.Trim(), out var number))
                     {
-                        walue.Add(number);
+                        policyValues.Add(number);
                     }
                     else
                     {
@@ -341,9 +341,9 @@ namespace EapNetworkLib.Wpp
                     }
                 }
 
-                if (walue.Count > 0)
+                if (policyValues.Count > 0)
                 {
-                    return walue.ToArray();
+                    return policyValues.ToArray();
                 }
             }
 

@@ -117,12 +117,12 @@ namespace MelteRo.Steps
                 var result = string.Empty;
                 // A null or empty last result, or one without network interfaces, is handled
                 // like any other unreadable response.
-                var sad = string.IsNullOrEmpty(lastResult) ? null : JsonConvert.DeserializeObject<Rootobject>(lastResult);
-                if (sad?.networkInterfaces == null)
+                var rootObject = string.IsNullOrEmpty(lastResult) ? null : JsonConvert.DeserializeObject<Rootobject>(lastResult);
+                if (rootObject?.networkInterfaces == null)
                 {
                     throw new JsonSerializationException("Device response contains no network interfaces.");
                 }
-                var network = sad.networkInterfaces.ToList();
+                var network = rootObject.networkInterfaces.ToList();
 
                 network.ForEach(item =>
                 {

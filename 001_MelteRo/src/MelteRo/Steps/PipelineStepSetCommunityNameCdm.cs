@@ -89,8 +89,8 @@ namespace MelteRo.Steps
                 var result = string.Empty;
                 // The last result must be unwrapped JSON with networkInterfaces. A null result
                 // throws outside the catch.
-                var sad = JsonConvert.DeserializeObject<Rootobject>(lastResult);
-                var network = sad.networkInterfaces.ToList();
+                var rootObject = JsonConvert.DeserializeObject<Rootobject>(lastResult);
+                var network = rootObject.networkInterfaces.ToList();
 
                 network.ForEach(item =>
                 {

@@ -176,7 +176,7 @@ namespace MelteRo.Steps
             string response = "";
             object value = null;
             var isValue = false;
-            var vullr = string.Empty;
+            var triedUrl = string.Empty;
             // The null-conditional skips the lookup when Parameters is null. value then stays
             // null, and value.ToString() below throws.
             Pipeline.Parameters?.TryGetValue("InputValue", out value);
@@ -187,8 +187,8 @@ namespace MelteRo.Steps
                 // The raw last result is unwrapped before parsing, and it must hold a
                 // networkInterfaces list with links.
                 lastResult = Pipeline.ParsePCConnectedDeviceResponse(lastResult);
-                var sad = JsonConvert.DeserializeObject<Rootobject>(lastResult);
-                var network = sad.networkInterfaces.ToList();
+                var rootObject = JsonConvert.DeserializeObject<Rootobject>(lastResult);
+                var network = rootObject.networkInterfaces.ToList();
                 
                 network.ForEach(item => 
                 {
@@ -206,7 +206,7 @@ namespace MelteRo.Steps
                 
                 foreach (string Url in UrlItems)
                 {
-                    vullr = Url;
+                    triedUrl = Url;
                     // Stops trying further URLs after the first one that is both set and verified.
                     // A URL that sets but fails verification lets the next one be tried.
                     if (!isValue)
@@ -216,7 +216,7 @@ namespace MelteRo.Steps
                         {
                             // Verification runs only after a set that did not hit a BadRequest or
                             // NotFound error.
-                            isValue = VerifyMethod(vullr, value.ToString());
+                            isValue = VerifyMethod(triedUrl, value.ToString());
                         }
                     }
                 }
