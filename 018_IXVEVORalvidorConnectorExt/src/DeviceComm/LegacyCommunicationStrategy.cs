@@ -144,7 +144,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             Guard.ArgumentNotNull(attemptedCredentialsCode, "attemptedCredentialsCode");
 
             var deviceResponse = internalDeviceResponse?.Response;
-            // DE10599 - crash because of null device response in logging path.
+            // crash because of null device response in logging path.
             if (deviceResponse == null)
             {
                 Tracer.WarningMsg(AddDeviceInformationToTrace(dsDevice) + "address=" + deviceHostOrIp + ", msg=Null DeviceReponse in InternalDeviceResponse");

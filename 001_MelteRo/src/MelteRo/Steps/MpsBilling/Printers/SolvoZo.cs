@@ -259,8 +259,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
         /// <param name="oidArray">Single-Sided MIB variable OIDS with units to query</param>
         /// <param name="isPwaDevice">true if PWA device model, false otherwise.
         ///                           This is used to ensure we don't add
-        ///                           PRINT ALL TOTAL page count to PWA devices.
-        ///                           Refer to ticket 700000263070870</param>
+        ///                           PRINT ALL TOTAL page count to PWA devices.</param>
         protected internal virtual void queryAllPaperSizePageCounts(Pile pageCountsPile, string markingType,
             string[][] oidArray, bool isPwaDevice)
         {
@@ -291,7 +290,6 @@ namespace MelteRo.Steps.MpsBilling.Printers
                          * elements in the XML after data transformation including
                          * to electronici-forms datastore root level Total_Document_Count.
                          * So this stays here!
-                         * Refer to ticket 700000263070870.
                          * Do NOT remove, because this is not legacy code for all platforms.
                          * This change is necessitated by PWA devices
                          * ************************************************************** */
@@ -1882,7 +1880,7 @@ namespace MelteRo.Steps.MpsBilling.Printers
                     var imageCount = localMediaCount + localCopiedCount;
                     if (0 < imageCount)
                     {
-                        countsElement = CreatePageCounts(ApplianceDefs.kATTR_PRINT, //ticket 700000215045394 hardcode print, since that is what ALL means
+                        countsElement = CreatePageCounts(ApplianceDefs.kATTR_PRINT, //hardcode print, since that is what ALL means
                                         ApplianceDefs.kATTR_ALL, oidArray[paperTypeIndex][0]);
                         AddTextInfo(countsElement, ApplianceDefs.kSIMPLEXCOUNT_ELEMENT, Convert.ToString(imageCount));
                         if (-1f != metricForPaperSize)
