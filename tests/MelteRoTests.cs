@@ -11,6 +11,7 @@ using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.A4EquivalentImpressionsCounts;
 using McoTranslation.CustomProcessors.AccessControlPermissionsJedi;
+using McoTranslation.CustomProcessors.ControlPanelDisplayText;
 using McoTranslation.CustomProcessors.CountTotals;
 using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
@@ -224,6 +225,21 @@ namespace Tests
 
             var rows = (Collection<List<Mco>>)((List<Mco>)impressions.Value).Single(mco => mco.Name == "Impressions").Value;
             Assert.Equal(new[] { 140.0, 10.0 }, rows.Select(row => (double)row.Single(mco => mco.Name == "MonochromeImpressions").Value));
+        }
+
+        [Fact]
+        public void ControlPanelDisplayTextResponse_ConvertsItsOwnItemAndLeavesTheOthers()
+        {
+            var total = new Mco("TotalImpressionsCounts", 30.0);
+            var displayText = new Mco("ControlPanelDisplayText", "Ready");
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(total, Success());
+            response.AddMcoResponse(displayText, Success());
+
+            Assert.True(new ControlPanelDisplayTextResponseProcessor(response, RequestOperationType.Get).Process("ControlPanelDisplayText"));
+
+            Assert.Equal(30.0, total.Value);
+            Assert.Equal("Ready", displayText.Value);
         }
 
         [Fact]

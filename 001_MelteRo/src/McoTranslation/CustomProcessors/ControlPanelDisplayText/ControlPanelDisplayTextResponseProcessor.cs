@@ -30,11 +30,11 @@ namespace McoTranslation.CustomProcessors.ControlPanelDisplayText
         }
 
         /// <summary>
-        /// This reads the first response entry, not the one named by mcoName.
+        /// This reads the response entry named by mcoName.
         /// </summary>
         private void ProcessUnicodeConversion(string mcoName)
         {
-            var mco = McoResponse.McoResponses.FirstOrDefault().Key;
+            var mco = McoResponse.McoResponses.FirstOrDefault(m => m.Key.Name == mcoName).Key;
             var value = mco.Value;
             if (value != null)
             {
@@ -48,7 +48,7 @@ namespace McoTranslation.CustomProcessors.ControlPanelDisplayText
                         // decode to "é". Null or empty values are left as they are.
                         var bytes = Encoding.Default.GetBytes(strValue);
                         string strDisplayText = Encoding.UTF8.GetString(bytes);
-                        McoResponse.McoResponses.FirstOrDefault().Key.Value = strDisplayText;
+                        mco.Value = strDisplayText;
                     }
                     catch (Exception ex)
                         when (ex is EncoderFallbackException || ex is DecoderFallbackException || ex is EncoderFallbackException)
