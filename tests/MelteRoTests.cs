@@ -13,6 +13,7 @@ using McoTranslation.CustomProcessors.A4EquivalentImpressionsCounts;
 using McoTranslation.CustomProcessors.AccessControlPermissionsJedi;
 using McoTranslation.CustomProcessors.ControlPanelDisplayText;
 using McoTranslation.CustomProcessors.CountTotals;
+using McoTranslation.CustomProcessors.DefaultLighterDarker;
 using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using McoTranslation.CustomProcessors.ScanToCopy;
@@ -252,6 +253,25 @@ namespace Tests
 
             Assert.Equal("3", preset["NoOfCopies"]);
             Assert.Equal("4", preset["Darkness"]);
+        }
+
+        [Fact]
+        public void DefaultLighterDarker_ASetValueOnAnOlderModelReadsBackAsSet()
+        {
+            MCInfo olderModel = MCInfo.CreateMCInfoFromString("MCType:MF|MCLevel:DI|MCVersion:1.5");
+            var lighterDarker = new Mco("DefaultLighterDarker", "5");
+            var request = new McoDeviceRequest(
+                new DeviceInformation { DeviceAddress = "127.0.0.1", DeviceCredentials = new DeviceCredentials(), RequestOperationType = RequestOperationType.Set },
+                new List<Mco> { lighterDarker }) { MCInfo = olderModel };
+            Assert.True(new DldMcoRequestProcessorForDI(request, RequestOperationType.Set).Process("DefaultLighterDarker"));
+
+            var stored = new Mco("DefaultLighterDarker", lighterDarker.Value);
+            var response = new McoDeviceResponse { MCInfo = olderModel };
+            response.AddMcoResponse(stored, Success());
+            Assert.True(new DldMcoResponseProcessorForDI(response, RequestOperationType.Get).Process("DefaultLighterDarker"));
+
+            Assert.Equal("1", lighterDarker.Value);
+            Assert.Equal("5", stored.Value);
         }
 
         [Fact]

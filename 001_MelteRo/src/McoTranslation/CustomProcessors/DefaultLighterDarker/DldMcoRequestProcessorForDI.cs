@@ -39,8 +39,8 @@ namespace McoTranslation.CustomProcessors.DefaultLighterDarker
         /// <returns></returns>
         public override bool Process(string mcoName)
         {
-            // Set requests pass through unchanged; only reads are shifted.
-            if (this.mcoRequest.RequestOperationType == RequestOperationType.Set)
+            // Get requests pass through unchanged; only set values are shifted.
+            if (this.mcoRequest.RequestOperationType == RequestOperationType.Get)
             {
                 return true;
             }

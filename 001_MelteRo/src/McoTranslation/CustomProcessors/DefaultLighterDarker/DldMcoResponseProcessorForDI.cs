@@ -38,7 +38,7 @@ namespace McoTranslation.CustomProcessors.DefaultLighterDarker
         /// <returns></returns>
         public override bool Process(string mcoName)
         {
-            // Set replies pass through unchanged, as on the request side.
+            // Set replies pass through unchanged; only reads are shifted back.
             if (this.operationType == RequestOperationType.Set)
             {
                 return true;
