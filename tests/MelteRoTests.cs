@@ -17,6 +17,7 @@ using McoTranslation.CustomProcessors.DefaultLighterDarker;
 using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using McoTranslation.CustomProcessors.ScanToCopy;
+using McoTranslation.CustomProcessors.SheetCountsByMediaSize;
 using McoTranslation.CustomProcessors.TotalPrintModeImpressionsCounts;
 using McoTranslation.Message;
 using MelteRo;
@@ -226,6 +227,25 @@ namespace Tests
 
             var rows = (Collection<List<Mco>>)((List<Mco>)impressions.Value).Single(mco => mco.Name == "Impressions").Value;
             Assert.Equal(new[] { 140.0, 10.0 }, rows.Select(row => (double)row.Single(mco => mco.Name == "MonochromeImpressions").Value));
+        }
+
+        [Fact]
+        public void SheetCountsByMediaSizeResponse_DropsOnlyTheSizesWithoutCounts()
+        {
+            var sizes = new Collection<List<Mco>>
+            {
+                new List<Mco> { new Mco("MediaSizeName", "A4"), new Mco("Sheets", "100") },
+                new List<Mco> { new Mco("MediaSizeName", "A5") },
+                new List<Mco> { new Mco("MediaSizeName", "Letter"), new Mco("Sheets", "10") },
+            };
+            var sheetCounts = new Mco("SheetCountsByMediaSize", new List<Mco> { new Mco("Sheets", sizes, McoType.Complex) }, McoType.Complex);
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(sheetCounts, Success());
+
+            Assert.True(new SheetCountsByMediaSizeMcoResponseProcessorForDI(response, RequestOperationType.Get).Process("SheetCountsByMediaSize"));
+
+            var rows = (Collection<List<Mco>>)((List<Mco>)sheetCounts.Value)[0].Value;
+            Assert.Equal(new[] { "A4", "Letter" }, rows.Select(row => (string)row[0].Value));
         }
 
         [Fact]

@@ -46,12 +46,11 @@ namespace McoTranslation.CustomProcessors.SheetCountsByMediaSize
                     Collection<List<Mco>> collectionMcos = mcosListTransform[ 0 ].Value as Collection<List<Mco>>;
                     if ( collectionMcos != null )
                     {
-                        // Keeps lists until the first one that has exactly one entry or holds only
-                        // MediaSizeName entries. An empty list also stops it, because All is true
-                        // on empty. That list and every later one are dropped: sizes 3, 3, 1, 3
-                        // keep the first two.
+                        // Drops each list that has exactly one entry or holds only MediaSizeName
+                        // entries. An empty list is dropped too, because All is true on empty:
+                        // sizes 3, 3, 1, 3 keep the three lists of size 3.
                         Collection<List<Mco>> newCollection = new Collection<List<Mco>>(
-                            collectionMcos.TakeWhile( mcos => !(mcos.Count == 1 || mcos.All( mco => mco.Name.Equals( "MediaSizeName" ) )) ).ToList() );
+                            collectionMcos.Where( mcos => !(mcos.Count == 1 || mcos.All( mco => mco.Name.Equals( "MediaSizeName" ) )) ).ToList() );
                         mcosListTransform[ 0 ].Value = newCollection;
                     }
                 }
