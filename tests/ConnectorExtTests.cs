@@ -7,9 +7,11 @@ namespace Tests
     using System.Runtime.Remoting.Proxies;
     using System.Threading.Tasks;
     using IXVEVO.Ralvidor.Common.Api.Proxy;
+    using IXVEVO.Ralvidor.Common.DependencyInjection;
     using IXVEVO.Ralvidor.CommunicationLibrary.Snmp;
     using IXVEVO.Ralvidor.Connector.Base;
     using IXVEVO.Ralvidor.Connector.Base.Web;
+    using IXVEVO.Ralvidor.Connector.Ext;
     using IXVEVO.Ralvidor.Connector.Ext.Credentials;
     using IXVEVO.Ralvidor.Connector.Ext.DeviceComm;
     using IXVEVO.Ralvidor.Connector.Ext.Discovery;
@@ -192,6 +194,40 @@ namespace Tests
             Assert.Equal(type.IpAddressString, address.type);
             Assert.Equal("100000000", gauge.value);
             Assert.Equal(type.UnsignedInt32, gauge.type);
+        }
+
+        [Fact]
+        public void ServiceStart_ThatFails_WithAResponderButNoWorkRequestor_Throws()
+        {
+            using (var extension = new FailingStartExtension())
+            {
+                Assert.ThrowsAny<Exception>(() => extension.ServiceStart(new string[0]));
+            }
+        }
+
+        /// <summary>
+        /// A service start whose container resolution fails, over a container that holds the
+        /// work result responder and nothing else.
+        /// </summary>
+        private sealed class FailingStartExtension : ExtServiceExtension
+        {
+            public FailingStartExtension() : base(new ResponderOnlyContainer())
+            {
+                CR = Inert<IContainerResolution>.Create();
+            }
+        }
+
+        private sealed class ResponderOnlyContainer : IContainer
+        {
+            public void AddDefaultModules() { }
+            public T Resolve<T>() => (T)Resolve(typeof(T));
+            public object Resolve(Type type) => type == typeof(IWorkResultResponder)
+                ? Inert<IWorkResultResponder>.Create()
+                : throw new ContainerException(type + " is not registered.", null);
+            public IEnumerable<T> ResolveAll<T>() => new T[0];
+            public IEnumerable<object> ResolveAll(Type type) => new object[0];
+            public bool IsRegistered(Type type) => type == typeof(IWorkResultResponder);
+            public void Dispose() { }
         }
 
         /// <summary>

@@ -78,9 +78,9 @@ namespace IXVEVO.Ralvidor.Connector.Ext
             {
                 tracer.CriticalMsg("Exception in OnStart().", e);
 
-                // Startup failures are swallowed when a responder resolves, so the service keeps
-                // running with Data, modules and runningTask possibly null; ServiceStop tolerates
-                // each of those being null.
+                // Startup failures are swallowed when the responder and the requestor resolve, so the
+                // service keeps running with Data, modules and runningTask possibly null; ServiceStop
+                // tolerates each of those being null.
                 IWorkResultResponder responder = null;
                 IConnectorModule module = null;
 
@@ -91,10 +91,10 @@ namespace IXVEVO.Ralvidor.Connector.Ext
                     {
                         throw new ArgumentNullException("responder");
                     }
-                    module = container.Resolve<IWorkResultResponder>();
+                    module = container.Resolve<WorkRequestor>();
                     if (module == null)
                     {
-                        throw new ArgumentNullException("responder");
+                        throw new ArgumentNullException("requestor");
                     }
                     tracer.WarningMsg("Able to attempt communication with JAM. JAMC will continue to run but may not perform all of its functions.");
                 }
