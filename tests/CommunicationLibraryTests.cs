@@ -159,6 +159,18 @@ namespace Tests
         }
 
         [Fact]
+        public async Task V2cWalksATableOfSeveralDozenRowsWithItsTimeout()
+        {
+            // snmpd's sysORTable: 3 columns of about 10 rows each, one get-next a row.
+            var credentials = new SnmpCredentials { Community = SnmpdFixture.Community };
+
+            var walk = new CompositeSnmp().GetTableValuesAsync(Agent, credentials, new[] { new SnmpTableGetRequest { TableObjectId = "1.3.6.1.2.1.1.9" } }, 1000, 0);
+
+            Assert.Same(walk, await Task.WhenAny(walk, Task.Delay(10000)));
+            Assert.True((await walk).Single().SnmpGetResponses.Count() >= 24);
+        }
+
+        [Fact]
         public async Task V2cWithWrongCommunityTimesOutAndIsReportedAsACredentialFault()
         {
             // snmpd drops requests with an unknown community; the v2c get, its v1 retry and then the ping

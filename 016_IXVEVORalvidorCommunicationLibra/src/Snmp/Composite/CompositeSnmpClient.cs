@@ -183,12 +183,11 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite
                                 break;
                             }
                         }
-                        // Doubles after every get-next step, not only after failures; for example
-                        // 1000 ms becomes 8000 ms after three rows, and the larger value carries
-                        // over into later retries.
-                        timeout = timeout*2;
-                        Tracer.DebugMsg("timeout=" + timeout);
                     } while (!done);
+                    // Doubles once per attempt, as the get does; for example 1000, 2000, 4000 ms
+                    // across three attempts.
+                    timeout = timeout*2;
+                    Tracer.DebugMsg("timeout=" + timeout);
                 }
                 return tableResponse;
             }
