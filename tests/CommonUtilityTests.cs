@@ -48,5 +48,21 @@ namespace Tests
             limiter.Release(b);
             Assert.Same(c, await Task.WhenAny(c, Task.Delay(5000)));
         }
+
+        // An item waits while an equal one holds it, and goes on when that one is released.
+        [Fact]
+        public async Task ItemLimiter_HoldsAnEqualItemUntilTheFirstIsReleased()
+        {
+            var limiter = new ItemLimiter<string>();
+            await limiter.WaitItemAsync("A");
+            var secondA = limiter.WaitItemAsync("A");
+            await limiter.WaitItemAsync("B");
+            await Task.Delay(100);
+            Assert.False(secondA.IsCompleted);
+
+            limiter.Release("A");
+            Assert.Same(secondA, await Task.WhenAny(secondA, Task.Delay(5000)));
+            limiter.Release("A");
+        }
     }
 }

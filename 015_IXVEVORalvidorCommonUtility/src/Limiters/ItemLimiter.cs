@@ -11,28 +11,31 @@ namespace IXVEVO.Ralvidor.Common.Utility.Limiters {
         }
 
         /// <summary>
-        /// A caller waits only when an equal item is already in the waiting list; otherwise this
-        /// returns at once without recording the item.
+        /// Every item is recorded in the waiting list; a caller waits only when an equal item was
+        /// already there, and the first one returns at once and holds the item.
         /// </summary>
         public virtual async Task WaitItemAsync(T item) {
-            if (DuplicateInProcessing(item)) {
-                LimitedItem<T> entity;
-                lock (Waiting) {
-                    entity = new LimitedItem<T>(item);
-                    Waiting.Add(entity);
-                }
+            LimitedItem<T> entity;
+            bool duplicate;
+            lock (Waiting) {
+                duplicate = DuplicateInProcessing(item);
+                entity = new LimitedItem<T>(item);
+                Waiting.Add(entity);
+            }
+            if (duplicate) {
                 await entity.WaitAsync();
             }
         }
 
         public virtual void Release(T item) {
             lock (Waiting) {
-                // Wakes only the first waiter whose item matches; with no match, nothing happens.
+                // Removes the holder, the first entry whose item matches, and wakes the next
+                // matching waiter, which then holds the item; with no match, nothing happens.
                 var entity = Waiting.Where(w => w.Data.Equals(item)).FirstOrDefault();
 
                 if (entity != null) {
                     Waiting.Remove(entity);
-                    entity.Release();
+                    Waiting.Where(w => w.Data.Equals(item)).FirstOrDefault()?.Release();
                 }
             }
         }
