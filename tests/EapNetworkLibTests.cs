@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -95,6 +96,20 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void JsonRestSetLogsAPrivateRequestedValueMasked()
+        {
+            printer.Resources["/cdm/security/v1/password"] = Tuple.Create("application/json", "{\"password\":\"old-secret\"}");
+            var setting = Json("/cdm/security/v1/password", "$.password");
+            setting.ObfuscatePasswords = true;
+            setting.Value = "new-secret";
+
+            var lines = DebugLog.Capture(() => new JsonRestManager().SetSettingValue(device, setting));
+
+            Assert.Contains(lines, l => l.Contains("Requested value = "));
+            Assert.DoesNotContain(lines, l => l.Contains("secret"));
+        }
+
         private XmlRestSetting Xml(string path, string xpath)
         {
             return new XmlRestSetting(path, xpath) { Scheme = "http", Port = printer.Port, DeviceCredentials = new NetLibDeviceCredentials() };
@@ -103,6 +118,32 @@ namespace Tests
         private JsonRestSetting Json(string path, string jpath)
         {
             return new JsonRestSetting(path, jpath) { Scheme = "http", Port = printer.Port, DeviceCredentials = new NetLibDeviceCredentials() };
+        }
+    }
+
+    /// <summary>
+    /// The debug lines that EapNetworkLib's log gets while an action runs.
+    /// </summary>
+    public static class DebugLog
+    {
+        public static string[] Capture(Action action)
+        {
+            var logger = (log4net.Repository.Hierarchy.Logger)log4net.LogManager.GetLogger("EapNetworkLib").Logger;
+            var memory = new log4net.Appender.MemoryAppender();
+            var level = logger.Level;
+            logger.Level = log4net.Core.Level.Debug;
+            logger.AddAppender(memory);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                logger.RemoveAppender(memory);
+                logger.Level = level;
+            }
+
+            return memory.GetEvents().Select(e => e.RenderedMessage).ToArray();
         }
     }
 

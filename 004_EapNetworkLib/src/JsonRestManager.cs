@@ -136,7 +136,7 @@ namespace EapNetworkLib
             if (!setting.AlwaysSet)
             {
                 string currentValue = GetSettingValue(device, setting);
-                Log.DebugFormat("JsonRest.SetSettingValue: Requested value = {0}, current value = {1}", setting.Value, setting.ObfuscateLogValue(currentValue));
+                Log.DebugFormat("JsonRest.SetSettingValue: Requested value = {0}, current value = {1}", setting.ObfuscateLogValue(setting.Value), setting.ObfuscateLogValue(currentValue));
 
                 // The write is skipped when the device or the queue already holds the requested
                 // value. The comparison is exact and ordinal.
