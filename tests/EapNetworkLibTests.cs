@@ -393,6 +393,38 @@ namespace Tests
                 TcpEventTrapper.Instance.Unregister();
             }
         }
+
+        [Fact]
+        public void UdpEventIsLoggedAsTheDeviceSentIt()
+        {
+            int port;
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            }
+
+            var events = new BlockingCollection<string>();
+            UdpEventTrapper.Instance.Register(IPAddress.Loopback, info => events.Add((string)info.List[EventTrapper.ContentKey]), port);
+            try
+            {
+                var lines = DebugLog.Capture(() =>
+                {
+                    using (var device = new UdpClient("127.0.0.1", port))
+                    {
+                        var bytes = Encoding.ASCII.GetBytes("<event>toner low</event>");
+                        device.Send(bytes, bytes.Length);
+                        Assert.True(events.TryTake(out var received, 5000), "no event");
+                        Assert.Equal("<event>toner low</event>", received);
+                    }
+                });
+
+                Assert.Contains(lines, l => l.EndsWith("UdpEventSink: Received: <event>toner low</event>"));
+            }
+            finally
+            {
+                UdpEventTrapper.Instance.Unregister();
+            }
+        }
     }
 
     /// <summary>

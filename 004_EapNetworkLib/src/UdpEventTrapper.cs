@@ -36,16 +36,17 @@ namespace EapNetworkLib
             // blocks until we receive a message, or an exception is thrown
             int receivedLength = server.ReceiveFrom(bytes, ref remote);
 
+            // The datagram is decoded as ASCII, so bytes above 0x7F do not survive.
+            retVal.List[EventTrapper.ContentKey] = Encoding.ASCII.GetString(bytes, 0, receivedLength);
+            retVal.Source = ((IPEndPoint)remote).Address;
+
             Log.DebugFormat("UdpEventSink: Received: {0}", retVal.List[EventTrapper.ContentKey]);
             Log.Debug(retVal.ToString());
 
-            // The datagram is decoded as ASCII, so bytes above 0x7F do not survive.
-            retVal.List[EventTrapper.ContentKey] = Encoding.ASCII.GetString(bytes, 0, receivedLength);
             var response = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK");
             int sendLength = server.SendTo(response, remote);
             Log.DebugFormat("UdpEventSink: Successfully sent {0} bytes to client {1}", sendLength, retVal.Source);
 
-            retVal.Source = ((IPEndPoint)remote).Address;
             Log.Debug("UdpEventSink: Signal receipt of event message");
             return retVal;
         }
