@@ -7,6 +7,7 @@ using EapNetworkLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using MelteRo;
+using MelteRo.Binding;
 using Xunit;
 
 namespace Tests
@@ -120,6 +121,13 @@ namespace Tests
             Assert.Equal(new[] { "IXVEVO StandIn MFP M500", "IXVEVO StandIn MFP M600" }, family.SupportedDevices.Select(d => d.ModelName).OrderBy(n => n));
             Assert.Equal(MCFamily.EnterpriseMfp, model.SupportedDevices.Single().MCFamily);
             Assert.Equal(ResponseResultReason.NotMCSupportedDevice, unknown.ResponseResultReason);
+        }
+
+        [Fact]
+        public void ManagementContract_OfATypeNotKnownIsNone()
+        {
+            Assert.Null(DeviceClassManagementContract.Create("MCT:VL1;MCL:EN;MCV:1.0;"));
+            Assert.Equal(ManagementContractType.PR, DeviceClassManagementContract.Create("MCT:PR;MCL:EN;MCV:1.0;").ManagementContractType);
         }
 
         private static McoDeviceResponse Run(RequestOperationType operation, string community, params Mco[] mcos)

@@ -34,7 +34,7 @@ namespace MelteRo.Binding
 
         /// <summary>
         /// Accepts "MCType:x|MCVersion:y|MCLevel:z" or the "MCT:x;MCL:y;MCV:z;" form. Null is
-        /// returned for empty input, an incomplete match or an unknown level.
+        /// returned for empty input, an incomplete match or an unknown level or type.
         /// </summary>
         public static DeviceClassManagementContract Create(string rawManagementContractId)
         {
@@ -70,14 +70,14 @@ namespace MelteRo.Binding
             if (bFoundMatch)
             {
                 // IsDefined is case-sensitive while Parse ignores case, so the level must match
-                // the enum name exactly. The type is not checked, so an unknown type makes Parse
-                // throw.
-                if (!Enum.IsDefined(typeof(ManagementContractLevel), level))
+                // the enum name exactly. The type is parsed ignoring case, and an unknown type
+                // gives null.
+                if (!Enum.IsDefined(typeof(ManagementContractLevel), level) || !Enum.TryParse(method, true, out ManagementContractType type))
                 {
                     return null;
                 }
                 return Create((ManagementContractLevel)Enum.Parse(typeof(ManagementContractLevel), level, true),
-                    (ManagementContractType)Enum.Parse(typeof(ManagementContractType), method, true), GetVersion(mcVersion), rawMC);    
+                    type, GetVersion(mcVersion), rawMC);    
             }
             return null;
            
