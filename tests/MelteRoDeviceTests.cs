@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
+using EapXmlRepository;
 using EapNetworkLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
@@ -128,6 +130,20 @@ namespace Tests
         {
             Assert.Null(DeviceClassManagementContract.Create("MCT:VL1;MCL:EN;MCV:1.0;"));
             Assert.Equal(ManagementContractType.PR, DeviceClassManagementContract.Create("MCT:PR;MCL:EN;MCV:1.0;").ManagementContractType);
+        }
+
+        [Fact]
+        public void DeviceClass_WithAManagementContractLoadsFromPrefixedXml()
+        {
+            XNamespace device = "urn:ixvevo:eap:device";
+            var deviceClass = new XElement(device + "DeviceClass", new XElement(device + "DeviceClassType", "Printer"),
+                new XElement(device + "DeviceClassManagementContract", new XElement(device + "MCLevel", "EN"), new XElement(device + "MCType", "MF"), new XElement(device + "MCVersion", "1.0")));
+            var nsMgr = new System.Xml.XmlNamespaceManager(new System.Xml.NameTable());
+            nsMgr.AddNamespace("ozdevice", device.NamespaceName);
+
+            var spec = new DeviceClassSpecification(deviceClass, nsMgr, new XPathBuilder("ozdevice"));
+
+            Assert.Equal(ManagementContractType.MF, spec.ManagementContract.ManagementContractType);
         }
 
         private static McoDeviceResponse Run(RequestOperationType operation, string community, params Mco[] mcos)

@@ -90,7 +90,7 @@ namespace MelteRo.Binding
                     this.ManagementContract = DeviceClassManagementContract.Create(
                         (ManagementContractLevel)EapXml.NodeValueAsEnum(nsMgr, managementContractNode, pathBuild.QualifiedXPath(false,  ManagementContractLevelElement), typeof(ManagementContractLevel), true),
                         (ManagementContractType)EapXml.NodeValueAsEnum(nsMgr, managementContractNode, pathBuild.QualifiedXPath(false, ManagementContractTypeElement), typeof(ManagementContractType), true),
-                        DeviceClassSpecification.GetVersion(managementContractNode, pathBuild),
+                        DeviceClassSpecification.GetVersion(managementContractNode, nsMgr, pathBuild),
                         string.Empty);
                 }
             }    
@@ -122,7 +122,7 @@ namespace MelteRo.Binding
                     this.ManagementContract = DeviceClassManagementContract.Create(
                         GetContractLevel(devDoc, pathBuild, managementContractNode),
                         GetContractMethod(devDoc, pathBuild, managementContractNode),
-                        DeviceClassSpecification.GetVersion(managementContractNode, pathBuild),
+                        DeviceClassSpecification.GetVersion(managementContractNode, devDoc.NsMgr, pathBuild),
                         string.Empty);
                 }
             }
@@ -142,14 +142,12 @@ namespace MelteRo.Binding
         /// Returns 0 when the version element is missing or its typed value is not a boxed decimal;
         /// untyped XML usually yields a string, so 0 results.
         /// </summary>
-        private static decimal GetVersion(XPathNavigator managementContractNode, XPathBuilder pathBuild)
+        private static decimal GetVersion(XPathNavigator managementContractNode, IXmlNamespaceResolver nsMgr, XPathBuilder pathBuild)
         {
             decimal result = 0M;
             if (null != managementContractNode)
             {
-                // Unlike the other reads, this select passes no namespace manager, so a prefixed
-                // path can fail here.
-                XPathNavigator contractVersionNode = managementContractNode.SelectSingleNode(pathBuild.QualifiedXPath(false, ManagementContractVersionElement));
+                XPathNavigator contractVersionNode = managementContractNode.SelectSingleNode(pathBuild.QualifiedXPath(false, ManagementContractVersionElement), nsMgr);
                 if (null != contractVersionNode)
                 {
                     object typedObj = contractVersionNode.TypedValue;
