@@ -427,6 +427,36 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void VerifySCNUsingSnmpSet_MatchesTheWriteCommunityAndLeavesTheContactAsItWas()
+        {
+            using (var printer = new PrinterStandIn.PrinterStandIn())
+            {
+                printer.Start(41200, 41201, 41202, 41203);
+                Environment.SetEnvironmentVariable("SNMP_PORT", printer.SnmpPort.ToString());
+                try
+                {
+                    Pipeline pipeline = PipelineWith("VerifySCNUsingSnmpSet", null, new ConfigItem("SnmpSetCommunityName"), null,
+                        new Dictionary<string, object> { { "matchValue", printer.WriteCommunity } });
+
+                    Assert.Equal("SET_Match", pipeline.Execute());
+                    var get = new System.Diagnostics.ProcessStartInfo("snmpget", $"-v2c -c {printer.ReadCommunity} -Oqv 127.0.0.1:{printer.SnmpPort} 1.3.6.1.2.1.1.4.0")
+                    {
+                        RedirectStandardOutput = true,
+                        UseShellExecute = false
+                    };
+                    using (var process = System.Diagnostics.Process.Start(get))
+                    {
+                        Assert.Equal(printer.Contact, process.StandardOutput.ReadToEnd().Trim().Trim('"'));
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SNMP_PORT", null);
+                }
+            }
+        }
+
+        [Fact]
         public void VerifyEventResponse_FailsWhenTheResponseHoldsNoEventCategory()
         {
             Pipeline pipeline = PipelineWith("VerifyEventResponse", "EntityEventHistory", new ConfigItem("RetrieveSubscriptionDetails"), null,

@@ -7,7 +7,7 @@ namespace MelteRo.Steps
     /// <summary>
     /// The PipelineStepVerifySCNUsingSnmpSet provides a method to determine whether the device's current SNMP community name matches the provided value.
     /// There is no SNMP OID for determining the device's SCN, and the device doesn't appear to implement our EIO community name ID, per the EIO SNMP Interface Specification.
-    /// To determine the device's SCN this pipeline step does an SNMP set to an OID that requires read/write access, and sets nothing.
+    /// To determine the device's SCN this pipeline step does an SNMP set to an OID that requires read/write access, writing back the value the OID holds.
     /// This step must be added after all other pipeline steps, since only one PDU v1 read/write versus read/read access occurs simultaneously.
     /// The SET uses the OID"1.3.6.1.2.1.1.4.0", since it is supported by all devices.
     /// </summary>
@@ -35,7 +35,7 @@ namespace MelteRo.Steps
             // A standard system OID, chosen because every device supports it; a set on it needs
             // read/write access.
             const string OID = "1.3.6.1.2.1.1.4.0";
-            string value = "0";
+            string value;
             string setMatchValue;
             const string OIDTYPE = "OctetString";
 
@@ -53,8 +53,9 @@ namespace MelteRo.Steps
                 netLibCredentials.SnmpV1V2ReadWriteReadStatus = NetLibDeviceCredentials.NetLibCredentialStatus.Reading;
                 netLibCredentials.SnmpReadWriteCommunityName = snmpPasswordV1V2;
 
-                // Success of this write proves that the community name has write access on the
-                // device.
+                // The current value is written back, so the device keeps its contact. Success of
+                // this write proves that the community name has write access on the device.
+                value = this.SnmpManager.GetSnmpValue(Pipeline, OID, OIDTYPE, netLibCredentials);
                 this.SnmpManager.SetSnmpValue(Pipeline, OID, OIDTYPE, value, netLibCredentials);
 
                 // write the oid to flash.  Only neccesary for V1 since we're not caching that OID.
