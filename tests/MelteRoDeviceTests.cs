@@ -10,6 +10,7 @@ using McoCommonLib.MCObjectModel;
 using McoTranslation.Message;
 using MelteRo;
 using MelteRo.Binding;
+using MelteRo.Pipes;
 using Xunit;
 
 namespace Tests
@@ -144,6 +145,36 @@ namespace Tests
             var spec = new DeviceClassSpecification(deviceClass, nsMgr, new XPathBuilder("ozdevice"));
 
             Assert.Equal(ManagementContractType.MF, spec.ManagementContract.ManagementContractType);
+        }
+
+        [Fact]
+        public void NetworkManager_TakesThePasswordCheckFlagFromTheConfig()
+        {
+            // A copy of the test's folder whose MelteRo.dll.config turns the check on, loaded in a domain of its own.
+            string folder = Path.Combine(Path.GetTempPath(), "melte-password-check-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+            {
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            }
+            string config = Path.Combine(folder, "MelteRo.dll.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"usePasswordCheck\" value=\"false\"", "\"usePasswordCheck\" value=\"true\""));
+            AppDomain domain = AppDomain.CreateDomain("password-check", null, new AppDomainSetup { ApplicationBase = folder });
+            try
+            {
+                domain.DoCallBack(ReadPasswordCheck);
+                Assert.True((bool)domain.GetData("usePasswordCheck"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private static void ReadPasswordCheck()
+        {
+            AppDomain.CurrentDomain.SetData("usePasswordCheck", NetworkManager.usePasswordCheck);
         }
 
         private static McoDeviceResponse Run(RequestOperationType operation, string community, params Mco[] mcos)

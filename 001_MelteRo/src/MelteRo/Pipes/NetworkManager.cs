@@ -21,15 +21,15 @@ namespace MelteRo.Pipes
     {
         private static readonly IEapLogger Log = EapLog.PipelineLog;
         /// <summary>
-        /// One shared instance holds one manager per protocol, so their caches are shared by all
-        /// pipelines in the process.
-        /// </summary>
-        public static NetworkManager Instance { get; } = new NetworkManager();
-        /// <summary>
         /// Static and public, so any caller can change it at run time, and the constructor resets
         /// it when the singleton is built.
         /// </summary>
         public static bool usePasswordCheck = false;
+        /// <summary>
+        /// One shared instance holds one manager per protocol, so their caches are shared by all
+        /// pipelines in the process.
+        /// </summary>
+        public static NetworkManager Instance { get; } = new NetworkManager();
 
         private WebManager web = new WebManager();
         private SnmpManager snmp = new SnmpManager();
