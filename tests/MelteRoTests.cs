@@ -82,6 +82,16 @@ namespace Tests
         }
 
         [Fact]
+        public void McoDevicesRequest_NewWayReportsAFailedDeviceRequest()
+        {
+            var request = new McoDevicesRequest();
+            request.AddMco(new Mco("DeviceName"));
+            request.AddDevice(new DeviceInformation { DeviceCredentials = new DeviceCredentials() });
+
+            Assert.Throws<EapException>(() => request.NewwayGetResponseAsync().GetAwaiter().GetResult());
+        }
+
+        [Fact]
         public void ConfigItemTypedValue_FollowsTheBindingItemTypes()
         {
             var copies = new ConfigItem("Copies", "1|2|3");

@@ -295,7 +295,8 @@ namespace McoTranslation.RequestHandler
                 {
                     McoDeviceResponse.CreateExceptionMcoDeviceResponseResponse(this.Mcos);
                 }
-
+                // The failure goes on to the caller, whose catch still raises the completed event.
+                throw;
             }
             finally
             {
