@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
+using IXVEVO.NordaVo.ManagementConsole.Client.Common;
 using IXVEVO.NordaVo.ManagementConsole.Client.Common.NotificationPayLoad;
 using Microsoft.Practices.Prism.Events;
 using Xunit;
@@ -51,6 +53,22 @@ namespace Tests
             }
 
             Assert.NotEqual(publisherThread, handlerThread);
+        }
+
+        [Fact]
+        public void RetryRunsTheActionAgainAfterAFailureAndPublishesOnSuccess()
+        {
+            int calls = 0;
+            var published = new List<string>();
+            NotificationHub hub = NotificationHub.NotificationManagerInstance;
+            SubscriptionToken token = hub.Subscribe<StringValuePayload>(p => published.Add(p.StringValue), ThreadOption.PublisherThread, true,
+                p => p.StringPayloadEnum == StringValuePayloadEnum.RefreshContractMenu);
+            int result = Retry.Do<int, StringValuePayload>(() => ++calls == 1 ? throw new InvalidOperationException() : calls, TimeSpan.Zero,
+                new StringValuePayload { StringPayloadEnum = StringValuePayloadEnum.RefreshContractMenu, StringValue = "done" }, 2);
+            hub.Unsubscribe<StringValuePayload>(token);
+
+            Assert.Equal(2, result);
+            Assert.Equal(new[] { "done" }, published);
         }
     }
 }

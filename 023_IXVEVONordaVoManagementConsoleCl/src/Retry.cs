@@ -55,14 +55,14 @@ namespace IXVEVO.NordaVo.ManagementConsole.Client.Common
                         NordavoLogCategory.FunctionEntryExit,
                         "Begin::Retry:Do<T, PayLoadType>(Func<T> action, TimeSpan retryInterval, PayLoadType payLoad, int retryCount = 1) : Retry to Publish");
 
-                    // Each attempt publishes payLoad through the shared NotificationManager
-                    // instance. The first attempt that does not throw ends the loop.
+                    // Each attempt runs the action, then publishes payLoad through the shared
+                    // NotificationManager instance. The first attempt that does not throw ends the loop.
+                    T result = action();
                     NotificationManager.NotificationManager.NotificationManagerInstance.Publish<PayLoadType>(payLoad);
                     NordaVoExceptionAndLogger.Log(
                         NordavoLogCategory.FunctionEntryExit,
                         "Begin::Retry:Do<T, PayLoadType>(Func<T> action, TimeSpan retryInterval, PayLoadType payLoad, int retryCount = 1) : Retry to Publish");
-                    // Success always returns default(T), not a value produced by the action.
-                    return default(T);
+                    return result;
                 }
                 catch (Exception ex)
                 {
