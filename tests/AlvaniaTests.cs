@@ -91,5 +91,16 @@ namespace Tests
             Assert.EndsWith("@PJL EOJ NAME=\"" + sent.Split('"')[1] + "\"\r\n\x04", sent);
             Assert.Contains("NAME=\"done\"", printed);
         }
+
+        [Fact]
+        public void AWaitValueBeforeTheFileIsNotTakenForTheFile()
+        {
+            Type type = typeof(alvania.ConsoleCtrl).Assembly.GetType("alvania.Alvania");
+            object tool = Activator.CreateInstance(type);
+            type.GetMethod("ParseCommandLine").Invoke(tool, new object[] { new[] { "-w", "500", "job.prn", "-x", "127.0.0.1" } });
+            var file = (FileInfo)type.GetField("mFileInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool);
+            Assert.Equal("job.prn", file.Name);
+            Assert.Equal(500L, type.GetField("WaitMS", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool));
+        }
     }
 }

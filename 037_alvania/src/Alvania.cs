@@ -143,6 +143,7 @@ class Alvania
                     if (args.Length > argpos + 1)    //if there are more args
                     {
                         if (!Int64.TryParse(args[argpos + 1],out WaitMS)) WaitMS = lDefaultWaitMS;
+                        else nextarg = expect.waitms;    //the wait value is consumed as the next arg
                     }
                     else
                     {
