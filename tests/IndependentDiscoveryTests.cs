@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
+using IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi;
 using IXVEVO.Imaging.Wjp.Communication.Throttle;
 using IXVEVO.IndependentDiscovery;
 using Xunit;
@@ -141,6 +143,14 @@ namespace Tests
             Assert.Equal(LogLevel.DEBUG, DiscoveryFacade.LoggingLevel);
             DiscoveryFacade.LoggingLevel = LogLevel.ERROR;
             Assert.Equal(LogLevel.ERROR, DiscoveryFacade.LoggingLevel);
+        }
+
+        [Fact]
+        public void DomainServerFilterKeepsServerTypesOredTogether()
+        {
+            Type wrapper = typeof(ServerType).Assembly.GetType("IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi.NetServerEnumWrapper");
+            object enumerator = Activator.CreateInstance(wrapper, "", ServerType.SV_TYPE_WORKSTATION | ServerType.SV_TYPE_SERVER);
+            Assert.Equal(3L, Convert.ToInt64(wrapper.GetField("serverType", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(enumerator)));
         }
 
         private static DiscoveryCredentials Credentials()

@@ -107,7 +107,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi
 
 			this.domain = domain;
 
-			// Unmapped ServerType values fall back to SV_TYPE_ALL in GetSv101Type.
+			// ServerType values without a case in GetSv101Type pass their bits through unchanged.
 			this.serverType = GetSv101Type(serverType);
 		}
 
@@ -197,7 +197,7 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi
 		}
 
 		/// <summary>
-		/// One-to-one mapping by name; the default SV_TYPE_ALL covers values without a case.
+		/// One-to-one mapping by name; a combination of flags, which has no case, keeps its bits.
 		/// </summary>
 		private NativeMethods.SV_101_TYPES GetSv101Type(ServerType st)
 		{
@@ -300,6 +300,10 @@ namespace IXVEVO.Imaging.Wjp.Communication.Protocol.NetApi
 					break;
 				case ServerType.SV_TYPE_DOMAIN_ENUM:
 					svt = NativeMethods.SV_101_TYPES.SV_TYPE_DOMAIN_ENUM;
+					break;
+				default:
+					// Flags OR'ed together keep the same bits in the native mask.
+					svt = (NativeMethods.SV_101_TYPES)st;
 					break;
 			}
 
