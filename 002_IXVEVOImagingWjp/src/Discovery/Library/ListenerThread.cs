@@ -5,8 +5,8 @@ namespace IXVEVO.Imaging.Wjp.Discovery.Library
     using IXVEVO.Imaging.Wjp.Sdk.Core.Framework;
 
     /// <summary>
-    /// Runs one listener on a background thread and restarts it whenever its state becomes Stopped,
-    /// until Shutdown is called.
+    /// Runs one listener on a background thread while its state is Running, and again each time Start
+    /// sets Running after a Stop, until Shutdown is called.
     /// </summary>
     public class ListenerThread
     {
