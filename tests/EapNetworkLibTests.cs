@@ -110,6 +110,16 @@ namespace Tests
             Assert.DoesNotContain(lines, l => l.Contains("secret"));
         }
 
+        [Fact]
+        public void JsonRestPutBuildsEveryMissingSegmentOfThePath()
+        {
+            var ticket = Newtonsoft.Json.Linq.JObject.Parse("{\"network\":{\"name\":\"x\"}}");
+
+            var payload = new JsonRestManager().FramePayloadForPut(ticket, "on", "network.ipv4.dhcp.option.enabled", 0);
+
+            Assert.Equal("{\"network\":{\"name\":\"x\",\"ipv4\":{\"dhcp\":{\"option\":{\"enabled\":\"on\"}}}}}", Newtonsoft.Json.JsonConvert.SerializeObject(payload));
+        }
+
         private XmlRestSetting Xml(string path, string xpath)
         {
             return new XmlRestSetting(path, xpath) { Scheme = "http", Port = printer.Port, DeviceCredentials = new NetLibDeviceCredentials() };

@@ -113,10 +113,9 @@ namespace EapNetworkLib
                             return setTicketDict;
 
                         }
-                        // At depth greater than zero, the new branch starts at segment
-                        // keyslength/2-1. For example, with 4 remaining segments it starts at
-                        // index 1.
-                        AddItemsToDictionary(keys, keyslength / 2 - 1, value, valueAddItem);
+                        // At depth greater than zero, keys holds only the remaining segments,
+                        // so the new branch starts at the first of them.
+                        AddItemsToDictionary(keys, 0, value, valueAddItem);
                         setTicketDict.Add(valueAddItem.FirstOrDefault().Key, valueAddItem.FirstOrDefault().Value);
                         return setTicketDict;
                     }
