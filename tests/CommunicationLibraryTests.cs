@@ -171,6 +171,47 @@ namespace Tests
         }
 
         [Fact]
+        public async Task V2cTableWalkRetriedAfterATimeoutAddsNoRowTwice()
+        {
+            // A relay in front of snmpd drops the third and fourth requests: a row's v2c get-next and its v1 retry.
+            var settings = (ApplicationSettingsBase)typeof(CompositeSnmp).Assembly.GetType("IXVEVO.Ralvidor.CommunicationLibrary.Settings").GetProperty("Default").GetValue(null);
+            int agentPort = (int)settings["SnmpPort"];
+            using (var relay = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (var agent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)) { Client = { ReceiveTimeout = 2000 } })
+            {
+                Task.Run(() =>
+                {
+                    for (int n = 1; ; n++)
+                    {
+                        try
+                        {
+                            IPEndPoint from = null, to = null;
+                            byte[] request = relay.Receive(ref from);
+                            if (n == 3 || n == 4) continue;
+                            agent.Send(request, request.Length, new IPEndPoint(IPAddress.Loopback, agentPort));
+                            byte[] answer = agent.Receive(ref to);
+                            relay.Send(answer, answer.Length, from);
+                        }
+                        catch (Exception) { return; }
+                    }
+                });
+                settings["SnmpPort"] = ((IPEndPoint)relay.Client.LocalEndPoint).Port;
+                try
+                {
+                    var table = (await new CompositeSnmp().GetTableValuesAsync(Agent, new SnmpCredentials { Community = SnmpdFixture.Community }, new[] { new SnmpTableGetRequest { TableObjectId = "1.3.6.1.2.1.1.9.1.2" } }, 300, 1)).Single();
+                    string[] oids = table.SnmpGetResponses.Select(r => r.SnmpVariable.ObjectIdentifier).ToArray();
+
+                    Assert.True(oids.Length >= 8, string.Join(" ", oids));
+                    Assert.Equal(oids.Distinct(), oids);
+                }
+                finally
+                {
+                    settings["SnmpPort"] = agentPort;
+                }
+            }
+        }
+
+        [Fact]
         public async Task V2cWithWrongCommunityTimesOutAndIsReportedAsACredentialFault()
         {
             // snmpd drops requests with an unknown community; the v2c get, its v1 retry and then the ping

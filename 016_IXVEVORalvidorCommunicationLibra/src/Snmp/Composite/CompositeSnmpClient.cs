@@ -104,9 +104,8 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite
             return responses;
         }
         /// <summary>
-        /// Walks one table with repeated get-next calls. A retry restarts from the table's root
-        /// oid, while rows already collected stay in the response, so a restarted walk can add rows
-        /// that are already there.
+        /// Walks one table with repeated get-next calls. A retry goes on from the last row already
+        /// collected, so no row is added twice.
         /// </summary>
         private async Task<SnmpTableGetResponse> WalkTableAsync(DeviceAddress device,
             SnmpCredentials credentials, 
@@ -121,11 +120,11 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite
                 var tableResponse = new SnmpTableGetResponse{ TableObjectId = tableObjectId };
                 int retryCount = 0;
                 bool done = false;
+                // Every attempt goes on from the last oid read, the first from the table root.
+                var objectId = tableGetRequest.TableObjectId;
                 // Runs up to maximumRetries + 1 attempts; with 2 retries that is 3 passes.
                 while (!done && retryCount <= maximumRetries) 
                 {
-                    // Every attempt starts again from the table root.
-                    var objectId = tableGetRequest.TableObjectId;
                     do
                     {
                         try
@@ -164,7 +163,7 @@ namespace IXVEVO.Ralvidor.CommunicationLibrary.Snmp.Composite
                                         throw;
                                     retryCount++;
                                     // Leaves the inner walk so the outer loop starts a fresh
-                                    // attempt from the table root.
+                                    // attempt from the last oid read.
                                     break;
                                 }
                             }
