@@ -120,6 +120,14 @@ namespace Tests
             Assert.Equal("{\"network\":{\"name\":\"x\",\"ipv4\":{\"dhcp\":{\"option\":{\"enabled\":\"on\"}}}}}", Newtonsoft.Json.JsonConvert.SerializeObject(payload));
         }
 
+        [Fact]
+        public void FormItemIsTheFieldOfThatName()
+        {
+            var form = new EapNetworkLib.Html.HtmlAgilityPackAdaptor.AgilityHtmlDocumentBuilder().GetHtmlDocument("<form action=\"/set\"><input name=\"contact\" value=\"ops\"></form>").Forms.Single();
+
+            Assert.Equal("input", ((HtmlAgilityPack.HtmlNode)form.Item("contact")).Name);
+        }
+
         private XmlRestSetting Xml(string path, string xpath)
         {
             return new XmlRestSetting(path, xpath) { Scheme = "http", Port = printer.Port, DeviceCredentials = new NetLibDeviceCredentials() };

@@ -47,9 +47,8 @@ namespace EapNetworkLib.Html.HtmlAgilityPackAdaptor
         }
 
         /// <summary>
-        /// Matches the field by id or name (attribute names in any case, value case-sensitive), but
-        /// returns the whole form node, not the matching element. It returns null when nothing
-        /// matches.
+        /// Matches the field by id or name (attribute names in any case, value case-sensitive) and
+        /// returns the matching element's node. It returns null when nothing matches.
         /// </summary>
         public object Item(string fieldName)
         {
@@ -62,7 +61,7 @@ namespace EapNetworkLib.Html.HtmlAgilityPackAdaptor
                     {
                         if (attribute.Value.Equals(fieldName))
                         {
-                            return htmlFormElement;
+                            return element;
                         }
                     }
                 }
