@@ -61,6 +61,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Discovery_WithAnEmptyRangeList_FailsAndLeavesNoJobListed()
+        {
+            var manager = Discovery(Inert<ICredentialStore>.Create());
+
+            Assert.Null(manager.Start(new DiscoveryRequest { Ranges = new List<DiscoveryRange>() }));
+            Assert.Empty(manager.GetLocalJobs());
+        }
+
+        private static DiscoveryManager Discovery(ICredentialStore credentialStore)
+        {
+            return new DiscoveryManager(Inert<IXVEVO.IndependentDiscovery.IDiscoveryFacade>.Create(), Inert<IEapBindingManager>.Create(),
+                Inert<ICloudProxyData>.Create(), credentialStore, Inert<IWorkResultResponder>.Create(), Inert<IDeviceListDeviceManager>.Create());
+        }
+
+        [Fact]
         public void CredentialsRoute_StoresReadsAndDeletesTheLocalCredentials()
         {
             var store = new CredentialStore(new CredentialsDS(), Inert<IDeviceDS>.Create());

@@ -150,7 +150,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
             };
 
             // The initial status is Running, so the job counts as active until the engine reports
-            // otherwise.
+            // otherwise or the start fails.
             cr.Response = new DiscoveryResponse { JobId = jobId, Status = DiscoveryResponseStatus.Running.ToString() };
 
             var resolvedCallback = cr;
@@ -214,6 +214,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
             }
 
             Tracer.ErrorMsg("Invalid discovery request.");
+            this.jobs.TryRemove(localJobId, out _);
 
             callback.Invoke(correlationData, CreateFailureResponse(jobId));
             return null;
