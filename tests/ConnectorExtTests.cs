@@ -61,6 +61,23 @@ namespace Tests
         }
 
         [Fact]
+        public void DeviceStore_FindsAWppDeviceByItsCloudId()
+        {
+            var store = new DeviceDS(Inert<IWorkResultResponder>.Create(), Inert<ICloudProxyData>.Create());
+            var ids = new[] { "cloudA" + Guid.NewGuid().ToString("N"), "cloudB" + Guid.NewGuid().ToString("N") };
+            var devices = ids.Select(id => new DSDevice
+            {
+                IntrinsicAttribute = new DeviceIntrinsicAttribute("Model 42", id),
+                DeviceIdentity = new DeviceIdentity { SerialNumber = id },
+                Addressing = new Addressing { HostName = "wpp." + id }
+            }).ToList();
+            devices.ForEach(d => store.UpsertDevice(d));
+
+            Assert.Equal(ids[1], store.GetDeviceByWppDeviceCloudId(ids[1])?.DeviceIdentity.SerialNumber);
+            devices.ForEach(store.RemoveDevice);
+        }
+
+        [Fact]
         public void Discovery_WithAnEmptyRangeList_FailsAndLeavesNoJobListed()
         {
             var manager = Discovery(Inert<ICredentialStore>.Create());

@@ -142,7 +142,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
                     List<DSDevice> results = dsDeviceCollection.Find(d => d.Addressing.HostName.Contains("wpp.")).ToList(); ;
                     DSDevice device = results.Find(delegate (DSDevice d)
                        {
-                           return Addressing.IsWppConnectedDevice(id);
+                           return d.Addressing.CloudId() == id;
                        });
                     return device == null ? null : DecryptDSDeviceCredentials(device, this.encryption);
                 }
