@@ -78,6 +78,18 @@ namespace Tests
         }
 
         [Fact]
+        public void DeviceListStore_RemovesEveryListedDevice_PastOneThatIsNotStored()
+        {
+            var store = new DeviceListDeviceDS();
+            var ips = new[] { "absent", "a", "b" }.Select(s => s + Guid.NewGuid().ToString("N")).ToList();
+            store.UpsertDevices(ips.Skip(1).Select(ip => new DSDeviceListDevice { IPAddress = ip }).ToList());
+
+            store.RemoveDevices(ips.Select(ip => new DSDeviceListDevice { IPAddress = ip }).ToList());
+
+            Assert.DoesNotContain(store.RetrieveDevices(), d => ips.Contains(d.IPAddress));
+        }
+
+        [Fact]
         public void Discovery_WithAnEmptyRangeList_FailsAndLeavesNoJobListed()
         {
             var manager = Discovery(Inert<ICredentialStore>.Create());

@@ -130,12 +130,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Persist
                         foreach (var mDev in devices)
                         {
                             // Delete returns how many records matched; zero converts to false. A
-                            // device with no stored record ends the loop, and later devices in the
-                            // list are not removed.
+                            // device with no stored record is logged and skipped.
                             if (!Convert.ToBoolean(dbCollection.DeleteMany(d => d.IPAddress == mDev.IPAddress)))
                             {
                                 tracer.ErrorMsg("Failed to remove device {0}", null, mDev.IPAddress);
-                                return;
+                                continue;
                             }
 
                             tracer.InfoMsg("Removed device {0}", null, mDev.IPAddress);
