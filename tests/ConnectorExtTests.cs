@@ -219,6 +219,13 @@ namespace Tests
         }
 
         [Fact]
+        public void SupportedDeviceResult_ConvertsToASuccessStatus()
+        {
+            Assert.Equal(IXVEVO.Ralvidor.Common.Plugins.ConfigItemResultStatus.Success, ConvertDeviceResult.ToOverallConfigItemResultStatus(MelteRo.DeviceResultCode.DeviceSupported));
+            Assert.Equal(IXVEVO.Ralvidor.Common.Plugins.DeviceResultStatus.Success, ConvertDeviceResult.ToDeviceResultStatus(MelteRo.DeviceResultCode.DeviceSupported, MelteRo.DeviceResultReason.None));
+        }
+
+        [Fact]
         public void SnmpGetDiagnostic_ReportsAddressesAndGaugesAsText()
         {
             var factory = new SnmpV1V2MessageClient().VariableFactory;

@@ -26,8 +26,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             switch (resultCode)
             {
                 case MelteRo.DeviceResultCode.DeviceSupported:
-                    //// Map to Failed because no other match.
-                    return DeviceResultStatus.Failed;
+                    return DeviceResultStatus.Success;
 
                 case MelteRo.DeviceResultCode.DeviceNotReachable:
                 case MelteRo.DeviceResultCode.NameResolutionFailure:
@@ -148,7 +147,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.DeviceComm
             {
                 // The access failures are the only codes that give NotSuccessful.
                 case MelteRo.DeviceResultCode.DeviceSupported:
-                    return ConfigItemResultStatus.Failed;
+                    return ConfigItemResultStatus.Success;
 
                 case MelteRo.DeviceResultCode.DeviceNotReachable:
                 case MelteRo.DeviceResultCode.NameResolutionFailure:
