@@ -98,6 +98,18 @@ namespace Tests
             Assert.Empty(manager.GetLocalJobs());
         }
 
+        [Fact]
+        public void Discovery_AddsTheStoredCredentialsWithoutChangingTheCallersList()
+        {
+            var stored = new List<DeviceCredentials> { new DeviceCredentials() };
+            var manager = Discovery(Inert<ICredentialStore>.Create(call => call.MethodName == "GetCredentials" ? stored : null));
+            var request = new DiscoveryRequest { Ranges = new List<DiscoveryRange>(), Credentials = new List<DeviceCredentials> { new DeviceCredentials() } };
+
+            manager.Start(request);
+
+            Assert.Single(request.Credentials);
+        }
+
         private static DiscoveryManager Discovery(ICredentialStore credentialStore)
         {
             return new DiscoveryManager(Inert<IXVEVO.IndependentDiscovery.IDiscoveryFacade>.Create(), Inert<IEapBindingManager>.Create(),
@@ -283,24 +295,33 @@ namespace Tests
 
         /// <summary>
         /// An object for an interface the job under test receives but does not use: every call
-        /// returns the default of its type (a completed task for tasks).
+        /// returns what the given answer gives for it or else the default of its type (a completed
+        /// task for tasks).
         /// </summary>
         private class Inert<T> : RealProxy
         {
-            private Inert() : base(typeof(T))
+            private readonly Func<IMethodCallMessage, object> answer;
+
+            private Inert(Func<IMethodCallMessage, object> answer) : base(typeof(T))
             {
+                this.answer = answer;
             }
 
-            public static T Create()
+            public static T Create(Func<IMethodCallMessage, object> answer = null)
             {
-                return (T)new Inert<T>().GetTransparentProxy();
+                return (T)new Inert<T>(answer).GetTransparentProxy();
             }
 
             public override IMessage Invoke(IMessage msg)
             {
                 var call = (IMethodCallMessage)msg;
                 var returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                object result = null;
+                object result = this.answer?.Invoke(call);
+                if (result != null)
+                {
+                    return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+                }
+
                 if (returnType == typeof(Task))
                 {
                     result = Task.FromResult(0);

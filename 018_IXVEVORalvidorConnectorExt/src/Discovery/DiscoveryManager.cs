@@ -222,8 +222,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
 
         /// <summary>
         /// Appends stored credentials from store ids -2 and -1, in that order, after the caller's
-        /// own entries. When the caller's sequence is already an IList, they are appended to that
-        /// same list.
+        /// own entries, in a new list; the caller's sequence is left as it was.
         /// </summary>
         private IEnumerable<DeviceCredentials> AddJamCredentials(IEnumerable<DeviceCredentials> credentials)
         {
@@ -234,7 +233,7 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Discovery
                 credentials = new List<DeviceCredentials>();
             }
 
-            var resolvedCredentials = credentials as IList<DeviceCredentials> ?? credentials.ToList();
+            var resolvedCredentials = credentials.ToList();
 
             var writeOnlyCredentials = this.credentialStore.GetCredentials(-2) ?? new List<DeviceCredentials>();
             foreach (var c in writeOnlyCredentials)
