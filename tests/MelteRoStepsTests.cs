@@ -325,6 +325,25 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void EmailServerSetCdm_SetsThePasswordOfTheDefaultServerOnly()
+        {
+            const string servers = "{\"servers\":[{\"isDefault\":\"false\",\"serverUsage\":{\"email\":\"false\",\"fax\":\"true\"},\"credential\":{\"password\":\"fax\"}}," +
+                "{\"isDefault\":\"true\",\"smtpServerId\":\"s2\",\"serverAddress\":\"smtp.test\",\"serverUsage\":{\"email\":\"true\"},\"credential\":{\"password\":\"old\"}}]}";
+            Pipeline pipeline = PipelineWith("EmailServerSetCdm", "digitalSend", new ConfigItem("EmailPassword-DigitalSend", "0:new"), servers,
+                new Dictionary<string, object>
+                {
+                    { "ServersOnDeviceAtStarting", servers }, { "url", "/cdm/email/v1/smtpServers" }, { "valueToSet", "0:new" },
+                    { "jsonPath", "servers[?(@.isDefault == 'true' && @.serverUsage.email == 'true')].credential.password" }
+                });
+            ((PipelineStepEmailServerSetCdm)pipeline.GetStep(0)).XmlRest = new CdmDevice(servers, false);
+
+            var sent = Newtonsoft.Json.Linq.JObject.Parse((string)pipeline.Execute());
+
+            Assert.Equal("fax", (string)sent["servers"][0]["credential"]["password"]);
+            Assert.Equal("new", (string)sent["servers"][1]["credential"]["password"]);
+        }
+
+        [Fact]
         public void SmartUX_ListsNoSolutionIdentifiersWhenTheDeviceHasNoButtons()
         {
             Pipeline pipeline = PipelineWith("SmartUX", "ListSolutionIdentifiersOXPd", new ConfigItem("SolutionIdentifiers"),

@@ -216,35 +216,35 @@ namespace MelteRo.Steps
                     // needs a current default server.
                     if (initalSmtpDefaultServerIdList.Count != 0 || ((Operand == "alerts" && initalSmtpDefaultServerIdList.Count == 0) || (Operand == "digitalSend" && initalSmtpDefaultServerIdList.Count == 0)))
                     {
-                        // Each iteration fetches a fresh copy of the server list and edits
-                        // servers[0]; only the last iteration's payload is kept in value.
+                        // Each iteration fetches a fresh copy of the server list and edits the
+                        // server that param selects; only the last iteration's payload is kept in value.
                         JToken val = Newtonsoft.Json.Linq.JObject.Parse(XmlRest.GetRawData(Pipeline, url.ToString()).Content?.ToString());
 
                         if (configItemId == "EmailServer-DigitalSend" || configItemId == "EmailServer-Alerts")
                         {
                             if ((Operand.Equals("digitalSend")))
                             {
-                                // Marks the first server for this usage so the device keeps it
+                                // Marks the server for this usage so the device keeps it
                                 // assigned when its address changes.
-                                val.SelectToken("servers[0].serverUsage.email").Replace(True);
+                                val.SelectToken(param.Path + ".serverUsage.email").Replace(True);
                             }
                             else
-                                val.SelectToken("servers[0].serverUsage.automatedEmail").Replace(True);
+                                val.SelectToken(param.Path + ".serverUsage.automatedEmail").Replace(True);
                             value = ReturnUpdatedPayload(jsonPath, val, valueToSet);
                         }
                         else if (configItemId == "EmailPassword-DigitalSend" || configItemId == "EmailPassword-Alerts")
                         {
-                            val.SelectToken("servers[0].credential")["password"] = parsedValue[1];
+                            val.SelectToken(param.Path + ".credential")["password"] = parsedValue[1];
                             value = ReturnUpdatedPayload(jsonPath, val, valueToSet);
                         }
                         else if (configItemId == "EmailFromAddress-AlertsV2" || configItemId == "EmailFromAddress-DigitalSendV2")
                         {
-                            val.SelectToken("servers[0]")["emailAddress"] = parsedValue[1];
+                            val.SelectToken(param.Path)["emailAddress"] = parsedValue[1];
                             value = ReturnUpdatedPayload(jsonPath, val, valueToSet);
                         }
                         else if (configItemId == "EmailUsername-Alerts" || configItemId == "EmailUsername-DigitalSend")
                         {
-                            val.SelectToken("servers[0].credential")["userName"] = parsedValue[1];
+                            val.SelectToken(param.Path + ".credential")["userName"] = parsedValue[1];
                             value = ReturnUpdatedPayload(jsonPath, val, valueToSet);
                         }
                         else
