@@ -344,6 +344,25 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void SetMcoValueToJson_SendsAnEmptyListForAnEmptyCollectionSet()
+        {
+            var metadata = new McoCommonLib.MCObjectModel.McoMetadata(McoCommonLib.CapabilityValueType.McoCollectionSet)
+            {
+                Identifier = new McoCommonLib.MCObjectModel.McoIdentifier(new McoCommonLib.Identifier { Value = "CdmPath:lan:network.lans" })
+            };
+            metadata.Capabilities["SelectorMcos"] = null;
+            var item = new ConfigItem("Lans", new List<object>());
+            item.AddParameter("McoMetadata", metadata);
+            item.AddParameter("IsComplex", true);
+            Pipeline pipeline = PipelineWith("SetMcoValueToJson", null, item, "{\"network\":{\"lans\":[{\"name\":\"a\"}]}}", new Dictionary<string, object>
+            {
+                { "McoItems", new List<ConfigItemRequest> { new ConfigItemRequest(item) } }, { "listForEachItemValue", "ticketName" }, { "ticketName", "lan" }
+            });
+
+            Assert.Empty(Newtonsoft.Json.Linq.JObject.Parse((string)pipeline.Execute())["lans"]);
+        }
+
+        [Fact]
         public void SmartUX_ListsNoSolutionIdentifiersWhenTheDeviceHasNoButtons()
         {
             Pipeline pipeline = PipelineWith("SmartUX", "ListSolutionIdentifiersOXPd", new ConfigItem("SolutionIdentifiers"),

@@ -470,11 +470,9 @@ namespace MelteRo.Steps
                         }
                         else
                         {
-                            // Uses element from the last iteration. That element's first key is
-                            // the last segment of the identifier, so the list sits under that
-                            // segment. This throws if the value collection is empty, because
-                            // element is still the empty dictionary.
-                            mcoCollectionSetDictionary.Add(element.First().Key, mcocollectionSetList);
+                            // The list sits under the last segment of the identifier, the key
+                            // each element was built with; an empty collection gives an empty list.
+                            mcoCollectionSetDictionary.Add(mcoValueTypeName, mcocollectionSetList);
 
                             constructedTicket.Clear();
                             constructedTicket.Add(mcoCollectionSetDictionary);
