@@ -363,6 +363,18 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void SetAndVerifyMcoValueJson_KeepTheTicketWhenNoListForEachItemValueIsGiven()
+        {
+            foreach (string primitive in new[] { "SetMcoValueToJson", "VerifyMcoValueFromJson" })
+            {
+                Pipeline pipeline = PipelineWith(primitive, null, new ConfigItem("Lans"), "{}",
+                    new Dictionary<string, object> { { "McoItems", new List<ConfigItemRequest>() } });
+
+                Assert.Equal("{}", pipeline.Execute());
+            }
+        }
+
+        [Fact]
         public void SmartUX_ListsNoSolutionIdentifiersWhenTheDeviceHasNoButtons()
         {
             Pipeline pipeline = PipelineWith("SmartUX", "ListSolutionIdentifiersOXPd", new ConfigItem("SolutionIdentifiers"),

@@ -66,9 +66,9 @@ namespace MelteRo.Steps
                 Pipeline.Parameters.TryGetValue("listForEachItemValue", out mcovaluesToSetForEachItemCidValue);
                 // The listForEachItemValue parameter holds the name of a second parameter, and
                 // that second parameter holds the ticket name. If the first lookup finds nothing,
-                // the cast yields null and TryGetValue throws ArgumentNullException, which neither
-                // catch below handles.
-                Pipeline.Parameters.TryGetValue((string)mcovaluesToSetForEachItemCidValue, out valuesToSet);
+                // valuesToSet stays null.
+                if (mcovaluesToSetForEachItemCidValue != null)
+                    Pipeline.Parameters.TryGetValue((string)mcovaluesToSetForEachItemCidValue, out valuesToSet);
 
                 if (mcoItemsObj == null)
                 {

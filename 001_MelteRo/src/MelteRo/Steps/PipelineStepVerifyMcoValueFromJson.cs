@@ -43,7 +43,9 @@ namespace MelteRo.Steps
                 Pipeline.Parameters.TryGetValue("listForEachItemValue", out object listForEachItemValue);
                 // The value of listForEachItemValue is itself a parameter key; the parameter it
                 // names holds the ticket name that selects which requests this step verifies.
-                Pipeline.Parameters.TryGetValue((string)listForEachItemValue, out object itemTicketNameObj);
+                object itemTicketNameObj = null;
+                if (listForEachItemValue != null)
+                    Pipeline.Parameters.TryGetValue((string)listForEachItemValue, out itemTicketNameObj);
 
                 // Only McoItems is checked here; a missing ticket name leaves ticketName null, so
                 // the filter below then matches only requests whose ticket is null.
