@@ -375,6 +375,25 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void SubscriptionOperationsAndGetIPsec_KeepAnAnswerThatHoldsTheText404()
+        {
+            using (var device = new WebDevice("{\"events\":[{\"sequenceNumber\":1404}]}"))
+            {
+                Pipeline events = PipelineWith("SubscriptionOperations", null, new ConfigItem("RetrieveRealTimeEvent"), null, new Dictionary<string, object>
+                {
+                    { "url", "/cdm/eventing/v1/events" }, { "inputValue", "sub1" }, { "sequenceNumber", "1403" }, { "port", device.Port }
+                });
+                Assert.Equal(device.Body, events.Execute());
+
+                Pipeline rules = PipelineWith("GetIPsec", null, new ConfigItem("RetrieveOrDeleteIPSecRules"), null, new Dictionary<string, object>
+                {
+                    { "url", "/IPsec/PolicyRules" }, { "inputValue", "Config" }, { "ID", "7" }, { "port", device.Port }
+                });
+                Assert.Equal(device.Body, rules.Execute());
+            }
+        }
+
+        [Fact]
         public void SmartUX_ListsNoSolutionIdentifiersWhenTheDeviceHasNoButtons()
         {
             Pipeline pipeline = PipelineWith("SmartUX", "ListSolutionIdentifiersOXPd", new ConfigItem("SolutionIdentifiers"),
@@ -719,6 +738,53 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
             public EapHttpResponseMessage<byte[]> UploadData(EapHttpRequestMessage request) => throw new NotSupportedException();
 
             public EapHttpResponseMessage<string> CallOtpServiceKey(EapHttpRequestMessage requestMessage) => throw new NotSupportedException();
+        }
+
+        /// <summary>A device's web server on 127.0.0.1 and a free port: it answers every GET with the body given and keeps the paths asked for.</summary>
+        private sealed class WebDevice : IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+
+            public WebDevice(string body)
+            {
+                Body = body;
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                Port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+                listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            public string Body { get; }
+
+            public int Port { get; }
+
+            public ConcurrentQueue<string> Paths { get; } = new ConcurrentQueue<string>();
+
+            public void Dispose() => listener.Close();
+
+            private void Serve()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        Paths.Enqueue(context.Request.Url.AbsolutePath);
+                        byte[] bytes = Encoding.UTF8.GetBytes(Body);
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (HttpListenerException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
         }
 
         /// <summary>

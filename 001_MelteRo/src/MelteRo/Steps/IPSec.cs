@@ -93,10 +93,11 @@ namespace MelteRo.Steps
                 }
 
 
-                result = NetworkManager.GetRawData(Pipeline, strUrl).Content;
-                // A null Content throws here and ends in the general catch, so the null branch
-                // below is reached only if Content can be null without this check throwing.
-                if (result.Contains("404"))
+                var response = NetworkManager.GetRawData(Pipeline, strUrl);
+                result = response.Content;
+                // A 404 answer counts as invalid input; a body that merely holds the text "404"
+                // does not.
+                if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
                 {
                     Pipeline.Result = McoTranslation.Message.McoResultCode.Failed;
                     Pipeline.ResultReason = McoTranslation.Message.McoResultReason.InvalidInput;

@@ -76,11 +76,11 @@ namespace MelteRo.Steps
                             strUrl = temp_url + "/" + inValue + "/eventTracker?afterSequenceNumber=" + sequence + "&eventTrackerTimeout=0";
                     }
 
-                    result = NetworkManager.GetRawData(Pipeline, strUrl).Content;
-                    // Any response body containing the text "404" counts as invalid input, even
-                    // when it is not an HTTP status. A null Content skips this check and reaches
-                    // the null handling below.
-                    if (result != null && result.Contains("404"))
+                    var response = NetworkManager.GetRawData(Pipeline, strUrl);
+                    result = response.Content;
+                    // A 404 answer counts as invalid input; a body that merely holds the text
+                    // "404" does not. A null Content reaches the null handling below.
+                    if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
                     {
                         Pipeline.Result = McoTranslation.Message.McoResultCode.Failed;
                         Pipeline.ResultReason = McoTranslation.Message.McoResultReason.InvalidInput;
