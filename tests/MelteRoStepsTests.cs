@@ -394,6 +394,19 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void GetIPsec_ReadsTheRuleOfTheIdGivenAlone()
+        {
+            using (var device = new WebDevice("<PolicyRule/>"))
+            {
+                Pipeline rule = PipelineWith("GetIPsec", null, new ConfigItem("RetrieveOrDeleteIPSecRules"), null,
+                    new Dictionary<string, object> { { "url", "/IPsec/PolicyRules" }, { "ID", "7" }, { "port", device.Port } });
+
+                Assert.Equal(device.Body, rule.Execute());
+                Assert.Equal(new[] { "/IPsec/PolicyRules/Config/7" }, device.Paths);
+            }
+        }
+
+        [Fact]
         public void SmartUX_ListsNoSolutionIdentifiersWhenTheDeviceHasNoButtons()
         {
             Pipeline pipeline = PipelineWith("SmartUX", "ListSolutionIdentifiersOXPd", new ConfigItem("SolutionIdentifiers"),

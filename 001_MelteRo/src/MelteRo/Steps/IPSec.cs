@@ -46,8 +46,9 @@ namespace MelteRo.Steps
             {
                 if (CdmEventsConfigItemId == "RetrieveOrDeleteIPSecRules")
                 {
-                    // Rules need only one of the two values. With inValue "Config" the id is
-                    // appended, and with id1 null this yields a trailing "/".
+                    // Rules need only one of the two values. With inValue "Config" or no inValue
+                    // the rule is read at "Config/<id>", as DeleteIPsec addresses it; with id1
+                    // null this yields a trailing "/".
                     if (null == id1 && null == inValue)
                     {
                         string msg = "Input value is missing";
@@ -58,9 +59,9 @@ namespace MelteRo.Steps
                         AddResultDetails(msg);
                         return false;
                     }
-                    else if (inValue == "Config")
+                    else if (inValue == "Config" || null == inValue)
                     {
-                        strUrl += "/" + inValue + "/" + id1;
+                        strUrl += "/Config/" + id1;
                     }
                     else
                         strUrl += "/" + inValue;
