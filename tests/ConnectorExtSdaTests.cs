@@ -11,6 +11,7 @@ namespace Tests
     using System.Net.Http.Headers;
     using System.Net.Sockets;
     using System.Text;
+    using IXVEVO.Ralvidor.Common.Api.Proxy;
     using IXVEVO.Ralvidor.Common.Utility;
     using IXVEVO.Ralvidor.CommunicationLibrary.Snmp;
     using IXVEVO.Ralvidor.Connector.Base;
@@ -81,6 +82,8 @@ using IXVEVO.Ralvidor.Connector.Ext.Persist;
         public string WebApiAddress { get; }
 
         public ISdaHolderDs Announcements { get; }
+
+        public ExtendedContainer Container => container;
 
         /// <summary>
         /// An agent that announced a printer with these protocols and holds its work stream open.
@@ -329,6 +332,32 @@ using IXVEVO.Ralvidor.Connector.Ext.Persist;
                 agent.Stop();
                 Assert.Equal(HttpStatusCode.Gone, client.GetAsync(url).Result.StatusCode);
             }
+        }
+
+        [Fact]
+        public void ResolutionRoute_AnswersAStoredDeviceWithNoSdaModelFromTheAnnouncementAndLeavesTheCachedDeviceWhole()
+        {
+            var store = fixture.Container.Resolve<IDeviceDS>();
+            Assert.True(store.UpsertDevice(new DSDevice
+            {
+                IntrinsicAttribute = new DeviceIntrinsicAttribute("IXVEVO StandIn MFP M500", "SN-RES-1"),
+                DeviceIdentity = new DeviceIdentity { SerialNumber = "SN-RES-1", ModelName = "IXVEVO StandIn MFP M500" },
+                SdaDeviceId = "resl000000000001",
+                SdaProtocols = "LEDM"
+            }));
+            fixture.ConnectAgent("resl000000000001", "LEDM", "SNMP");
+
+            using (var client = new HttpClient())
+            {
+                var answer = Newtonsoft.Json.Linq.JObject.Parse(client.GetStringAsync(fixture.WebUIAddress + "usb/resl000000000001/resolutionInformation").Result);
+
+                // The stored announcement's protocols, and no model: a blank SdaModel takes the announcement path.
+                Assert.Equal(new[] { "LEDM", "SNMP" }, answer["protocols"].ToObject<string[]>());
+                Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Null, answer["model"].Type);
+            }
+
+            var cached = store.GetCachedDevices(false).Single(d => d.SdaDeviceId == "resl000000000001");
+            Assert.Equal("IXVEVO StandIn MFP M500", cached.DeviceIdentity?.ModelName);
         }
 
         [Fact]

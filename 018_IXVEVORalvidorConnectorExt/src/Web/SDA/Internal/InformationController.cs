@@ -83,8 +83,8 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
 
             DSDevice device = this.GetDevice(sdaDeviceId);
 
-            // Falls back to the stored announcement when the cached device lacks an identity or a
-            // protocol list, including when GetDevice cleared the identity.
+            // Falls back to the stored announcement when no cached device is given (GetDevice gives
+            // none for one with no SdaModel) or it lacks an identity or a protocol list.
             if (device?.DeviceIdentity == null || device.SdaProtocols == null)
             {
                 DSSdaHolder sdaHolder = this.sdaHolderDataStore.RetrieveSdaDevice(sdaDeviceId);
@@ -130,12 +130,11 @@ namespace IXVEVO.Ralvidor.Connector.Ext.Web.SDA.Internal
         {
             DSDevice device = this.dataStore.GetCachedDevices(true).FirstOrDefault(dev => dev.SdaDeviceId == sdaDeviceId);
 
-            // A cached device with no SdaModel has its identity cleared so Get takes the
-            // stored-announcement path instead of reporting a blank model; this changes the cached
-            // object itself.
+            // A cached device with no SdaModel is not given, so Get takes the stored-announcement
+            // path instead of reporting a blank model; the cached object itself is left as it is.
             if (device != null && String.IsNullOrWhiteSpace(device.SdaModel))
             {
-                device.DeviceIdentity = null;
+                return null;
             }
 
             return device;
