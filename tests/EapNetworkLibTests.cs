@@ -61,6 +61,16 @@ namespace Tests
         }
 
         [Fact]
+        public void JsonWrappedInAnXmlStringIsReadWithItsCharactersAsSent()
+        {
+            // A PC-connected device answers with the JSON as the text of a serialized string element.
+            printer.Resources["/cdm/system/v1/wrapped"] = Tuple.Create("application/xml",
+                "<string xmlns=\"http://schemas.microsoft.com/2003/10/Serialization/\">{\"location\":\"R&amp;D &lt;lab 2&gt;\"}</string>");
+
+            Assert.Equal("R&D <lab 2>", new JsonRestManager().GetSettingValue(device, Json("/cdm/system/v1/wrapped", "$.location")));
+        }
+
+        [Fact]
         public void ResourceTheDeviceDoesNotHaveGivesResourceNotFound()
         {
             // MelteRo's GetJsonRest/GetXmlRest steps turn this into EapItemNotSupportedException.

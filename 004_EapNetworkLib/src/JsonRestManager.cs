@@ -912,7 +912,7 @@ namespace EapNetworkLib
                     {
                         var xmlDoc = new XmlDocument { XmlResolver = null };
                         xmlDoc.LoadXml(document);
-                        document = xmlDoc.FirstChild.InnerXml.ToString();
+                        document = xmlDoc.FirstChild.InnerText;
                     }
                     token = document != null ? JToken.Parse(document) : null;
                 }
