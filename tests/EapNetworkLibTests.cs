@@ -68,6 +68,7 @@ namespace Tests
                 "<string xmlns=\"http://schemas.microsoft.com/2003/10/Serialization/\">{\"location\":\"R&amp;D &lt;lab 2&gt;\"}</string>");
 
             Assert.Equal("R&D <lab 2>", new JsonRestManager().GetSettingValue(device, Json("/cdm/system/v1/wrapped", "$.location")));
+            Assert.Equal("{\"location\":\"R&D <lab 2>\"}", new XmlRestManager().ParsePCConnectedDeviceResponse(printer.Resources["/cdm/system/v1/wrapped"].Item2));
         }
 
         [Fact]

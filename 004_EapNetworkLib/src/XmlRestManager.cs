@@ -1934,8 +1934,8 @@ namespace EapNetworkLib
                 var doc = new XmlDocument() { XmlResolver = null };
                 doc.LoadXml(response);
                 // FirstChild is the <string> element when no XML declaration precedes it, so its
-                // inner XML is returned.
-                return doc.FirstChild.InnerXml.ToString();
+                // inner text is returned.
+                return doc.FirstChild.InnerText;
             }
 
             return response;
