@@ -15,6 +15,7 @@ using McoTranslation.CustomProcessors.ControlPanelDisplayText;
 using McoTranslation.CustomProcessors.CountTotals;
 using McoTranslation.CustomProcessors.DefaultLighterDarker;
 using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
+using McoTranslation.CustomProcessors.IpSec;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using McoTranslation.CustomProcessors.ScanToCopy;
 using McoTranslation.CustomProcessors.SheetCountsByMediaSize;
@@ -337,6 +338,17 @@ namespace Tests
 
             var userPermissions = (Collection<List<Mco>>)builtIn[0].Single(mco => mco.Name == "Permissions").Value;
             Assert.Equal(new[] { "copy=True", "print=False" }, userPermissions.Select(pair => pair[0].Value + "=" + pair[1].Value));
+        }
+
+        [Fact]
+        public void IpSecProcessors_ReportAFailureInsteadOfSuccess()
+        {
+            var ipSec = new Mco("IPSec", new List<Mco> { new Mco("IPsecState", "enabled") }, McoType.Complex);
+            var request = new McoDeviceRequest(
+                new DeviceInformation { DeviceAddress = "127.0.0.1", DeviceCredentials = new DeviceCredentials(), RequestOperationType = RequestOperationType.Set },
+                new List<Mco> { ipSec });
+            // The IPsec objects are looked up in the DistributedEnterpriseInkMfp catalog, which holds none of them here.
+            Assert.False(new IpSecRequestProcessor(request, RequestOperationType.Set).Process("IPSec"));
         }
 
         private static List<Mco> Role(string deviceRole, params string[] permissions)

@@ -247,15 +247,15 @@ namespace McoTranslation.CustomProcessors.IpSec
             }
             catch (Exception e)
             {
-                // Only a device NotFound response is reported back. The IPSec object is removed,
-                // the state object gets Status NotFound, and the method returns false. Any other
-                // exception is caught here and the method returns true.
+                // Every failure returns false, so the caller reports the item as failed. A device
+                // NotFound response also removes the IPSec object and gives the state object
+                // Status NotFound.
                 if (e.Message.Contains("HTTP status code: NotFound"))
                 {
                     mcoRequest.mcos.Remove(ipSecMco);
                     IpSecStateResponse.AddParameter("Status", "NotFound");
-                    return false;
                 }
+                return false;
             }
             return true;
         }
