@@ -349,6 +349,12 @@ namespace Tests
                 new List<Mco> { ipSec });
             // The IPsec objects are looked up in the DistributedEnterpriseInkMfp catalog, which holds none of them here.
             Assert.False(new IpSecRequestProcessor(request, RequestOperationType.Set).Process("IPSec"));
+
+            Func<string, Mco> template = name => new Mco("ServiceTemplate", new Collection<Mco> { new Mco("ServiceTemplateName", name), new Mco("ID", "5") }, McoType.Complex);
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(new Mco("IPsecState", "enabled"), Success());
+            response.AddMcoResponse(new Mco("IPsecServiceTemplates", new Collection<Mco> { template("Web"), template("Web") }, McoType.Complex), Success());
+            Assert.False(new IpSecResponseProcessor(response, RequestOperationType.Set).Process("IPSec"));
         }
 
         private static List<Mco> Role(string deviceRole, params string[] permissions)

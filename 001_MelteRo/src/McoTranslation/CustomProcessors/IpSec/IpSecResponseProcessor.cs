@@ -32,7 +32,7 @@ namespace McoTranslation.CustomProcessors.IpSec
         }
 
         /// <summary>
-        /// This returns false only for exceptions that escape ProcessIpSec.
+        /// This returns false when ProcessIpSec fails or an exception escapes it.
         /// </summary>
         public override bool Process(string mcoName)
         {
@@ -60,7 +60,7 @@ namespace McoTranslation.CustomProcessors.IpSec
                 Mco IPsecServices = mcoResponse.McoResponses.Keys.FirstOrDefault(r => r.Name == "IPsecServices");
 
                 // IpsecState must be present. If it is null, or has no parameter dictionary, the
-                // exception path logs and still returns true.
+                // exception path logs and returns false.
                 var values = IpsecState.ParametersDictionary?.Values;
                 
                 var mcoStatus = "";
@@ -173,9 +173,10 @@ namespace McoTranslation.CustomProcessors.IpSec
             }
             catch(Exception e) 
             {
+                // Failures inside this method are logged and reported to the caller as failed.
                 Log.Debug("Error occured in response processor: exception " + e);
+                return false;
             }
-            // Failures inside this method are logged and still reported as handled.
             return true;
         }
 
@@ -202,7 +203,7 @@ namespace McoTranslation.CustomProcessors.IpSec
                     });
                     // Only IPsec templates skip a name that is already present. The service and
                     // address maps use Add, which throws on a duplicate name. That throw is caught
-                    // in ProcessIpSec and only logged.
+                    // in ProcessIpSec, logged and reported as a failure.
                     if (!String.IsNullOrEmpty(name) && !(ipsecTemplateDet.Keys.Contains(name))){
                         ipsecTemplateDet.Add(name, id);
                     }
