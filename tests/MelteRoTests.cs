@@ -10,6 +10,7 @@ using EapNetworkLib;
 using McoCommonLib;
 using McoCommonLib.MCObjectModel;
 using McoTranslation.CustomProcessors.A4EquivalentImpressionsCounts;
+using McoTranslation.CustomProcessors.AccessControlPermissionsCdm;
 using McoTranslation.CustomProcessors.AccessControlPermissionsJedi;
 using McoTranslation.CustomProcessors.ControlPanelDisplayText;
 using McoTranslation.CustomProcessors.CountTotals;
@@ -355,6 +356,14 @@ namespace Tests
             response.AddMcoResponse(new Mco("IPsecState", "enabled"), Success());
             response.AddMcoResponse(new Mco("IPsecServiceTemplates", new Collection<Mco> { template("Web"), template("Web") }, McoType.Complex), Success());
             Assert.False(new IpSecResponseProcessor(response, RequestOperationType.Set).Process("IPSec"));
+        }
+
+        [Fact]
+        public void CdmPermissionMapping_SharePointMapsToAWellFormedIdentifierAndBack()
+        {
+            Guid identifier;
+            Assert.True(Guid.TryParseExact(AccessControlRequestProcessorForCdm.PermissionMapping("HP_saveToSharePoint_v1"), "D", out identifier));
+            Assert.Equal("HP_saveToSharePoint_v1", AccessControlRequestProcessorForCdm.PermissionMapping("dad496ae-3663-46ea-80a6-62fc7c85de25"));
         }
 
         private static List<Mco> Role(string deviceRole, params string[] permissions)

@@ -330,7 +330,7 @@ namespace McoTranslation.CustomProcessors.AccessControlPermissionsCdm
                     { "sendToEmail-EditFromField", "6a482671-4f16-4fd2-9f10-123a58dc0ea4" },
                     { "sendToEmail-EditSubjectField", "40132cc0-9ddc-498e-b2ed-1e152f9edc6f" },
                     { "sendToComputer", "73295da8-6434-46cf-bc00-ba7ab54c8216" },
-                    { "HP_saveToSharePoint_v1", "dad496ae‑3663‑46ea‑80a6‑62fc7c85de25" },
+                    { "HP_saveToSharePoint_v1", "dad496ae-3663-46ea-80a6-62fc7c85de25" },
                     { "modifyPublicAddressBook", "68e44796-779b-479a-b96b-c8f289276210" },
                     { "sendToFolder", "aacb972e-6716-43ec-9133-4eb6ee2542dd" },
                     { "contacts", "a8a58f02-2967-4c38-bd47-30468ae5cf94" },
