@@ -17,6 +17,7 @@ using McoTranslation.CustomProcessors.CountTotals;
 using McoTranslation.CustomProcessors.DefaultLighterDarker;
 using McoTranslation.CustomProcessors.ImpressionsCountsByMediaSize;
 using McoTranslation.CustomProcessors.IpSec;
+using McoTranslation.CustomProcessors.IpsecFeatureJedi;
 using McoTranslation.CustomProcessors.ReturnValueForItemNotSupported;
 using McoTranslation.CustomProcessors.ScanToCopy;
 using McoTranslation.CustomProcessors.SheetCountsByMediaSize;
@@ -364,6 +365,29 @@ namespace Tests
             Guid identifier;
             Assert.True(Guid.TryParseExact(AccessControlRequestProcessorForCdm.PermissionMapping("HP_saveToSharePoint_v1"), "D", out identifier));
             Assert.Equal("HP_saveToSharePoint_v1", AccessControlRequestProcessorForCdm.PermissionMapping("dad496ae-3663-46ea-80a6-62fc7c85de25"));
+        }
+
+        [Fact]
+        public void JediIpsecJsonResponse_AServiceTemplateCarriesOnlyItsOwnServiceIds()
+        {
+            const string Template = "<ipsec:ServiceTemplate><dd:ServiceTemplateName>{0}</dd:ServiceTemplateName><dd:ServiceTemplateType>custom</dd:ServiceTemplateType>{1}</ipsec:ServiceTemplate>";
+            string policy = "<xdm:Device xmlns:xdm='http://www.hp.com/schemas/imaging/con/xdm/1.1/' xmlns:dd='http://www.hp.com/schemas/imaging/con/dictionaries/1.0/' xmlns:ipsec='http://www.hp.com/schemas/imaging/con/ipsec/2006/08/14/'>"
+                + "<xdm:Information><xdm:Component id='jd2000'><ipsec:AccessControlPolicy><dd:PolicyStatus>enabled</dd:PolicyStatus><ipsec:ServiceTemplates>"
+                + string.Format(Template, "Web", "<dd:ServiceId>1</dd:ServiceId><dd:ServiceId>2</dd:ServiceId>")
+                + string.Format(Template, "Mail", "<dd:ServiceId>3</dd:ServiceId>")
+                + "</ipsec:ServiceTemplates></ipsec:AccessControlPolicy></xdm:Component></xdm:Information></xdm:Device>";
+            var details = new Mco("IpsecDetails", policy);
+            details.AddParameter("IPSecConfigurationValue", "");
+            var response = new McoDeviceResponse();
+            response.AddMcoResponse(details, Success());
+
+            Assert.True(new IpsecResponseProcessorForJedi(response, RequestOperationType.Get).Process("IpSecConfig"));
+
+            var config = response.McoResponses.Single(r => r.Key.Name == "IpSecConfig");
+            Assert.Equal(McoResultCode.Success, config.Value.ResultCode);
+            var template = Newtonsoft.Json.JsonConvert.DeserializeObject<MelteRo.Steps.IPSecConfig.IPSec>((string)config.Key.Value).IPsecServiceTemplates.ServiceTemplate;
+            Assert.Equal("Mail", template.ServiceTemplateName);
+            Assert.Equal(new[] { "3" }, template.ServiceId);
         }
 
         private static List<Mco> Role(string deviceRole, params string[] permissions)

@@ -1540,14 +1540,13 @@ namespace McoTranslation.CustomProcessors.IpsecFeatureJedi
         {
             EapLog.MelteRoraryLog.Debug("Started request in serviceTemplates");
             // Stays null when there are no service templates. When there are several, each pass
-            // replaces the object, so only the last template's name and type remain.
+            // replaces the object, so only the last template remains.
             IPsecServiceTemplates serviceTemplateMco = null;
-            // Declared outside the loop, so ServiceIds from every template accumulate into this
-            // one list.
-            List<string> serviceId = new List<string>();
             foreach (XmlNode node in serviceTemplatesValue)
             {
                 EapLog.MelteRoraryLog.Debug("Started request inside serviceTemplates");
+                // Each template gets its own list, so it carries only its own ServiceIds.
+                List<string> serviceId = new List<string>();
                 string serviceTemplateNameVal = ReturnValueForNode(node, ".//dd:ServiceTemplateName");
                 string serviceTemplateTypeVal = ReturnValueForNode(node, ".//dd:ServiceTemplateType");
                 foreach (var nodevalue in node.SelectNodes(".//dd:ServiceId", ns))
