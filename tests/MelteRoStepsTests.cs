@@ -363,6 +363,27 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void SetMcoValueToJson_SetsAnExactValueAtAPathTheTicketDoesNotHoldYet()
+        {
+            var metadata = new McoCommonLib.MCObjectModel.McoMetadata(McoCommonLib.CapabilityValueType.String)
+            {
+                Identifier = new McoCommonLib.MCObjectModel.McoIdentifier(new McoCommonLib.Identifier { Value = "CdmPath:net:network.hostName" })
+            };
+            var item = new ConfigItem("HostName", "printer1");
+            item.AddParameter("McoMetadata", metadata);
+            item.AddParameter("McoAttributes", new List<McoCommonLib.MCObjectModel.McoAttribute> { McoCommonLib.MCObjectModel.McoAttribute.UseExactJsonValueToSet });
+            Pipeline pipeline = PipelineWith("SetMcoValueToJson", null, item, "{\"network\":{\"ipv4\":{\"enabled\":true}}}", new Dictionary<string, object>
+            {
+                { "McoItems", new List<ConfigItemRequest> { new ConfigItemRequest(item) } }, { "listForEachItemValue", "ticketName" }, { "ticketName", "net" }
+            });
+
+            var sent = Newtonsoft.Json.Linq.JObject.Parse((string)pipeline.Execute());
+
+            Assert.Equal("printer1", (string)sent["network"]["hostName"]);
+            Assert.True((bool)sent["network"]["ipv4"]["enabled"]);
+        }
+
+        [Fact]
         public void SetAndVerifyMcoValueJson_KeepTheTicketWhenNoListForEachItemValueIsGiven()
         {
             foreach (string primitive in new[] { "SetMcoValueToJson", "VerifyMcoValueFromJson" })

@@ -241,8 +241,10 @@ namespace MelteRo.Steps
                             string itemName = jsonPath.IndexOf('.') < 0 ? jsonPath : jsonPath.Substring(0, jsonPath.IndexOf('.'));
                             tempMcoItem[itemName] = plainMcoValue;
                             JToken tempJsonTicket = JObject.Parse(tempMcoItem.ToString());
-                            // Throws NullReferenceException if the path does not resolve in the
-                            // copy. Only JSON exceptions are caught here.
+                            // A path the copy does not hold yet is built into it first (null at its
+                            // end), so the value lands at its path.
+                            if (tempJsonTicket.SelectToken(jsonPath) == null)
+                                ((JObject)tempJsonTicket).Merge(JObject.FromObject(ConstructJsonDictionaryFromJsonpath(jsonPath)));
                             tempJsonTicket.SelectToken(jsonPath).Replace(mcoItem.Value.ToString());
                             jsonTicket = tempJsonTicket;
                         }
