@@ -384,6 +384,15 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void JsonToXml_ConvertsAStringThatHoldsAnApostrophe()
+        {
+            Pipeline pipeline = PipelineWith("JsonToXml", null, new ConfigItem("Note"), "{\"note\":\"it's on\"}");
+
+            Assert.Equal("<root><note>it's on</note></root>", pipeline.Execute());
+            Assert.NotEqual(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
+        }
+
+        [Fact]
         public void SetAndVerifyMcoValueJson_KeepTheTicketWhenNoListForEachItemValueIsGiven()
         {
             foreach (string primitive in new[] { "SetMcoValueToJson", "VerifyMcoValueFromJson" })

@@ -22,8 +22,9 @@ namespace MelteRo.Steps
 
             try
             {
-                // Replace the double quote with single quote in the string
-                input = input.Replace("\"", "'");
+                // Replace the double quote with single quote in the string, escaping the
+                // apostrophes first so that they do not end the single-quoted strings
+                input = input.Replace("'", "\\'").Replace("\"", "'");
                 // Wrapping in a "root" element lets JSON with several top-level properties become
                 // valid XML; only the inner XML is returned, so the wrapper is dropped again.
                 input = JsonConvert.DeserializeXmlNode(input, "root").InnerXml;
