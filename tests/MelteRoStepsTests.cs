@@ -384,11 +384,11 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
-        public void JsonToXml_ConvertsAStringThatHoldsAnApostrophe()
+        public void JsonToXml_KeepsTheApostrophesAndDoubleQuotesOfAString()
         {
-            Pipeline pipeline = PipelineWith("JsonToXml", null, new ConfigItem("Note"), "{\"note\":\"it's on\"}");
+            Pipeline pipeline = PipelineWith("JsonToXml", null, new ConfigItem("Note"), "{\"note\":\"it's \\\"on\\\"\",\"path\":\"C:\\\\\"}");
 
-            Assert.Equal("<root><note>it's on</note></root>", pipeline.Execute());
+            Assert.Equal("<root><note>it's \"on\"</note><path>C:\\</path></root>", pipeline.Execute());
             Assert.NotEqual(McoResultCode.Failed, pipeline.ConfigItemResponse.Result);
         }
 

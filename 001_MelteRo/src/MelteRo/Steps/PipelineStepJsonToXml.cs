@@ -1,6 +1,7 @@
 namespace MelteRo.Steps
 {
     using System;
+    using System.Text.RegularExpressions;
     using EapXmlRepository;
     using McoTranslation.Message;
     using Newtonsoft.Json;
@@ -22,9 +23,10 @@ namespace MelteRo.Steps
 
             try
             {
-                // Replace the double quote with single quote in the string, escaping the
-                // apostrophes first so that they do not end the single-quoted strings
-                input = input.Replace("'", "\\'").Replace("\"", "'");
+                // Replace the double quotes that delimit strings with single quotes, escaping the
+                // apostrophes first so that they do not end the single-quoted strings; an escaped
+                // double quote (after an odd number of backslashes) stays as it is
+                input = Regex.Replace(input.Replace("'", "\\'"), @"(?<!\\)((?:\\\\)*)""", "$1'");
                 // Wrapping in a "root" element lets JSON with several top-level properties become
                 // valid XML; only the inner XML is returned, so the wrapper is dropped again.
                 input = JsonConvert.DeserializeXmlNode(input, "root").InnerXml;
