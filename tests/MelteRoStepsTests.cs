@@ -393,6 +393,21 @@ Aujo4vnpm+cxbd/BEzlbXY0cO31QmSRz+QSJEQIhAJJGp+ELiFeHNtaFxEvx6vs4
         }
 
         [Fact]
+        public void AdaptorConfigCdm_ReadsAPcConnectedDevicesWrappedJsonWithItsCharactersAsSent()
+        {
+            var access = new DeviceAccess("127.0.0.1", new DeviceCredentials()) { PcConnectedAccess = new PCConnectedAccess() };
+            var pipeline = new Pipeline(access, new ConfigItemRequest(new ConfigItem("Location")), new RequestOptions());
+            pipeline.AddParameters(new Dictionary<string, object> { { "jsonPath", "location" } });
+            PipelineStep step = new PipelineStepPrimitiveFactory().Create("AdaptorConfigCdm");
+            step.Initialize(pipeline);
+            pipeline.AddStep(step);
+            pipeline.LastResult = "<string xmlns=\"http://schemas.microsoft.com/2003/10/Serialization/\">"
+                + "{\"eth0\":{\"ipv4\":{\"address\":{\"ip\":\"127.0.0.1\"}},\"location\":\"R&amp;D &lt;lab 2&gt;\"}}</string>";
+
+            Assert.Equal("R&D <lab 2>", pipeline.Execute());
+        }
+
+        [Fact]
         public void SetAndVerifyMcoValueJson_KeepTheTicketWhenNoListForEachItemValueIsGiven()
         {
             foreach (string primitive in new[] { "SetMcoValueToJson", "VerifyMcoValueFromJson" })

@@ -717,7 +717,7 @@ namespace MelteRo.Pipes
                 // A null resolver stops the loader from fetching external entities.
                 XmlDocument parseXmlString = new XmlDocument { XmlResolver = null };
                 parseXmlString.LoadXml(response);
-                return parseXmlString.FirstChild.InnerXml.ToString();
+                return parseXmlString.FirstChild.InnerText;
             }
 
             return response;
